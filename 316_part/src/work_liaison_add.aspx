@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="work_liaison_add.aspx.cs" Inherits="MIS_app_msg_work_liaison_add" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="work_log_reply.aspx.cs" Inherits="MIS_app_msg_work_log_reply" %>
