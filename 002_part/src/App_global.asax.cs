@@ -1,5 +1,6 @@
 using System;
 
+namespace ASP {
 public class global_asax : System.Web.HttpApplication
 {   
     void Application_Start(object sender, EventArgs e) 
@@ -92,4 +93,5 @@ public class global_asax : System.Web.HttpApplication
 
     }
        
+}
 }

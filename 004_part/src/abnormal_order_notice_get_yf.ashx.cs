@@ -4,7 +4,7 @@ using System.Text;
 using System.Web.Security;
 using System.Data.SqlClient;
 using System.Text.RegularExpressions;
-using Common;
+using static Common;
 using DbConnNameSpace;
 using HtmlToNtextNameSpace;
 using ClearHtmlNamespace;

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using DbConnNameSpace;
 using BackGroundNameSpace;
-using SmartUploadClassLibrary;
 public partial class MIS_hr_attendance_data_today : System.Web.UI.Page
 {
   protected string oabusyusername = HttpContext.Current.Request.Cookies["oabusyusername"].Value;

@@ -9,7 +9,6 @@ using System.Text;//要使用StringBuilder需導入此命名空間
 using System.Web.Security;
 using System.Web.SessionState;
 using System.Web.Configuration;
-using System.Web.Services;
 using System.Security.Cryptography;
 
 public partial class MIS_app_callback_chat_add_meeting : System.Web.UI.Page

@@ -2,11 +2,8 @@ using System;
 using System.Web;
 using System.Data;
 using DbConnNameSpace;
-using JLDB;
 using AppCellPopedomNamespace;
-using ProcPubClassNamespace;
 using CheckAppPagesnNamespace;
-using DocommandNameSpace;
 
 public class chat_fav_list : IHttpHandler
 {

@@ -9,9 +9,7 @@ using System.Web.UI.HtmlControls;
 using DbConnNameSpace;
 using CheckAppPagesnNamespace;
 using System.Linq;
-using InfoText;
 using System.Net.Mail;
-using BaiduMapNamespace;
 
 public class chat_group_add : System.Web.IHttpHandler
 {
@@ -246,14 +244,14 @@ public class chat_group_add : System.Web.IHttpHandler
                 }
                 if (sub + "CS" != "yesCS")
                 {
-                    string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”加入到本次多人会议中！')";
+                    sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”加入到本次多人会议中！')";
                     dbconn_oa.ExecSQL(sql1);
                     sql = "update multi_meeting set add_user_flag=0,read_flag=0 where enter_flag=0 and meeting_id='" + meeting_id + "'";
                     dbconn_oa.ExecSQL(sql);
                 }
                 else
                 {
-                    string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”彻底移出本次多人会议！')";
+                    sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”彻底移出本次多人会议！')";
                     dbconn_oa.ExecSQL(sql1);
                     sql = "update multi_meeting set add_user_flag=0,read_flag=0 where enter_flag=0 and meeting_id='" + meeting_id + "'";
                     dbconn_oa.ExecSQL(sql);

@@ -4,10 +4,6 @@ using System.Text.RegularExpressions;
 using System.Data;
 
 using DbConnNameSpace;
-using WebButtonNamespace;
-using ExceptionLogNamespace;
-using WebMenuNameSpace;
-using WebMenuPopedomNameSpace;
 using CheckAppPagesnNamespace;
 using UserPopedomNameSpace;
 using AppCellPopedomNamespace;

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using CheckAppPagesnNamespace;
 using DbConnNameSpace;
-using FileOprClassNameSpace;
 
 public class MIS_app_callback_chat_meeting_joiner_add : System.Web.UI.Page
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Web.SessionState;
 using System.Web;
-using EToolsNameSpace;
 
 public class check_office_pdf_oldver:IHttpHandler
 {

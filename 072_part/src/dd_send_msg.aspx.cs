@@ -1,4 +1,3 @@
-using Common;
 using System;
 using System.Web;
 using System.Security.Cryptography;
@@ -9,7 +8,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using dingding_apiNamespace;
 using System.Web.Services;
 using send_dingding_sms_Namespace;
 public partial class MIS_dingding_oa_dd_send_msg : System.Web.UI.Page

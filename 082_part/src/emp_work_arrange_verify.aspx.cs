@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Net.Mail;
-using CommonNameSpace;
 using DbConnNameSpace;
 using UserEfficacyNameSpace;
 using System.Linq;

@@ -6,8 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using commonfunction_sk.data_sk;
-using commonfunction_sk.app_sk;
 using System.Data.Odbc;
 using System.Data.SqlClient;
 using DbConnNameSpace;

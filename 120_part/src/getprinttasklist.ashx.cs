@@ -5,6 +5,8 @@ using System.Web;
 using System.Web.SessionState;
 using System.Web.Security;
 
+// 119_part getprinterinfo.ashx declares the same class name; this one lives in its own namespace so both build into Site.dll
+namespace getprinttasklist {
 public class getPrinterInfo : IHttpHandler
 {
     protected string MaxID = "0";
@@ -153,4 +155,5 @@ public class getPrinterInfo : IHttpHandler
         }
     }
 
+}
 }

@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using UserEfficacyNameSpace;
 using System.Data.SqlClient;
-using Model;
 
 public class MIS_app_msg_kaoqin_list : System.Web.UI.Page
 {

@@ -6,9 +6,18 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
+using System.Data.SqlClient;
 
-public class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
+public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
 {
+    //merged from load_goods_time.2.aspx.cs (the Session-login piece of this page)
+	public string tmp_astr, y, m, d, h, mi, actionType;
+	public string user_code,loginurl,user_emp_code,user_dept_code,user_dept_name,user_post_code,user_post_name,user_corporation_code,user_corporation_name,user_operating_center_code,user_is_customer,user_appoint_customer_code,user_appoint_transport_code,user_band_customer_code;
+	public MyComFunction mcf = new MyComFunction(true);
+	public DBO dbo;
+	SqlConnection conn;
+	SqlCommand cmd;
+
     //页面控件
     protected Repeater Repeater1;
     protected HtmlInputText time_name;
@@ -271,6 +280,35 @@ public class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
         string result = param.Substring(param.Length - length, length);
         return result;
     }
+
+    //Page_Load of the .2 piece: Session login (Session["user_code"] etc., set by no page of this site);
+    //Page_Load above uses the cookie login (oabusyusername) of the rest of the site, so this is not called
+    protected void Session_Page_Load(object sender, EventArgs e)
+    {
+		dbo = DBO.CreateInstance();
+		conn = dbo.createconn();
+		cmd = new SqlCommand();
+		user_operating_center_name = Session["user_operating_center_name"] as String;
+		user_code = Session["user_code"] as String;
+		user_name = Session["user_name"] as String;
+		user_emp_code = Session["user_emp_code"] as String;
+		user_dept_code = Session["user_dept_code"] as String;
+		user_dept_name = Session["user_dept_name"] as String;
+		user_post_code = Session["user_post_code"] as String;
+		user_post_name = Session["user_post_name"] as String;
+		user_corporation_code = Session["user_corporation_code"] as String;
+		user_corporation_name = Session["user_corporation_name"] as String;
+		user_operating_center_code = Session["user_operating_center_code"] as String;
+		user_is_customer = Session["user_is_customer"] as String;
+		user_appoint_customer_code = Session["user_appoint_customer_code"] as String;
+		user_appoint_transport_code = Session["user_appoint_transport_code"] as String;
+		user_band_customer_code = Session["user_band_customer_code"] as String;
+		if(user_code==null || user_code=="" || user_code==" ")
+		{	
+			Response.Write("<script lanage=javascript>window.parent.location.href='/login.aspx';</script>");
+			Response.End();
+		}
+	}
 
     //SQL字符串转义
     private string SqlText(string value)

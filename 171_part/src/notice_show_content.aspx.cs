@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Data;
-using WebUtility;
 using UserEfficacyNameSpace;
 using DbConnNameSpace;
 using HtmEndNameSpace;

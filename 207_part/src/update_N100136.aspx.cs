@@ -9,10 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 
-using DataControlNamespace;
 using DbConnNameSpace;
-using YYControlNamespace;
-using LoggerNamespace;
 
 using CheckAppPagesnNamespace;
 

@@ -12,7 +12,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows;
 using System.Web.DataAccess;
-using System.Web.Services;
 using DbConnNameSpace;
 
 public class MIS_app_callback_uploadimg_chat_sendinfo : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState {

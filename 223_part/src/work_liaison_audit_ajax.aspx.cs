@@ -10,11 +10,9 @@ using System.Web.UI.HtmlControls;
 
 
 using DbConnNameSpace;//引用命名空间,处理数据库连接类
-using FileConnNameSpace;//引用命名空间,处理目录文件存取类
 using UserPopedomNameSpace;//引用命名空间,使用用户权限机制类
 using PopedomSqlNamespace;//引用命名空间,取出权限转化后的结果
 using Send_in_mailNamespace;//内部邮件发送类命名空间
-using send_sms_Namespace;//引用命名空间,发送短信类
 using send_wx_sms_Namespace;//引用命名空间,发送微信提醒类
 using UserEfficacyNameSpace;//引用命名空间,使用效能检查类
 public partial class MIS_weixin_oa_work_liaison_audit_ajax : System.Web.UI.Page

@@ -10,7 +10,6 @@ using System.Data.SqlClient;
 using DbConnNameSpace;
 using UserPopedomNameSpace;
 using UserEfficacyNameSpace;
-using oabot0;
 using System.Security.Cryptography;
 
 public partial class MIS_weixin_oa_work_liaison_detail_reply : System.Web.UI.Page

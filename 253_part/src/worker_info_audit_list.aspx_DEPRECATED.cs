@@ -5,9 +5,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using Lib.Common;
-using Lib.cfg;
-using Lib.Bll.Bll;
 using System.Data.SqlClient;
 public partial class MIS_app_msg_worker_info_audit_list : System.Web.UI.Page
 {

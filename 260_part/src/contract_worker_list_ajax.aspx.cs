@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.Profile;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 
 public partial class MIS_app_msg_contract_worker_list_ajax : System.Web.UI.Page

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using liquid;
 
 public partial class MIS_app_msg_work_liaison_show_page : System.Web.UI.Page
 {

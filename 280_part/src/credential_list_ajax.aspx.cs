@@ -10,7 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 
 using System.Xml.XPath;
-using Jaltazo.ModelERP.Common;
 
 
 public partial class MIS_app_msg_credential_list_ajax : System.Web.UI.Page

@@ -8,8 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.Profile;
 using UserPopedomNameSpace;
 using DbConnNameSpace;
-using NetworkAddressNameSpace;
-using GetDateTimeFromNetNameSpace;
 using CheckAppPagesnNamespace;
 using AllAroundinfoNameSpace;
 using ReplaceAppToWebFaceNamespace;

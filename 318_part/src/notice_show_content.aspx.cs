@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
-using xBase;
 
 public partial class MIS_app_msg_notice_show_content : System.Web.UI.Page
 {

@@ -6,9 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
-using AjaxControlToolkit;
-using FileOperation;
-using SQLDAL;
 using System.Drawing.Imaging;
 public partial class MIS_app_msg_file_mgn_show : System.Web.UI.Page
 {

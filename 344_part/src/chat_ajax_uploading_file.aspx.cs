@@ -1,8 +1,6 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using System.Data.Linq;
-using System.Data.Linq.SqlClient;
 
 
 public partial class MIS_app_msg_chat_ajax_uploading_file : System.Web.UI.Page

@@ -6,8 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
-using JTLib;
-using LitJson;
 
 public partial class MIS_app_msg_chat_ajax_delete_history_message : System.Web.UI.Page
 {

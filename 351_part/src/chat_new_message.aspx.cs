@@ -13,7 +13,6 @@ using DbConnNameSpace;
 using ClearHtmlNamespace;
 using HtmlToNtextNameSpace;
 using ReplaceAppToWebFaceNamespace;
-using SaveSysLogNameSpace;
 using AllAroundinfoNameSpace;
 
 public partial class MIS_app_callback_chat_new_message : System.Web.UI.Page

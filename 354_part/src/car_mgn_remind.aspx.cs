@@ -6,9 +6,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
-using FL.DBUtility;
 using System.Data.SqlClient;
-using FineUIPro;
 
 public partial class MIS_app_msg_car_mgn_remind : System.Web.UI.Page
 {

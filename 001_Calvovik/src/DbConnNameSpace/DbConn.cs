@@ -181,7 +181,8 @@ namespace DbConnNameSpace
         /// <param name="sqlStr">SQL语句</param>  
         /// <param name="errMessage">返回的错误信息</param>  
         /// <returns></returns>
-        public int ExecSQL(string sqlStr, out string errMessage)
+        /// 调用方以 ref 传入（C# 不允许仅以 ref/out 区分的重载，故本方法取 ref）
+        public int ExecSQL(string sqlStr, ref string errMessage)
         {
             errMessage = "";
             SqlConnection myConn = GetConnection();
@@ -367,6 +368,21 @@ namespace DbConnNameSpace
             myConn.Close();
             return ds;
 
+        }
+
+        /// <summary>
+        /// 执行SQL语句（同 ExecSQL，emp_work_arrange 以此名调用）
+        /// </summary>
+        public int Execute(string sqlStr)
+        {
+            return ExecSQL(sqlStr);
+        }
+
+        /// <summary>
+        /// 每次执行都自行打开、关闭连接，无可释放之物
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.SessionState;
 using System.Web.Security;
 using System.Web.Profile;
-using System.Web.HtmlControls;
 
 namespace __ASP {
     using System.Reflection.Emit;

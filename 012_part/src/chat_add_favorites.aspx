@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="chat_add_favorites.aspx.cs" Inherits="MIS_app_callback_chat_add_favorites" %>

@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="get_mydesk_module_info.aspx.cs" Inherits="MIS_app_callback_get_mydesk_module_info" %>

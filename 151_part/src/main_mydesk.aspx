@@ -1,6 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="main_mydesk.aspx.cs" Inherits="MIS_app_msg_main_mydesk" %>
-
-  <div>
-   <%= send_content %>
-  </div>
-  <div style="height:50px;">&nbsp;</div>

@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="credential_list.aspx.cs" Inherits="MIS_app_msg_credential_list" %>

@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="get_crm_rresult.aspx.cs" Inherits="MIS_app_callback_get_crm_rresult" %>

@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="chat_ajax_history_info.aspx.cs" Inherits="MIS_app_msg_chat_ajax_history_info" %>

@@ -1,1 +1,0 @@
-<%@ Page Language="c#" CodeFile="chat_ajax_meeting_history_info.aspx.cs" Inherits="MIS_app_msg_chat_ajax_meeting_history_info" %>

@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="uploadfile_chat_sendinfo.aspx.cs" Inherits="MIS_app_msg_uploadfile_chat_sendinfo" %>

@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="car_mgn_remind.aspx.cs" Inherits="MIS_app_msg_car_mgn_remind" %>

@@ -1,1 +1,0 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="get_crm_city_list_choose.aspx.cs" Inherits="MIS_app_callback_get_crm_city_list_choose" %>

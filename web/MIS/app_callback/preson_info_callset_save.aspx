@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_app_callback_preson_info_callset_save" %>

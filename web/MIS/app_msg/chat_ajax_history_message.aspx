@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_app_msg_chat_ajax_history_message" %>

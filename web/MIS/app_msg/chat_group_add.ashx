@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="chat_group_add" %>

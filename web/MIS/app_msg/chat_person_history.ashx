@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="chat_person_history" %>

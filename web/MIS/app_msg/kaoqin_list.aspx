@@ -1,0 +1,2 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_app_msg_kaoqin_list" %>
+<input type="hidden" id="padding_top" runat="server" />

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="main_newmsg_list_del" %>

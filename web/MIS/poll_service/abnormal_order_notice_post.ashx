@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="abnormal_order_notice_post" %>

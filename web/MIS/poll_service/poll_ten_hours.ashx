@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="poll_ten_hours" %>

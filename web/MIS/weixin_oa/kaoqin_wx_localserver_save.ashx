@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="kaoqin_wx_localserver_save" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Quavovex_weixin_sms_send" %>
