@@ -31,7 +31,7 @@ CREATE TABLE userinf (
     app_online_time datetime NULL,
     joindate datetime NULL,
     user_status nvarchar(50) NULL,
-    hide_login int NULL DEFAULT 0,
+    hide_login nvarchar(10) NULL DEFAULT 'n',
     user_pic nvarchar(200) NULL,
     pc_login_ip nvarchar(50) NULL,
     pc_user_ip nvarchar(50) NULL,
@@ -47,6 +47,9 @@ CREATE TABLE userinf (
     sub_handset nvarchar(50) NULL,
     email nvarchar(100) NULL
 );
+-- the first administrator
+INSERT INTO userinf (username, name, password, inner_id, userdept, dept_inner_id, position_inner_id, post_name, userlevel, forbid, user_status)
+    VALUES (N'admin', N'系统管理员', N'admin', N'1', N'网管', N'1', N'1', N'管理员', 9, N'no', N'');
 
 -- used by: (shared) pages reading users with their department and position codes
 CREATE VIEW userinf_view AS SELECT * FROM userinf;
@@ -65,9 +68,9 @@ CREATE TABLE msg (
     Receiver_Flag int NULL DEFAULT 0,
     meeting_id nvarchar(50) NULL DEFAULT 'both',
     meeting_name nvarchar(200) NULL,
-    meeting_PC_reader ntext NULL,
-    meeting_WEB_reader ntext NULL,
-    meeting_APP_reader ntext NULL,
+    meeting_PC_reader ntext NULL DEFAULT ',',
+    meeting_WEB_reader ntext NULL DEFAULT ',',
+    meeting_APP_reader ntext NULL DEFAULT ',',
     unique_code nvarchar(100) NULL
 );
 
@@ -80,7 +83,6 @@ CREATE TABLE multi_meeting (
     username nvarchar(50) NULL,
     name nvarchar(50) NULL,
     userdept nvarchar(100) NULL,
-    menber_id nvarchar(50) NULL,
     user_flag int NULL DEFAULT 0,
     enter_flag int NULL DEFAULT 0,
     over_flag int NULL DEFAULT 0,
@@ -109,8 +111,14 @@ CREATE TABLE all_personal_value (
     info_msg0 nvarchar(500) NULL,
     info_msg1 nvarchar(500) NULL,
     info_msg5 nvarchar(500) NULL,
+    info_msg2 nvarchar(500) NULL,
+    info_msg3 nvarchar(500) NULL,
+    info_msg4 nvarchar(500) NULL,
+    info_msg6 nvarchar(500) NULL,
     info_msg7 nvarchar(500) NULL,
     info_msg8 nvarchar(500) NULL,
+    info_msg9 nvarchar(500) NULL,
+    inputor nvarchar(50) NULL,
     agentid nvarchar(50) NULL,
     input_time datetime NULL DEFAULT getdate()
 );
@@ -132,9 +140,13 @@ CREATE TABLE all_around_information (
     info_content_0_bak ntext NULL,
     info_content_1 ntext NULL,
     info_content_2 ntext NULL,
+    info_content_1_bak ntext NULL,
     info_content_2_bak ntext NULL,
-    info_content_3 ntext NULL
+    info_content_3 ntext NULL,
+    info_content_3_bak ntext NULL
 );
+-- 100292: IP white list (info_content_0, comma separated) and black list keep days (info_content_2_bak), read on every request by DbConn.checkBlack and SqlKey
+INSERT INTO all_around_information (interid, info_content_0, info_content_2, info_content_2_bak) VALUES (100292, N'127.0.0.1', N'', N'15');
 
 -- used by: (shared) mobile app devices of a user (push client ids, app settings)
 CREATE TABLE userinf_app (
@@ -224,4 +236,1518 @@ CREATE TABLE mis_white_list (
     tmpvc nvarchar(100) NULL,
     inputor nvarchar(50) NULL,
     input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: (shared) action log: 119 getprinterinfo, 143 load_goods_time, 005 add_excel_in
+CREATE TABLE mis_action_log (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    user_dept nvarchar(100) NULL,
+    source_sort nvarchar(100) NULL,
+    source_id nvarchar(100) NULL,
+    identify_info1 nvarchar(200) NULL,
+    inputor nvarchar(100) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    user_IP nvarchar(50) NULL,
+    description ntext NULL,
+    description_more ntext NULL
+);
+
+-- used by: 057 cloudprinterreset, 119 getprinterinfo, 120 getprinttasklist (cloud-print client: printers of a PC)
+CREATE TABLE cloud_printer_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    computerSN nvarchar(50) NULL,
+    PrinterName nvarchar(200) NULL,
+    PrinterSite nvarchar(200) NULL,
+    PrinterStat nvarchar(50) NULL,
+    PrintTaskStatus int NULL DEFAULT 0,
+    PrintTaskUpdateTime datetime NULL,
+    update_flag int NULL DEFAULT 0,
+    update_time datetime NULL,
+    input_IP nvarchar(50) NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 120 getprinttasklist (print tasks waiting for a cloud printer)
+CREATE TABLE cloud_print_task_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    printer_id int NULL,
+    computerSN nvarchar(50) NULL,
+    PrinterName nvarchar(200) NULL,
+    print_sort nvarchar(100) NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 074 del_app_history_list (file changes queued for the app, read once)
+CREATE TABLE file_edit_log (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    file_sort nvarchar(100) NULL,
+    file_sub_sort nvarchar(100) NULL,
+    file_id nvarchar(100) NULL,
+    action_type nvarchar(100) NULL,
+    action_sub_type nvarchar(100) NULL,
+    action_sub_type_2 nvarchar(100) NULL,
+    file_info_0 nvarchar(500) NULL,
+    file_info_1 nvarchar(500) NULL,
+    file_info_2 nvarchar(500) NULL,
+    file_info_3 nvarchar(500) NULL,
+    file_info_4 nvarchar(500) NULL,
+    file_info_5 nvarchar(500) NULL,
+    file_info_6 nvarchar(500) NULL,
+    file_info_7 nvarchar(500) NULL,
+    file_info_8 nvarchar(500) NULL,
+    file_info_9 nvarchar(500) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 102 get_dept_list (user levels)
+CREATE TABLE userlevel (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    userlevel int NULL,
+    pri int NULL DEFAULT 0
+);
+
+-- used by: 109 get_real_ip (tenant sub-domains seen; Dbmdbconn, setting mdbString)
+CREATE TABLE company_info (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    login_ip nvarchar(100) NULL,
+    login_time datetime NULL
+);
+
+-- used by: 110 get_temp_code (one-time login codes of the PC client)
+CREATE TABLE userinf_temp_code (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    temp_code nvarchar(100) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 143 load_goods_time (WeChat pick-up booking: load time slots of a branch)
+CREATE TABLE wxyy_load_goods_time (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    operating_center_inner_id nvarchar(50) NULL,
+    time_name nvarchar(100) NULL,
+    max_car_number int NULL DEFAULT 1,
+    time_sort int NULL DEFAULT 0,
+    inputor nvarchar(50) NULL,
+    inputor_name nvarchar(50) NULL,
+    input_time datetime NULL,
+    editor nvarchar(50) NULL,
+    editor_name nvarchar(50) NULL,
+    edit_time datetime NULL,
+    time_state int NULL DEFAULT 0
+);
+
+-- used by: 143 load_goods_time (reservations of a time slot)
+CREATE TABLE wxyy_load_goods_time_reserve (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    time_id int NULL,
+    operating_center_inner_id nvarchar(50) NULL,
+    reserve_client_code nvarchar(100) NULL,
+    reserve_client_name nvarchar(200) NULL,
+    reserve_open_id nvarchar(200) NULL,
+    reserve_car_no nvarchar(50) NULL,
+    inputor nvarchar(50) NULL,
+    inputor_name nvarchar(50) NULL,
+    input_time datetime NULL
+);
+
+-- used by: 144 login_check_code (one-time WeChat login codes)
+CREATE TABLE weixin_login_ajaxcheck (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    pwd nvarchar(100) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 146 login_check_user (employees of the WeChat Work login)
+CREATE TABLE empinf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    am_id nvarchar(50) NULL,
+    einf_ts nvarchar(50) NULL,
+    pwd nvarchar(100) NULL,
+    state nvarchar(50) NULL,
+    status nvarchar(50) NULL,
+    lastlogtime datetime NULL,
+    loginDefend int NULL DEFAULT 0
+);
+
+-- used by: 146 login_check_user (cached WeChat Work access_token)
+CREATE TABLE hkqy_access_token (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    value nvarchar(500) NULL,
+    savetime datetime NULL
+);
+
+-- used by: 146 login_check_user (cached JS-SDK jsapi_ticket)
+CREATE TABLE jsapi_ticket (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    ticket nvarchar(500) NULL,
+    savetime datetime NULL
+);
+
+-- used by: 146 login_check_user (signed JS-SDK sends)
+CREATE TABLE sendlog (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    savetime datetime NULL DEFAULT getdate(),
+    signInfo_signature nvarchar(200) NULL,
+    msgno nvarchar(100) NULL,
+    openid nvarchar(200) NULL
+);
+
+-- used by: 146 login_check_user (SYM_Getcondition/SYM_Setcondition: named flags of an employee)
+CREATE TABLE emp_condition (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    am_id nvarchar(50) NULL,
+    cond_name nvarchar(100) NULL,
+    cond_value nvarchar(50) NULL,
+    cond_flag nvarchar(50) NULL
+);
+
+-- used by: 146 login_check_user (pwhistory: one row per password check)
+CREATE TABLE emp_login_history (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    am_id nvarchar(50) NULL,
+    login_flag nvarchar(10) NULL,
+    remark nvarchar(200) NULL,
+    input_time datetime NULL
+);
+
+-- used by: 146 login_check_user (hasVisitJurisdiction: rights denied to an employee)
+CREATE TABLE emp_jurisdiction (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    am_id nvarchar(50) NULL,
+    jurisdiction nvarchar(100) NULL,
+    forbid int NULL DEFAULT 0
+);
+
+-- used by: 147 login_client, 243 Quavovex_login_client (WeChat public-account openid bound to an OA user)
+CREATE TABLE weixin_client (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    openid nvarchar(200) NULL,
+    status int NULL DEFAULT 0,
+    username nvarchar(50) NULL,
+    company_all_name nvarchar(200) NULL,
+    oa_url nvarchar(200) NULL,
+    oa_website nvarchar(200) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 214 verify_code_service_ajax (priverio DB: 6-digit codes per openid)
+CREATE TABLE weixin_verify_code_service (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    openid nvarchar(200) NULL,
+    verify_code nvarchar(20) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 219 weixin_sms_receive (priverio DB: customer sites with a contract)
+CREATE TABLE customer_go2url (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    company_sn nvarchar(100) NULL,
+    over_time datetime NULL
+);
+
+-- used by: 219 weixin_sms_receive, 220 weixin_sms_send (priverio DB: relayed WeChat messages)
+CREATE TABLE weixin_sms_push_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    company_sn nvarchar(100) NULL,
+    push_openid nvarchar(200) NULL,
+    push_content ntext NULL,
+    input_ip nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 005 add_excel_in (fixed-asset classes and their code numbering)
+CREATE TABLE mis_capital_assets_sort (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    sort nvarchar(50) NULL,
+    sort_name nvarchar(100) NULL,
+    sort_code nvarchar(50) NULL,
+    flow_rule nvarchar(100) NULL,
+    flow_year nvarchar(10) NULL,
+    flow_month nvarchar(10) NULL,
+    flow_num int NULL DEFAULT 0
+);
+
+-- used by: 005 add_excel_in (fixed assets)
+CREATE TABLE mis_capital_assets (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    code nvarchar(100) NULL,
+    sort_code nvarchar(50) NULL,
+    flow_year nvarchar(10) NULL,
+    flow_month nvarchar(10) NULL,
+    flow_num int NULL DEFAULT 0,
+    flow_rule nvarchar(100) NULL,
+    guser nvarchar(50) NULL,
+    gname nvarchar(200) NULL,
+    gspec nvarchar(200) NULL,
+    gtype nvarchar(100) NULL,
+    gcompany nvarchar(200) NULL,
+    useyear nvarchar(50) NULL,
+    gaddress nvarchar(200) NULL,
+    gudept nvarchar(100) NULL,
+    gstat nvarchar(50) NULL,
+    indate datetime NULL,
+    gdept nvarchar(100) NULL,
+    gusername nvarchar(50) NULL,
+    gprice nvarchar(50) NULL,
+    gnum nvarchar(50) NULL,
+    ginfo nvarchar(500) NULL,
+    ustartdate datetime NULL,
+    uenddate datetime NULL,
+    gunit nvarchar(50) NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 005 add_excel_in (users of an asset)
+CREATE TABLE mis_capital_assets_users (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    code nvarchar(100) NULL,
+    guser nvarchar(50) NULL,
+    gusername nvarchar(50) NULL,
+    gudept nvarchar(100) NULL,
+    ustartdate datetime NULL,
+    uenddate datetime NULL,
+    gunit nvarchar(50) NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: (shared) DbConn.checkBlack and SqlKey (saveSQLlog, add_mis_black_list): blocked IPs
+CREATE TABLE [dbo].[mis_black_list] (
+    [id] [int] IDENTITY(1,1) NOT NULL,
+    [IP] [nvarchar](100) NULL,
+    [IP_Range] [nvarchar](100) NULL,
+    [invade_item] [nvarchar](500) NULL,
+    [banner_name] [nvarchar](50) NULL,
+    [banner_username] [nvarchar](50) NULL,
+    [banner_type] [tinyint] NULL DEFAULT ((0)),
+    [banner_time] [datetime] NULL DEFAULT (getdate()),
+    [last_time] [datetime] NULL DEFAULT (getdate()),
+    CONSTRAINT [PK_mis_black_list] PRIMARY KEY CLUSTERED ([id] ASC) WITH (IGNORE_DUP_KEY = OFF) ON [PRIMARY]
+) ON [PRIMARY];
+
+-- used by: (shared) SqlKey (saveSQLlog, getErrorTimes, add_mis_invade_record): attack / error log
+CREATE TABLE [dbo].[mis_invade_record] (
+    [id] [int] IDENTITY(1,1) NOT NULL,
+    [invade_name] [nvarchar](100) NULL,
+    [invade_type_id] [int] NULL DEFAULT ((0)),
+    [invade_url] [nvarchar](1000) NULL,
+    [from_url] [nvarchar](1000) NULL,
+    [CS_version] [nvarchar](200) NULL,
+    [invade_item] [nvarchar](500) NULL,
+    [invade_qstring] [ntext] NULL,
+    [invade_ip] [nvarchar](100) NULL,
+    [invade_ip_sort] [nvarchar](100) NULL,
+    [invade_times] [int] NULL DEFAULT ((1)),
+    [invade_time] [datetime] NULL DEFAULT (getdate()),
+    [input_time] [datetime] NULL DEFAULT (getdate()),
+    CONSTRAINT [PK_mis_invade_record] PRIMARY KEY ([id])
+);
+
+-- used by: (shared) SqlKey error handling: server alarm messages
+CREATE TABLE [dbo].[mis_client_abnormal_log] (
+    [id] [int] IDENTITY(1,1) NOT NULL,
+    [abnormal_type] [nvarchar](100) NULL,
+    [abnormal_content] [ntext] NULL,
+    [input_time] [datetime] NULL DEFAULT (getdate()),
+    [post_flag] [int] NULL DEFAULT ((0)),
+    CONSTRAINT [PK_mis_client_abnormal_log] PRIMARY KEY ([id])
+);
+
+-- used by: (shared) SqlKey.get_ip_address: IP ranges to place names
+CREATE TABLE [dbo].[china_ip_range] (
+    [id] [int] IDENTITY(1,1) NOT NULL,
+    [address] [nvarchar](200) NULL,
+    [ips0] [int] NULL, [ips1] [int] NULL, [ips2] [int] NULL, [ips3] [int] NULL,
+    [ipe0] [int] NULL, [ipe1] [int] NULL, [ipe2] [int] NULL, [ipe3] [int] NULL,
+    [inputor] [nvarchar](50) NULL,
+    [input_time] [datetime] NULL DEFAULT (getdate()),
+    CONSTRAINT [PK_china_ip_range] PRIMARY KEY ([id])
+);
+
+-- used by: (shared) SqlKey.getVersion: company and version information
+CREATE TABLE [dbo].[company_inf] (
+    [id] [int] IDENTITY(1,1) NOT NULL,
+    [company_name] [nvarchar](200) NULL,
+    [jalnevik_version] [nvarchar](50) NULL,
+    [erp_version_num] [nvarchar](50) NULL DEFAULT (N'0'),
+    [pms_version_num] [nvarchar](50) NULL DEFAULT (N'0'),
+    CONSTRAINT [PK_company_inf] PRIMARY KEY ([id])
+);
+INSERT INTO [dbo].[company_inf] ([company_name], [jalnevik_version], [erp_version_num], [pms_version_num]) VALUES (N'Demo Company', N'1.0', N'0', N'0');
+
+-- used by: 037 chat_preson_info (app contact card: phones, fax, QQ of a colleague)
+CREATE TABLE stafaddressinf (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    companytel nvarchar(50) NULL,
+    sub_companytel nvarchar(50) NULL,
+    fax nvarchar(50) NULL,
+    sex nvarchar(10) NULL,
+    handset nvarchar(50) NULL,
+    sub_handset nvarchar(50) NULL,
+    QQ nvarchar(50) NULL,
+    callset nvarchar(50) NULL,
+    email nvarchar(100) NULL
+);
+
+-- used by: 211 uploadimg_chat_sendinfo (sort=kaoqin: attendance photos), attendance lists
+CREATE TABLE hr_attendance_kqimg (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    T_value nvarchar(500) NULL,
+    D_value datetime NULL
+);
+
+-- used by: 211 uploadimg_chat_sendinfo (wx_aliyun=1: device code -> username)
+CREATE TABLE user_login_mac_table (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    mac nvarchar(200) NULL,
+    username nvarchar(50) NULL
+);
+
+-- used by: Common.InsertUploadFileBackupList (211 uploadimg_chat_sendinfo and other uploads)
+CREATE TABLE upload_file_backup_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    act_sort int NULL DEFAULT 0,
+    attmgn_year nvarchar(10) NULL,
+    attmgn_month nvarchar(10) NULL,
+    file_name nvarchar(500) NULL,
+    file_size nvarchar(50) NULL,
+    LastWriteTime datetime NULL,
+    http_flag int NULL DEFAULT 0,
+    ftp_flag int NULL DEFAULT 0,
+    http_time datetime NULL,
+    ftp_time datetime NULL
+);
+
+-- used by: [crm-web] client_management, client_share_*, client_trace_plan_finish, mobile crm_client_* pages; [crm-app] get_crm_client_*, save_crm_client_trace_add, release_cuser
+CREATE TABLE CRM_client (
+    cid int IDENTITY(1,1) PRIMARY KEY,
+    c_flow_id nvarchar(50) NULL,
+    c_own_id nvarchar(50) NULL,
+    cCompany nvarchar(200) NULL,
+    client_status int NULL DEFAULT 0,
+    client_property nvarchar(100) NULL,
+    client_protect_status int NULL DEFAULT 0,
+    cTrade nvarchar(100) NULL,
+    industry nvarchar(200) NULL,
+    industry_all_code nvarchar(100) NULL,
+    industry_innerid nvarchar(50) NULL,
+    client_group nvarchar(100) NULL,
+    client_source nvarchar(100) NULL,
+    weixin_group nvarchar(200) NULL,
+    cType nvarchar(100) NULL,
+    cUser nvarchar(50) NULL,
+    cUsername nvarchar(50) NULL,
+    cUser_state int NULL DEFAULT 0,
+    first_contact_time datetime NULL,
+    cTel nvarchar(100) NULL,
+    cFax nvarchar(100) NULL,
+    client_post nvarchar(100) NULL,
+    cHomepage nvarchar(200) NULL,
+    cEmail nvarchar(100) NULL,
+    city_innerid nvarchar(50) NULL,
+    city_all_name nvarchar(200) NULL,
+    cAddress nvarchar(255) NULL,
+    cArea nvarchar(200) NULL,
+    cArea_all_code nvarchar(100) NULL,
+    cArea_innerid nvarchar(50) NULL,
+    cInfo ntext NULL,
+    cLinkman nvarchar(100) NULL,
+    client_size nvarchar(100) NULL,
+    client_operation nvarchar(100) NULL,
+    client_finances nvarchar(100) NULL,
+    registration_time datetime NULL,
+    history_time datetime NULL DEFAULT getdate(),
+    client_last_follow_up_time datetime NULL,
+    client_last_follow_up_record ntext NULL,
+    client_last_follow_up_user nvarchar(50) NULL,
+    client_last_follow_up_user_name nvarchar(50) NULL,
+    check_name ntext NULL,
+    check_username ntext NULL,
+    check_position_name ntext NULL,
+    check_position_code ntext NULL,
+    edit_name ntext NULL,
+    edit_username ntext NULL,
+    edit_position_name ntext NULL,
+    edit_position_code ntext NULL,
+    custom_field_0 nvarchar(500) NULL,
+    custom_field_1 nvarchar(500) NULL,
+    custom_field_2 nvarchar(500) NULL,
+    custom_field_3 nvarchar(500) NULL,
+    custom_field_4 nvarchar(500) NULL,
+    custom_field_5 nvarchar(500) NULL,
+    custom_field_6 nvarchar(500) NULL,
+    custom_field_7 nvarchar(500) NULL,
+    custom_field_8 nvarchar(500) NULL,
+    custom_field_9 nvarchar(500) NULL,
+    inputor nvarchar(50) NULL,
+    inputor_name nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [crm-app] get_crm_client_trace_log*, save_crm_client_trace_add, save_crm_client_trace_follow_up_feedback; [crm-web] client_trace_plan_finish, crm_client_trace_follow_up_feedback_add, release_cuser
+CREATE TABLE CRM_records (
+    rId int IDENTITY(1,1) PRIMARY KEY,
+    plan_rid nvarchar(50) NULL,
+    client_flow_id nvarchar(50) NULL,
+    client_name nvarchar(200) NULL,
+    contact_flow_id_list ntext NULL,
+    contact_name_list ntext NULL,
+    together_name ntext NULL,
+    rUsername nvarchar(50) NULL,
+    rUser nvarchar(50) NULL,
+    rDate datetime NULL,
+    rKind nvarchar(100) NULL,
+    rType nvarchar(100) NULL,
+    rResult nvarchar(200) NULL,
+    rContent ntext NULL,
+    record_innerid nvarchar(50) NULL,
+    record_status int NULL DEFAULT 0,
+    popedom_username ntext NULL,
+    zf_username ntext NULL,
+    zf_name ntext NULL,
+    pic_src1 nvarchar(255) NULL,
+    pic_src2 nvarchar(255) NULL,
+    pic_src3 nvarchar(255) NULL,
+    last_feedback_content ntext NULL,
+    last_feedback_username nvarchar(50) NULL,
+    last_feedback_user nvarchar(50) NULL,
+    last_feedback_time datetime NULL,
+    inputor nvarchar(50) NULL,
+    inputor_name nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [crm-web] client_trace_plan_finish (PC), crm_client_trace_plan_add_info/_finish/_notice (mobile); [crm-app] save_crm_client_trace_add; release_cuser
+CREATE TABLE CRM_recordsPlan (
+    rId int IDENTITY(1,1) PRIMARY KEY,
+    cId nvarchar(50) NULL,
+    client_flow_id nvarchar(50) NULL,
+    client_name nvarchar(200) NULL,
+    contact_flow_id_list ntext NULL,
+    contact_name_list ntext NULL,
+    together_name ntext NULL,
+    rUsername nvarchar(50) NULL,
+    rUser nvarchar(50) NULL,
+    rDate datetime NULL,
+    rKind nvarchar(100) NULL,
+    rType nvarchar(500) NULL,
+    rContent ntext NULL,
+    rDay int NULL DEFAULT 0,
+    rDone int NULL DEFAULT 0,
+    inputor nvarchar(50) NULL,
+    inputor_name nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [crm-web] client_add, crm_client_add/edit (option lists 1014/1015/1016), iframe_client_management_weixin_group_save, client_trace_plan_finish; [crm-app] get_crm_client_add, get_crm_rresult (1006), get_crm_rtype, save_crm_client_trace_add (1005)
+CREATE TABLE priverio_base_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    sort_id int NULL,
+    sort_name nvarchar(100) NULL,
+    sort_level int NULL DEFAULT 0,
+    sort_number int NULL DEFAULT 0,
+    sort_content_name nvarchar(200) NULL,
+    state int NULL DEFAULT 0,
+    template_content ntext NULL,
+    template_content3 ntext NULL,
+    template_content5 ntext NULL
+);
+
+-- used by: [crm-app] get_crm_contact*, save_crm_client_trace_add; [crm-web] crm_client_trace_plan_add_info
+CREATE TABLE priverio_client_contact_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    contact_flow_id nvarchar(50) NULL,
+    belong_client_flow_id nvarchar(50) NULL,
+    belong_client_name nvarchar(200) NULL,
+    contact_name nvarchar(100) NULL,
+    contact_nick_name nvarchar(50) NULL,
+    contact_position nvarchar(50) NULL,
+    contact_tel nvarchar(100) NULL,
+    contact_fax nvarchar(100) NULL,
+    contact_mobile nvarchar(100) NULL,
+    contact_email nvarchar(100) NULL,
+    contact_qq nvarchar(100) NULL,
+    contact_weixin nvarchar(100) NULL,
+    contact_status int NULL DEFAULT 1
+);
+
+-- used by: [crm-app] get_crm_area_list_choose, get_crm_frist_area_list_choose
+CREATE TABLE crm_area (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    area nvarchar(100) NULL,
+    area_all_code nvarchar(100) NULL,
+    area_level int NULL DEFAULT 1,
+    inner_id nvarchar(50) NULL
+);
+
+-- used by: [crm-app] get_crm_industry_list_choose, get_crm_frist_industry_list_choose, get_crm_client_add; [crm-web] client_management
+CREATE TABLE crm_industry (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    industry nvarchar(100) NULL,
+    industry_short_name nvarchar(100) NULL,
+    industry_all_code nvarchar(100) NULL,
+    industry_level int NULL DEFAULT 1,
+    inner_id nvarchar(50) NULL
+);
+
+-- used by: [crm-app] get_crm_frist_city_list_choose, get_crm_city_list_choose (province/city rows)
+CREATE TABLE address (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    all_name nvarchar(200) NULL,
+    all_code nvarchar(100) NULL,
+    sid int NULL DEFAULT 0,
+    pid int NULL DEFAULT 0,
+    deleted int NULL DEFAULT 0
+);
+
+-- used by: [crm-app] get_crm_client_trace_feedback_info, save_crm_client_trace_follow_up_feedback
+CREATE TABLE scm_feedback (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    source_sort nvarchar(100) NULL,
+    source_id nvarchar(50) NULL,
+    feedbackor nvarchar(50) NULL,
+    feedback_dept nvarchar(100) NULL,
+    feedback_user_IP nvarchar(50) NULL,
+    feedback_time datetime NULL DEFAULT getdate(),
+    feedback_content ntext NULL
+);
+
+-- used by: [crm-app] save_crm_client_trace_* (browse-log reminders, Save_app_message)
+CREATE TABLE crm_file_brower_log (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_sort nvarchar(100) NULL,
+    file_id nvarchar(50) NULL,
+    username nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [crm-web]/[crm-app] CRM pages that log their actions; Common.InsertActionLog
+CREATE TABLE mis_action_log (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    source_sort nvarchar(100) NULL,
+    source_id nvarchar(100) NULL,
+    identify_info1 nvarchar(200) NULL,
+    inputor nvarchar(50) NULL,
+    user_dept nvarchar(100) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    user_IP nvarchar(50) NULL,
+    description ntext NULL,
+    description_more ntext NULL
+);
+
+-- used by: [crm-web] crm_client_add, crm_client_edit (mobile form setup)
+CREATE TABLE scm_page_setup (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    page_code nvarchar(50) NULL,
+    page_name nvarchar(100) NULL,
+    page_fileds ntext NULL,
+    page_content ntext NULL,
+    javascript_auto ntext NULL,
+    javascript_text ntext NULL,
+    javascript_submit ntext NULL,
+    T_max_num int NULL DEFAULT 0,
+    N_max_num int NULL DEFAULT 0,
+    D_max_num int NULL DEFAULT 0,
+    M_max_num int NULL DEFAULT 0
+);
+
+-- used by: [crm-web] client_management, crm_client_add/edit; [crm-app] get_crm_client_view (custom fields)
+CREATE TABLE scm_page_setup_filed (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    page_code nvarchar(50) NULL,
+    show_filed_id nvarchar(100) NULL,
+    defined_filed_name nvarchar(100) NULL,
+    filed_sort int NULL DEFAULT 0,
+    apply_need_filed int NULL DEFAULT 0,
+    apply_sort_id nvarchar(50) NULL
+);
+
+-- used by: [crm-web] client_management (configurable search form)
+CREATE TABLE scm_page_search_setup (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    page_code nvarchar(50) NULL,
+    page_name nvarchar(100) NULL,
+    page_fileds ntext NULL,
+    page_content ntext NULL,
+    javascript_auto ntext NULL,
+    javascript_text ntext NULL,
+    javascript_submit ntext NULL,
+    edit_time datetime NULL,
+    editor nvarchar(50) NULL,
+    edit_name nvarchar(50) NULL
+);
+
+-- used by: [crm-web] client_management (result columns)
+CREATE TABLE scm_table_col_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    table_page nvarchar(100) NULL,
+    col_id nvarchar(100) NULL,
+    col_name nvarchar(100) NULL,
+    col_nick_name nvarchar(100) NULL,
+    col_width int NULL DEFAULT 100,
+    col_visible int NULL DEFAULT 1,
+    col_alignment nvarchar(20) NULL,
+    jalnevik_state int NULL DEFAULT 0,
+    col_sort int NULL DEFAULT 0,
+    col_type nvarchar(50) NULL,
+    col_js_function nvarchar(100) NULL,
+    col_formula nvarchar(500) NULL
+);
+
+-- used by: [crm-web] client_management (column render functions)
+CREATE TABLE scm_table_col_bind_function (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    js_name nvarchar(100) NULL,
+    js_content ntext NULL
+);
+
+-- used by: [crm-web] client_management, client_share_management (per-user column layout)
+CREATE TABLE scm_table_col_personal_value (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    table_page nvarchar(100) NULL,
+    username nvarchar(50) NULL,
+    m_value ntext NULL
+);
+
+-- used by: [crm-web] client_management (product search/columns)
+CREATE TABLE crm_client_product_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    belong_client_flow_id nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    demanded_quantity nvarchar(100) NULL,
+    bind_status int NULL DEFAULT 0
+);
+
+-- used by: [crm-web] client_management
+CREATE TABLE scm_product_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    product_code nvarchar(100) NULL,
+    product_name nvarchar(200) NULL
+);
+
+-- used by: [crm-web] database_setup
+CREATE TABLE mis_table_field_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    table_code nvarchar(100) NULL,
+    field_code nvarchar(100) NULL,
+    field_name nvarchar(100) NULL
+);
+
+-- used by: [crm-web] iframe_client_info_add_property_right
+CREATE TABLE crm_client_property_right_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    property_right_flow_id nvarchar(50) NULL,
+    property_right_status int NULL DEFAULT 0,
+    property_right_type nvarchar(100) NULL,
+    property_right_remark ntext NULL,
+    property_right_pic_1 nvarchar(255) NULL
+);
+
+-- used by: [crm-app] get_crm_client_trace_log_info (author's clock-ins that day)
+CREATE TABLE hr_attendance_time_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    attendance_code nvarchar(50) NULL,
+    AttendanceTime datetime NULL,
+    address nvarchar(255) NULL
+);
+
+-- used by: (shared) rights by resource code: CRM visibility checks (client_management, client_share_management, get_crm_* pages)
+CREATE TABLE mis_resource (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    resource_name_code nvarchar(100) NULL,
+    resource_all_code nvarchar(100) NULL,
+    popedom_inner_id nvarchar(50) NULL
+);
+
+-- used by: 014/032 chat online counts, 175 onlineuser_favorites_user, 102 get_dept_list (read with Convert.ToInt32, so the rows must exist)
+-- 100087: minutes since online_time that still count as online (info_content_0); 100074: position pri up to which a user may be online hidden (info_content_2)
+INSERT INTO all_around_information (interid, info_content_0) VALUES (100087, N'5');
+INSERT INTO all_around_information (interid, info_content_0, info_content_2) VALUES (100074, N'', N'0');
+
+-- used by: [liaison] work liaison pages (weixin_oa/work_liaison_*, app_callback/work_liaison_*), desk counts (108, 111)
+CREATE TABLE work_liaison (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    work_liaison_id nvarchar(100) NULL,
+    sendnumber_no int NULL DEFAULT 0,
+    title nvarchar(500) NULL,
+    feedback nvarchar(10) NULL,
+    feedback_time datetime NULL,
+    type_name nvarchar(100) NULL,
+    content ntext NULL,
+    sender nvarchar(50) NULL,
+    sender_name nvarchar(50) NULL,
+    senduserdept nvarchar(100) NULL,
+    sendto_zhusong ntext NULL,
+    sendto_zs_name ntext NULL,
+    sendto_zs_username ntext NULL,
+    sendto_chaosong ntext NULL,
+    sendto_cs_name ntext NULL,
+    sendto_cs_username ntext NULL,
+    sendto_zf ntext NULL,
+    sendto_zf_name ntext NULL,
+    sendto_zf_username ntext NULL,
+    auditornot nvarchar(10) NULL,
+    audit_all_name ntext NULL,
+    audit_user_name ntext NULL,
+    audit_types nvarchar(10) NULL,
+    feedback_email_notice nvarchar(10) NULL,
+    receive_visible nvarchar(10) NULL DEFAULT '0',
+    state nvarchar(20) NULL,
+    next_alert_time datetime NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [liaison] work liaison audit rows (add_s, audit_ajax, detail_audit, check_list, list_more, follow_list), desk counts
+CREATE TABLE work_liaison_audit (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    send_id int NULL,
+    work_liaison_id nvarchar(100) NULL,
+    auditor nvarchar(50) NULL,
+    audit_name nvarchar(50) NULL,
+    audit_dept nvarchar(100) NULL,
+    audit_state nvarchar(20) NULL,
+    audit_result nvarchar(20) NULL,
+    audit_opinion ntext NULL,
+    auditdate datetime NULL
+);
+
+-- used by: [liaison] work_liaison_add_s (receivers of a liaison), desk counts (108, 111)
+CREATE TABLE work_liaison_readable (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    send_id int NULL,
+    work_liaison_id nvarchar(100) NULL,
+    title nvarchar(500) NULL,
+    work_readable_user_name nvarchar(50) NULL,
+    readable int NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [liaison] work_liaison_reply_ajax (replies), work_liaison_list_more, work_liaison_follow_list
+CREATE TABLE work_liaison_feedback (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    send_id int NULL,
+    work_liaison_id nvarchar(100) NULL,
+    feedback_content ntext NULL,
+    feedback_name nvarchar(50) NULL,
+    feedback_dept nvarchar(100) NULL,
+    feedback_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [liaison] work_liaison_add / work_liaison_list (liaison types)
+CREATE TABLE texttype (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    typename nvarchar(100) NULL,
+    delflag int NULL DEFAULT 0,
+    number int NULL DEFAULT 0
+);
+
+-- used by: [liaison] work_liaison_add_s / audit_ajax / reply_ajax (mail domain of the company)
+CREATE TABLE hm_domains (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    domainname nvarchar(100) NULL
+);
+
+-- used by: [notice] notices: lists, show, confirm, comments (app_callback, app_msg, mb_app, pc_desk counts)
+CREATE TABLE newnotice (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    sendusername nvarchar(50) NULL,
+    moban_name nvarchar(100) NULL,
+    Dept_code nvarchar(100) NULL,
+    title nvarchar(500) NULL,
+    content ntext NULL,
+    noticedate datetime NULL,
+    readuserid ntext NULL,
+    documenttype nvarchar(50) NULL,
+    reid int NULL,
+    filename nvarchar(200) NULL,
+    fileContentType nvarchar(100) NULL,
+    filevalue image NULL,
+    sendyear nvarchar(20) NULL,
+    notice_no nvarchar(50) NULL,
+    sort nvarchar(50) NULL,
+    sendername nvarchar(50) NULL,
+    inputor_username nvarchar(50) NULL,
+    notice_type nvarchar(50) NULL,
+    reci_sort nvarchar(50) NULL,
+    allowfeedback nvarchar(10) NULL,
+    re_content ntext NULL,
+    last_feedbacker nvarchar(50) NULL,
+    last_feedback_time datetime NULL,
+    feedback_user ntext NULL,
+    popedom nvarchar(10) NULL DEFAULT '0',
+    brower_popedom nvarchar(10) NULL,
+    popedom_dept_only ntext NULL,
+    popedom_dept_like ntext NULL,
+    popedom_level_only ntext NULL,
+    popedom_level_like ntext NULL,
+    popedom_position_only ntext NULL,
+    popedom_position_like ntext NULL,
+    popedom_user ntext NULL,
+    inputor nvarchar(50) NULL,
+    inputor_name nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    editor nvarchar(50) NULL,
+    editor_name nvarchar(50) NULL,
+    edit_time datetime NULL,
+    company_title nvarchar(200) NULL,
+    fix_sort int NULL DEFAULT 0
+);
+
+-- used by: [notice] notice read/sign rows (notice_show, notice_confirm_ajax, notice_show_content, desk counts); [log] work plans
+CREATE TABLE inf_feedback (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    sort nvarchar(50) NULL,
+    sort_id int NULL,
+    sort_billno nvarchar(100) NULL,
+    feedback_user nvarchar(50) NULL,
+    feedback_dept nvarchar(100) NULL,
+    remark ntext NULL,
+    now_status nvarchar(50) NULL,
+    browsed nvarchar(50) NULL,
+    notfeedback nvarchar(10) NULL,
+    feedback_time datetime NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [notice] read log of notices and other documents (mydesk_notice_list, notice_show_content, notice lists)
+CREATE TABLE file_brower_log (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_sort nvarchar(50) NULL,
+    file_id nvarchar(50) NULL,
+    userdept nvarchar(100) NULL,
+    username nvarchar(50) NULL,
+    user_name nvarchar(50) NULL,
+    user_postion_name nvarchar(100) NULL,
+    user_IP nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [notice] app_callback/news_send_menu (the app's menu modules with last-update times)
+CREATE TABLE app_menu_flag (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    menu_sub_sort nvarchar(100) NULL,
+    username nvarchar(50) NULL,
+    last_update_time nvarchar(50) NULL
+);
+
+-- used by: [notice] official documents sent (weixin_oa/official_document_*)
+CREATE TABLE mis_official_document (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    title nvarchar(500) NULL,
+    content ntext NULL,
+    writer nvarchar(50) NULL,
+    writerdept_name nvarchar(100) NULL,
+    doc_type nvarchar(50) NULL,
+    organizer nvarchar(100) NULL,
+    personal_doc_no nvarchar(100) NULL,
+    send_doc_no nvarchar(100) NULL,
+    importance nvarchar(50) NULL,
+    urgency nvarchar(50) NULL,
+    status nvarchar(10) NULL,
+    receive_status nvarchar(10) NULL,
+    out_order_id nvarchar(100) NULL,
+    sendto_cs_username ntext NULL,
+    sendto_cs_position ntext NULL,
+    sendto_zs_position ntext NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [notice] official documents received (weixin_oa/official_document_*)
+CREATE TABLE mis_official_document_receive (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    offic_doc_id int NULL,
+    title nvarchar(500) NULL,
+    content ntext NULL,
+    doc_type nvarchar(50) NULL,
+    receive_date datetime NULL,
+    organizer nvarchar(100) NULL,
+    doc_receive_no nvarchar(100) NULL,
+    receive_doc_no nvarchar(100) NULL,
+    send_doc_no nvarchar(100) NULL,
+    status nvarchar(10) NULL,
+    out_order_id nvarchar(100) NULL,
+    already_setexecutor nvarchar(10) NULL,
+    receiver nvarchar(50) NULL
+);
+
+-- used by: [notice] forwarding of official documents (weixin_oa/official_document_list_ajaxcontent)
+CREATE TABLE mis_official_document_forward (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    doc_id int NULL,
+    receiver ntext NULL,
+    doc_purpose nvarchar(20) NULL
+);
+
+-- used by: 083 general_formedit_audit_pass, 084 general_formedit_audit_reject: general form edit requests
+CREATE TABLE general_formedit_main (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    edit_order_id nvarchar(50) NULL,
+    out_order_id nvarchar(50) NULL,
+    templet_code nvarchar(50) NULL,
+    json_edit_after ntext NULL,
+    state int NULL DEFAULT 0
+);
+
+-- used by: 083 general_formedit_audit_pass: which tables a general form edit template updates
+CREATE TABLE general_formedit_templet (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    templet_code nvarchar(50) NULL,
+    tb_name_list nvarchar(500) NULL,
+    where_upt nvarchar(500) NULL,
+    returnfd nvarchar(200) NULL
+);
+
+-- used by: 156 meeting_list, 157 meeting_show, 302 meeting_list_more: meeting minutes
+CREATE TABLE meetingsummary (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    dept_short_name nvarchar(100) NULL,
+    meeting_no_number nvarchar(50) NULL,
+    meeting_no nvarchar(50) NULL,
+    inputdate datetime NULL DEFAULT getdate(),
+    meetingname nvarchar(200) NULL,
+    meetingday nvarchar(50) NULL,
+    meetingtime nvarchar(50) NULL,
+    meetingaddress nvarchar(200) NULL,
+    attendstuff ntext NULL,
+    attendstuff2 ntext NULL,
+    attendstuff3 ntext NULL,
+    absencestuff ntext NULL,
+    latestuff ntext NULL,
+    toastmaster nvarchar(100) NULL,
+    recorder nvarchar(100) NULL,
+    subject nvarchar(500) NULL,
+    content ntext NULL,
+    notice_content ntext NULL,
+    signatory nvarchar(100) NULL,
+    sendusername nvarchar(50) NULL,
+    inputor_username nvarchar(50) NULL,
+    popedom nvarchar(10) NULL DEFAULT '0',
+    brower_popedom nvarchar(10) NULL,
+    popedom_dept_only ntext NULL,
+    popedom_dept_like ntext NULL,
+    popedom_level_only ntext NULL,
+    popedom_level_like ntext NULL,
+    popedom_position_only ntext NULL,
+    popedom_position_like ntext NULL,
+    popedom_user ntext NULL
+);
+-- used by: 156 meeting_list, 157 meeting_show, 302 meeting_list_more
+CREATE VIEW view_meetingsummary AS SELECT * FROM meetingsummary;
+
+-- used by: 158 memo_list, 159 memo_list_update_file_id, 160 memo_show, 345 memo_list_more: memos
+CREATE TABLE new_memo (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    memo_sort nvarchar(50) NULL,
+    memo_type nvarchar(50) NULL,
+    title nvarchar(200) NULL,
+    content ntext NULL,
+    do_time datetime NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    wait_deal nvarchar(10) NULL DEFAULT '1'
+);
+
+-- used by: 231 work_log_edit, 232 work_log_edit_s_ajax, 234 work_log_my_ajax, 235 work_log_reply, 236 work_log_reply_iframe: daily work logs
+CREATE TABLE workrep (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    task_id nvarchar(50) NULL,
+    username nvarchar(50) NULL,
+    superior nvarchar(50) NULL,
+    title nvarchar(500) NULL,
+    remark ntext NULL,
+    upfile ntext NULL,
+    recdate datetime NULL,
+    complete_date datetime NULL,
+    start_time nvarchar(20) NULL,
+    complete_time nvarchar(20) NULL,
+    feedback_time datetime NULL,
+    readable int NULL DEFAULT 1,
+    delflag int NULL DEFAULT 1,
+    allowseemen nvarchar(50) NULL,
+    finished nvarchar(10) NULL
+);
+
+-- used by: 232 work_log_edit_s_ajax, 236 work_log_reply_iframe: per-day work log actions (report, plan, submitted, reply)
+CREATE TABLE workrep_for_day (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    recdate datetime NULL,
+    username nvarchar(50) NULL,
+    report_for int NULL DEFAULT 0,
+    action nvarchar(50) NULL,
+    action_content ntext NULL
+);
+
+-- used by: 236 work_log_reply_iframe, 232 work_log_edit_s_ajax: who follows whose work logs (T100025)
+CREATE TABLE mis_workrep_forward (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    info_code nvarchar(50) NULL,
+    username nvarchar(50) NULL,
+    T_value ntext NULL,
+    W_value ntext NULL,
+    followed_position ntext NULL
+);
+
+-- used by: 238 work_log_sub: done-work records shown as icons in the week grid
+CREATE TABLE doneworkrec1 (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    T_id nvarchar(50) NULL,
+    skillsname nvarchar(200) NULL,
+    size nvarchar(50) NULL,
+    folder nvarchar(200) NULL,
+    small_img nvarchar(200) NULL,
+    release_time datetime NULL,
+    release_man nvarchar(50) NULL
+);
+
+-- used by: 239 workflow_add: serial numbers of orders
+CREATE TABLE mis_order_flow_id (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_sort nvarchar(50) NULL,
+    order_serial int NULL DEFAULT 0,
+    order_prefix nvarchar(50) NULL,
+    order_serial_mode nvarchar(50) NULL,
+    order_serial_len int NULL,
+    order_year nvarchar(10) NULL,
+    order_month nvarchar(10) NULL,
+    order_day nvarchar(10) NULL,
+    soruce_sort nvarchar(50) NULL,
+    description nvarchar(200) NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 239 workflow_add, 240 workflow_add_list: workflows
+CREATE TABLE mis_workflow_flow (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    flow_name nvarchar(200) NULL,
+    flow_innerid nvarchar(50) NULL,
+    flow_code nvarchar(50) NULL,
+    flow_type nvarchar(50) NULL,
+    flow_sort nvarchar(100) NULL,
+    flow_templet_code nvarchar(50) NULL,
+    remark_status nvarchar(10) NULL,
+    flow_no_flag nvarchar(10) NULL,
+    flow_status int NULL DEFAULT 0,
+    flow_design_code nvarchar(50) NULL,
+    workflow_pic nvarchar(200) NULL,
+    apply_popedom nvarchar(10) NULL,
+    apply_dept_only ntext NULL,
+    apply_dept_like ntext NULL,
+    apply_level_only ntext NULL,
+    apply_level_like ntext NULL,
+    apply_position_only ntext NULL,
+    apply_position_like ntext NULL,
+    apply_user ntext NULL
+);
+
+-- used by: 239 workflow_add: nodes of a workflow
+CREATE TABLE mis_workflow_flow_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    flow_list_innerid nvarchar(50) NULL,
+    pre_node nvarchar(50) NULL,
+    next_node nvarchar(50) NULL,
+    node_name nvarchar(100) NULL,
+    flow_status int NULL DEFAULT 0,
+    node_group nvarchar(50) NULL
+);
+
+-- used by: 239 workflow_add: flow-monitor strip of a workflow
+CREATE TABLE mis_workflow_monitor (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    flow_list_innerid nvarchar(50) NULL,
+    flow_monitor_code ntext NULL
+);
+
+-- used by: 239 workflow_add: form templates of workflows
+CREATE TABLE mis_workflow_templet (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    templet_code nvarchar(50) NULL,
+    templet_newest int NULL DEFAULT 1,
+    templet_innerid nvarchar(50) NULL,
+    templet_forms_code ntext NULL,
+    font_css nvarchar(200) NULL,
+    templet_width nvarchar(20) NULL,
+    logo_flag nvarchar(10) NULL,
+    javascript_text ntext NULL,
+    javascript_submit ntext NULL,
+    redirect_page nvarchar(200) NULL,
+    auto_execute_js ntext NULL,
+    apply_readonly_filed ntext NULL,
+    apply_sort_id nvarchar(50) NULL,
+    get_function ntext NULL
+);
+
+-- used by: 239 workflow_add: input rows of a template
+CREATE TABLE mis_workflow_templet_input_rows (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    templet_innerid nvarchar(50) NULL,
+    templet_code nvarchar(50) NULL,
+    SON_id nvarchar(50) NULL,
+    blank_flag nvarchar(10) NULL,
+    font_size nvarchar(20) NULL,
+    col_width nvarchar(20) NULL
+);
+
+-- used by: 239 workflow_add: fields hidden per node/position/user
+CREATE TABLE mis_workflow_control_filed (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    hide_filed ntext NULL,
+    flow_innerid nvarchar(50) NULL,
+    flow_code nvarchar(50) NULL,
+    current_node nvarchar(50) NULL,
+    current_position_innerid nvarchar(50) NULL,
+    current_username nvarchar(50) NULL
+);
+
+-- used by: 118 getipsource: IP ranges with their city
+CREATE TABLE china_ip_range (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    address nvarchar(200) NULL,
+    ips0 int NULL, ips1 int NULL, ips2 int NULL, ips3 int NULL,
+    ipe0 int NULL, ipe1 int NULL, ipe2 int NULL, ipe3 int NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 118 getipsource: IP blacklist
+CREATE TABLE mis_black_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    invade_item nvarchar(200) NULL,
+    ip nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 118 getipsource: intrusion records
+CREATE TABLE mis_invade_record (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    invade_item nvarchar(200) NULL,
+    invade_ip nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 118 getipsource: city of blacklisted IP ranges
+CREATE TABLE mis_black_ip_range_site (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    IP_Range nvarchar(100) NULL,
+    IP_Site nvarchar(200) NULL,
+    edit_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 163 old_data_move (company netdisk): the old shared-file store
+CREATE TABLE mis_share_file (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    p_id nvarchar(50) NULL,
+    document_name nvarchar(200) NULL,
+    document_type nvarchar(50) NULL,
+    document_path nvarchar(500) NULL,
+    file_size nvarchar(50) NULL,
+    remark ntext NULL,
+    popedom nvarchar(10) NULL,
+    brower_popedom nvarchar(10) NULL,
+    popedom_dept_only ntext NULL,
+    popedom_dept_like ntext NULL,
+    popedom_level_only ntext NULL,
+    popedom_level_like ntext NULL,
+    popedom_position_only ntext NULL,
+    popedom_position_like ntext NULL,
+    popedom_user ntext NULL,
+    modify_popedom_user ntext NULL,
+    modify_popedom_position_name ntext NULL,
+    modify_popedom_position_all_code ntext NULL,
+    download_popedom_user ntext NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 163/164 old_data_move, 165 netdisk_personal_update, 176 cb, 186 remove: uploaded files
+CREATE TABLE mis_uploader_fileinf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_name nvarchar(500) NULL,
+    file_hash_name nvarchar(200) NULL,
+    file_ext nvarchar(20) NULL,
+    file_size nvarchar(50) NULL,
+    file_virtual_path nvarchar(500) NULL,
+    file_physical_path nvarchar(1000) NULL,
+    MD5 nvarchar(100) NULL,
+    visitcode nvarchar(100) NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    exist_knowledge nvarchar(10) NULL DEFAULT '0',
+    exist_netdisk_company nvarchar(10) NULL DEFAULT '0',
+    exist_netdisk_personal nvarchar(10) NULL DEFAULT '0',
+    exist_email nvarchar(10) NULL DEFAULT '0',
+    exist_other nvarchar(10) NULL DEFAULT '0'
+);
+
+-- used by: 164 old_data_move, 165 netdisk_personal_update: upload log
+CREATE TABLE mis_uploader_filelog (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_name nvarchar(500) NULL,
+    fileinf_visitcode nvarchar(100) NULL,
+    link_username nvarchar(50) NULL,
+    filepath nvarchar(1000) NULL,
+    uploadlog_code nvarchar(100) NULL,
+    user_ip nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 176 cb (document editor save callback): version history of edited files
+CREATE TABLE mis_uploader_file_history (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_url nvarchar(1000) NULL,
+    file_weburl nvarchar(1000) NULL,
+    visitcode nvarchar(100) NULL,
+    inputor nvarchar(50) NULL,
+    origin_flag int NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 163 old_data_move, 187 repair_netdisk_company_bug: company netdisk
+CREATE TABLE mis_netdisk_company (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_name nvarchar(500) NULL,
+    file_type nvarchar(10) NULL,
+    file_node_path nvarchar(1000) NULL,
+    parent_node nvarchar(50) NULL,
+    inputor nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    fileinf_visitcode nvarchar(100) NULL,
+    uploadlog_code nvarchar(100) NULL,
+    popedom nvarchar(10) NULL,
+    brower_popedom nvarchar(10) NULL,
+    popedom_dept_only ntext NULL,
+    popedom_dept_like ntext NULL,
+    popedom_level_only ntext NULL,
+    popedom_level_like ntext NULL,
+    popedom_position_only ntext NULL,
+    popedom_position_like ntext NULL,
+    popedom_user ntext NULL,
+    modify_popedom_user ntext NULL,
+    modify_popedom_position_name ntext NULL,
+    modify_popedom_position_all_code ntext NULL,
+    download_popedom_user ntext NULL,
+    old_id nvarchar(50) NULL,
+    old_pnd nvarchar(50) NULL
+);
+
+-- used by: 164 old_data_move, 165 netdisk_personal_update: personal netdisk
+CREATE TABLE mis_netdisk_personal (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_name nvarchar(500) NULL,
+    file_type nvarchar(10) NULL,
+    file_node_path nvarchar(1000) NULL,
+    parent_node nvarchar(50) NULL,
+    master nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    fileinf_visitcode nvarchar(100) NULL,
+    uploadlog_code nvarchar(100) NULL,
+    old_id nvarchar(50) NULL,
+    old_pnd nvarchar(50) NULL,
+    convert_state int NULL DEFAULT 0
+);
+
+-- used by: 165 netdisk_personal_update: files waiting to be moved into the personal netdisk
+CREATE TABLE mis_netdisk_personal_convertlist (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_name nvarchar(500) NULL,
+    file_size nvarchar(50) NULL,
+    file_type nvarchar(10) NULL,
+    file_physical_path nvarchar(1000) NULL,
+    master nvarchar(50) NULL,
+    fileinf_visitcode nvarchar(100) NULL,
+    uploadlog_code nvarchar(100) NULL,
+    old_id nvarchar(50) NULL,
+    old_pnd nvarchar(50) NULL,
+    convert_state int NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 208 update_page_download: pages waiting to be downloaded by the self-update
+CREATE TABLE page_version (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    page_site nvarchar(500) NULL,
+    page_compiled_name nvarchar(500) NULL,
+    page_dll_name nvarchar(500) NULL,
+    download_flag tinyint NULL DEFAULT 0,
+    redirect_back tinyint NULL DEFAULT 0
+);
+
+-- used by: [lib] EDIParser.D95BParser / EIRXMLParser (downloaded EDI files; file_content is filled by the parsers)
+CREATE TABLE ng_download_ftp_files (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    file_name nvarchar(200) NULL,
+    file_content ntext NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [lib] EDIParser.D95BParser (UNB interchange of a COPARN file)
+CREATE TABLE ng_download_ftp_EDI_Interchange (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    SenderCode nvarchar(100) NULL,
+    RecipientCode nvarchar(100) NULL,
+    CreateDateTime nvarchar(50) NULL,
+    ControlReference nvarchar(100) NULL,
+    FileName nvarchar(200) NULL,
+    download_file_id nvarchar(50) NULL
+);
+
+-- used by: [lib] EDIParser.D95BParser (one row per UNH message)
+CREATE TABLE ng_download_ftp_EDI_Message (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    download_file_id nvarchar(50) NULL,
+    InterchangeID int NULL,
+    MessageType nvarchar(20) NULL,
+    MessageReference nvarchar(100) NULL,
+    FunctionCode nvarchar(50) NULL,
+    Status nvarchar(50) NULL,
+    docType nvarchar(10) NULL,
+    BookingNote nvarchar(100) NULL,
+    ShipName nvarchar(200) NULL,
+    VoyageNo nvarchar(50) NULL,
+    CarrierCode nvarchar(50) NULL,
+    VesselCode nvarchar(50) NULL,
+    LoadPortCode nvarchar(50) NULL,
+    DischargePortCode nvarchar(50) NULL,
+    FinalPortCode nvarchar(50) NULL,
+    DeliveryPlaceCode nvarchar(50) NULL,
+    ETD datetime NULL,
+    ETA datetime NULL,
+    ExpiryDate datetime NULL,
+    GoodsDescription nvarchar(500) NULL
+);
+
+-- used by: [lib] EDIParser.D95BParser (every segment of a message)
+CREATE TABLE ng_download_ftp_EDI_Segment (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    download_file_id nvarchar(50) NULL,
+    InterchangeID int NULL,
+    MessageID int NULL,
+    SegmentCode nvarchar(10) NULL,
+    Element1 nvarchar(200) NULL,
+    Element2 nvarchar(200) NULL,
+    Element3 nvarchar(200) NULL,
+    Element4 nvarchar(200) NULL,
+    Element5 nvarchar(200) NULL,
+    Element6 nvarchar(200) NULL,
+    Element7 nvarchar(200) NULL,
+    Element8 nvarchar(200) NULL,
+    Element9 nvarchar(200) NULL,
+    Element10 nvarchar(200) NULL,
+    FullText nvarchar(1000) NULL,
+    SegmentOrder int NULL
+);
+
+-- used by: [lib] EDIParser.D95BParser (EQD equipment segments)
+CREATE TABLE ng_download_ftp_EDI_Container (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    download_file_id nvarchar(50) NULL,
+    InterchangeID int NULL,
+    MessageID int NULL,
+    ContainerFullInfo nvarchar(200) NULL,
+    ContainerType nvarchar(50) NULL,
+    SizeType nvarchar(50) NULL,
+    Status nvarchar(50) NULL,
+    MovementType nvarchar(50) NULL,
+    Quantity nvarchar(20) NULL
+);
+
+-- used by: [lib] EDIParser.D95BParser (LOC segments)
+CREATE TABLE ng_download_ftp_EDI_Location (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    download_file_id nvarchar(50) NULL,
+    InterchangeID int NULL,
+    MessageID int NULL,
+    LocationQualifier nvarchar(20) NULL,
+    LocationCode nvarchar(50) NULL,
+    CodeType nvarchar(50) NULL
+);
+
+-- used by: [lib] EDIParser.D95BParser / EIRXMLParser (parse log)
+CREATE TABLE ng_download_ftp_EDI_ParseLog (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    FileName nvarchar(200) NULL,
+    TotalMessages int NULL,
+    SuccessCount int NULL,
+    ErrorCount int NULL,
+    ErrorMessage nvarchar(500) NULL,
+    ParseDate datetime NULL,
+    Status nvarchar(20) NULL,
+    ErrorDetail ntext NULL
+);
+
+-- used by: [lib] EDIParser.EIRXMLParser (Header of an EIR XML file)
+CREATE TABLE ng_download_ftp_EDI_EIR_Header (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    download_file_id nvarchar(50) NULL,
+    MsgType nvarchar(50) NULL,
+    SenderID nvarchar(100) NULL,
+    ReceiverID nvarchar(100) NULL,
+    ReceiverType nvarchar(50) NULL,
+    BatchID nvarchar(100) NULL,
+    OfficeID nvarchar(100) NULL,
+    FileName nvarchar(200) NULL,
+    ParseDate datetime NULL
+);
+
+-- used by: [lib] EDIParser.EIRXMLParser (one row per Body/eirList/edieirs)
+CREATE TABLE ng_download_ftp_EDI_EIR_Detail (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    download_file_id nvarchar(50) NULL,
+    HeaderID int NULL,
+    EirUuid nvarchar(100) NULL,
+    EirNO nvarchar(100) NULL,
+    Region nvarchar(100) NULL,
+    Office nvarchar(100) NULL,
+    Facility nvarchar(100) NULL,
+    Service nvarchar(100) NULL,
+    Voyage nvarchar(100) NULL,
+    Vessel nvarchar(100) NULL,
+    Direction nvarchar(50) NULL,
+    CntrNo nvarchar(50) NULL,
+    CheckDigit nvarchar(10) NULL,
+    SizeType nvarchar(50) NULL,
+    DocType nvarchar(50) NULL,
+    DocRef nvarchar(100) NULL,
+    Status nvarchar(50) NULL,
+    Carrier nvarchar(100) NULL,
+    ResPartyType nvarchar(50) NULL,
+    ResPartyCode nvarchar(100) NULL,
+    ResPartyName nvarchar(200) NULL,
+    Creator nvarchar(100) NULL,
+    CreatDt datetime NULL,
+    SealNo nvarchar(100) NULL,
+    IsSoc bit NULL,
+    CargoNature nvarchar(100) NULL,
+    Temperature decimal(18,2) NULL,
+    TemperatureUnit nvarchar(20) NULL,
+    Operator nvarchar(100) NULL,
+    GateInPurpose nvarchar(100) NULL,
+    GateOutPurpose nvarchar(100) NULL,
+    PickUpFacility nvarchar(100) NULL,
+    ReturnFacility nvarchar(100) NULL,
+    Por nvarchar(50) NULL,
+    Pol nvarchar(50) NULL,
+    Fnd nvarchar(50) NULL,
+    Pod nvarchar(50) NULL,
+    CommodityDesc nvarchar(500) NULL,
+    TransferType nvarchar(50) NULL,
+    CutOff datetime NULL,
+    Notes nvarchar(500) NULL,
+    Weight decimal(18,3) NULL,
+    RequestId nvarchar(100) NULL,
+    SenderCde nvarchar(100) NULL,
+    EdiMsgType nvarchar(50) NULL,
+    EdiType nvarchar(50) NULL,
+    EdiActionType nvarchar(50) NULL,
+    AgentCde nvarchar(100) NULL,
+    VslNme nvarchar(200) NULL,
+    HkRoute nvarchar(100) NULL,
+    CreatedDate datetime NULL
 );

@@ -1,1 +1,1 @@
-<%@ Application Language="C#" Inherits="ASP.global_asax" %>
+<%@ Application Language="C#" Inherits="ASP.global_asax" ClassName="site_global_asax" %>

@@ -78,7 +78,6 @@ class TokenWriter
     }
     public void Error(string msg, int number = 50000)
     {
-        if (Log) Console.WriteLine("  ERROR " + msg);
         Info(0xAA, number, 16, msg);
     }
     public const ushort More = 0x1, Err = 0x2, Count = 0x10, Attn = 0x20;
@@ -180,14 +179,37 @@ class TdsConnection
 
     public TdsConnection(TcpClient c) { client = c; s = c.GetStream(); }
 
-    public void Run()
+    readonly System.Collections.Concurrent.BlockingCollection<(byte, byte, byte[])> inbox = new();
+    readonly object busyLock = new();
+    bool busy, attention;
+
+    /// <summary>A reader thread queues the client's messages; an ATTENTION that comes while a request runs
+    /// cancels the PostgreSQL command and the request is answered with DONE(ATTN) alone.</summary>
+    void ReadLoop()
     {
         try
         {
             while (true)
             {
-                var (type, status, data) = ReadMessage();
-                if (data == null) break;
+                var m = ReadMessage();
+                if (m.Item3 == null) break;
+                if (m.Item1 == 0x06 && Session.LogOn) Console.WriteLine("attention received");
+                if (m.Item1 == 0x06)
+                    lock (busyLock) if (busy) { attention = true; session?.Cancel(); continue; }
+                inbox.Add(m);
+            }
+        }
+        catch (Exception) { }
+        inbox.CompleteAdding();
+    }
+
+    public void Run()
+    {
+        new Thread(ReadLoop) { IsBackground = true }.Start();
+        try
+        {
+            foreach (var (type, status, data) in inbox.GetConsumingEnumerable())
+            {
                 switch (type)
                 {
                     case 0x12: Send(PreLoginResponse()); break;
@@ -196,9 +218,11 @@ class TdsConnection
                     case 0x01: case 0x03: case 0x0E:
                         if ((status & 0x18) != 0) session?.Reset();
                         var tw = new TokenWriter { Log = Session.LogOn };
+                        lock (busyLock) { busy = true; attention = false; }
                         try
                         {
                             if (session == null) throw new Exception("not logged in");
+                            session.Cancelled = false;
                             if (type == 0x01) SqlBatch(data, tw);
                             else if (type == 0x03) Rpc(data, tw);
                             else TransactionRequest(data, tw);
@@ -206,6 +230,11 @@ class TdsConnection
                         catch (Exception e)
                         {
                             tw.Error(e.Message); tw.Done(0xFD, TokenWriter.Err, 0, 0);
+                        }
+                        lock (busyLock)
+                        {
+                            busy = false;
+                            if (attention) { tw = new TokenWriter(); tw.Done(0xFD, TokenWriter.Attn, 0, 0); attention = false; }
                         }
                         Send(tw);
                         break;

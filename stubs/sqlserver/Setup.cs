@@ -14,6 +14,9 @@ class Session : IDisposable
     public readonly NpgsqlConnection Pg;
     public NpgsqlTransaction Tx;
     public long RowCount;
+    public volatile bool Cancelled;
+    public volatile NpgsqlCommand Current;
+    public void Cancel() { Cancelled = true; try { Current?.Cancel(); } catch { } }
 
     public Session(string db, bool ensure = true)
     {
@@ -80,6 +83,7 @@ static class Databases
             using (var s = new Session(db, ensure: false))
             {
                 new NpgsqlCommand(SetupSql, s.Pg).ExecuteNonQuery();
+                s.Pg.ReloadTypes(); // citext was created after this data source loaded its types
                 int errors = 0;
                 foreach (var batch in System.Text.RegularExpressions.Regex.Split(schema, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 {

@@ -514,6 +514,7 @@ class Executor
 
     void Exec(Stmt st)
     {
+        if (s.Cancelled) throw new ReturnSignal();
         switch (st)
         {
             case Block b: if (!b.Skip) foreach (var x in b.Body) Exec(x); break;
@@ -583,12 +584,16 @@ class Executor
         try
         {
             T r;
+            s.Current = cmd;
+            if (s.Cancelled) throw new ReturnSignal();
             using (var rd = cmd.ExecuteReader()) r = f(rd);
             tx?.Release("standin_sp");
+            s.Current = null;
             return r;
         }
         catch
         {
+            s.Current = null;
             if (tx != null) try { tx.Rollback("standin_sp"); } catch { }
             throw;
         }
