@@ -516,7 +516,7 @@ CREATE TABLE mis_capital_assets_users (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: (shared) DbConn.checkBlack and SqlKey (saveSQLlog, add_mis_black_list): blocked IPs
+-- used by: (shared) DbConn.checkBlack and SqlKey (saveSQLlog, add_mis_black_list), 118 getipsource: blocked IPs
 CREATE TABLE [dbo].[mis_black_list] (
     [id] [int] IDENTITY(1,1) NOT NULL,
     [IP] [nvarchar](100) NULL,
@@ -530,7 +530,7 @@ CREATE TABLE [dbo].[mis_black_list] (
     CONSTRAINT [PK_mis_black_list] PRIMARY KEY CLUSTERED ([id] ASC) WITH (IGNORE_DUP_KEY = OFF) ON [PRIMARY]
 ) ON [PRIMARY];
 
--- used by: (shared) SqlKey (saveSQLlog, getErrorTimes, add_mis_invade_record): attack / error log
+-- used by: (shared) SqlKey (saveSQLlog, getErrorTimes, add_mis_invade_record), 118 getipsource: attack / error log
 CREATE TABLE [dbo].[mis_invade_record] (
     [id] [int] IDENTITY(1,1) NOT NULL,
     [invade_name] [nvarchar](100) NULL,
@@ -558,7 +558,7 @@ CREATE TABLE [dbo].[mis_client_abnormal_log] (
     CONSTRAINT [PK_mis_client_abnormal_log] PRIMARY KEY ([id])
 );
 
--- used by: (shared) SqlKey.get_ip_address: IP ranges to place names
+-- used by: (shared) SqlKey.get_ip_address, 118 getipsource: IP ranges to place names
 CREATE TABLE [dbo].[china_ip_range] (
     [id] [int] IDENTITY(1,1) NOT NULL,
     [address] [nvarchar](200) NULL,
@@ -828,19 +828,6 @@ CREATE TABLE crm_file_brower_log (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: [crm-web]/[crm-app] CRM pages that log their actions; Common.InsertActionLog
-CREATE TABLE mis_action_log (
-    id int IDENTITY(1,1) PRIMARY KEY,
-    source_sort nvarchar(100) NULL,
-    source_id nvarchar(100) NULL,
-    identify_info1 nvarchar(200) NULL,
-    inputor nvarchar(50) NULL,
-    user_dept nvarchar(100) NULL,
-    input_time datetime NULL DEFAULT getdate(),
-    user_IP nvarchar(50) NULL,
-    description ntext NULL,
-    description_more ntext NULL
-);
 
 -- used by: [crm-web] crm_client_add, crm_client_edit (mobile form setup)
 CREATE TABLE scm_page_setup (
@@ -1406,32 +1393,6 @@ CREATE TABLE mis_workflow_control_filed (
     current_username nvarchar(50) NULL
 );
 
--- used by: 118 getipsource: IP ranges with their city
-CREATE TABLE china_ip_range (
-    id int IDENTITY(1,1) PRIMARY KEY,
-    address nvarchar(200) NULL,
-    ips0 int NULL, ips1 int NULL, ips2 int NULL, ips3 int NULL,
-    ipe0 int NULL, ipe1 int NULL, ipe2 int NULL, ipe3 int NULL,
-    inputor nvarchar(50) NULL,
-    input_time datetime NULL DEFAULT getdate()
-);
-
--- used by: 118 getipsource: IP blacklist
-CREATE TABLE mis_black_list (
-    id int IDENTITY(1,1) PRIMARY KEY,
-    invade_item nvarchar(200) NULL,
-    ip nvarchar(50) NULL,
-    input_time datetime NULL DEFAULT getdate()
-);
-
--- used by: 118 getipsource: intrusion records
-CREATE TABLE mis_invade_record (
-    id int IDENTITY(1,1) PRIMARY KEY,
-    invade_item nvarchar(200) NULL,
-    invade_ip nvarchar(50) NULL,
-    input_time datetime NULL DEFAULT getdate()
-);
-
 -- used by: 118 getipsource: city of blacklisted IP ranges
 CREATE TABLE mis_black_ip_range_site (
     id int IDENTITY(1,1) PRIMARY KEY,
@@ -1750,4 +1711,209 @@ CREATE TABLE ng_download_ftp_EDI_EIR_Detail (
     VslNme nvarchar(200) NULL,
     HkRoute nvarchar(100) NULL,
     CreatedDate datetime NULL
+);
+
+-- used by: [desk] poll (nt_workflowaudit), index_newmsg, main_newmsg, main_mydesk: workflow forms
+CREATE TABLE mis_workflow_forms_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    flow_order_id nvarchar(50) NULL,
+    flow_innerid nvarchar(50) NULL,
+    templet_innerid nvarchar(50) NULL,
+    flow_list_innerid nvarchar(50) NULL,
+    flowid nvarchar(50) NULL,
+    subject nvarchar(500) NULL,
+    remark ntext NULL,
+    inputor nvarchar(50) NULL,
+    input_username nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    current_auditor nvarchar(500) NULL,
+    apply_state int NULL DEFAULT 0,
+    flow_simulation int NULL DEFAULT 0
+);
+
+-- used by: [desk] poll (nt_workflowaudit), index_newmsg, main_newmsg: workflow audit steps
+CREATE TABLE mis_workflow_step (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    flow_order_id nvarchar(50) NULL,
+    audit_username nvarchar(500) NULL,
+    audit_state int NULL DEFAULT 0,
+    next_alert_time datetime NULL
+);
+
+-- used by: [desk] poll (nt_zhengshu): staff certificates
+CREATE TABLE hr_emp_credential_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    advance_notice_day int NULL DEFAULT 0,
+    credential_begin_time datetime NULL,
+    credential_end_time datetime NULL
+);
+
+-- used by: [desk] poll (nt_car_nianshen/baoxian/baoyang): vehicles
+CREATE TABLE equipment (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    advance_notice_day int NULL DEFAULT 0,
+    annual_time datetime NULL,
+    tci_time datetime NULL,
+    vci_time datetime NULL
+);
+
+-- used by: [desk] poll (nt_car_arrange), index_newmsg, main_newmsg, main_mydesk: car bookings
+CREATE TABLE booking (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    equipment nvarchar(100) NULL,
+    starttime datetime NULL,
+    delable int NULL DEFAULT 0,
+    auditing int NULL DEFAULT 0,
+    confirmed int NULL DEFAULT 0
+);
+
+-- used by: [desk] poll (nt_res_arrange), main_mydesk: resource bookings
+CREATE TABLE mis_source_booking (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    starttime datetime NULL,
+    delable int NULL DEFAULT 0,
+    auditing int NULL DEFAULT 0,
+    confirmed int NULL DEFAULT 0
+);
+
+-- used by: [desk] poll (nt_outorder): outside documents to collect
+CREATE TABLE mis_print_out_order_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    receiver nvarchar(50) NULL,
+    status int NULL DEFAULT 0,
+    order_from nvarchar(100) NULL
+);
+
+-- used by: [desk] poll (nt_todayovertrue), index_newmsg, main_newmsg, main_mydesk: improvement proposals
+CREATE TABLE overtrue_improving (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    title nvarchar(500) NULL,
+    sort nvarchar(100) NULL,
+    popedom ntext NULL,
+    inputor_username nvarchar(50) NULL,
+    tracker_email nvarchar(500) NULL,
+    readuserid ntext NULL,
+    execute_result int NULL DEFAULT 0,
+    delable int NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate(),
+    update_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [desk] poll (nt_contract): contracts
+CREATE TABLE mis_contract (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    advance_alert_date datetime NULL,
+    invalid_pop_alert int NULL DEFAULT 0,
+    advance_pay_alert_date datetime NULL,
+    pay_alert int NULL DEFAULT 0
+);
+
+-- used by: [desk] poll (nt_erpdoc): ERP documents to audit
+CREATE TABLE scm_audit_file (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    advance_alert_date datetime NULL,
+    invalid_pop_alert int NULL DEFAULT 0
+);
+
+-- used by: [desk] poll (nt_workercontract): staff contracts
+CREATE TABLE hr_emp_contract_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    contract_end_time datetime NULL,
+    alert_sort int NULL DEFAULT 0
+);
+
+-- used by: [desk] poll (nt_workerbirthday): staff main data
+CREATE TABLE hr_emp_main_inf_view (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    dept_all_code nvarchar(100) NULL,
+    emp_birth_day datetime NULL,
+    alert_sort int NULL DEFAULT 0
+);
+
+-- used by: [desk] poll (nt_userinfoaudit): staff self-entered data awaiting audit
+CREATE TABLE hr_emp_inf_self (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    orderstat int NULL DEFAULT 0
+);
+
+-- used by: [desk] index_newmsg, main_newmsg, main_mydesk: tutorial articles
+CREATE TABLE article_management (
+    ID int IDENTITY(1,1) PRIMARY KEY,
+    title nvarchar(500) NULL,
+    article_sort nvarchar(100) NULL,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [desk] mb_list_data.ashx: business cards
+CREATE TABLE business_card_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    inputor nvarchar(50) NULL,
+    imgurl nvarchar(500) NULL,
+    save_module nvarchar(100) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    cname nvarchar(100) NULL,
+    caddr nvarchar(500) NULL,
+    ctel nvarchar(100) NULL,
+    cmobile nvarchar(100) NULL,
+    ccompany nvarchar(200) NULL,
+    cfax nvarchar(100) NULL,
+    cposition nvarchar(100) NULL,
+    cpostcode nvarchar(50) NULL,
+    curl nvarchar(200) NULL
+);
+
+-- used by: [desk] poll_ten_seconds.ashx: car numbers to upload
+CREATE TABLE ng_car_in_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    car_number nvarchar(50) NULL,
+    oa_website nvarchar(200) NULL,
+    upload_state int NULL DEFAULT 0,
+    upload_time datetime NULL
+);
+
+-- used by: [desk] abnormal_order_notice_get(_yf).ashx: HTTP-500 reports to follow up
+CREATE TABLE msg_abnormal_follow_up (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    unique_code nvarchar(100) NULL,
+    unique_url nvarchar(1000) NULL,
+    follow_up_state int NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [desk] main_mydesk: app menu tiles and who may see them
+CREATE TABLE mis_app_menu_sett (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    item_name_all nvarchar(200) NULL,
+    popedom_flag int NULL DEFAULT 0,
+    popedom_position ntext NULL,
+    popedom_dept ntext NULL,
+    popedom_user ntext NULL
+);
+
+-- used by: [desk] main_mydesk (merged piece .2): daily report state
+CREATE TABLE mis_data_state (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    kind int NULL DEFAULT 0,
+    code nvarchar(50) NULL,
+    pat_date nvarchar(20) NULL,
+    state int NULL DEFAULT 0
+);
+
+-- used by: [desk] main_mydesk (merged piece .2): dispatched tasks
+CREATE TABLE mis_app_send (
+    xid int IDENTITY(1,1) PRIMARY KEY,
+    title nvarchar(500) NULL,
+    am_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [desk] main_mydesk (merged piece .2): who a dispatched task goes to
+CREATE TABLE mis_work_send (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    tid int NULL,
+    affect_kind int NULL DEFAULT 0,
+    affect_code nvarchar(50) NULL,
+    end_state int NULL DEFAULT 0,
+    enabled int NULL DEFAULT 1
 );

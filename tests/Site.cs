@@ -92,3 +92,64 @@ public class Http
     public int Status;
     public string Location;
 }
+
+// Logs a test user in the way each client does, so that UserEfficacy accepts the calls; creates the user rows
+// it needs (userinf, forbid='no'). Usernames must be unique per test.
+public static class Login
+{
+    // PC / web pages (UserEfficacy.GetUserEfficacy): the desktop client asks /MIS/pc_desk/get_temp_code.aspx for a
+    // one-time code with its bound hardware code and opens the site with cookies oabusyusername + oabusyusertoken.
+    public static void Web(Http http, string username)
+    {
+        User(username);
+        Db.Exec("update userinf set hardware_code='hw-" + username + "' where username='" + username + "'");
+        string code = http.Get("/MIS/pc_desk/get_temp_code.aspx?username=" + username + "&hardware_code=hw-" + username);
+        if (code == "jalnevik" || http.Status != 200) throw new Exception("get_temp_code refused " + username + ": " + code);
+        Cookie(http, "oabusyusername", username);
+        Cookie(http, "oabusyusertoken", code);
+    }
+
+    // WeChat / WeChat Work / DingTalk pages (wx_GetUserEfficacy): cookies oabusyusername + oabusywxopenid of a
+    // binding in userinf_weixin. No page of the first commit sets these cookies, so the binding and cookies are made here.
+    public static void Wx(Http http, string username)
+    {
+        User(username);
+        Db.Exec("insert into userinf_weixin (username,openid,platform) values ('" + username + "','openid-" + username + "','weixin')");
+        Cookie(http, "oabusyusername", username);
+        Cookie(http, "oabusywxopenid", "openid-" + username);
+    }
+
+    // Pages inside the app (AppXxt_GetUserEfficacy): cookies oabusyusername + oabusyappverifycode of a
+    // mis_white_list row (ip_type 2); made here, as no page of the first commit writes it.
+    public static void App(Http http, string username)
+    {
+        User(username);
+        Db.Exec("insert into mis_white_list (ip_site,ip_type,tmpvc,inputor) values ('phone-" + username + "',2,'vc-" + username + "','" + username + "')");
+        Cookie(http, "oabusyusername", username);
+        Cookie(http, "oabusyappverifycode", "vc-" + username);
+    }
+
+    // App callbacks (check_pagesn / check_pagesn_db): the app sends username, phone_sn and
+    // page_sn = lower SHA1(username + phone_sn + yyyyMMddHH); returns that query string.
+    public static string AppQuery(string username)
+    {
+        User(username);
+        string phone = "phone-" + username;
+        Db.Exec("if not exists (select id from userinf_app where username='" + username + "') insert into userinf_app (username,phone_sn,app_status) values ('" + username + "','" + phone + "',1)");
+        using (var sha = System.Security.Cryptography.SHA1.Create())
+        {
+            var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(username + phone + DateTime.Now.ToString("yyyyMMddHH")));
+            return "username=" + username + "&phone_sn=" + phone + "&page_sn=" + BitConverter.ToString(hash).Replace("-", "").ToLower();
+        }
+    }
+
+    public static void User(string username)
+    {
+        Db.Exec("if not exists (select id from userinf where username='" + username + "') insert into userinf (username,name,password,forbid) values ('" + username + "','" + username + "','pw','no')");
+    }
+
+    static void Cookie(Http http, string name, string value)
+    {
+        http.Cookies.Add(new Uri(SiteFixture.Url), new Cookie(name, value));
+    }
+}

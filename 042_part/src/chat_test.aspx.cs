@@ -55,7 +55,7 @@ public class MIS_app_callback_chat_test : System.Web.UI.Page
             CheckAppPagesnNamespace.CheckAppPagesn check_app_pagesn_class = new CheckAppPagesnNamespace.CheckAppPagesn();
             int pagesn_check_flag= check_app_pagesn_class.check_pagesn(app_username, phone_sn, page_sn);
 
-            if (pagesn_check_flag == 1)
+            if (pagesn_check_flag != 1)
             {
                 Response.Write("check_error");
                 error_flag = 1;

@@ -447,7 +447,7 @@ public partial class MIS_crm_client_trace_plan_finish : System.Web.UI.Page
         int return_view_popedom_value = 0;
         DbConnNameSpace.DbConn MyConn = new DbConnNameSpace.DbConn();
 
-        string sql = "SELECT CRM_client.cid FROM mis_position RIGHT OUTER JOIN userinf ON mis_position.inner_id = userinf.position_inner_id RIGHT OUTER JOIN CRM_client ON userinf.username = CRM_client.cUsername where CRM_client.cid='" + SqlEscape(client_code) + "'";
+        string sql = "SELECT CRM_client.cid FROM mis_position RIGHT OUTER JOIN userinf ON mis_position.inner_id = userinf.position_inner_id RIGHT OUTER JOIN CRM_client ON userinf.username = CRM_client.cUsername where CRM_client.c_flow_id='" + SqlEscape(client_code) + "'";
         sql = sql + " and (";
         sql = sql + "(CRM_client.client_protect_status='0')";
         //保护客户，判断是否为自已执行的客户

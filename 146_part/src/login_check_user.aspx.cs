@@ -69,8 +69,8 @@ public partial class MIS_weixin_oa_login_check_user : System.Web.UI.Page
         hd_app_secret = "YOUR_APP_SECRET";
         hd_corpid = "YOUR_APP_ID";
         hd_app_id = "YOUR_APP_ID";
-        access_token = sa.SQLReader("select top 1 value from hkqy_access_token where Datediff(s,'1900-1-1',savetime)>=Datediff(s,'1900-1-1',getdate()) order by ID desc").ToString();//查询是否已存在可用的access_token
-        string ticket = sa.SQLReader("select top 1 ticket from jsapi_ticket where Datediff(s,'1900-1-1',savetime)>=Datediff(s,'1900-1-1',getdate()) order by ID desc").ToString();//用于微信JS接口的临时票据
+        access_token = sa.SQLReader("select top 1 value from hkqy_access_token where savetime>=getdate() order by ID desc").ToString();//查询是否已存在可用的access_token
+        string ticket = sa.SQLReader("select top 1 ticket from jsapi_ticket where savetime>=getdate() order by ID desc").ToString();//用于微信JS接口的临时票据
         if (String.IsNullOrEmpty(ticket))//如果JSapi_ticket过期,则重新获取
         {
             //获取账户access_token

@@ -72,7 +72,7 @@ public partial class MIS_app_callback_uploadimg : System.Web.UI.Page
                 string checkstate = check_bl.CheckErrorFileExt(formatName);
                 // The resolved path has to stay directly inside user_pic; a username containing
                 // path segments would resolve somewhere else and is rejected.
-                if (!string.Equals(System.IO.Path.GetDirectoryName(uploadPath), uploadDir.TrimEnd('\\'), StringComparison.OrdinalIgnoreCase))
+                if (!string.Equals(System.IO.Path.GetDirectoryName(uploadPath), uploadDir.TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase))
                 {
                     Response.Write("check_error");
                 }

@@ -369,6 +369,7 @@ public partial class MIS_weixin_oa_work_liaison_add_s : System.Web.UI.Page
             sendnumber_no = int.Parse(Right("000" + sendnumber_no, 3));
         }
         work_liaison_id = work_liaison_id_pri + sendnumber_no;
+        work_liaison_max_id = sendnumber_no.ToString();
         return work_liaison_max_id;
     }
 

@@ -166,6 +166,7 @@ public class MIS_weixin_oa_work_liaison_detail_audit : System.Web.UI.Page
             {
                 rs2content = dt2.Rows[0]["audit_opinion"].ToString();
                 auditor = dt2.Rows[0]["auditor"].ToString();
+                audit_state = dt2.Rows[0]["audit_state"].ToString();
 
                 // Both the audit_state and audit_flag checks must hold before anything is written;
                 // audit_flag is "1" only when a 不同意 row was found above.

@@ -43,7 +43,7 @@ public partial class MIS_app_callback_get_crm_rtype : System.Web.UI.Page
         DbConnNameSpace.DbConn myconn = new DbConnNameSpace.DbConn();
         string sqlDef = "";
         // Doubling single quotes keeps an id containing ' inside the string literal.
-        sqlDef = "select id,sort_content_name from priverio_base_inf where id='" + (id + "").Replace("'", "''") + "'";
+        sqlDef = "select id,sort_content_name from priverio_base_inf where sort_id='" + (id + "").Replace("'", "''") + "'";
         string json_string = "";
         DataSet objDataSet = myconn.GetDataSet(sqlDef,"menuTable");
         DataTable myDataTable = objDataSet.Tables["menuTable"];

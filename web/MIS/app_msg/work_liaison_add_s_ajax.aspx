@@ -1,1 +1,1 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="work_liaison_add_s_ajax.aspx.cs" Inherits="MIS_app_msg_work_liaison_add_s_ajax" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="work_liaison_add_s_ajax.aspx.cs" Inherits="MIS_app_msg_work_liaison_add_s_ajax" %>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="official_document_show.aspx.cs" Inherits="MIS_weixin_oa_official_document_show" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="official_document_show.aspx.cs" Inherits="MIS_weixin_oa_official_document_show" %>
 <div style="min-height:100%;background-color:#ffffff;">
 <input type="hidden" name="user_username" id="user_username" runat="server" value="" />
 	<table border="0" cellpadding="0" cellspacing="0" width="100%" style="table-layout:fixed;" align="center">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="select_list_user.aspx.cs" Inherits="MIS_weixin_oa_select_list_user" EnableSessionState="True" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="select_list_user.aspx.cs" Inherits="MIS_weixin_oa_select_list_user" EnableSessionState="True" %>
 <select class="weui-select" name="select_list_user_slcdept" id="select_list_user_slcdept" runat="server" style="width:100%;" onchange="get_dept_list(this.value);">
     <option value="">全部部门</option>
 </select>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="select_list_user_ajax.aspx.cs" Inherits="MIS_weixin_oa_select_list_user_ajax" Debug="false" Trace="false" EnableSessionState="true" EnableViewState="false" %>
+<%@ Page Language="C#" CodeBehind="select_list_user_ajax.aspx.cs" Inherits="MIS_weixin_oa_select_list_user_ajax" Debug="false" Trace="false" EnableSessionState="true" EnableViewState="false" %>
 
 <%
 string returnobj = Request["returnobj"];

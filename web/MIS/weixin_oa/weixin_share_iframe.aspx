@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="weixin_share_iframe.aspx.cs" Inherits="MIS_weixin_oa_weixin_share_iframe" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="weixin_share_iframe.aspx.cs" Inherits="MIS_weixin_oa_weixin_share_iframe" %>
 
 <!DOCTYPE html PUBLIC "-//W3C//DTD XHTML 1.0 Transitional//EN" "http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd">
 

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="work_log_reply.aspx.cs" Inherits="MIS_weixin_oa_work_log_reply" EnableSessionState="True" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="work_log_reply.aspx.cs" Inherits="MIS_weixin_oa_work_log_reply" EnableSessionState="True" %>
 
 <div>
     <% if (showaudit_flag == "1")

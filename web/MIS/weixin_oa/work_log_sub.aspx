@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="work_log_sub.aspx.cs" Inherits="MIS_weixin_oa_work_log_sub" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="work_log_sub.aspx.cs" Inherits="MIS_weixin_oa_work_log_sub" %>
 <%@ Import Namespace="System.Linq" %>
 <%=input_button_name%>
 			</td>

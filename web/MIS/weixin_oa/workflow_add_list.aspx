@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="workflow_add_list.aspx.cs" Inherits="MIS_weixin_oa_workflow_add_list" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="workflow_add_list.aspx.cs" Inherits="MIS_weixin_oa_workflow_add_list" %>
 
 <div style="min-height:100%;">
 <% if (this.checkresult == 1)

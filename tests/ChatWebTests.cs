@@ -1,0 +1,123 @@
+using System;
+using System.Net;
+using Xunit;
+
+// Chat for WeChat (/MIS/weixin_oa/) and the desktop IM client (/MIS/pc_desk/): [chat-web] in shared/JOBS.md.
+[Collection("site")]
+public class ChatWebTests
+{
+    static int seq;
+    // A unique user (<= 25 chars) with a desktop-client hardware code "hw" + name.
+    public static string User(string tag)
+    {
+        string u = tag + DateTime.Now.ToString("HHmmss") + System.Threading.Interlocked.Increment(ref seq);
+        Db.Exec("insert into userinf (username,name,inner_id,userdept,post_name,hardware_code,forbid,new_msg) values ('" + u + "','N" + u + "','I" + u + "','D1','P1','hw" + u + "','no',0)");
+        return u;
+    }
+    static string Pc(string u) { return "tokenusername=" + u + "&hardware=hw" + u; }
+
+    [Fact]
+    public void DesktopSendOneToOneMessage()
+    {
+        string a = User("cwa"), b = User("cwb");
+        var h = new Http();
+        Assert.Equal("send_sucess", h.Post("/MIS/pc_desk/save_chat_msg.aspx", Pc(a) + "&sendname=" + b + "&send_msg_content=hello&unique_code=code_x1" + a));
+        Assert.Equal("hello", Db.Scalar("select content from msg where Send='" + a + "' and Receive='" + b + "'"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select new_msg from userinf where username='" + b + "'")));
+        Assert.Equal("info_error", h.Post("/MIS/pc_desk/save_chat_msg.aspx", "tokenusername=" + a + "&hardware=bad&sendname=" + b + "&send_msg_content=x"));
+        Assert.Equal("send_sucess", h.Post("/MIS/pc_desk/save_chat_msg_p2p_file.aspx", Pc(a) + "&sendname=" + b + "&send_msg_content=f.txt"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='" + a + "' and content='已成功接收P2P方式发送的文件：f.txt'")));
+    }
+
+    [Fact]
+    public void DesktopRecallAndHideMessage()
+    {
+        string a = User("cwr"), b = User("cws");
+        Db.Exec("insert into msg (Send,Receive,content,unique_code) values ('" + a + "','" + b + "','r1','code_r1" + a + "')");
+        Db.Exec("insert into msg (Send,Receive,content,unique_code) values ('" + a + "','" + b + "','r2','code_r2" + a + "')");
+        var h = new Http();
+        Assert.Equal("del_sucess", h.Get("/MIS/pc_desk/del_msg.aspx?" + Pc(a) + "&act_flag=msgchat&msgid=code_r1" + a));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from msg where unique_code='code_r1" + a + "'")));
+        Assert.Equal("del_sucess", h.Get("/MIS/pc_desk/del_msg.aspx?" + Pc(b) + "&act_flag=hidemsg&msgid=code_r2" + a));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select Receiver_Flag from msg where unique_code='code_r2" + a + "'")));
+    }
+
+    [Fact]
+    public void DesktopLastTenMessages()
+    {
+        string a = User("cwl"), b = User("cwm");
+        Db.Exec("insert into msg (Send,Receive,content,PCReadFlag) values ('" + b + "','" + a + "','first',1)");
+        Db.Exec("insert into msg (Send,Receive,content,PCReadFlag) values ('" + b + "','" + a + "','second',1)");
+        string r = WebUtility.UrlDecode(new Http().Get("/MIS/pc_desk/get_10read_msg_content.aspx?" + Pc(a) + "&sendname=" + b));
+        Assert.Contains(b + "$:$", r);
+        Assert.True(r.IndexOf("first") < r.IndexOf("second") && r.IndexOf("first") >= 0, r);
+    }
+
+    [Fact]
+    public void DesktopFavouritesAndAlertStyle()
+    {
+        string a = User("cwf"), b = User("cwg");
+        var h = new Http();
+        Assert.Equal("send_sucess", h.Get("/MIS/pc_desk/save_msg_favorite.aspx?" + Pc(a) + "&act_flag=add_favorite&act_username=" + b));
+        Assert.Equal("already_exist", h.Get("/MIS/pc_desk/save_msg_favorite.aspx?" + Pc(a) + "&act_flag=add_favorite&act_username=" + b));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from Onlineuser_Favorites where myname='" + a + "' and username='" + b + "'")));
+        Assert.Equal("send_sucess", h.Get("/MIS/pc_desk/save_msg_favorite.aspx?" + Pc(a) + "&act_flag=del_favorite&act_username=" + b));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from Onlineuser_Favorites where myname='" + a + "'")));
+
+        Assert.Equal(",,", h.Get("/MIS/pc_desk/save_msg_alert_style.aspx?" + Pc(a)));
+        Assert.Equal("send_sucess", h.Get("/MIS/pc_desk/save_msg_alert_style.aspx?" + Pc(a) + "&act_value=1,0,1"));
+        Assert.Equal("1，0，1", h.Get("/MIS/pc_desk/save_msg_alert_style.aspx?" + Pc(a)));
+    }
+
+    [Fact]
+    public void DesktopUserAndMeetingInfo()
+    {
+        string a = User("cwu"), b = User("cwv"), mid = "m" + a;
+        var h = new Http();
+        Assert.Equal("sendmsg|N" + a + "|" + a + "|I" + a + "|D1|P1", WebUtility.UrlDecode(h.Get("/MIS/pc_desk/get_username_sendmsginf.aspx?username=" + a)));
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,meeting_subject,description,user_flag,enter_flag) values ('" + mid + "','" + a + "','Na','subj','',0,0)");
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag) values ('" + mid + "','" + b + "','Nb',1,0)");
+        Assert.Equal(a + "@" + b + "@$@@Na@Nb@$@subj@$@暂无说明@$@" + a + "@$@Na@$@0", WebUtility.UrlDecode(h.Get("/MIS/pc_desk/get_meeting_username.aspx?meeting_id=" + mid)));
+    }
+}
+
+[Collection("site")]
+public class ChatWebWeixinTests
+{
+    // Logged in the way the WeChat login leaves a user: cookies oabusyusername/oabusywxopenid and a userinf_weixin row.
+    public static Http Wx(string u)
+    {
+        Db.Exec("insert into userinf_weixin (username,openid) values ('" + u + "','op" + u + "')");
+        var h = new Http();
+        h.Cookies.Add(new Cookie("oabusyusername", u, "/", "127.0.0.1"));
+        h.Cookies.Add(new Cookie("oabusywxopenid", "op" + u, "/", "127.0.0.1"));
+        return h;
+    }
+
+    [Fact]
+    public void WeixinSendAndReadOneToOne()
+    {
+        string a = ChatWebTests.User("wxa"), b = ChatWebTests.User("wxb");
+        Assert.StartsWith("save_success$", Wx(a).Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=hi+there"));
+        Assert.Equal("hi there", Db.Scalar("select content from msg where Send='" + a + "' and Receive='" + b + "'"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select new_msg from userinf where username='" + b + "'")));
+        string hist = Wx(b).Get("/MIS/weixin_oa/chat_person_history.aspx?chat_username=" + a);
+        Assert.StartsWith("[", hist);
+        Assert.Contains("hi there", hist);
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select ReadFlag from msg where Send='" + a + "' and Receive='" + b + "'")));
+        Assert.Contains("账号信息已过期", new Http().Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=x"));
+    }
+
+    [Fact]
+    public void WeixinGroupHistoryMarksRead()
+    {
+        string a = ChatWebTests.User("wxg"), b = ChatWebTests.User("wxh"), mid = "g" + a;
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,read_flag) values ('" + mid + "','" + a + "','Na',0,0,0)");
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,read_flag) values ('" + mid + "','" + b + "','Nb',1,0,0)");
+        Db.Exec("insert into msg (Send,Receive,meeting_id,Content) values ('" + b + "','@" + a + "@" + b + "@','" + mid + "','group hello')");
+        string r = Wx(a).Get("/MIS/weixin_oa/chat_group_history.aspx?meeting_id=" + mid);
+        Assert.StartsWith("[", r);
+        Assert.Contains("group hello", r);
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select read_flag from multi_meeting where meeting_id='" + mid + "' and username='" + a + "'")));
+    }
+}

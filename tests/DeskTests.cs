@@ -1,0 +1,107 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+
+// Desk, messages, polling and app settings: [desk] in shared/JOBS.md.
+[Collection("site")]
+public class DeskTests
+{
+    // Mobile-app token as CheckAppPagesn checks it: SHA1(username + phone_sn + yyyyMMdd + HH), local time.
+    public static string PageSn(string u, string phoneSn)
+    {
+        using (var sha = SHA1.Create())
+        {
+            var b = sha.ComputeHash(Encoding.UTF8.GetBytes(u + phoneSn + DateTime.Now.ToString("yyyyMMdd") + DateTime.Now.ToString("HH")));
+            return BitConverter.ToString(b).Replace("-", "");
+        }
+    }
+
+    // A user with one app device row (phone_sn "ph" + name); returns the query string the app sends.
+    public static string App(string u)
+    {
+        Db.Exec("insert into userinf_app (username,phone_sn,getui_all_alert_flag) values ('" + u + "','ph" + u + "',0)");
+        return "username=" + u + "&phone_sn=ph" + u + "&page_sn=" + PageSn(u, "ph" + u);
+    }
+
+    [Fact]
+    public void PollMailsDueWorkflowReminder()
+    {
+        string u = ChatWebTests.User("dkp");
+        string today = DateTime.Now.ToString("yyMMdd");
+        Db.Exec("insert into all_personal_value (info_code,M_value) values ('M100232','100101," + today + "')");
+        Db.Exec("insert into all_personal_value (info_code,T_value,M_value) values ('T100233','00:00-23:59:59','00:00-23:59:59')");
+        Db.Exec("insert into all_personal_value (info_code,N_value,D_value) values ('T100292',60,'2010-01-01')");
+        Db.Exec("insert into hm_domains (domainname) values ('desk.test')");
+        Db.Exec("insert into all_around_information (interid,info_content_0) values (100022,'desk.test')");
+        Db.Exec("insert into mis_workflow_forms_list (flow_order_id,apply_state) values ('wf" + u + "',0)");
+        Db.Exec("insert into mis_workflow_step (flow_order_id,audit_username,audit_state,next_alert_time) values ('wf" + u + "','" + u + "',0,dateadd(hour,-2,getdate()))");
+
+        string page = new Http().Get("/MIS/app_msg/poll.aspx");
+        Assert.Contains("本页面为系统预置轮询页面。", page);
+        string mail = (string)Db.Scalar("select content from msg where Send='admin' and Receive='" + u + "'");
+        Assert.Contains("有 1 条需审批的新工作流，请跟进！", mail);
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select new_msg from userinf where username='" + u + "'")));
+        // the step is stamped: a second poll within the interval sends nothing more
+        Assert.NotEqual("2010-01-01", Convert.ToDateTime(Db.Scalar("select D_value from all_personal_value where info_code='T100292'")).ToString("yyyy-MM-dd"));
+        new Http().Get("/MIS/app_msg/poll.aspx");
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='admin' and Receive='" + u + "'")));
+    }
+
+    [Fact]
+    public void AppVersionChecks()
+    {
+        var h = new Http();
+        Assert.Equal("{\"update_info\":\"no_version\",\"version_code\":\"A16.0201A\"}", h.Get("/MIS/app_callback/check_app_update.aspx?version_code=A16.0201A"));
+        Assert.Equal("{\"update_info\":\"new_version\",\"version_code\":\"A16.0201A\"}", h.Get("/MIS/app_callback/check_app_update.aspx?version_code=A15"));
+        Assert.Equal("{\"update_info\":\"no_version\",\"version_code\":\"P17.1029A\"}", h.Get("/MIS/app_callback/check_mb_pms_update.aspx?version_code=P17.1029A"));
+        Assert.Equal("{\"update_info\":\"new_version\",\"version_code\":\"P17.1029A\"}", h.Get("/MIS/app_callback/check_mb_pms_update.aspx?version_code=P1"));
+    }
+
+    [Fact]
+    public void RetiredPagesGiveNotice()
+    {
+        foreach (var p in new[] { "/MIS/app_msg/mydesk_ajax_show_list.aspx", "/MIS/app_msg/more_ajax_show_list.aspx" })
+            Assert.Equal("Please download the latest version of APP through the QR code in the upper right corner of OA.", new Http().Get(p));
+    }
+
+    [Fact]
+    public void AppStoresPaddingAndAlertFlag()
+    {
+        string u = ChatWebTests.User("dka");
+        string q = App(u);
+        var h = new Http();
+        Assert.Equal("", h.Get("/MIS/app_callback/update_padding_top_value.ashx?" + q + "&padding_top=24"));
+        Assert.Equal("24", Db.Scalar("select padding_top from userinf_app where username='" + u + "'"));
+        Assert.Equal("info_error2", h.Get("/MIS/app_callback/update_padding_top_value.ashx?username=" + u + "&phone_sn=ph" + u + "&page_sn=bad&padding_top=1"));
+        Assert.Equal("[{\"update_info\":\"ok\"}]", h.Get("/MIS/app_callback/more_update_getui_all_alert_flag.aspx?" + q + "&all_alert_flag=1"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select getui_all_alert_flag from userinf_app where username='" + u + "'")));
+        Assert.Equal("check_error", h.Get("/MIS/app_callback/more_update_getui_all_alert_flag.aspx?username=" + u + "&phone_sn=x&page_sn=bad&all_alert_flag=0"));
+    }
+
+    [Fact]
+    public void AppStoresPushClientIdPastLicence()
+    {
+        string u = ChatWebTests.User("dks");
+        string q = App(u);
+        Db.Exec("update userinf_app set app_status=1 where username='" + u + "'");
+        var h = new Http();
+        Assert.Equal("info_ok", h.Get("/MIS/app_msg/main_sett.aspx?" + q + "&updt_push=yes&clientid=cid42"));
+        Assert.Equal("cid42", Db.Scalar("select getui_cid_v2 from userinf_app where username='" + u + "'"));
+        Assert.Equal("注册码过期或者超出人数", h.Get("/MIS/app_msg/main_sett.aspx?" + q + "&ck7=yes"));
+    }
+
+    // No licence can be registered here (AppCellPopedom.GetCell refuses), so the app desk pages give their refusal.
+    [Fact]
+    public void AppDeskPagesRefuseWithoutLicence()
+    {
+        string u = ChatWebTests.User("dkl");
+        string q = App(u);
+        var h = new Http();
+        Assert.Equal("getcell_error", h.Get("/MIS/app_callback/get_mydesk_module_info.aspx?" + q));
+        Assert.Equal("check_error", h.Get("/MIS/app_callback/get_mydesk_module_info.aspx?username=" + u + "&phone_sn=ph" + u + "&page_sn=bad"));
+        foreach (var p in new[] { "/MIS/app_msg/main_mydesk.aspx", "/MIS/app_msg/main_newmsg.aspx", "/MIS/app_msg/main_newmsg_list_del.ashx", "/MIS/app_msg/main_sett.aspx" })
+            Assert.StartsWith("注册码过期或者超出人数", h.Get(p + "?" + q));
+        Assert.Equal("参数错误", h.Get("/MIS/app_msg/main_newmsg.aspx?username=" + u));
+    }
+}

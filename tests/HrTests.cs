@@ -1,0 +1,79 @@
+using System;
+using Xunit;
+
+[Collection("site")]
+public class HrTests
+{
+    [Fact]
+    public void App_contact_card_saves_each_field_and_preson_info_returns_them()
+    {
+        string u = AttendanceTestsHelp.NewUser("hrp");
+        Db.Exec("insert into stafaddressinf(username) values('" + u + "')");
+        var h = new Http();
+        string q = AttendanceTestsHelp.AppQuery(u);
+        Assert.Equal("[{\"exe_result\":\"0\"}]", h.Get("/MIS/app_callback/preson_info_sex_save.aspx?" + q + "&sex_choose=0"));
+        Assert.Contains("\"exe_result\":\"0\"", h.Get("/MIS/app_callback/preson_info_handset_save.aspx?" + q + "&handset=13800000001&sub_handset=13800000002"));
+        Assert.Contains("\"exe_result\":\"0\"", h.Get("/MIS/app_callback/preson_info_companytel_save.aspx?" + q + "&companytel=0571-1&sub_companytel=801"));
+        Assert.Contains("\"exe_result\":\"0\"", h.Get("/MIS/app_callback/preson_info_qq_save.aspx?" + q + "&qq=12345"));
+        Assert.Contains("\"exe_result\":\"0\"", h.Get("/MIS/app_callback/preson_info_callset_save.aspx?" + q + "&callset=1"));
+        Assert.Contains("\"exe_result\":\"0\"", h.Get("/MIS/app_callback/preson_info_fax_save.aspx?" + q + "&fax=0571-2"));
+        Assert.Equal("男", Convert.ToString(Db.Scalar("select sex from stafaddressinf where username='" + u + "'")));
+        Assert.Equal("13800000001", Convert.ToString(Db.Scalar("select handset from stafaddressinf where username='" + u + "'")));
+
+        string card = h.Get("/MIS/app_callback/preson_info.aspx?" + q);
+        Assert.StartsWith("[{\"id\":\"", card);
+        Assert.Contains("\"companytel\":\"0571-1\"", card);
+        Assert.Contains("\"sub_handset\":\"13800000002\"", card);
+        Assert.Contains("\"QQ\":\"12345\"", card);
+        Assert.Contains("\"callset\":\"1\"", card);
+        Assert.Contains("\"fax\":\"0571-2\"", card);
+    }
+
+    [Fact]
+    public void App_contact_saves_refuse_a_bad_page_sn_or_missing_fields()
+    {
+        var h = new Http();
+        Assert.Equal("check_error", h.Get("/MIS/app_callback/preson_info_sex_save.aspx?username=nobody&phone_sn=x&page_sn=bad&sex_choose=1"));
+        Assert.Equal("info_error", h.Get("/MIS/app_callback/preson_info_sex_save.aspx?username=nobody"));
+        Assert.Equal("check_error", h.Get("/MIS/app_callback/preson_info.aspx?username=nobody&phone_sn=x&page_sn=bad"));
+    }
+
+    [Fact]
+    public void Emp_work_arrange_saves_a_days_shifts_shows_them_and_deletes_them()
+    {
+        string u = AttendanceTestsHelp.NewUser("hra");
+        AttendanceTestsHelp.Grant(u, "00.100185");
+        var h = AttendanceTestsHelp.PcLogin(u);
+        string form = "save_arng=yes&save_date=2031-03-05&id20310305=0&check_typename20310305=" + Uri.EscapeDataString("早班")
+            + "&time20310305_1=" + Uri.EscapeDataString("08:00～12:00") + "&time20310305_2=&time20310305_3="
+            + "&dept_only20310305=D1&hidden_dept_only20310305=11&worker20310305=W&hidden_worker20310305=" + u
+            + "&check_early20310305=5&check_delay20310305=10&work_day_time20310305=8&rest=1&redirect_date=2031-03-01,2031-03-31";
+        string saved = h.Post("/MIS/hr/emp_work_arrange.aspx", form);
+        Assert.Contains("保存成功", saved);
+        Assert.Equal("08|00|12|00|" + u + "|1", Convert.ToString(Db.Scalar("select start_time_h1+'|'+start_time_m1+'|'+end_time_h1+'|'+end_time_m1+'|'+worker_username+'|'+rest from hr_class_arrange where check_date='2031-03-05'")));
+
+        string page = h.Get("/MIS/hr/emp_work_arrange.aspx?hire_date_start=2031-03-05&hire_date_end=2031-03-05");
+        Assert.Contains("value=\"早班\" name=\"check_typename20310305\"", page);
+        Assert.Contains("value=\"08:00～12:00\"", page);
+
+        Assert.Contains("已删除2031-03-05的排班", h.Get("/MIS/hr/emp_work_arrange.aspx?del_arng=yes&del_date=2031-03-05"));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from hr_class_arrange where check_date='2031-03-05'")));
+    }
+
+    [Fact]
+    public void Retired_hr_pages_print_their_notice()
+    {
+        var h = new Http();
+        foreach (var p in new[] { "credential_list", "credential_list_ajax", "contract_company_list_ajax", "contract_company_list",
+            "contract_worker_list_ajax", "contract_worker_list", "more_person_infoiframe", "more_person_upload", "more_person_info",
+            "more_person_infoedit", "car_mgn_list_ajax", "car_mgn_remind" })
+        {
+            Assert.Contains("Please download the latest version of APP", h.Get("/MIS/app_msg/" + p + ".aspx"));
+        }
+        foreach (var p in new[] { "worker_info_audit_list", "worker_info_adtcfm_ajax", "worker_info_audit_page", "worker_info_audit_content",
+            "worker_birthday_list_ajax", "worker_info_audit_list_ajax", "worker_birthday_list" })
+        {
+            Assert.Contains("页面已停用", h.Get("/MIS/app_msg/" + p + ".aspx"));
+        }
+    }
+}

@@ -1,0 +1,191 @@
+using System;
+using System.Text;
+using Xunit;
+
+// [login] group: desktop-client identity endpoints, WeChat / WeChat Work logins and logouts, app logout.
+[Collection("site")]
+public class LoginTests
+{
+    static string Sha1(string s)
+    {
+        using (var sha = System.Security.Cryptography.SHA1.Create())
+            return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "").ToLower();
+    }
+
+    [Fact]
+    public void PcDeskTempCodeIsIssuedOnlyForTheBoundHardware()
+    {
+        var http = new Http();
+        Login.Web(http, "lt_temp");
+        string code = (string)Db.Scalar("select temp_code from userinf where username='lt_temp'");
+        Assert.Matches("^[0-9]{18}$", code);
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from userinf_temp_code where username='lt_temp' and temp_code='" + code + "'")));
+        Assert.Equal("jalnevik", http.Get("/MIS/pc_desk/get_temp_code.aspx?username=lt_temp&hardware_code=other"));
+    }
+
+    [Fact]
+    public void PcDeskGetUserCpuSnNeedsThePassword()
+    {
+        Login.User("lt_cpu");
+        Db.Exec("update userinf set password='" + Sha1("secret1") + "',hardware_code='HW-CPU-1' where username='lt_cpu'");
+        var http = new Http();
+        Assert.Equal("HW-CPU-1", http.Get("/MIS/pc_desk/get_user_cpu_sn.aspx?username=lt_cpu&password=secret1"));
+        Assert.Equal("jalnevik", http.Get("/MIS/pc_desk/get_user_cpu_sn.aspx?username=lt_cpu&password=wrong"));
+    }
+
+    [Fact]
+    public void PcDeskGetUserPasswordNeedsTheSystemSecret()
+    {
+        Login.User("lt_pwd");
+        Db.Exec("insert into all_around_information (interid,info_content_0) values (100276,'lt-system-secret')");
+        var http = new Http();
+        Assert.Equal(":OK:pw", http.Get("/MIS/pc_desk/get_user_passord.aspx?username=lt_pwd&password=lt-system-secret"));
+        Assert.Equal(":error:", http.Get("/MIS/pc_desk/get_user_passord.aspx?username=lt_pwd&password=nope"));
+    }
+
+    [Fact]
+    public void PcDeskSaveUserIpStoresTheLanIpOfTheBoundMachine()
+    {
+        Login.User("lt_ip");
+        Db.Exec("update userinf set hardware_code='HW-IP' where username='lt_ip'");
+        var http = new Http();
+        Assert.Equal("save_ok", http.Get("/MIS/pc_desk/save_user_ip.aspx?tokenusername=lt_ip&hardware=HW-IP&fixed_ip_flag=1&user_ip=192.168.1.23"));
+        Assert.Equal("192.168.1.23", Db.Scalar("select pc_user_ip from userinf where username='lt_ip'"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select fixed_ip_flag from userinf where username='lt_ip'")));
+        Assert.Equal("save_error", http.Get("/MIS/pc_desk/save_user_ip.aspx?tokenusername=lt_ip&hardware=other&user_ip=1.2.3.4"));
+    }
+
+    [Fact]
+    public void GetUserVerifyAcceptsTheHourlyToken()
+    {
+        Login.User("lt_verify");
+        var http = new Http();
+        string token = Sha1("pw" + DateTime.UtcNow.ToString("yyyyMMddHH"));
+        Assert.Equal("success:loginOK.", http.Get("/MIS/pc_desk/getuserverify.ashx?UserName=lt_verify&Token=" + token));
+        Assert.Equal("error1:password_error.", http.Get("/MIS/pc_desk/getuserverify.ashx?UserName=lt_verify&Token=" + Sha1("x")));
+    }
+
+    [Fact]
+    public void WeixinLoginCheckCodeIsUsedOnce()
+    {
+        Db.Exec("insert into weixin_login_ajaxcheck (pwd,input_time) values ('91827',getdate())");
+        var http = new Http();
+        Assert.Equal("j91827('check_ok')", http.Get("/MIS/weixin_oa/login_check_code.aspx?callback=j91827"));
+        Assert.Equal("j91827('check_false')", http.Get("/MIS/weixin_oa/login_check_code.aspx?callback=j91827"));
+    }
+
+    [Fact]
+    public void WeixinLogoutDeletesTheBinding()
+    {
+        var http = new Http();
+        Login.Wx(http, "lt_wxexit");
+        Assert.Equal("success", http.Get("/MIS/weixin_oa/login_exit_user.aspx"));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from userinf_weixin where username='lt_wxexit'")));
+    }
+
+    [Fact]
+    public void AppLogoutsMarkTheUserOfflineAndUnbindThePhone()
+    {
+        Login.AppQuery("lt_appexit");
+        Db.Exec("insert into user_login_mac_table (username,mac) values ('lt_appexit','MAC-LT-1')");
+        var http = new Http();
+        Assert.Equal("{\"error\":\"execute_ok\"}", http.Get("/MIS/app_callback/login_out_refresh_online_time.aspx?ID_Card_old=MAC-LT-1"));
+        Assert.Equal(DateTime.Today.AddDays(-8), (DateTime)Db.Scalar("select app_online_time from userinf where username='lt_appexit'"));
+        Assert.Equal("{\"error\":\"username_error\"}", http.Get("/MIS/app_callback/login_out_refresh_online_time.aspx?ID_Card_old=MAC-NONE"));
+
+        Assert.Equal("{\"execrs\":\"0\"}", http.Get("/MIS/app_callback/login_exit.ashx?phone_sn=phone-lt_appexit"));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from userinf_app where username='lt_appexit'")));
+    }
+
+    [Fact]
+    public void AppGetUserinfGivesTheLicenceRefusal()
+    {
+        var http = new Http();
+        Assert.Equal("getcell_error", http.Get("/MIS/app_callback/get_userinf.aspx?" + Login.AppQuery("lt_userinf")));
+        Assert.Equal("check_error", http.Get("/MIS/app_callback/get_userinf.aspx?username=lt_userinf&phone_sn=x&page_sn=y"));
+    }
+
+    [Fact]
+    public void GetRealIpResolvesTheTenantAndRecordsIt()
+    {
+        var http = new Http();
+        Assert.StartsWith("http://127.0.0.1:8080@@", http.Get("/get_real_ip.aspx?pre_url=demo.example.com"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from company_info where login_ip='demo.example.com'")));
+        Assert.Equal("ip_times_error", http.Get("/get_real_ip.aspx?pre_url=expired.example.com"));
+        Assert.Equal("url_error", http.Get("/get_real_ip.aspx?pre_url=abc.localhost"));
+        Assert.Equal("other.example.com@@2099-12-31", http.Get("/get_real_ip.aspx?pre_url=other.example.com"));
+    }
+
+    [Fact]
+    public void WeixinQiyeLoginClientForwardsABoundOpenid()
+    {
+        Login.User("lt_qy");
+        Db.Exec("insert into userinf_weixin (username,openid,platform) values ('lt_qy','qy-openid-1','weixin_qiye')");
+        var http = new Http();
+        http.Get("/MIS/weixin_oa_qiye/login_client.aspx?openid=qy-openid-1&state=12345678&curpg=index_newmsg");
+        Assert.Equal(302, http.Status);
+        Assert.Contains("login_check_user.aspx?", http.Location);
+        http.Get("/MIS/weixin_oa_qiye/login_client.aspx?curpg=index_newmsg");
+        Assert.Equal(302, http.Status);
+        Assert.Contains("weixin_redirect.aspx?request_url=", http.Location);
+    }
+
+    [Fact]
+    public void WeixinLoginClientForwardsToTheCustomerOaOrUnbinds()
+    {
+        Db.Exec("insert into weixin_client (openid,status,username,oa_website) values ('lt-wc-openid',0,'lt_wc','http://oa.example/')");
+        var http = new Http();
+        http.Get("/MIS/weixin_oa/login_client.aspx?openid=lt-wc-openid&state=1&curpg=index_mydesk");
+        Assert.Equal(302, http.Status);
+        Assert.StartsWith("http://oa.example/mis/weixin_oa/login_check_user.aspx?", http.Location);
+        http.Get("/MIS/weixin_oa/login_client.aspx?openid=lt-wc-openid&clinf=yes&curpg=index_mydesk");
+        Assert.Equal(302, http.Status);
+        Assert.EndsWith("weixin_redirect.aspx?request_url=weixin_mydesk_redirect", http.Location);
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from weixin_client where openid='lt-wc-openid'")));
+    }
+
+    [Fact]
+    public void WeixinLoginCheckUserChecksTheEmployeePassword()
+    {
+        // fresh token and ticket rows, so the page does not go to WeChat Work for them
+        Db.Exec("insert into hkqy_access_token (value,savetime) values ('tok',dateadd(hh,1,getdate()));insert into jsapi_ticket (ticket,savetime) values ('tic',dateadd(hh,1,getdate()))");
+        Db.Exec("insert into empinf (am_id,einf_ts,pwd,state,status,lastlogtime,loginDefend) values ('lt_emp','0','right-pw','職員','在職',getdate(),0)");
+        var http = new Http();
+        Assert.Contains("alert('密码错误')", http.Get("/MIS/weixin_oa/login_check_user.aspx?state=lt_emp&curpg=index&info_pw=wrong"));
+        Assert.DoesNotContain("alert(", http.Get("/MIS/weixin_oa/login_check_user.aspx?state=lt_emp&curpg=index&info_pw=right-pw"));
+        Assert.Equal("0,1", Db.Scalar("select min(login_flag)+','+max(login_flag) from emp_login_history where am_id='lt_emp'"));
+    }
+
+    [Fact]
+    public void WeixinQiyeLoginCheckCompanyHandsOnTheLoginUrl()
+    {
+        var http = new Http();
+        string r = http.Post("/MIS/weixin_oa_qiye/login_check_company.aspx", "username=lt_co&password=pw1&openid=o-1&allaroundcode=c1&state=s1");
+        Assert.StartsWith("pass{CS}", r);
+        Assert.Contains("login_check_user.aspx", Uri.UnescapeDataString(r));
+        Assert.Equal("参数丢失，请重新进入。", http.Post("/MIS/weixin_oa_qiye/login_check_company.aspx", "username=lt_co&password=pw1&allaroundcode=c1"));
+    }
+
+    [Fact]
+    public void WeixinVerifyCodeIsShownThenAcceptedOnce()
+    {
+        var http = new Http();
+        string shown = http.Get("/MIS/weixin_oa/verify_code_service_ajax.ashx?openid=lt-vc&getdata=yes");
+        string code = System.Text.RegularExpressions.Regex.Replace(shown, "<[^>]*>", "");
+        Assert.Matches("^[0-9]{6}$", code);
+        Assert.Equal(shown, http.Get("/MIS/weixin_oa/verify_code_service_ajax.ashx?openid=lt-vc&getdata=yes"));
+        Assert.Equal("save_ok", http.Get("/MIS/weixin_oa/verify_code_service_ajax.ashx?openid=lt-vc&code=" + code));
+        Assert.Equal("验证码无效。", http.Get("/MIS/weixin_oa/verify_code_service_ajax.ashx?openid=lt-vc&code=" + code));
+    }
+
+    [Fact]
+    public void WeixinPeoplePickerListsDepartmentsAndPeopleForALoggedInUser()
+    {
+        var http = new Http();
+        Login.Wx(http, "lt_pick");
+        Db.Exec("insert into dept (dept,dept_all_code,dept_level,dept_short_name,label) values ('lt-dept','LT9901',1,'LT部门',0);update userinf set userdept='lt-dept',dept_all_code='LT9901' where username='lt_pick'");
+        Assert.Contains("selected=\"selected\" value=\"LT9901\"", http.Get("/MIS/weixin_oa/select_list_user.aspx"));
+        Assert.Contains("'lt_pick'", http.Get("/MIS/weixin_oa/select_list_user_ajax.aspx?dept_all_code=LT9901").Replace("\"", "'"));
+        Assert.Contains("alert('账号信息已过期", new Http().Get("/MIS/weixin_oa/select_list_user.aspx"));
+    }
+}

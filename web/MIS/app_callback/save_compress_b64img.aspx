@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_app_callback_save_compress_b64img" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="work_liaison_check.aspx.cs" Inherits="MIS_app_msg_work_liaison_check" %>

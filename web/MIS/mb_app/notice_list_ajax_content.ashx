@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="notice_list_ajax_content" %>

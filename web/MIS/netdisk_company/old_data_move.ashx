@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="netdisk_old_data_move2" %>

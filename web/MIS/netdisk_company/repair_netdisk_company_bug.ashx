@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="repair_netdisk_company_bug" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="convert_string_to_img" %>

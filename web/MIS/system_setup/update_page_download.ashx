@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="update_page_download" %>

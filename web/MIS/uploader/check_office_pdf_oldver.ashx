@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="check_office_pdf_oldver" %>

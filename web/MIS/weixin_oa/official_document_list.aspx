@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="official_document_list.aspx.cs" Inherits="MIS_weixin_oa_official_document_list" %>

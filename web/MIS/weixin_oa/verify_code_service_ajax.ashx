@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="verify_code_service_ajax" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="wxqy_send_msg" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="client_login_userid_info_ajax" %>
