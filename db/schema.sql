@@ -40,7 +40,7 @@ CREATE TABLE userinf (
     check_regular int NULL DEFAULT 0,
     kaoqin_sort nvarchar(50) NULL,
     timecard_no nvarchar(50) NULL,
-    user_order_serial int NULL DEFAULT 0,
+    user_order_serial nvarchar(200) NULL,
     companytel nvarchar(50) NULL,
     sub_companytel nvarchar(50) NULL,
     handset nvarchar(50) NULL,
@@ -600,7 +600,8 @@ CREATE TABLE hr_attendance_kqimg (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
     T_value nvarchar(500) NULL,
-    D_value datetime NULL
+    D_value datetime NULL,
+    input_time datetime NULL DEFAULT getdate()
 );
 
 -- used by: 211 uploadimg_chat_sendinfo (wx_aliyun=1: device code -> username)
@@ -916,7 +917,17 @@ CREATE TABLE crm_client_product_inf (
 CREATE TABLE scm_product_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     product_code nvarchar(100) NULL,
-    product_name nvarchar(200) NULL
+    product_name nvarchar(200) NULL,
+    product_unit nvarchar(50) NULL,
+    period_of_validity nvarchar(50) NULL,
+    y_images nvarchar(500) NULL,
+    y_height nvarchar(50) NULL,
+    coiled_material nvarchar(50) NULL,
+    coiled_material_type nvarchar(50) NULL,
+    product_spec nvarchar(200) NULL,
+    product_model nvarchar(200) NULL,
+    buildup_materiel nvarchar(200) NULL,
+    assist_info nvarchar(500) NULL
 );
 
 -- used by: [crm-web] database_setup
@@ -937,12 +948,21 @@ CREATE TABLE crm_client_property_right_inf (
     property_right_pic_1 nvarchar(255) NULL
 );
 
--- used by: [crm-app] get_crm_client_trace_log_info (author's clock-ins that day)
+-- used by: [crm-app] get_crm_client_trace_log_info (author's clock-ins that day); [attendance] 196 save_kaoqin, 288/103 get_kaoqin_list(_more), 104 get_last_kaoqin, 137/259 kaoqin_other_user_list(_more), 141 kaoqin_wx_localserver
 CREATE TABLE hr_attendance_time_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     attendance_code nvarchar(50) NULL,
     AttendanceTime datetime NULL,
-    address nvarchar(255) NULL
+    address nvarchar(255) NULL,
+    attendance_date datetime NULL,
+    attendance_time nvarchar(20) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    input_name nvarchar(50) NULL,
+    inputor nvarchar(50) NULL,
+    longitude nvarchar(50) NULL,
+    latitude nvarchar(50) NULL,
+    type int NULL DEFAULT 1,
+    coordsType nvarchar(20) NULL
 );
 
 -- used by: (shared) rights by resource code: CRM visibility checks (client_management, client_share_management, get_crm_* pages)
@@ -1916,4 +1936,274 @@ CREATE TABLE mis_work_send (
     affect_code nvarchar(50) NULL,
     end_state int NULL DEFAULT 0,
     enabled int NULL DEFAULT 1
+);
+
+-- used by: [lib] OutUserPopedomNameSpace.OutUserPopedom (external users and their roles)
+CREATE TABLE out_userinf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    name nvarchar(50) NULL,
+    password nvarchar(100) NULL,
+    role_name nvarchar(50) NULL
+);
+
+-- used by: [lib] OutUserPopedom.Get_userpopedom (login token of an external user)
+CREATE TABLE out_userinf_temp_code (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    temp_code nvarchar(100) NULL
+);
+
+-- used by: [lib] OutUserPopedom (permission items: S_InterID's parent items Y_InterID)
+CREATE TABLE out_popedom_table (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    S_InterID nvarchar(50) NULL,
+    Y_InterID nvarchar(50) NULL,
+    description nvarchar(200) NULL
+);
+
+-- used by: [lib] OutUserPopedom (level 0-4 per user or role and item)
+CREATE TABLE out_popedom_user (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    role_name nvarchar(50) NULL,
+    Y_InterID nvarchar(50) NULL,
+    popedom int NULL DEFAULT 0
+);
+
+-- used by: [lib] PMSCommon.gate_open (yard gate cameras)
+CREATE TABLE ng_car_camera_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    camera_ipaddr nvarchar(50) NULL,
+    camera_name nvarchar(100) NULL,
+    pass_flag nvarchar(10) NULL DEFAULT '0',
+    pass_car_color nvarchar(100) NULL,
+    in_out nvarchar(10) NULL
+);
+
+-- used by: [lib] PMSCommon.gate_open (trucks let through by date and camera)
+CREATE TABLE ng_car_white_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    car_number nvarchar(50) NULL,
+    start_time datetime NULL,
+    end_time datetime NULL,
+    camera_id_array nvarchar(500) NULL
+);
+
+-- used by: [lib] PMSCommon.gate_open / allow_open / send_container / send_carid (driver reports)
+CREATE TABLE ng_car_driver_report (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    car_number nvarchar(50) NULL,
+    container_code nvarchar(100) NULL,
+    is_container_in_yard nvarchar(10) NULL,
+    container_type nvarchar(50) NULL,
+    trans_type nvarchar(50) NULL,
+    report_state nvarchar(10) NULL DEFAULT '0',
+    input_time datetime NULL DEFAULT getdate(),
+    delivery_id nvarchar(50) NULL,
+    delivery_id_2 nvarchar(50) NULL,
+    cabinet_img nvarchar(500) NULL
+);
+
+-- used by: [lib] PMSCommon.tr_delivery_out / tr_delivery_return / send_container (delivery order lines)
+CREATE TABLE ng_tr_delivery_order_detail (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    sole_id nvarchar(50) NULL,
+    delivery_order_id nvarchar(50) NULL,
+    sub_business_type nvarchar(50) NULL,
+    container_code nvarchar(50) NULL,
+    container_code_2 nvarchar(50) NULL,
+    container_company nvarchar(100) NULL,
+    detail_id_2 nvarchar(50) NULL,
+    sub_status nvarchar(10) NULL,
+    car_number nvarchar(50) NULL,
+    appoint_time datetime NULL,
+    size_number nvarchar(50) NULL,
+    ht_out nvarchar(10) NULL DEFAULT '0',
+    ht_return nvarchar(10) NULL DEFAULT '0'
+);
+
+-- used by: [lib] PMSCommon.tr_delivery_out / tr_delivery_return / send_container (orders without a delivery id)
+CREATE TABLE ng_tr_delivery_order_forged (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    car_number nvarchar(50) NULL,
+    container_code nvarchar(50) NULL,
+    container_code_2 nvarchar(50) NULL,
+    sub_status nvarchar(10) NULL,
+    appoint_time datetime NULL,
+    out_stock_time datetime NULL,
+    return_stock_time datetime NULL
+);
+
+-- used by: [lib] Save_app_messageNamespace.Save_app_message.Insert_app_message (app inbox)
+CREATE TABLE app_message (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    mould_sort nvarchar(100) NULL,
+    mould_sub_sort nvarchar(100) NULL,
+    message_id nvarchar(50) NULL,
+    message_order_id nvarchar(100) NULL,
+    send_name nvarchar(50) NULL,
+    creat_time nvarchar(50) NULL,
+    content_subject nvarchar(500) NULL,
+    username nvarchar(50) NULL,
+    info_1 nvarchar(500) NULL,
+    info_2 nvarchar(500) NULL,
+    info_3 nvarchar(500) NULL,
+    info_4 nvarchar(500) NULL,
+    info_5 nvarchar(500) NULL,
+    info_6 nvarchar(500) NULL,
+    info_7 nvarchar(500) NULL,
+    info_8 nvarchar(500) NULL,
+    info_9 nvarchar(500) NULL,
+    read_flag int NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: 137/259 kaoqin_other_user_list(_more): employee records beside userinf
+CREATE TABLE hr_emp_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    userinf_id int NULL
+);
+
+-- used by: attendance entry and report: 007 attendance_data_input, 008 attendance_data_look
+CREATE TABLE attendance_data_mgn (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    att_date datetime NULL,
+    username nvarchar(50) NULL,
+    name nvarchar(50) NULL,
+    att_status int NULL DEFAULT 0,
+    remark nvarchar(500) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    inputor nvarchar(50) NULL,
+    userinfid int NULL
+);
+
+-- used by: shift schedules: 079 emp_work_arrange, 080 emp_work_arrange_my, 081 emp_work_arrange_print
+CREATE TABLE hr_class_arrange (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    check_date datetime NULL,
+    check_typename nvarchar(100) NULL,
+    start_time_h1 nvarchar(10) NULL,
+    start_time_h2 nvarchar(10) NULL,
+    start_time_h3 nvarchar(10) NULL,
+    start_time_m1 nvarchar(10) NULL,
+    start_time_m2 nvarchar(10) NULL,
+    start_time_m3 nvarchar(10) NULL,
+    end_time_h1 nvarchar(10) NULL,
+    end_time_h2 nvarchar(10) NULL,
+    end_time_h3 nvarchar(10) NULL,
+    end_time_m1 nvarchar(10) NULL,
+    end_time_m2 nvarchar(10) NULL,
+    end_time_m3 nvarchar(10) NULL,
+    start_time nvarchar(20) NULL,
+    end_time nvarchar(20) NULL,
+    check_early nvarchar(20) NULL,
+    check_delay nvarchar(20) NULL,
+    work_day_time nvarchar(20) NULL,
+    dept_only nvarchar(4000) NULL,
+    dept_only_name nvarchar(4000) NULL,
+    dept_like nvarchar(4000) NULL,
+    dept_like_name nvarchar(4000) NULL,
+    position nvarchar(4000) NULL,
+    position_name nvarchar(4000) NULL,
+    worker_username nvarchar(4000) NULL,
+    worker_name nvarchar(4000) NULL,
+    nowork_username nvarchar(4000) NULL,
+    nowork_name nvarchar(4000) NULL,
+    rest nvarchar(10) NULL,
+    attendance_need int NULL DEFAULT 0,
+    input_time datetime NULL,
+    inputor nvarchar(50) NULL
+);
+
+-- used by: attendance time plans (shifts): 079 emp_work_arrange, 080 emp_work_arrange_my, 007 attendance_data_input
+CREATE TABLE hr_attendance_time_setting (
+    attendance_id int IDENTITY(1,1) PRIMARY KEY,
+    attendance_name nvarchar(100) NULL,
+    state int NULL DEFAULT 0,
+    check_regular int NULL DEFAULT 0,
+    attendance_begin_time_h_1 nvarchar(10) NULL,
+    attendance_begin_time_m_1 nvarchar(10) NULL,
+    attendance_end_time_h_1 nvarchar(10) NULL,
+    attendance_end_time_m_1 nvarchar(10) NULL,
+    attendance_begin_time_h_2 nvarchar(10) NULL,
+    attendance_begin_time_m_2 nvarchar(10) NULL,
+    attendance_end_time_h_2 nvarchar(10) NULL,
+    attendance_end_time_m_2 nvarchar(10) NULL,
+    attendance_begin_time_h_3 nvarchar(10) NULL,
+    attendance_begin_time_m_3 nvarchar(10) NULL,
+    attendance_end_time_h_3 nvarchar(10) NULL,
+    attendance_end_time_m_3 nvarchar(10) NULL,
+    attendance_period nvarchar(20) NULL,
+    attendance_delay nvarchar(20) NULL,
+    work_day_time nvarchar(20) NULL,
+    position nvarchar(4000) NULL,
+    username nvarchar(4000) NULL,
+    rest nvarchar(10) NULL
+);
+
+-- used by: 079 emp_work_arrange (save_multi: schedule codes by department)
+CREATE TABLE srrt_str (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    STR_CODE nvarchar(50) NULL,
+    str_name nvarchar(100) NULL,
+    dhorder int NULL DEFAULT 0
+);
+
+-- used by: 079 emp_work_arrange (save_multi: staff by department)
+CREATE TABLE Hr_Employees (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    user_name nvarchar(50) NULL,
+    dept_only nvarchar(50) NULL,
+    status int NULL DEFAULT 0
+);
+
+-- used by: 079 emp_work_arrange (save_multi: setting csid=1 id=301)
+CREATE TABLE g_set (
+    id int NULL,
+    csid int NULL,
+    val nvarchar(100) NULL
+);
+
+-- used by: 177 other_out_material_stock_order_iframe (warehouse locations)
+CREATE TABLE scm_stock_allocation (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    sid nvarchar(50) NULL,
+    name nvarchar(200) NULL
+);
+
+-- used by: 177 other_out_material_stock_order_iframe (stock rolls)
+CREATE TABLE scm_product_stock_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    product_code nvarchar(100) NULL,
+    product_name nvarchar(200) NULL,
+    quantity decimal(18,4) NULL DEFAULT 0,
+    produce_time datetime NULL,
+    stock_width nvarchar(50) NULL,
+    stock_length nvarchar(50) NULL,
+    quality_status nvarchar(50) NULL,
+    operating_center_inner_id nvarchar(50) NULL,
+    batch_no nvarchar(100) NULL,
+    roll_no nvarchar(100) NULL,
+    split_roll_no nvarchar(100) NULL
+);
+
+-- used by: 177 other_out_material_stock_order_iframe (batches locked by customer orders)
+CREATE TABLE scm_client_order_contract_list_locked_info (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    lock_source_order_id nvarchar(50) NULL,
+    lock_source_order_sub_id nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    batch_no nvarchar(100) NULL,
+    roll_no nvarchar(100) NULL,
+    split_roll_no nvarchar(100) NULL
+);
+
+-- used by: 177 other_out_material_stock_order_iframe (item names: quality status and the like)
+CREATE TABLE scm_item (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    inner_id nvarchar(50) NULL,
+    c_name nvarchar(200) NULL,
+    item_sort nvarchar(100) NULL
 );

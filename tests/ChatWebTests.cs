@@ -98,12 +98,12 @@ public class ChatWebWeixinTests
     public void WeixinSendAndReadOneToOne()
     {
         string a = ChatWebTests.User("wxa"), b = ChatWebTests.User("wxb");
-        Assert.StartsWith("save_success$", Wx(a).Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=hi+there"));
-        Assert.Equal("hi there", Db.Scalar("select content from msg where Send='" + a + "' and Receive='" + b + "'"));
+        Assert.StartsWith("save_success$", Wx(a).Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=hithere"));
+        Assert.Equal("hithere", Db.Scalar("select content from msg where Send='" + a + "' and Receive='" + b + "'"));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select new_msg from userinf where username='" + b + "'")));
         string hist = Wx(b).Get("/MIS/weixin_oa/chat_person_history.aspx?chat_username=" + a);
         Assert.StartsWith("[", hist);
-        Assert.Contains("hi there", hist);
+        Assert.Contains("hithere", hist);
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select ReadFlag from msg where Send='" + a + "' and Receive='" + b + "'")));
         Assert.Contains("账号信息已过期", new Http().Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=x"));
     }

@@ -72,4 +72,86 @@ public class LibTests
         Assert.Equal(12.5m, Convert.ToDecimal(Db.Scalar("select Weight from ng_download_ftp_EDI_EIR_Detail where download_file_id='" + fileId + "' and EirNO='E1'")));
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("select TotalMessages from ng_download_ftp_EDI_ParseLog where FileName='lib-eir-" + fileId + ".xml'")));
     }
+    [Fact]
+    public void External_user_level_is_the_highest_of_user_and_role_rows_over_the_item_and_its_parents()
+    {
+        Db.Exec("insert into out_userinf (username,role_name) values ('lib_out1','lib_role')");
+        Db.Exec("insert into out_popedom_table (S_InterID,Y_InterID) values ('LIBP1','LIBP0')");
+        Db.Exec("insert into out_popedom_user (username,role_name,Y_InterID,popedom) values ('lib_out1','','LIBP1',1)");
+        Db.Exec("insert into out_popedom_user (username,role_name,Y_InterID,popedom) values ('','lib_role','LIBP0',3)");
+        var p = new OutUserPopedomNameSpace.OutUserPopedom();
+        Assert.Equal(3, p.AppGet_userpopedom("lib_out1", "LIBP1"));
+        Assert.Equal(0, p.AppGet_userpopedom("lib_out1", "LIBP9"));
+    }
+
+    [Fact]
+    public void Gate_opens_for_a_white_listed_truck_and_for_a_driver_report_and_marks_the_delivery_out()
+    {
+        string cam = Db.Scalar("insert into ng_car_camera_list (camera_ipaddr,pass_flag) values ('10.9.9.1','0'); select SCOPE_IDENTITY()").ToString();
+        Db.Exec("insert into ng_car_white_list (car_number,start_time,end_time,camera_id_array) values ('LIB-W1',getdate()-1,getdate()+1,'," + cam + ",')");
+        Assert.Equal("OK|2", PMSCommon.gate_open("LIB-W1", "10.9.9.1", "blue"));
+
+        string detail = Db.Scalar("insert into ng_tr_delivery_order_detail (car_number,ht_out) values ('LIB-D1','0'); select SCOPE_IDENTITY()").ToString();
+        Db.Exec("insert into ng_car_driver_report (car_number,container_code,is_container_in_yard,report_state,delivery_id,delivery_id_2) values ('LIB-D1','ABCU1','1','0','" + detail + "','')");
+        Assert.Equal("OK|3", PMSCommon.gate_open("LIB-D1", "10.9.9.1", "blue"));
+        Assert.Equal("1", Db.Scalar("select report_state from ng_car_driver_report where car_number='LIB-D1'"));
+        Assert.Equal("2", Db.Scalar("select ht_out from ng_tr_delivery_order_detail where id=" + detail));
+
+        Assert.Equal("Error|1", PMSCommon.gate_open("LIB-X9", "10.9.9.1", "blue"));
+    }
+
+    [Fact]
+    public void App_messages_go_to_listed_users_with_an_active_app_and_browse_log_rows_to_every_listed_user()
+    {
+        Login.User("lib_app1");
+        Login.User("lib_app2");
+        Db.Exec("insert into userinf_app (username,phone_sn,app_status) values ('lib_app1','ph1','1')");
+        var s = new Save_app_messageNamespace.Save_app_message();
+        Assert.Equal(1, s.Insert_app_message("crm", "trace", "77", "ORD-77", ",lib_app1,lib_app2,", "boss", "2026-01-01", "visit it's due",
+            "i1", "", "", "", "", "", "", "", "i9"));
+        Assert.Equal("visit it's due|i9", Db.Scalar("select content_subject+'|'+info_9 from app_message where username='lib_app1' and message_id='77'"));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from app_message where username='lib_app2'")));
+
+        Assert.Equal(1, s.Insert_crm_file_brower_log("lib_sort", "88", "lib_app1,lib_app2"));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from crm_file_brower_log where file_sort='lib_sort' and file_id='88'")));
+    }
+
+    [Fact]
+    public void Wechat_push_queue_gets_one_row_per_bound_active_user()
+    {
+        Login.User("lib_wx1");
+        Db.Exec("update userinf set dept_inner_id='100002' where username='lib_wx1'");
+        Db.Exec("insert into userinf_weixin (username,openid,platform) values ('lib_wx1','lib-openid-1','weixin')");
+        new send_wx_sms_Namespace.send_wx_sms().saveToPushlist("lib push title", ",lib_wx1,lib_nobody,");
+        Assert.Equal("lib push title", Db.Scalar("select push_content from weixin_sms_push_list where push_openid='lib-openid-1'"));
+    }
+
+    [Fact]
+    public void Chart_page_renders_an_img_whose_src_streams_the_chart_for_every_chart_type()
+    {
+        foreach (string type in new[] { "Bar", "Pie", "Pie3D", "PieCirque3D", "Zline" })
+        {
+            var http = new Http();
+            string html = http.Get("/examples/chart_report.aspx?type=" + type);
+            Assert.Equal(200, http.Status);
+            var m = System.Text.RegularExpressions.Regex.Match(html, "<img [^>]*src=\"([^\"]+)\"[^>]*id=\"Chart1\"");
+            Assert.True(m.Success, html);
+            string src = System.Web.HttpUtility.HtmlDecode(m.Groups[1].Value);
+            Assert.Contains("uniqueIDChart1=1", src);
+
+            var req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(SiteFixture.Url + src);
+            using (var resp = (System.Net.HttpWebResponse)req.GetResponse())
+            using (var ms = new System.IO.MemoryStream())
+            {
+                resp.GetResponseStream().CopyTo(ms);
+                byte[] png = ms.ToArray();
+                Assert.Equal("image/png", resp.ContentType);
+                Assert.Equal(0x89, png[0]);
+                Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(png, 1, 3));
+                Assert.Equal(400, (png[18] << 8) | png[19]);   // IHDR width and height
+                Assert.Equal(300, (png[22] << 8) | png[23]);
+                Assert.True(png.Length > 1000);
+            }
+        }
+    }
 }

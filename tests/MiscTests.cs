@@ -30,7 +30,7 @@ public class MiscTests
         Db.Exec("insert into cloud_print_task_list (printer_id,computerSN,PrinterName,print_sort,inputor,input_time) values (" + printer + ",'" + pc + "','P1','order','mt_print',getdate())");
         string tasks = http.Get("/MIS/pc_desk/getprinttasklist.ashx?" + auth);
         Assert.StartsWith("success:|", tasks);
-        Assert.Contains("%2corder%2cP1%2c", tasks.ToLower());
+        Assert.Contains("%2corder%2cp1%2c", tasks.ToLower());
 
         Db.Exec("update cloud_printer_list set PrintTaskStatus=1,PrintTaskUpdateTime=getdate() where computerSN='" + pc + "'");
         Assert.Equal("printing:not_get_data.", http.Get("/MIS/pc_desk/getprinttasklist.ashx?" + auth));

@@ -102,6 +102,9 @@ public class MIS_app_callback_uploadimg_chat_sendinfo : System.Web.UI.Page, Syst
 			string realname = filename + ".";
 			string path = Server.MapPath("~") + Path_temp + "\\" + realname;
 			string path_server=Server.MapPath("~") + Path_temp + "\\";
+			// Mono (6.x has no MONO_IOMAP) takes "\\" as part of a file name: use the platform separator.
+			path = path.Replace('\\', System.IO.Path.DirectorySeparatorChar);
+			path_server = path_server.Replace('\\', System.IO.Path.DirectorySeparatorChar);
 			
 			
 			// The relative path is URL-encoded, with the extension still to be added.

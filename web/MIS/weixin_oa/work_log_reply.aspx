@@ -125,3 +125,5 @@
     function get_receiver() {
         return "<%Response.Write(HttpUtility.JavaScriptStringEncode(receiver));%>";
     }
+
+</script>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeBehind="load_goods_time.aspx.cs" Inherits="SELREVO_system_setup_load_goods_time" %>
+<%@ Page Language="C#" EnableEventValidation="false" CodeBehind="load_goods_time.aspx.cs" Inherits="SELREVO_system_setup_load_goods_time" %>
 
 <html>
 <head>
