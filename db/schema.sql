@@ -820,12 +820,13 @@ CREATE TABLE scm_feedback (
     feedback_content ntext NULL
 );
 
--- used by: [crm-app] save_crm_client_trace_* (browse-log reminders, Save_app_message)
+-- used by: [crm-app] save_crm_client_trace_* (browse-log reminders, Save_app_message); [notice] get_news_messages_count (flag)
 CREATE TABLE crm_file_brower_log (
     id int IDENTITY(1,1) PRIMARY KEY,
     file_sort nvarchar(100) NULL,
     file_id nvarchar(50) NULL,
     username nvarchar(50) NULL,
+    flag int NULL DEFAULT 0,
     input_time datetime NULL DEFAULT getdate()
 );
 
@@ -2206,4 +2207,167 @@ CREATE TABLE scm_item (
     inner_id nvarchar(50) NULL,
     c_name nvarchar(200) NULL,
     item_sort nvarchar(100) NULL
+);
+
+-- used by: [mail] mail handlers (MIS/email/*.ashx): the company mail server's accounts (hMailServer tables)
+CREATE TABLE hm_accounts (
+    accountid int IDENTITY(1,1) PRIMARY KEY,
+    accountaddress nvarchar(255) NULL,
+    accountusername nvarchar(50) NULL,
+    accountactive tinyint NULL DEFAULT 1,
+    allow_recieve_out_email tinyint NULL DEFAULT 0
+);
+
+-- used by: [mail] imap_get_list(_byuser), imap_update_foldername: each account's folders
+CREATE TABLE hm_imapfolders (
+    folderid int IDENTITY(1,1) PRIMARY KEY,
+    folderaccountid int NULL,
+    foldername nvarchar(255) NULL,
+    folder_decode_name nvarchar(255) NULL
+);
+
+-- used by: [mail] imap_get_list(_byuser): a user's mail rules, their criteria and actions
+CREATE TABLE hm_rules (
+    ruleid int IDENTITY(1,1) PRIMARY KEY,
+    ruleaccountid int NULL,
+    rulesortorder int NULL DEFAULT 0
+);
+
+-- used by: [mail] imap_get_list(_byuser)
+CREATE TABLE hm_rule_criterias (
+    criteriaid int IDENTITY(1,1) PRIMARY KEY,
+    criteriaruleid int NULL,
+    criteriapredefinedfield tinyint NULL,
+    criteriamatchtype tinyint NULL,
+    criteriamatchvalue nvarchar(255) NULL
+);
+
+-- used by: [mail] imap_get_list(_byuser)
+CREATE TABLE hm_rule_actions (
+    actionid int IDENTITY(1,1) PRIMARY KEY,
+    actionruleid int NULL,
+    actiontype tinyint NULL,
+    actionimapfolder nvarchar(255) NULL,
+    actionto nvarchar(255) NULL
+);
+
+-- used by: [mail] imap_get_list(_byuser) (headers filed from outside mailboxes), email_content_show, email_del
+CREATE TABLE hm_messages (
+    messageid bigint IDENTITY(1,1) PRIMARY KEY,
+    messageaccountid int NULL,
+    messagefolderid int NULL,
+    messagefilename nvarchar(255) NULL,
+    messagetype tinyint NULL,
+    messagefrom nvarchar(255) NULL,
+    messagesize bigint NULL,
+    messagecurnooftries int NULL,
+    messagenexttrytime datetime NULL,
+    messageflags tinyint NULL,
+    messagecreatetime datetime NULL,
+    messagelocked tinyint NULL,
+    messageuid bigint NULL,
+    update_Message int NULL,
+    Message_Subject nvarchar(500) NULL,
+    Message_From nvarchar(255) NULL,
+    receiver_to ntext NULL,
+    receiver_cc ntext NULL,
+    Message_content ntext NULL,
+    is_html int NULL,
+    Attachments int NULL,
+    cs_remark nvarchar(500) NULL,
+    email_code nvarchar(100) NULL,
+    rec_times int NULL,
+    return_mail_c_flow_id nvarchar(50) NULL,
+    return_mail_address nvarchar(255) NULL,
+    return_mail_status int NULL,
+    total_clickmail_times int NULL,
+    cCompany nvarchar(200) NULL,
+    client_flow_id nvarchar(50) NULL,
+    email_template_name nvarchar(200) NULL,
+    receiver_to_name ntext NULL,
+    attached_folder nvarchar(500) NULL,
+    attached_name ntext NULL,
+    cs_email_flag int NULL,
+    imap_flag int NULL,
+    imap_email_addr nvarchar(255) NULL,
+    imapsmtp_settid nvarchar(50) NULL,
+    imap_att_visitcode_list ntext NULL,
+    zhuanfa_username nvarchar(50) NULL
+);
+
+-- used by: [mail] users' outside IMAP/POP/SMTP mailboxes (client_get_outemail_setting_inf, imap_get_list*, email_del, server_link_check)
+CREATE TABLE hm_outemail_setting (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    inputor nvarchar(50) NULL,
+    is_cmp_emlacc tinyint NULL DEFAULT 0,
+    enable tinyint NULL DEFAULT 1,
+    connect_failed_inf nvarchar(1000) NULL,
+    addr_imap nvarchar(255) NULL,
+    port_imap int NULL,
+    addr_smtp nvarchar(255) NULL,
+    port_smtp int NULL,
+    email_username nvarchar(255) NULL,
+    email_pwd nvarchar(500) NULL,
+    ssl tinyint NULL DEFAULT 0,
+    pop_connect tinyint NULL DEFAULT 0,
+    last_update_uid int NULL,
+    last_update_uidlist ntext NULL,
+    last_update_time datetime NULL
+);
+
+-- used by: [mail] email_sendmsg (queue of notices to hand on as internal messages)
+CREATE TABLE hm_sms_push_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    msg_title nvarchar(500) NULL,
+    msg_content ntext NULL,
+    rec_username_list ntext NULL
+);
+
+-- used by: [mail] MIS/hr/salary_excel_save.ashx: which template field sits in which Excel column
+CREATE TABLE hr_salary_template_field (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    template_code nvarchar(50) NULL,
+    field_id nvarchar(50) NULL,
+    colindex nvarchar(10) NULL
+);
+
+-- used by: [mail] salary_excel_save: one row per employee and month
+CREATE TABLE hr_salary_detail (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    user_dept nvarchar(100) NULL,
+    user_code nvarchar(50) NULL,
+    user_name nvarchar(50) NULL,
+    s_year int NULL,
+    s_month int NULL,
+    s_time datetime NULL,
+    template_code nvarchar(50) NULL,
+    import_code nvarchar(50) NULL,
+    cur_step int NULL,
+    cur_auditor nvarchar(200) NULL,
+    cur_auditps nvarchar(200) NULL,
+    rowpkey nvarchar(50) NULL,
+    remark nvarchar(500) NULL,
+    input_time datetime NULL,
+    input_name nvarchar(50) NULL,
+    inputor nvarchar(50) NULL
+);
+
+-- used by: [mail] salary_excel_save: the value of each field of each row
+CREATE TABLE hr_salary_template_fieldvalue (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    import_code nvarchar(50) NULL,
+    template_code nvarchar(50) NULL,
+    rowpkey nvarchar(50) NULL,
+    field_id nvarchar(50) NULL,
+    field_value nvarchar(500) NULL,
+    s_year nvarchar(10) NULL,
+    s_month nvarchar(10) NULL
+);
+
+-- used by: [mail] salary_excel_save: the auditors of each audit step
+CREATE TABLE hr_salary_audit_sett (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    audit_step int NULL,
+    audit_username nvarchar(200) NULL,
+    audit_pscode nvarchar(200) NULL
 );

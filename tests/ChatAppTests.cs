@@ -244,9 +244,10 @@ public class ChatAppTests
         string a = User("coa"), b = User("cob");
         string code = "9" + a, dept = "DX" + a;
         Db.Exec("insert into dept (inner_id,dept,dept_all_code,dept_level,dept_short_name,label) values ('DI" + a + "','" + dept + "','" + code + "',1,'" + dept + "',0)");
-        Db.Exec("insert into mis_position (inner_id,pri,userlevel) values ('PI" + a + "',5,0)");
+        string pos = (DateTime.Now.Ticks % 90000000 + 10000000).ToString();
+        Db.Exec("insert into mis_position (inner_id,pri,userlevel) values ('" + pos + "',5,0)");
         Db.Exec("IF NOT EXISTS (select * from userlevel where userlevel=0) insert into userlevel (userlevel,pri) values (0,0)");
-        Db.Exec("update userinf set dept_inner_id='DI" + a + "',userdept='" + dept + "',position_inner_id='PI" + a + "',userlevel=0 where username in ('" + a + "','" + b + "')");
+        Db.Exec("update userinf set dept_inner_id='DI" + a + "',userdept='" + dept + "',position_inner_id='" + pos + "',userlevel=0 where username in ('" + a + "','" + b + "')");
         var h = new Http();
         string up = h.Get("/MIS/app_callback/chat_dept_online_user_count.aspx?" + App(a) + "&dept_all_code=" + code + "&get_inf=up");
         Assert.Contains("\"dept_total_users\":\"2\"", up);

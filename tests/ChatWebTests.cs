@@ -79,7 +79,38 @@ public class ChatWebTests
         Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag) values ('" + mid + "','" + b + "','Nb',1,0)");
         Assert.Equal(a + "@" + b + "@$@@Na@Nb@$@subj@$@暂无说明@$@" + a + "@$@Na@$@0", WebUtility.UrlDecode(h.Get("/MIS/pc_desk/get_meeting_username.aspx?meeting_id=" + mid)));
     }
+    [Fact]
+    public void DesktopGroupMessageAndReadBack()
+    {
+        string a = User("cwk"), b = User("cwj"), mid = "k" + a;
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,read_flag) values ('" + mid + "','" + a + "','Na',0,0,0)");
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,read_flag) values ('" + mid + "','" + b + "','Nb',1,0,1)");
+        var h = new Http();
+        Assert.Equal("send_sucess", h.Post("/MIS/pc_desk/save_chat_meeting.aspx", Pc(a) + "&meeting_id=" + mid + "&sendname=@" + b + "@&send_msg_content=grpmsg"));
+        Assert.Equal("grpmsg", Db.Scalar("select content from msg where meeting_id='" + mid + "' and Send='" + a + "'"));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select read_flag from multi_meeting where meeting_id='" + mid + "' and username='" + b + "'")));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select read_flag from multi_meeting where meeting_id='" + mid + "' and username='" + a + "'")));
+        string r = WebUtility.UrlDecode(h.Get("/MIS/pc_desk/get_10read_meeting_content.aspx?" + Pc(a) + "&meeting_id=" + mid));
+        Assert.Contains("grpmsg", r);
+        Assert.Equal("error", h.Get("/MIS/pc_desk/get_10read_meeting_content.aspx?" + Pc(b) + "&meeting_id=" + mid));
+    }
+
+    [Fact]
+    public void DesktopOrganiserStopsAndMemberLeavesGroup()
+    {
+        string a = User("cwo"), b = User("cwp"), mid = "o" + a;
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag) values ('" + mid + "','" + a + "','Na',0,0)");
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag) values ('" + mid + "','" + b + "','Nb',1,0)");
+        var h = new Http();
+        Assert.Equal("save_error", h.Get("/MIS/pc_desk/save_meeting_action.aspx?" + Pc(b) + "&act_flag=stop_meeting&act_username=" + b + "&meeting_id=" + mid));
+        Assert.Equal("send_sucess", h.Get("/MIS/pc_desk/save_meeting_action.aspx?" + Pc(a) + "&act_flag=stop_meeting&act_username=" + a + "&meeting_id=" + mid));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from multi_meeting where meeting_id='" + mid + "' and over_flag=4")));
+        Assert.Equal("send_sucess", h.Get("/MIS/pc_desk/save_meeting_action.aspx?" + Pc(b) + "&act_flag=del_user&act_username=" + b + "&meeting_id=" + mid));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from multi_meeting where meeting_id='" + mid + "' and username='" + b + "'")));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where meeting_id='" + mid + "' and Content like '%N" + b + "%已主动退出%'")));
+    }
 }
+
 
 [Collection("site")]
 public class ChatWebWeixinTests
@@ -114,10 +145,41 @@ public class ChatWebWeixinTests
         string a = ChatWebTests.User("wxg"), b = ChatWebTests.User("wxh"), mid = "g" + a;
         Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,read_flag) values ('" + mid + "','" + a + "','Na',0,0,0)");
         Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,read_flag) values ('" + mid + "','" + b + "','Nb',1,0,0)");
-        Db.Exec("insert into msg (Send,Receive,meeting_id,Content) values ('" + b + "','@" + a + "@" + b + "@','" + mid + "','group hello')");
+        Db.Exec("insert into msg (Send,Receive,meeting_id,Content) values ('" + b + "','@" + a + "@" + b + "@','" + mid + "','grouphello')");
         string r = Wx(a).Get("/MIS/weixin_oa/chat_group_history.aspx?meeting_id=" + mid);
         Assert.StartsWith("[", r);
-        Assert.Contains("group hello", r);
+        Assert.Contains("grouphello", r);
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select read_flag from multi_meeting where meeting_id='" + mid + "' and username='" + a + "'")));
+    }
+
+    [Fact]
+    public void WeixinCreateGroupAndColleagueCard()
+    {
+        string a = ChatWebTests.User("wxc"), b = ChatWebTests.User("wxd");
+        var h = Wx(a);
+        h.Post("/MIS/weixin_oa/chat_group_add.aspx", "save=yes&mtname=grp1&mtjoiner=D1:Nb:" + b);
+        string mid = (string)Db.Scalar("select meeting_id from multi_meeting where username='" + a + "' and user_flag=0");
+        Assert.StartsWith(a, mid);
+        Assert.Equal("grp1", Db.Scalar("select meeting_subject from multi_meeting where meeting_id='" + mid + "' and username='" + a + "'"));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select user_flag from multi_meeting where meeting_id='" + mid + "' and username='" + b + "'")));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where meeting_id='" + mid + "' and Content like '%与会人员更新通知%'")));
+
+        Db.Exec("insert into Onlineuser_Favorites (myname,username) values ('" + a + "','" + b + "')");
+        Assert.Contains("N" + b, h.Get("/MIS/weixin_oa/chat_userinfo.aspx?target=" + b));
+        Assert.Contains("N" + b, h.Get("/MIS/weixin_oa/chat_favourite.aspx"));
+    }
+
+    // Screens whose content is built by their markup's script only check the WeChat login.
+    [Fact]
+    public void WeixinShellPagesCheckLogin()
+    {
+        string a = ChatWebTests.User("wxs");
+        var h = Wx(a);
+        foreach (var p in new[] { "/MIS/weixin_oa/chat_group_meeting.aspx", "/MIS/weixin_oa/index_chatlist.aspx" })
+        {
+            Assert.DoesNotContain("账号信息已过期", h.Get(p));
+            Assert.Equal(200, h.Status);
+            Assert.Contains("账号信息已过期", new Http().Get(p));
+        }
     }
 }

@@ -6,6 +6,15 @@ using Xunit;
 [Collection("site")]
 public class LibTests
 {
+    // DbConn and the EDI parsers read appSettings connString (tests/App.config). Under Mono, once any
+    // test has used System.Web's HttpUtility, ConfigurationManager reads the (empty) web configuration
+    // instead, so the setting is put back before each test.
+    public LibTests()
+    {
+        if (System.Configuration.ConfigurationManager.AppSettings["connString"] == null)
+            System.Configuration.ConfigurationManager.AppSettings["connString"] = SiteFixture.ConnString;
+    }
+
     [Fact]
     public void Text_helpers_format_numbers_cut_strings_and_neutralise_markup()
     {

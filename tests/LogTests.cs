@@ -10,6 +10,17 @@ public class LogTests
 
     static string Id(string sql) { return Convert.ToString(Db.Scalar(sql)); }
 
+    // A user placed in a department and position, as every deployed user is (PopedomSql reads dept_level and
+    // position_level); returns the app query string.
+    static string Staff(string u)
+    {
+        string q = Login.AppQuery(u);
+        Db.Exec("insert into dept(inner_id,dept,dept_all_code,dept_level,dept_short_name) values('D" + u + "','D','D" + u + "',1,'D')");
+        Db.Exec("insert into mis_position(inner_id,position_name,position_all_code,position_level,pri) values('P" + u + "','P','P" + u + "',1,1)");
+        Db.Exec("update userinf set dept_inner_id='D" + u + "',position_inner_id='P" + u + "' where username='" + u + "'");
+        return q;
+    }
+
     [Fact]
     public void LogTests_MemoList_ListsDoneAndPendingMemosOfTheUser()
     {
@@ -31,7 +42,7 @@ public class LogTests
     public void LogTests_MemoShowRowAndMore_ReturnOneMemoOrOlderDoneOnes()
     {
         string u = U("memo");
-        string q = Login.AppQuery(u);
+        string q = Staff(u);
         string older = Id("insert into new_memo(username,title,content,wait_deal) values('" + u + "','older memo','c1','0'); select @@IDENTITY");
         string id = Id("insert into new_memo(username,title,content,wait_deal) values('" + u + "','shown memo','the content','0'); select @@IDENTITY");
         string show = new Http().Get("/MIS/app_callback/memo_show.aspx?" + q + "&memo_id=" + id);
@@ -48,7 +59,7 @@ public class LogTests
     public void LogTests_MeetingListShowMore_OnlyMeetingsTheUserMaySee()
     {
         string u = U("meet");
-        string q = Login.AppQuery(u);
+        string q = Staff(u);
         string open = Id("insert into meetingsummary(meetingname,dept_short_name,popedom,inputor_username,content) values('open " + u + "','D','0','x','minutes text'); select @@IDENTITY");
         string closed = Id("insert into meetingsummary(meetingname,dept_short_name,popedom,inputor_username,popedom_user,attendstuff3) values('closed " + u + "','D','1','x','','') ; select @@IDENTITY");
         string list = new Http().Get("/MIS/app_callback/meeting_list.aspx?" + q + "&max_id=" + (int.Parse(open) - 1));
@@ -75,6 +86,9 @@ public class LogTests
         Assert.StartsWith("T" + DateTime.Now.ToString("yyyyMMdd"), Convert.ToString(Db.Scalar("select task_id from workrep where username='" + u + "'")));
         Assert.Equal("did work", Convert.ToString(Db.Scalar("select action_content from workrep_for_day where username='" + u + "' and action='汇报'")));
         Assert.Contains("参数遗失", http.Post("/MIS/weixin_oa/work_log_edit_s_ajax.aspx", "recdate=notadate&logtitle=x"));
+        // the month list (work_log_my_ajax) shows the saved log
+        string month = http.Get("/MIS/weixin_oa/work_log_my_ajax.aspx?work_log_month=" + day);
+        Assert.True(month.Contains("details here") || month.Contains("did work"), month.Length > 3000 ? month.Substring(0, 3000) : month);
     }
 
     [Fact]

@@ -16,6 +16,16 @@ public class NoticeTests
         return Convert.ToInt32(Db.Scalar("select max(ID) from newnotice where title='" + title + "'"));
     }
 
+    // Gives a user a department and a position, as every real user has (PopedomSql reads their levels).
+    static void Staff(string user)
+    {
+        string code = (100000000 + new Random(Guid.NewGuid().GetHashCode()).Next(899999999)).ToString() + "0";   // 10 digits
+        string pos = code.Substring(1, 8);
+        Db.Exec("insert into dept (inner_id,dept,deptcode,dept_all_code,dept_level,dept_short_name) values ('" + code + "','D" + code + "','DC','" + code + "',1,'DS')");
+        Db.Exec("insert into mis_position (inner_id,position_name,position_all_code,position_level,pri) values (" + pos + ",'P','" + code + "',1,1)");
+        Db.Exec("update userinf set joindate='2015-01-01',dept_inner_id='" + code + "',userdept='D" + code + "',position_inner_id='" + pos + "',position_all_code='" + code + "' where username='" + user + "'");
+    }
+
     static string UserId(string user) { return Convert.ToString(Db.Scalar("select id from userinf where username='" + user + "'")); }
 
     [Fact]
@@ -23,6 +33,7 @@ public class NoticeTests
     {
         string user = U("na"), title = U("N");
         string q = Login.AppQuery(user);
+        Staff(user);
         int id = Notice(title);
         Db.Exec("insert into inf_feedback (sort,sort_id,feedback_user,now_status) values ('notice'," + id + ",'" + user + "','')");
         var http = new Http();
@@ -42,6 +53,7 @@ public class NoticeTests
         var http = new Http();
         string user = U("nc"), title = U("N");
         Login.Wx(http, user);
+        Staff(user);
         int id = Notice(title);
         Assert.Contains("\"save_sucess\":\"1\"", http.Post("/MIS/app_msg/notice_comment_ajax.aspx", "notice_id=" + id + "&re_content=" + WebUtility.UrlEncode("好的")));
         Assert.Contains("好的", (string)Db.Scalar("select re_content from newnotice where ID=" + id));
@@ -56,6 +68,7 @@ public class NoticeTests
         var http = new Http();
         string user = U("nf"), title = U("N");
         Login.Wx(http, user);
+        Staff(user);
         int id = Notice(title);
         Db.Exec("insert into inf_feedback (sort,sort_id,feedback_user) values ('notice'," + id + ",'" + user + "')");
         string fb = Convert.ToString(Db.Scalar("select max(id) from inf_feedback where feedback_user='" + user + "'"));
@@ -70,6 +83,7 @@ public class NoticeTests
         var http = new Http();
         string user = U("ns"), title = U("N");
         Login.Wx(http, user);
+        Staff(user);
         int id = Notice(title);
         http.Get("/MIS/app_msg/notice_show_content.aspx?id=" + id);
         Assert.Equal(200, http.Status);
@@ -83,6 +97,7 @@ public class NoticeTests
         var http = new Http();
         string user = U("nw"), title = U("N");
         Login.Wx(http, user);
+        Staff(user);
         Notice(title);
         Assert.Contains(title, http.Get("/MIS/mb_app/notice_list_ajax_content.ashx?ajax_page=1&title=" + title));
         Assert.Equal("info_error_oa", new Http().Get("/MIS/mb_app/notice_list_ajax_content.ashx?ajax_page=1"));
@@ -94,13 +109,14 @@ public class NoticeTests
         var http = new Http();
         string user = U("no"), title = U("D");
         Login.Wx(http, user);
+        Staff(user);
         Db.Exec("insert into mis_official_document (title,content,writer,status,input_time) values ('" + title + "','<p>text " + title + "</p>','" + user + "','1',getdate())");
         string id = Convert.ToString(Db.Scalar("select max(id) from mis_official_document where title='" + title + "'"));
         string list = http.Get("/MIS/weixin_oa/official_document_list_ajaxcontent.aspx?ajax_page=1");
         Assert.True(list.Contains(title), list);
         Assert.Contains("审核中", list);
         string show = http.Get("/MIS/weixin_oa/official_document_show.aspx?id=" + id);
-        Assert.Contains("text " + title, show);
+        Assert.Contains("text " + title.ToLower(), show);   // the page lower-cases the body
         Assert.Contains("参数错误", http.Get("/MIS/weixin_oa/official_document_show.aspx"));
         http.Get("/MIS/weixin_oa/official_document_list.aspx");
         Assert.Equal(200, http.Status);
@@ -111,6 +127,7 @@ public class NoticeTests
     {
         string user = U("nm");
         string q = Login.AppQuery(user);
+        Staff(user);
         Db.Exec("insert into app_menu_flag (menu_sub_sort,username,last_update_time) values ('old','" + user + "','1')");
         string answer = new Http().Get("/MIS/app_callback/news_send_menu.aspx?" + q + "&all_file_sub_sort=news,notice&all_file_sub_sort_last_time=20,10");
         Assert.True(answer.Contains("{\"menu_sub_sort\":\"notice\",\"last_update_time\":\"10\"}"), answer);
@@ -122,6 +139,7 @@ public class NoticeTests
     {
         string user = U("nb");
         string q = Login.AppQuery(user);
+        Staff(user);
         Notice(U("N"));
         string app = new Http().Get("/MIS/app_callback/get_news_messages_count.aspx?" + q);
         Assert.True(app.Contains("{\"sub_sort\":\"notice_list\",\"count\":\"") && !app.Contains("\"notice_list\",\"count\":\"0\""), app);

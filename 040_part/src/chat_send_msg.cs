@@ -354,7 +354,7 @@ public class chat_send_msg : IHttpHandler
         str = str.Replace("[墨镜笑脸]", "<img src=\"/mis/simple_editor/emot/face3.gif\">");
         str = str.Replace("[震惊]", "<img src=\"/mis/simple_editor/emot/face4.gif\">");
         str = str.Replace("[鼓掌]", "<img src=\"/mis/simple_editor/emot/face5.gif\">");
-        str = str.Replace("[睡着了]", "<img src=\"/mis/simple_editor/emot/face6.gif\"\">");
+        str = str.Replace("[睡着了]", "<img src=\"/mis/simple_editor/emot/face6.gif\">");
         str = str.Replace("[可爱]", "<img src=\"/mis/simple_editor/emot/face7.gif\">");
         str = str.Replace("[斜眼汗]", "<img src=\"/mis/simple_editor/emot/face8.gif\">");
         str = str.Replace("[不满]", "<img src=\"/mis/simple_editor/emot/face10.gif\">");

@@ -115,7 +115,7 @@ public class check_office_pdf_oldver:IHttpHandler
             string basePath = Path.GetFullPath(folder);
             // The trailing separator stops a sibling folder that shares the root's name prefix
             // from passing the check.
-            if (!basePath.EndsWith("\\"))
+            if (!basePath.EndsWith("\\") && !basePath.EndsWith("/"))
             {
                 basePath += "\\";
             }

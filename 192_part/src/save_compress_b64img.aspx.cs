@@ -180,7 +180,7 @@ public partial class MIS_app_callback_save_compress_b64img : System.Web.UI.Page
                         attmgn_filename = username + now_str + "." + extname;
                         return_pathname = "/files/attmgn/" + datetime_now.Year + "/" + datetime_now.Month + "/" + username + now_str + "." + extname;
                         return_pathname = Server.UrlEncode(return_pathname);
-                        img.Save(iname);
+                        img.Save(Path.GetFullPath(iname)); // GetFullPath: libgdiplus (Mono) writes a path as given, backslashes included
                         if (attmgn_year != "" && attmgn_month != "")
                         {
                             Common.InsertUploadFileBackupList(attmgn_year, attmgn_month, attmgn_filename, attmgn_filesize);

@@ -53,7 +53,7 @@ public partial class MIS_weixin_oa_save_head_b64img : System.Web.UI.Page, System
                 string save_pathname = Server.MapPath("~") + "files\\user_pic\\" + user_menber_id + "_nEO_img.jpg";
                 return_pathname = "\\files\\user_pic\\" + user_menber_id + "_nEO_img.jpg";
                 return_pathname = Server.UrlEncode(return_pathname);
-                my_image_one2.Save(save_pathname);
+                my_image_one2.Save(System.IO.Path.GetFullPath(save_pathname)); // GetFullPath: libgdiplus (Mono) writes a path as given, backslashes included
                 sql_result = sql_result + "{\"save_sucess\":\"1\",";
                 sql_result = sql_result + "\"file_src\":\"" + return_pathname + "\"}";
                 //保存结束

@@ -1,1 +1,2 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_weixin_oa_chat_favourite" %>
+<%= page_content %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="client_get_outemail_setting_inf" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="imap_get_list_byuser2" %>

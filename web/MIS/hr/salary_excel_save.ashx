@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="salary_excel_save" %>
