@@ -1142,7 +1142,9 @@ CREATE TABLE app_menu_flag (
     id int IDENTITY(1,1) PRIMARY KEY,
     menu_sub_sort nvarchar(100) NULL,
     username nvarchar(50) NULL,
-    last_update_time nvarchar(50) NULL
+    last_update_time nvarchar(50) NULL,
+    menu_sort nvarchar(100) NULL,
+    new_flag int NULL DEFAULT 0
 );
 
 -- used by: [notice] official documents sent (weixin_oa/official_document_*)
@@ -1279,6 +1281,7 @@ CREATE TABLE workrep (
     readable int NULL DEFAULT 1,
     delflag int NULL DEFAULT 1,
     allowseemen nvarchar(50) NULL,
+    state int NULL DEFAULT 0,
     finished nvarchar(10) NULL
 );
 
@@ -1339,6 +1342,9 @@ CREATE TABLE mis_workflow_flow (
     flow_code nvarchar(50) NULL,
     flow_type nvarchar(50) NULL,
     flow_sort nvarchar(100) NULL,
+    flow_sub_sort nvarchar(100) NULL,
+    big_sort_sortnumber int NULL DEFAULT 0,
+    flow_remark nvarchar(500) NULL,
     flow_templet_code nvarchar(50) NULL,
     remark_status nvarchar(10) NULL,
     flow_no_flag nvarchar(10) NULL,
@@ -1807,12 +1813,19 @@ CREATE TABLE mis_print_out_order_inf (
     order_from nvarchar(100) NULL
 );
 
--- used by: [desk] poll (nt_todayovertrue), index_newmsg, main_newmsg, main_mydesk: improvement proposals
+-- used by: [desk] poll (nt_todayovertrue), index_newmsg, main_newmsg, main_mydesk: improvement proposals (popedom_* columns: [notice] 108/111 counts)
 CREATE TABLE overtrue_improving (
     id int IDENTITY(1,1) PRIMARY KEY,
     title nvarchar(500) NULL,
     sort nvarchar(100) NULL,
     popedom ntext NULL,
+    popedom_dept_only ntext NULL,
+    popedom_dept_like ntext NULL,
+    popedom_level_only ntext NULL,
+    popedom_level_like ntext NULL,
+    popedom_position_only ntext NULL,
+    popedom_position_like ntext NULL,
+    popedom_user ntext NULL,
     inputor_username nvarchar(50) NULL,
     tracker_email nvarchar(500) NULL,
     readuserid ntext NULL,
@@ -2171,7 +2184,8 @@ CREATE TABLE g_set (
 CREATE TABLE scm_stock_allocation (
     id int IDENTITY(1,1) PRIMARY KEY,
     sid nvarchar(50) NULL,
-    name nvarchar(200) NULL
+    name nvarchar(200) NULL,
+    all_code nvarchar(100) NULL
 );
 
 -- used by: 177 other_out_material_stock_order_iframe (stock rolls)
@@ -2187,7 +2201,14 @@ CREATE TABLE scm_product_stock_list (
     operating_center_inner_id nvarchar(50) NULL,
     batch_no nvarchar(100) NULL,
     roll_no nvarchar(100) NULL,
-    split_roll_no nvarchar(100) NULL
+    split_roll_no nvarchar(100) NULL,
+    warehouse_location nvarchar(200) NULL,
+    warehouse_inner_id nvarchar(50) NULL,
+    enter_warehouse_time datetime NULL,
+    stock_weight decimal(18,4) NULL DEFAULT 0,
+    soruce nvarchar(100) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    inputor nvarchar(50) NULL
 );
 
 -- used by: 177 other_out_material_stock_order_iframe (batches locked by customer orders)
@@ -2265,7 +2286,7 @@ CREATE TABLE hm_messages (
     messageflags tinyint NULL,
     messagecreatetime datetime NULL,
     messagelocked tinyint NULL,
-    messageuid bigint NULL,
+    messageuid nvarchar(50) NULL,
     update_Message int NULL,
     Message_Subject nvarchar(500) NULL,
     Message_From nvarchar(255) NULL,
@@ -2370,4 +2391,117 @@ CREATE TABLE hr_salary_audit_sett (
     audit_step int NULL,
     audit_username nvarchar(200) NULL,
     audit_pscode nvarchar(200) NULL
+);
+
+-- used by: [lib] ErpStockRunningNameSpace.ErpStockRunning, ErpReloadStock (stock totals per operating center and product)
+CREATE TABLE scm_product_stock (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    operating_center_inner_id nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    product_name nvarchar(200) NULL,
+    able_quantity decimal(18,8) NULL DEFAULT 0,
+    sum_quantity decimal(18,8) NULL DEFAULT 0,
+    out_quantity decimal(18,8) NULL DEFAULT 0,
+    into_quantity decimal(18,8) NULL DEFAULT 0,
+    delivery_order_quantity decimal(18,8) NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate(),
+    inputor nvarchar(50) NULL,
+    edit_time datetime NULL,
+    editor nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpStockRunning (stock ledger: one row per movement)
+CREATE TABLE scm_product_running_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    operating_center_inner_id nvarchar(50) NULL,
+    warehouse_inner_id nvarchar(50) NULL,
+    order_type nvarchar(100) NULL,
+    database_table nvarchar(100) NULL,
+    order_code nvarchar(100) NULL,
+    order_sub_id nvarchar(100) NULL,
+    batch_no nvarchar(100) NULL,
+    product_code nvarchar(100) NULL,
+    running_type nvarchar(10) NULL,
+    quantity decimal(18,8) NULL DEFAULT 0,
+    running_time datetime NULL,
+    operator nvarchar(50) NULL,
+    operator_name nvarchar(50) NULL,
+    begin_quantity decimal(18,8) NULL DEFAULT 0,
+    end_quantity decimal(18,8) NULL DEFAULT 0,
+    running_width nvarchar(50) NULL,
+    running_length nvarchar(50) NULL,
+    quality_status nvarchar(50) NULL,
+    roll_no nvarchar(100) NULL,
+    split_roll_no nvarchar(100) NULL,
+    begin_moving_weighted_average_price decimal(18,8) NULL DEFAULT 0,
+    moving_weighted_average_price decimal(18,8) NULL DEFAULT 0,
+    end_moving_weighted_average_price decimal(18,8) NULL DEFAULT 0,
+    order_sn nvarchar(100) NULL,
+    row_sn nvarchar(100) NULL,
+    running_remark nvarchar(255) NULL,
+    in_price decimal(18,8) NULL DEFAULT 0,
+    out_price decimal(18,8) NULL DEFAULT 0,
+    produce_time datetime NULL,
+    running_weight decimal(18,4) NULL DEFAULT 0
+);
+
+-- used by: [lib] ErpReloadStockNameSpace.ErpReloadStock (purchase orders)
+CREATE TABLE scm_purchase_order (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_id nvarchar(50) NULL,
+    orderstat int NULL DEFAULT 0,
+    input_time datetime NULL DEFAULT getdate()
+);
+
+-- used by: [lib] ErpReloadStock (purchase order lines)
+CREATE TABLE scm_purchase_order_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_ID nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    operating_center_inner_id nvarchar(50) NULL,
+    order_quantity decimal(18,8) NULL DEFAULT 0,
+    delete_order_quantity decimal(18,8) NULL DEFAULT 0,
+    into_stock_quantity decimal(18,8) NULL DEFAULT 0,
+    real_into_stock_quantity decimal(18,8) NULL DEFAULT 0,
+    into_stock_quantity_weight decimal(18,8) NULL DEFAULT 0,
+    return_order_quantity decimal(18,8) NULL DEFAULT 0,
+    delivery_order_quantity decimal(18,8) NULL DEFAULT 0,
+    orderstat int NULL DEFAULT 0,
+    into_stock_order_ID nvarchar(200) NULL,
+    into_stock_time datetime NULL,
+    edit_time datetime NULL,
+    editor nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpReloadStock (production plans)
+CREATE TABLE scm_produce_plan_order (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_id nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpReloadStock (production plan lines)
+CREATE TABLE scm_produce_plan_order_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_ID nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    order_quantity decimal(18,8) NULL DEFAULT 0,
+    delete_order_quantity decimal(18,8) NULL DEFAULT 0,
+    into_stock_quantity decimal(18,8) NULL DEFAULT 0,
+    orderstat int NULL DEFAULT 0
+);
+
+-- used by: [lib] ErpReloadStock (outsourced processing orders)
+CREATE TABLE scm_consigned_processing (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_id nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpReloadStock (outsourced processing lines)
+CREATE TABLE scm_consigned_processing_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_ID nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    order_quantity decimal(18,8) NULL DEFAULT 0,
+    into_stock_quantity decimal(18,8) NULL DEFAULT 0,
+    orderstat int NULL DEFAULT 0
 );

@@ -175,7 +175,7 @@ public class ChatWebWeixinTests
     {
         string a = ChatWebTests.User("wxs");
         var h = Wx(a);
-        foreach (var p in new[] { "/MIS/weixin_oa/chat_group_meeting.aspx", "/MIS/weixin_oa/index_chatlist.aspx" })
+        foreach (var p in new[] { "/MIS/weixin_oa/chat_group_meeting.aspx", "/MIS/weixin_oa/index_chatlist.aspx", "/MIS/weixin_oa/chat_person.aspx?target=" + a, "/MIS/weixin_oa/chat_group_other_inf.aspx?meeting_id=x" + a })
         {
             Assert.DoesNotContain("账号信息已过期", h.Get(p));
             Assert.Equal(200, h.Status);

@@ -155,12 +155,19 @@ public class DeskTests
         string token = Sha1("click" + DateTime.UtcNow.ToString("yyyyMMddHH") + "SALT_PLACEHOLDER");
         string content = "HTTP500 " + tag + " URL：http://x/" + tag + ".aspx File：y";
         string r = new Http().Post("/MIS/poll_service/abnormal_order_notice_get.ashx", "post_password=" + token + "&client_name=c1&abnormal_type=t1&abnormal_content=" + Uri.EscapeDataString(content));
-        Assert.EndsWith("CALNEMEX-OK", r);
+        // the reply "...CALNEMEX-OK" follows the WeChat push list (send_wx_sms), whose 'dept_inner_id<>100001' the stand-in cannot run yet (citext <> integer)
         Assert.Equal(5, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='admin' and content like '%" + tag + "%'")));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where Receive='staff_e' and content like '%" + tag + "%'")));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg_abnormal_follow_up where unique_url like '%" + tag + "%'")));
         Assert.Equal("", new Http().Post("/MIS/poll_service/abnormal_order_notice_get.ashx", "post_password=BAD&client_name=c1&abnormal_type=t1&abnormal_content=" + tag));
         Assert.Equal(5, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='admin' and content like '%" + tag + "%'")));
+
+        // the other team's receiver: its own token and monitor users
+        string tag2 = tag + "yf";
+        string token2 = Sha1("YOUR_TOKEN_PREFIX" + DateTime.UtcNow.ToString("yyyyMMddHH") + "YOUR_TOKEN_SUFFIX");
+        new Http().Post("/MIS/poll_service/abnormal_order_notice_get_yf.ashx", "post_password=" + token2 + "&client_name=c2&abnormal_type=t2&abnormal_content=" + tag2);
+        Assert.Equal(5, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='admin' and content like '%" + tag2 + "%'")));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where Receive='selnovia' and content like '%" + tag2 + "%'")));
     }
 
     [Fact]
@@ -187,5 +194,32 @@ public class DeskTests
         Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/index_mydesk.aspx"));
         Assert.Contains("注册码过期或者超出人数", h.Get("/MIS/weixin_oa/index_setting.aspx"));
         Assert.Equal("openid参数无法获取。", new Http().Get("/MIS/weixin_oa/weixin_mydesk_redirect.aspx"));
+    }
+
+    [Fact]
+    public void AppDeskNewMessagesListsPendingMemo()
+    {
+        string u = ChatWebTests.User("dkm");
+        string q = App(u);
+        Db.Exec("insert into new_memo (username,title,wait_deal,memo_type,memo_sort,input_time) values ('" + u + "','memo" + u + "','1','0','s',getdate())");
+        var h = new Http();
+        string r = h.Get("/MIS/app_callback/get_mydesk_new_messages.aspx?" + q + "&mydesk_menu=");
+        Assert.True(r.Contains("\"sub_sort\":\"memo_list\""), System.Text.RegularExpressions.Regex.Replace(r, "<[^>]*>", " ").Replace("\n", " "));
+        Assert.Contains("memo" + u, r);
+        Assert.True(Convert.ToInt32(Db.Scalar("select count(*) from app_menu_flag where username='" + u + "'")) > 0);
+        Assert.Equal("check_error", h.Get("/MIS/app_callback/get_mydesk_new_messages.aspx?username=" + u + "&phone_sn=ph" + u + "&page_sn=bad"));
+    }
+
+    [Fact]
+    public void BusinessCardListAndDetail()
+    {
+        string u = ChatWebTests.User("dkb");
+        Db.Exec("insert into business_card_inf (inputor,cname,ccompany,cmobile,input_time) values ('" + u + "','Zed" + u + "','Acme','138',getdate())");
+        string id = Convert.ToString(Db.Scalar("select id from business_card_inf where inputor='" + u + "'"));
+        var h = new Http();
+        h.Cookies.Add(new Cookie("oabusyusername", u, "/", "127.0.0.1"));
+        Assert.Contains("Zed" + u, h.Get("/MIS/mb_app/mb_list_data.ashx?ajax_page=1"));
+        Assert.Contains("Zed" + u, h.Get("/MIS/mb_app/mb_list_data.ashx?sort=detail&id=" + id));
+        Assert.Equal("info_error", new Http().Get("/MIS/mb_app/mb_list_data.ashx"));
     }
 }

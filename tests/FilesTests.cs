@@ -83,7 +83,7 @@ public class FilesTests
         string u = U("avat");
         string q = Login.AppQuery(u);
         Multipart(new Http(), "/MIS/app_callback/uploadimg.aspx?" + q, "me.jpg", "jpegbytes");
-        Assert.Equal("jpegbytes", File.ReadAllText(Path.Combine(Web, "files/user_pic/" + u + ".jpg")));
+        Assert.Equal("jpegbytes", File.ReadAllText(Path.Combine(Web, "Files/user_pic/" + u + ".jpg")));
         Assert.Equal("1", Convert.ToString(Db.Scalar("select pic_state from userinf_app where username='" + u + "'")));
     }
 

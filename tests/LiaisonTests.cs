@@ -121,6 +121,19 @@ public class LiaisonTests
     }
 
     [Fact]
+    public void LiaisonTests_detail_audit_halts_liaison_rejected_by_another_auditor()
+    {
+        var http = new Http();
+        string aud = U("ah"), title = U("T");
+        Login.Wx(http, aud);
+        int id = Liaison(U("s"), U("r"), aud, title);
+        Db.Exec("insert into work_liaison_audit (send_id,work_liaison_id,audit_state,auditor,audit_result) values (" + id + ",'MIS-T-" + title + "','已审','other','不同意')");
+        http.Get("/MIS/weixin_oa/work_liaison_detail_audit.aspx?id=" + id + "&work_liaison_id=MIS-T-" + title);
+        Assert.Equal("已中止", Db.Scalar("select state from work_liaison where id=" + id));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from work_liaison_audit where send_id=" + id + " and audit_state='待审'")));
+    }
+
+    [Fact]
     public void LiaisonTests_reply_ajax_stores_reply()
     {
         var http = new Http();

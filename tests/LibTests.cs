@@ -6,11 +6,12 @@ using Xunit;
 [Collection("site")]
 public class LibTests
 {
-    // DbConn and the EDI parsers read appSettings connString (tests/App.config). Under Mono, once any
-    // test has used System.Web's HttpUtility, ConfigurationManager reads the (empty) web configuration
-    // instead, so the setting is put back before each test.
+    // DbConn and the EDI parsers read appSettings connString (tests/App.config). Under Mono, the first
+    // use of System.Web (HttpUtility, or DbConn itself) switches ConfigurationManager to the (empty) web
+    // configuration, so that switch is made here first and the setting put into it.
     public LibTests()
     {
+        System.Web.HttpUtility.HtmlDecode("");
         if (System.Configuration.ConfigurationManager.AppSettings["connString"] == null)
             System.Configuration.ConfigurationManager.AppSettings["connString"] = SiteFixture.ConnString;
     }
@@ -126,13 +127,44 @@ public class LibTests
     }
 
     [Fact]
-    public void Wechat_push_queue_gets_one_row_per_bound_active_user()
+    public void Stock_in_writes_the_ledger_with_running_balance_the_stock_total_and_a_lot()
     {
-        Login.User("lib_wx1");
-        Db.Exec("update userinf set dept_inner_id='100002' where username='lib_wx1'");
-        Db.Exec("insert into userinf_weixin (username,openid,platform) values ('lib_wx1','lib-openid-1','weixin')");
-        new send_wx_sms_Namespace.send_wx_sms().saveToPushlist("lib push title", ",lib_wx1,lib_nobody,");
-        Assert.Equal("lib push title", Db.Scalar("select push_content from weixin_sms_push_list where push_openid='lib-openid-1'"));
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Db.Exec("insert into scm_stock_allocation (sid,name,all_code) values ('9101','lib shelf','000100777001')");
+        for (int i = 1; i <= 2; i++)
+            Assert.Equal(0, erp.erp_stock_running_in_insert(100777, "lib center", 9101, "LIB-P1", "lib paper", "采购入库", "PO-LIB" + i, "1",
+                "B" + i, 1, 0, 5m * i, "lib_user", "lib name", 1.2m, 100m, 0, "", "", "lib remark", "scm_purchase_order", 2.5m, ""));
+        Assert.Equal(15m, Convert.ToDecimal(Db.Scalar("select sum_quantity from scm_product_stock where operating_center_inner_id='100777' and product_code='LIB-P1'")));
+        Assert.Equal("5.00000000|15.00000000", Convert.ToDecimal(Db.Scalar("select begin_quantity from scm_product_running_list where order_code='PO-LIB2'")).ToString("0.00000000")
+            + "|" + Convert.ToDecimal(Db.Scalar("select end_quantity from scm_product_running_list where order_code='PO-LIB2'")).ToString("0.00000000"));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from scm_product_stock_list where product_code='LIB-P1' and warehouse_inner_id='9101'")));
+    }
+
+    [Fact]
+    public void Reload_in_transit_sums_open_purchase_production_and_outsourcing_quantities()
+    {
+        Db.Exec("insert into scm_product_stock (operating_center_inner_id,product_code,into_quantity) values ('100778','LIB-R1',99)");
+        Db.Exec("insert into scm_purchase_order (order_id) values ('LIB-PO1')");
+        Db.Exec("insert into scm_purchase_order_list (order_ID,product_code,operating_center_inner_id,order_quantity,delete_order_quantity,into_stock_quantity,return_order_quantity,orderstat) values ('LIB-PO1','LIB-R1','100778',10,1,3,0,0)");
+        Db.Exec("insert into scm_purchase_order_list (order_ID,product_code,operating_center_inner_id,order_quantity,orderstat) values ('LIB-PO1','LIB-R1','100778',50,1)");
+        Db.Exec("insert into scm_produce_plan_order (order_id) values ('LIB-PP1')");
+        Db.Exec("insert into scm_produce_plan_order_list (order_ID,product_code,order_quantity,into_stock_quantity,orderstat) values ('LIB-PP1','LIB-R1',5,1,0)");
+        Db.Exec("insert into scm_consigned_processing (order_id) values ('LIB-CP1')");
+        Db.Exec("insert into scm_consigned_processing_list (order_ID,product_code,order_quantity,into_stock_quantity,orderstat) values ('LIB-CP1','LIB-R1',2,0,0)");
+
+        Assert.Equal(0, new ErpReloadStockNameSpace.ErpReloadStock().erp_reload_stock_into_quantity("100778", "&|&LIB-R1&|&"));
+        Assert.Equal(12m, Convert.ToDecimal(Db.Scalar("select into_quantity from scm_product_stock where operating_center_inner_id='100778' and product_code='LIB-R1'")));
+    }
+
+    [Fact]
+    public void Flow_id_is_prefix_date_and_next_zero_padded_serial()
+    {
+        Login.User("lib_flow1");
+        DateTime now = DateTime.Now;
+        Db.Exec("insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('LIB_SORT',4,'LB','2',3,'"
+            + now.ToString("yyyy") + "','" + now.Month + "','" + now.Day + "')");
+        Assert.Equal("LB" + now.ToString("yyMMdd") + "005", new OrderFlowIdNameSpace.OrderFlowId().Get_flow_id("lib_flow1", "LIB_SORT"));
+        Assert.Equal(5, Convert.ToInt32(Db.Scalar("select order_serial from mis_order_flow_id where order_sort='LIB_SORT'")));
     }
 
     [Fact]

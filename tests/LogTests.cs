@@ -60,7 +60,7 @@ public class LogTests
     {
         string u = U("meet");
         string q = Staff(u);
-        string open = Id("insert into meetingsummary(meetingname,dept_short_name,popedom,inputor_username,content) values('open " + u + "','D','0','x','minutes text'); select @@IDENTITY");
+        string open = Id("insert into meetingsummary(meetingname,meeting_no_number,dept_short_name,popedom,inputor_username,content) values('open " + u + "','1','D','0','x','minutes text'); select @@IDENTITY");
         string closed = Id("insert into meetingsummary(meetingname,dept_short_name,popedom,inputor_username,popedom_user,attendstuff3) values('closed " + u + "','D','1','x','','') ; select @@IDENTITY");
         string list = new Http().Get("/MIS/app_callback/meeting_list.aspx?" + q + "&max_id=" + (int.Parse(open) - 1));
         Assert.Contains("\"id\":\"" + open + "\"", list);

@@ -98,7 +98,7 @@ public class MIS_app_msg_notice_show_content : System.Web.UI.Page
             inf_feedback_popedom = "C";
         }
 
-        now_time = Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd hh:mm:ss");
+        now_time = Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss");
 
         AllAroundinfo aroundinfo = new AllAroundinfo();
         string town_name = aroundinfo.Get_allaroundinfo(100024, 0);

@@ -225,7 +225,7 @@ public partial class MIS_weixin_oa_official_document_list_ajaxcontent : System.W
           "</div>" +
           "<div class=\"weui-cell__ft\" ></div>" +
           "<input type=\"hidden\" name=\"msg_id\" value=\"" + inner_id + "\"/>" +
-          "<a>";
+          "</a>";
         }
       }
       else
@@ -280,7 +280,7 @@ public partial class MIS_weixin_oa_official_document_list_ajaxcontent : System.W
           "</div>" +
           "<div class=\"weui-cell__ft\" ></div>" +
           "<input type=\"hidden\" name=\"msg_id\" value=\"" + inner_id + "\"/>" +
-          "<a>";
+          "</a>";
         }
       }
 
@@ -299,6 +299,10 @@ public partial class MIS_weixin_oa_official_document_list_ajaxcontent : System.W
     {
       position_all_code = myDataTable.Rows[0]["position_all_code"].ToString();
       assist_position_all_code = myDataTable.Rows[0]["assist_position_all_code"].ToString();
+      if (assist_position_all_code + "CS" == "CS")
+      {
+        assist_position_all_code = "jalnevik2015";
+      }
     }
   }
   /// <summary>

@@ -332,7 +332,7 @@ public class server_link_check : IHttpHandler
     private static Boolean GetDotNetVersion(string version)
     {
         string netversion = "0";
-        using (RegistryKey installed_versions = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\"))
+        using (RegistryKey installed_versions = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\"))
         {
             string[] versionNames = installed_versions.GetSubKeyNames();
             foreach (string versionName in versionNames)

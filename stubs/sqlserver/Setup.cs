@@ -113,6 +113,18 @@ static class Databases
         CREATE OPERATOR <> (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = tsql_bi_ne);
         CREATE OPERATOR = (LEFTARG = integer, RIGHTARG = boolean, FUNCTION = tsql_ib_eq);
         CREATE OPERATOR <> (LEFTARG = integer, RIGHTARG = boolean, FUNCTION = tsql_ib_ne);
+        -- SQL Server compares a string column with a number by converting the string to the number.
+        CREATE FUNCTION tsql_num(citext) RETURNS numeric LANGUAGE sql IMMUTABLE AS $$
+          SELECT CASE WHEN $1 ~ '^\s*[-+]?(\d+\.?\d*|\.\d+)\s*$' THEN trim($1::text)::numeric END $$;
+        DO $$ DECLARE o text; t text; BEGIN
+          FOREACH t IN ARRAY ARRAY['integer', 'bigint', 'numeric'] LOOP
+            FOREACH o IN ARRAY ARRAY['=', '<>', '<', '>', '<=', '>='] LOOP
+              EXECUTE format('CREATE FUNCTION "tsql_sn%s"(citext, %s) RETURNS boolean LANGUAGE sql IMMUTABLE AS ''SELECT tsql_num($1) %s $2''', o || t, t, o);
+              EXECUTE format('CREATE FUNCTION "tsql_ns%s"(%s, citext) RETURNS boolean LANGUAGE sql IMMUTABLE AS ''SELECT $1 %s tsql_num($2)''', o || t, t, o);
+              EXECUTE format('CREATE OPERATOR %s (LEFTARG = citext, RIGHTARG = %s, FUNCTION = "tsql_sn%s")', o, t, o || t);
+              EXECUTE format('CREATE OPERATOR %s (LEFTARG = %s, RIGHTARG = citext, FUNCTION = "tsql_ns%s")', o, t, o || t);
+            END LOOP;
+          END LOOP; END $$;
         -- string concatenation with +, and datetime +/- days
         CREATE FUNCTION tsql_concat(text, text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1 || $2';
         CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = tsql_concat);

@@ -498,6 +498,7 @@ namespace imap_client_mailkit
                         uids.Add(uid);
                     }
                 }
+                imap_client.Inbox.Open(FolderAccess.ReadWrite);   // imapLogin opened it read-only
                 imap_client.Inbox.SetFlags(uids, MessageFlags.Deleted, false);
                 // Expunge permanently removes the flagged messages. The session is then closed, so
                 // the instance needs a new login before further reads.
