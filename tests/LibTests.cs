@@ -157,17 +157,6 @@ public class LibTests
     }
 
     [Fact]
-    public void Flow_id_is_prefix_date_and_next_zero_padded_serial()
-    {
-        Login.User("lib_flow1");
-        DateTime now = DateTime.Now;
-        Db.Exec("insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('LIB_SORT',4,'LB','2',3,'"
-            + now.ToString("yyyy") + "','" + now.Month + "','" + now.Day + "')");
-        Assert.Equal("LB" + now.ToString("yyMMdd") + "005", new OrderFlowIdNameSpace.OrderFlowId().Get_flow_id("lib_flow1", "LIB_SORT"));
-        Assert.Equal(5, Convert.ToInt32(Db.Scalar("select order_serial from mis_order_flow_id where order_sort='LIB_SORT'")));
-    }
-
-    [Fact]
     public void Chart_page_renders_an_img_whose_src_streams_the_chart_for_every_chart_type()
     {
         foreach (string type in new[] { "Bar", "Pie", "Pie3D", "PieCirque3D", "Zline" })

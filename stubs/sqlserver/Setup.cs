@@ -149,6 +149,10 @@ static class Databases
             WHEN 'second' THEN floor(extract(epoch FROM date_trunc('second', b))) - floor(extract(epoch FROM date_trunc('second', a)))
             WHEN 'millisecond' THEN floor(extract(epoch FROM b) * 1000) - floor(extract(epoch FROM a) * 1000)
             ELSE b::date - a::date END)::integer $$;
+        -- SQL Server turns a string into a datetime where a datetime is expected
+        CREATE FUNCTION datediff(u text, a text, b text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT datediff(u, a::timestamp, b::timestamp)';
+        CREATE FUNCTION datediff(u text, a text, b timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT datediff(u, a::timestamp, b)';
+        CREATE FUNCTION datediff(u text, a timestamp, b text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT datediff(u, a, b::timestamp)';
         CREATE FUNCTION dateadd(u text, n double precision, d timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE AS $$
           SELECT CASE u
             WHEN 'year' THEN d + make_interval(years => trunc(n)::int)
