@@ -442,10 +442,13 @@ CREATE TABLE weixin_verify_code_service (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 219 weixin_sms_receive (priverio DB: customer sites with a contract)
+-- used by: 219 weixin_sms_receive, 140 kaoqin_wx_aliyun_save (priverio DB: customer sites with a contract)
 CREATE TABLE customer_go2url (
     id int IDENTITY(1,1) PRIMARY KEY,
     company_sn nvarchar(100) NULL,
+    company_name nvarchar(200) NULL,
+    go2url nvarchar(200) NULL,
+    oa_website nvarchar(200) NULL,
     over_time datetime NULL
 );
 
@@ -853,7 +856,7 @@ CREATE TABLE scm_page_setup_filed (
     page_code nvarchar(50) NULL,
     show_filed_id nvarchar(100) NULL,
     defined_filed_name nvarchar(100) NULL,
-    filed_sort int NULL DEFAULT 0,
+    filed_sort nvarchar(50) NULL,
     apply_need_filed int NULL DEFAULT 0,
     apply_sort_id nvarchar(50) NULL
 );
@@ -1246,7 +1249,8 @@ CREATE TABLE meetingsummary (
     popedom_level_like ntext NULL,
     popedom_position_only ntext NULL,
     popedom_position_like ntext NULL,
-    popedom_user ntext NULL
+    popedom_user ntext NULL,
+    input_time datetime NULL DEFAULT getdate()
 );
 -- used by: 156 meeting_list, 157 meeting_show, 302 meeting_list_more
 CREATE VIEW view_meetingsummary AS SELECT * FROM meetingsummary;
@@ -1282,7 +1286,11 @@ CREATE TABLE workrep (
     delflag int NULL DEFAULT 1,
     allowseemen nvarchar(50) NULL,
     state int NULL DEFAULT 0,
-    finished nvarchar(10) NULL
+    finished nvarchar(10) NULL,
+    types nvarchar(50) NULL,
+    parents nvarchar(50) NULL,
+    dept_all_code nvarchar(100) NULL,
+    superior_dept_all_code nvarchar(100) NULL
 );
 
 -- used by: 232 work_log_edit_s_ajax, 236 work_log_reply_iframe: per-day work log actions (report, plan, submitted, reply)
@@ -1344,6 +1352,9 @@ CREATE TABLE mis_workflow_flow (
     flow_sort nvarchar(100) NULL,
     flow_sub_sort nvarchar(100) NULL,
     big_sort_sortnumber int NULL DEFAULT 0,
+    flow_sort_sortnumber int NULL DEFAULT 0,
+    sort_id int NULL DEFAULT 0,
+    show_status int NULL DEFAULT 0,
     flow_remark nvarchar(500) NULL,
     flow_templet_code nvarchar(50) NULL,
     remark_status nvarchar(10) NULL,
@@ -2504,4 +2515,13 @@ CREATE TABLE scm_consigned_processing_list (
     order_quantity decimal(18,8) NULL DEFAULT 0,
     into_stock_quantity decimal(18,8) NULL DEFAULT 0,
     orderstat int NULL DEFAULT 0
+);
+
+-- used by: 177 other_out_material_stock_order_iframe (ErpStockRunning.erp_lable_qrcode_batch_info: KCBQ stock labels of stock rows since split or merged)
+CREATE TABLE scm_product_stock_list_id_to_batch_no (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    product_stock_list_id nvarchar(50) NULL,
+    batch_no nvarchar(100) NULL,
+    roll_no nvarchar(100) NULL,
+    split_roll_no nvarchar(100) NULL
 );

@@ -169,6 +169,19 @@ public class ChatWebWeixinTests
         Assert.Contains("N" + b, h.Get("/MIS/weixin_oa/chat_favourite.aspx"));
     }
 
+    [Fact]
+    public void WeixinAddAndRemoveGroupMember()
+    {
+        string a = ChatWebTests.User("wxm"), c = ChatWebTests.User("wxn"), mid = "s" + a;
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,meeting_subject) values ('" + mid + "','" + a + "','Na',0,0,'s')");
+        var h = Wx(a);
+        Assert.StartsWith("save_ok", h.Get("/MIS/weixin_oa/chat_group_select_member.aspx?meeting_id=" + mid + "&saveme=yes&mtjoiner=D1:N" + c + ":" + c));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select user_flag from multi_meeting where meeting_id='" + mid + "' and username='" + c + "'")));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where meeting_id='" + mid + "' and Content like '%N" + c + "%加入%'")));
+        Assert.StartsWith("save_ok", h.Get("/MIS/weixin_oa/chat_group_select_member.aspx?meeting_id=" + mid + "&saveme=yes&sub=yes&mtjoiner=D1:N" + c + ":" + c));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from multi_meeting where meeting_id='" + mid + "' and username='" + c + "'")));
+    }
+
     // Screens whose content is built by their markup's script only check the WeChat login.
     [Fact]
     public void WeixinShellPagesCheckLogin()

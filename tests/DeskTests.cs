@@ -27,7 +27,16 @@ public class DeskTests
         return "username=" + u + "&phone_sn=ph" + u + "&page_sn=" + PageSn(u, "ph" + u);
     }
 
-    [Fact(Skip = "stand-in: poll's 'mis_position where inner_id>100000' fails (citext > integer); passes once the stand-in compares them")]
+    // Gives a test user a department and a position (PopedomSql reads their levels).
+    public static void Staff(string u)
+    {
+        string n = (800000 + new Random().Next(100000)).ToString();
+        Db.Exec("insert into dept (inner_id,dept,dept_all_code,dept_level,dept_short_name,label) values ('" + n + "','D" + n + "','C" + n + "',1,'S" + n + "',0)");
+        Db.Exec("insert into mis_position (inner_id,position_name,position_all_code,position_level,pri) values ('" + n + "','P','C" + n + "',1,1)");
+        Db.Exec("update userinf set dept_inner_id='" + n + "',dept_all_code='C" + n + "',position_inner_id='" + n + "',position_all_code='C" + n + "' where username='" + u + "'");
+    }
+
+    [Fact]
     public void PollMailsDueWorkflowReminder()
     {
         string u = ChatWebTests.User("dkp");
@@ -35,8 +44,11 @@ public class DeskTests
         Db.Exec("insert into all_personal_value (info_code,M_value) values ('M100232','100101," + today + "')");
         Db.Exec("insert into all_personal_value (info_code,T_value,M_value) values ('T100233','00:00-23:59:59','00:00-23:59:59')");
         Db.Exec("insert into all_personal_value (info_code,N_value,D_value) values ('T100292',60,'2010-01-01')");
-        Db.Exec("insert into hm_domains (domainname) values ('desk.test')");
-        Db.Exec("insert into all_around_information (interid,info_content_0) values (100022,'desk.test')");
+        // mails go to <user>@<first hm_domains row>; Send_in_mail stores those of the 100022 mail suffix as internal messages
+        if (Db.Scalar("SELECT domainname FROM hm_domains") == null) Db.Exec("insert into hm_domains (domainname) values ('desk.test')");
+        string domain = Db.Scalar("SELECT domainname FROM hm_domains").ToString();
+        Db.Exec("IF NOT EXISTS (select id from all_around_information where interid=100022) insert into all_around_information (interid,info_content_0) values (100022,'" + domain + "')");
+        Db.Exec("update all_around_information set info_content_0='" + domain + "' where interid=100022");
         Db.Exec("insert into mis_workflow_forms_list (flow_order_id,apply_state) values ('wf" + u + "',0)");
         Db.Exec("insert into mis_workflow_step (flow_order_id,audit_username,audit_state,next_alert_time) values ('wf" + u + "','" + u + "',0,dateadd(hour,-2,getdate()))");
 
@@ -152,7 +164,7 @@ public class DeskTests
     public void AbnormalReportBecomesStaffMessagesAndFollowUp()
     {
         string tag = "ab" + DateTime.Now.Ticks;
-        string token = Sha1("click" + DateTime.UtcNow.ToString("yyyyMMddHH") + "SALT_PLACEHOLDER");
+        string token = Sha1("click" + DateTime.UtcNow.ToString("yyyyMMddHH") + "local-abnormal-notice-salt"); // appSettings abnormal_notice_salt
         string content = "HTTP500 " + tag + " URL：http://x/" + tag + ".aspx File：y";
         string r = new Http().Post("/MIS/poll_service/abnormal_order_notice_get.ashx", "post_password=" + token + "&client_name=c1&abnormal_type=t1&abnormal_content=" + Uri.EscapeDataString(content));
         // the reply "...CALNEMEX-OK" follows the WeChat push list (send_wx_sms), whose 'dept_inner_id<>100001' the stand-in cannot run yet (citext <> integer)
@@ -162,9 +174,9 @@ public class DeskTests
         Assert.Equal("", new Http().Post("/MIS/poll_service/abnormal_order_notice_get.ashx", "post_password=BAD&client_name=c1&abnormal_type=t1&abnormal_content=" + tag));
         Assert.Equal(5, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='admin' and content like '%" + tag + "%'")));
 
-        // the other team's receiver: its own token and monitor users
+        // the other team's receiver: the same token, its own monitor users
         string tag2 = tag + "yf";
-        string token2 = Sha1("YOUR_TOKEN_PREFIX" + DateTime.UtcNow.ToString("yyyyMMddHH") + "YOUR_TOKEN_SUFFIX");
+        string token2 = token;
         new Http().Post("/MIS/poll_service/abnormal_order_notice_get_yf.ashx", "post_password=" + token2 + "&client_name=c2&abnormal_type=t2&abnormal_content=" + tag2);
         Assert.Equal(5, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='admin' and content like '%" + tag2 + "%'")));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where Receive='selnovia' and content like '%" + tag2 + "%'")));
@@ -200,11 +212,12 @@ public class DeskTests
     public void AppDeskNewMessagesListsPendingMemo()
     {
         string u = ChatWebTests.User("dkm");
+        Staff(u);
         string q = App(u);
         Db.Exec("insert into new_memo (username,title,wait_deal,memo_type,memo_sort,input_time) values ('" + u + "','memo" + u + "','1','0','s',getdate())");
         var h = new Http();
         string r = h.Get("/MIS/app_callback/get_mydesk_new_messages.aspx?" + q + "&mydesk_menu=");
-        Assert.True(r.Contains("\"sub_sort\":\"memo_list\""), System.Text.RegularExpressions.Regex.Replace(r, "<[^>]*>", " ").Replace("\n", " "));
+        Assert.Contains("\"sub_sort\":\"memo_list\"", r);
         Assert.Contains("memo" + u, r);
         Assert.True(Convert.ToInt32(Db.Scalar("select count(*) from app_menu_flag where username='" + u + "'")) > 0);
         Assert.Equal("check_error", h.Get("/MIS/app_callback/get_mydesk_new_messages.aspx?username=" + u + "&phone_sn=ph" + u + "&page_sn=bad"));
@@ -221,5 +234,17 @@ public class DeskTests
         Assert.Contains("Zed" + u, h.Get("/MIS/mb_app/mb_list_data.ashx?ajax_page=1"));
         Assert.Contains("Zed" + u, h.Get("/MIS/mb_app/mb_list_data.ashx?sort=detail&id=" + id));
         Assert.Equal("info_error", new Http().Get("/MIS/mb_app/mb_list_data.ashx"));
+    }
+
+    [Fact]
+    public void WeixinNewMessagesHomeShowsLatestChat()
+    {
+        string a = ChatWebTests.User("dkn"), b = ChatWebTests.User("dko");
+        Staff(a);
+        Db.Exec("IF NOT EXISTS (select id from all_around_information where interid=100024) insert into all_around_information (interid,info_content_0,info_content_1) values (100024,'desk','sn1')");
+        Db.Exec("update all_around_information set info_content_1='sn1' where interid=100024 and (info_content_1 is null or info_content_1 like '')");
+        Db.Exec("insert into msg (Send,Receive,content) values ('" + b + "','" + a + "','nm" + a + "')");
+        string r = ChatWebWeixinTests.Wx(a).Get("/MIS/weixin_oa/index_newmsg.aspx?refresh=yes");
+        Assert.True(r.Contains("refresh_newmsg()") && r.Contains("N" + b), System.Text.RegularExpressions.Regex.Replace(r, "<[^>]*>", " "));
     }
 }

@@ -183,6 +183,196 @@ public class FilesTests
         Assert.Contains("请将表单补充完整", new Http().Post("/MIS/dingding_oa/client_login_check_company.aspx?username=zhang", "userid=d1"));
     }
 
+    static string Str(string sql) { return Convert.ToString(Db.Scalar(sql)); }
+
+    // a physical path as the pages store it (site root + backslash path) -> the file here
+    static string Phys(string stored) { return stored.Replace('\\', '/'); }
+
+    static string OldWebFile(string u, string name, string text)
+    {
+        string dir = Path.Combine(Web, "files/webfile/" + u);
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, name), text);
+        return dir;
+    }
+
+    [Fact]
+    public void FilesTests_ConvertStringToImg_SavesBase64ImagesAsFilesAndRewritesTheColumn()
+    {
+        string u = U("s2i");
+        var http = new Http();
+        Login.Wx(http, u);
+        Db.Exec("delete from all_personal_value where info_code='T100604'; insert into all_personal_value(info_code,username,T_value) values('T100604','admin','new_memo|content')");
+        string id = Str("insert into new_memo(username,title,content) values('" + u + "','img','<p><img src=\"data:image/jpeg;base64," + Jpeg + "\"></p>'); select @@IDENTITY");
+        string body = http.Get("/MIS/system_setup/convert_string_to_img.ashx");
+        Assert.Contains("\"save_state\":\"1\"", body);
+        string content = Str("select content from new_memo where id=" + id);
+        Assert.DoesNotContain("data:image", content);
+        string src = content.Split(new[] { "src=\"" }, StringSplitOptions.None)[1].Split('"')[0];
+        Assert.StartsWith("/files/attmgn/", src);
+        Assert.True(File.Exists(Path.Combine(Web, src.TrimStart('/'))), src);
+        Assert.Contains("身份校验失败", new Http().Get("/MIS/system_setup/convert_string_to_img.ashx"));
+    }
+
+    [Fact]
+    public void FilesTests_DeleteTempDirectory_RemovesOldTempFoldersOnly()
+    {
+        string u = U("tmp");
+        string old = Path.Combine(Web, "~temp" + u + "old"), fresh = Path.Combine(Web, "~temp" + u + "new");
+        Directory.CreateDirectory(Path.Combine(old, "sub"));
+        File.WriteAllText(Path.Combine(old, "sub/f.txt"), "x");
+        Directory.SetLastWriteTime(old, DateTime.Now.AddMinutes(-10));
+        Directory.CreateDirectory(fresh);
+        try
+        {
+            new Http().Get("/delete_temp_directory.ashx");
+            Assert.False(Directory.Exists(old));
+            Assert.True(Directory.Exists(fresh));
+        }
+        finally
+        {
+            if (Directory.Exists(old)) Directory.Delete(old, true);
+            if (Directory.Exists(fresh)) Directory.Delete(fresh, true);
+        }
+    }
+
+    [Fact]
+    public void FilesTests_GetIpSource_ShowsTheCityFromTheRangeTableAndStoresIt()
+    {
+        string u = U("ip");
+        Db.Exec("insert into china_ip_range(address,ips0,ips1,ips2,ips3,ipe0,ipe1,ipe2,ipe3) values('City" + u + "',203,0,113,0,203,0,113,200)");
+        string body = new Http().Get("/ralvirix/asset/getipsource.ashx?ip=203.0.113.9&no_i=3");
+        Assert.Contains("get_ip_do(\"3\",\"203.0.113.9\",\"City" + u + "\")", body);
+        Assert.Equal("City" + u, Str("select IP_Site from mis_black_ip_range_site where IP_Range='203.0.113'"));
+        Assert.Equal("1", Str("select count(*) from china_ip_range where address='City" + u + "' and ips3=0 and ipe3=255"));
+        Assert.Contains("alert(\"局域网IP地址\")", new Http().Get("/ralvirix/asset/getipsource.ashx?ip=192.168.1.5&no_i=no"));
+    }
+
+    [Fact]
+    public void FilesTests_CompanyNetdiskMove_CopiesTheOldSharedFilesOnce()
+    {
+        string u = U("ndc");
+        var http = new Http();
+        Login.Wx(http, u);
+        OldWebFile("share" + u, "doc.txt", "shared " + u);
+        Db.Exec("insert into mis_share_file(p_id,document_name,document_type,inputor) values('0','Folder" + u + "','0','" + u + "')");
+        Db.Exec("insert into mis_share_file(p_id,document_name,document_type,document_path,file_size,inputor) values('0','doc.txt','1','/files/webfile/share" + u + "','9','" + u + "')");
+        Assert.Contains("save_ok", http.Get("/MIS/netdisk_company/old_data_move.ashx?move=yes"));
+        Assert.Equal("1", Str("select count(*) from mis_netdisk_company where file_name='Folder" + u + "' and file_type='0'"));
+        string vc = Str("select fileinf_visitcode from mis_netdisk_company where inputor='" + u + "' and file_name='doc.txt'");
+        Assert.Equal("shared " + u, File.ReadAllText(Phys(Str("select file_physical_path from mis_uploader_fileinf where visitcode='" + vc + "'"))));
+        Assert.Equal("already_import", http.Get("/MIS/netdisk_company/old_data_move.ashx?move=yes"));
+        Assert.Contains("非法入侵", new Http().Get("/MIS/netdisk_company/old_data_move.ashx?move=yes"));
+    }
+
+    [Fact]
+    public void FilesTests_PersonalNetdiskMove_CopiesTheUsersOldWebFolderOnce()
+    {
+        string u = U("ndp");
+        var http = new Http();
+        Login.Wx(http, u);
+        OldWebFile(u, "a.txt", "mine " + u);
+        Assert.Contains("save_ok", http.Get("/MIS/netdisk_personal/old_data_move.ashx?move=yes"));
+        string vc = Str("select fileinf_visitcode from mis_netdisk_personal where master='" + u + "' and file_name='a.txt' and old_pnd='0'");
+        Assert.Equal("mine " + u, File.ReadAllText(Phys(Str("select file_physical_path from mis_uploader_fileinf where visitcode='" + vc + "'"))));
+        Assert.Equal("already_import", http.Get("/MIS/netdisk_personal/old_data_move.ashx?move=yes"));
+    }
+
+    [Fact]
+    public void FilesTests_PersonalNetdiskUpdate_RunsItsFourSteps()
+    {
+        string u = U("ndu");
+        var http = new Http();
+        Login.Web(http, u);
+        OldWebFile(u, "a.txt", "steps " + u);
+        const string P = "/MIS/netdisk_personal/netdisk_personal_update.ashx?move=yes&step=";
+        Assert.Contains("step=2", http.Get(P + "1"));
+        Assert.Equal("1", Str("select count(*) from mis_netdisk_personal_convertlist where master='" + u + "' and file_name='a.txt'"));
+        Assert.Contains("step=3", http.Get(P + "2"));
+        string vc = Str("select fileinf_visitcode from mis_netdisk_personal where master='" + u + "' and file_name='a.txt'");
+        string hash = Str("select file_hash_name from mis_uploader_fileinf where visitcode='" + vc + "'");
+        Assert.Equal("steps " + u, File.ReadAllText(Path.Combine(Web, "files/attmgn/" + DateTime.Now.Year + "/oldnetdisk_personal/" + hash)));
+        Assert.Contains("step=4", http.Get(P + "3"));
+        Assert.Contains("save_ok", http.Get(P + "4"));
+        Assert.Equal("4", Str("select T_value from all_personal_value where info_code='N100425' and username='" + u + "'"));
+        Assert.Contains("步骤1已完成", http.Get(P + "1"));
+    }
+
+    [Fact]
+    public void FilesTests_PreviewOldver_ChecksTheLoginAndTheFilePath()
+    {
+        string u = U("pov");
+        var http = new Http();
+        Login.Wx(http, u);
+        const string P = "/MIS/uploader/preview_oldver.aspx?code_type=personal_file&code_sub_type=docx&code_id=";
+        // the shell has no markup of its own in the repo: an accepted file gives an empty page
+        Assert.Equal("", http.Get(P + Uri.EscapeDataString("/" + u + "/a.docx")).Trim());
+        Assert.Equal(200, http.Status);
+        Assert.Contains("文件路径存在特殊字符", http.Get(P + Uri.EscapeDataString("/" + u + "/a b.docx")));
+        Assert.Contains("非法入侵", new Http().Get(P + "x"));
+    }
+
+    [Fact]
+    public void FilesTests_UpdatePageDownload_FetchesThePageFromTheUpdateServer()
+    {
+        string u = U("upd");
+        var http = new Http();
+        Login.Web(http, u);
+        string site = "/files/webfile/upd" + u + "/p.htm";
+        Db.Exec("insert into page_version(page_site,download_flag) values('" + site + "',2)");
+        // the update server: UpdatePageUrl in web/Web.config
+        var listener = new HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:17093/files/update_page/");
+        listener.Start();
+        string asked = null;
+        var served = new Thread(() =>
+        {
+            try
+            {
+                var ctx = listener.GetContext();
+                asked = ctx.Request.Url.AbsolutePath;
+                var bytes = Encoding.UTF8.GetBytes("page " + u);
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.Close();
+            }
+            catch (Exception) { }
+        });
+        served.Start();
+        try
+        {
+            string body = http.Get("/MIS/system_setup/update_page_download.ashx");
+            served.Join(5000);
+            Assert.Equal("/files/update_page" + site, asked);
+            Assert.Equal("page " + u, File.ReadAllText(Path.Combine(Web, site.TrimStart('/'))));
+            Assert.Contains("window.self.location='" + site + "'", body);
+            Assert.Equal("1", Str("select redirect_back from page_version where page_site='" + site + "'"));
+        }
+        finally
+        {
+            listener.Stop();
+            served.Join(5000);
+        }
+    }
+
+    [Fact]
+    public void FilesTests_UploadHoneypot_LogsAndBlacklistsTheCaller()
+    {
+        // the site sees the tests as 127.0.0.1, which the blacklist checks (DbConn.checkBlack, SqlKey) skip;
+        // the row is removed again all the same
+        Db.Exec("delete from mis_black_list where IP='127.0.0.1'");
+        string before = Str("select count(*) from mis_invade_record where invade_ip='127.0.0.1' and invade_qstring like '%upload.ashx黑名单文件%'");
+        try
+        {
+            new Http().Get("/MIS/app_callback/upload.ashx");
+            Assert.Equal((int.Parse(before) + 1).ToString(), Str("select count(*) from mis_invade_record where invade_ip='127.0.0.1' and invade_qstring like '%upload.ashx黑名单文件%'"));
+            Assert.Equal("本地局域网", Str("select invade_item from mis_black_list where IP='127.0.0.1' and IP_Range='127.0.0'"));
+        }
+        finally
+        {
+            Db.Exec("delete from mis_black_list where IP='127.0.0.1'");
+        }
+    }
+
     [Fact]
     public void FilesTests_RetiredPages_PrintTheirNotice()
     {

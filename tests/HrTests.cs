@@ -10,7 +10,7 @@ public class HrTests
         string u = AttendanceTestsHelp.NewUser("hrp");
         Db.Exec("insert into stafaddressinf(username) values('" + u + "')");
         var h = new Http();
-        string q = AttendanceTestsHelp.AppQuery(u);
+        string q = Login.AppQuery(u);
         Assert.Equal("[{\"exe_result\":\"0\"}]", h.Get("/MIS/app_callback/preson_info_sex_save.aspx?" + q + "&sex_choose=0"));
         Assert.Contains("\"exe_result\":\"0\"", h.Get("/MIS/app_callback/preson_info_handset_save.aspx?" + q + "&handset=13800000001&sub_handset=13800000002"));
         Assert.Contains("\"exe_result\":\"0\"", h.Get("/MIS/app_callback/preson_info_companytel_save.aspx?" + q + "&companytel=0571-1&sub_companytel=801"));
@@ -43,7 +43,7 @@ public class HrTests
     {
         string u = AttendanceTestsHelp.NewUser("hra");
         AttendanceTestsHelp.Grant(u, "00.100185");
-        var h = AttendanceTestsHelp.PcLogin(u);
+        var h = AttendanceTestsHelp.Web(u);
         string form = "save_arng=yes&save_date=2031-03-05&id20310305=0&check_typename20310305=" + Uri.EscapeDataString("早班")
             + "&time20310305_1=" + Uri.EscapeDataString("08:00～12:00") + "&time20310305_2=&time20310305_3="
             + "&dept_only20310305=D1&hidden_dept_only20310305=11&worker20310305=W&hidden_worker20310305=" + u
@@ -58,6 +58,40 @@ public class HrTests
 
         Assert.Contains("已删除2031-03-05的排班", h.Get("/MIS/hr/emp_work_arrange.aspx?del_arng=yes&del_date=2031-03-05"));
         Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from hr_class_arrange where check_date='2031-03-05'")));
+    }
+
+    [Fact]
+    public void My_schedule_and_the_print_notice_show_a_days_shift()
+    {
+        string w = AttendanceTestsHelp.NewUser("hrm");
+        string admin = AttendanceTestsHelp.NewUser("hrn");
+        AttendanceTestsHelp.Grant(admin, "00.100185");
+        Db.Exec("update userinf set check_regular=1 where username='" + w + "'");
+        Db.Exec("insert into hr_class_arrange(check_date,check_typename,start_time_h1,start_time_m1,end_time_h1,end_time_m1,dept_only,position,worker_username,worker_name,nowork_username,rest)"
+            + " values('2032-05-06','夜班" + w + "','20','00','23','30','','','" + w + "','W" + w + "','','0')");
+        string my = AttendanceTestsHelp.Web(w).Get("/MIS/hr/emp_work_arrange_my.aspx?hire_date_start=2032-05-05&hire_date_end=2032-05-07");
+        Assert.Contains("夜班" + w, my);
+        Assert.Contains("20:00～23:30", my);
+        Assert.Contains("N" + w, my);
+
+        string print = AttendanceTestsHelp.Web(admin).Get("/MIS/hr/emp_work_arrange_print.aspx?hire_date_start=2032-05-06&hire_date_end=2032-05-06&printall=yes");
+        Assert.Contains("2032年5月6日", print);
+        Assert.Contains("夜班" + w + "</span>（20:00～23:30）:<br>N" + w, print);
+    }
+
+    [Fact]
+    public void Shift_verify_reports_people_chosen_twice()
+    {
+        string u = AttendanceTestsHelp.NewUser("hrv");
+        Db.Exec("update userinf set dept_inner_id='V" + u + "' where username='" + u + "'");
+        var h = AttendanceTestsHelp.Web(u);
+        string twice = h.Post("/MIS/hr/emp_work_arrange_verify.aspx", "send=yes&dept_like=&dept_only=&position_code=&nowork=&worker=" + u + "," + u + "&fn=f1");
+        Assert.Contains("校验未通过", twice);
+        Assert.Contains("【人员】多次出现：N" + u, twice);
+        Assert.Contains("var allow_send = \"0\";", twice);
+        string once = h.Post("/MIS/hr/emp_work_arrange_verify.aspx", "send=yes&dept_like=&dept_only=&position_code=&nowork=&worker=" + u + "&fn=f1");
+        Assert.Contains("校验已通过", once);
+        Assert.Contains("var allow_send = \"1\";", once);
     }
 
     [Fact]

@@ -38,7 +38,7 @@ public class LiaisonTests
         Assert.True(Convert.ToInt32(Db.Scalar("select count(*) from texttype where delflag=0")) > 0);
     }
 
-    [Fact(Skip = "stand-in: send_wx_sms's 'b.dept_inner_id<>100001' fails (citext <> integer)")]
+    [Fact]
     public void LiaisonTests_add_s_saves_liaison_readers_and_auditors()
     {
         var http = new Http();

@@ -12,8 +12,40 @@ public class LibTests
     public LibTests()
     {
         System.Web.HttpUtility.HtmlDecode("");
-        if (System.Configuration.ConfigurationManager.AppSettings["connString"] == null)
-            System.Configuration.ConfigurationManager.AppSettings["connString"] = SiteFixture.ConnString;
+        var settings = System.Configuration.ConfigurationManager.AppSettings;
+        if (settings["connString"] == null) settings["connString"] = SiteFixture.ConnString;
+        if (settings["WeixinApiUrl"] == null) settings["WeixinApiUrl"] = WeixinApi + "weixin";
+        if (settings["QiyeWeixinApiUrl"] == null) settings["QiyeWeixinApiUrl"] = WeixinApi + "qyweixin";
+    }
+
+    // WeChat's API as WeixinApiUrl / QiyeWeixinApiUrl (tests/App.config) address it: answered inside the test.
+    const string WeixinApi = "http://127.0.0.1:17092/";
+
+    sealed class FakeApi : IDisposable
+    {
+        readonly System.Net.HttpListener listener = new System.Net.HttpListener();
+        public readonly List<string> Requests = new List<string>();
+
+        public FakeApi(Func<string, string> answer)
+        {
+            listener.Prefixes.Add(WeixinApi);
+            listener.Start();
+            System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+            {
+                while (listener.IsListening)
+                {
+                    System.Net.HttpListenerContext c;
+                    try { c = listener.GetContext(); } catch { return; }
+                    lock (Requests) Requests.Add(c.Request.RawUrl);
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes(answer(c.Request.RawUrl));
+                    c.Response.ContentType = "application/json";
+                    c.Response.OutputStream.Write(body, 0, body.Length);
+                    c.Response.Close();
+                }
+            });
+        }
+
+        public void Dispose() { listener.Close(); }
     }
 
     [Fact]
@@ -154,6 +186,32 @@ public class LibTests
 
         Assert.Equal(0, new ErpReloadStockNameSpace.ErpReloadStock().erp_reload_stock_into_quantity("100778", "&|&LIB-R1&|&"));
         Assert.Equal(12m, Convert.ToDecimal(Db.Scalar("select into_quantity from scm_product_stock where operating_center_inner_id='100778' and product_code='LIB-R1'")));
+    }
+
+    [Fact]
+    public void Wechat_push_queue_gets_one_row_per_bound_active_user()
+    {
+        Login.User("lib_wx1");
+        Db.Exec("update userinf set dept_inner_id='100002' where username='lib_wx1'");
+        Db.Exec("insert into userinf_weixin (username,openid,platform) values ('lib_wx1','lib-openid-1','weixin')");
+        new send_wx_sms_Namespace.send_wx_sms().saveToPushlist("lib push title", ",lib_wx1,lib_nobody,");
+        Assert.Equal("lib push title", Db.Scalar("select push_content from weixin_sms_push_list where push_openid='lib-openid-1'"));
+    }
+
+    [Fact]
+    public void Wechat_sign_in_codes_are_exchanged_at_the_configured_api_for_openid_and_work_user_id()
+    {
+        using (var api = new FakeApi(url =>
+            url.StartsWith("/weixin/sns/oauth2/access_token?appid=APP1&secret=SEC1&code=C1") ? "{\"access_token\":\"AT\",\"openid\":\"OPENID-1\",\"scope\":\"snsapi_base\"}"
+            : url.StartsWith("/qyweixin/cgi-bin/user/getuserinfo?access_token=TK&code=C2") ? "{\"errcode\":0,\"errmsg\":\"ok\",\"UserId\":\"lib_qy1\",\"DeviceId\":\"\"}"
+            : "{\"errcode\":40029,\"errmsg\":\"invalid code\"}"))
+        {
+            Assert.Equal("OPENID-1", new WeixinfuwuNameSpace.Weixinfuwu().GetWebOpenid("APP1", "SEC1", "C1"));
+            Assert.Equal("OPENID-1", new DorviVia.BeldeliaCommon().GetWebOpenid("APP1", "SEC1", "C1"));
+            Assert.Equal("", new WeixinfuwuNameSpace.Weixinfuwu().GetWebOpenid("APP1", "SEC1", "BAD"));
+            Assert.Equal("lib_qy1", new QiyeWeixinHelperNameSpace.QiyeWeixinHelper().GetUserID("TK", "C2"));
+            Assert.Equal(4, api.Requests.Count);
+        }
     }
 
     [Fact]

@@ -110,6 +110,124 @@ public class LogTests
         Assert.Contains("未找到", http.Get("/MIS/workflow_management/general_formedit_audit_reject.aspx?out_order_id=R" + u));
     }
 
+    // A WeChat-logged-in user placed in a department and position.
+    static Http WxStaff(string u)
+    {
+        var http = new Http();
+        Login.Wx(http, u);
+        Staff(u);
+        return http;
+    }
+
+    static void DayLog(string u, string day, string remark)
+    {
+        Db.Exec("insert into workrep(username,superior,title,remark,recdate,complete_date,start_time,complete_time,task_id) values('" + u + "','" + u + "','title " + u + "','" + remark + "','" + day + "','" + day + "','7:00','18:30','T" + u + "')");
+    }
+
+    [Fact]
+    public void LogTests_WorkLogEditAndMy_OpenForTheLoggedInUserOnly()
+    {
+        string u = U("wle");
+        var http = WxStaff(u);
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+        DayLog(u, day, "today log");
+        Db.Exec("insert into inf_feedback(sort,feedback_user,feedback_dept,remark,sort_billno) values('工作日志计划','" + u + "','" + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + "','plan','p')");
+        // both shells have no markup of their own in the repo: they answer an empty page once the day's log and plan are loaded
+        Assert.Equal("", http.Get("/MIS/weixin_oa/work_log_edit.aspx?recdate=" + day).Trim());
+        Assert.Equal(200, http.Status);
+        Assert.NotEqual("0", Convert.ToString(Db.Scalar("select count(*) from all_personal_value where info_code='N100027'")));
+        Assert.Equal("", http.Get("/MIS/weixin_oa/work_log_my.aspx?myyear=2024&mymonth=3&target=" + u).Trim());
+        Assert.Equal(200, http.Status);
+        Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/work_log_edit.aspx"));
+        Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/work_log_my.aspx"));
+    }
+
+    [Fact]
+    public void LogTests_WorkLogReply_ShowsTheTargetsLogAndPlan()
+    {
+        string u = U("wlr"), t = U("wlt");
+        var http = WxStaff(u);
+        Staff(t);
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+        DayLog(t, day, "log of " + t);
+        Db.Exec("insert into inf_feedback(sort,feedback_user,feedback_dept,remark,sort_billno) values('工作日志计划','" + t + "','" + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + "','plan of " + t + "','p')");
+        string body = http.Get("/MIS/weixin_oa/work_log_reply.aspx?target=" + t + "&recdate=" + day);
+        Assert.Contains("log of " + t, body);
+        Assert.Contains("plan of " + t, body);
+        Assert.Contains("填报日期：" + day, body);
+        Assert.Contains("usname=\"" + t + "\"", body);
+        Assert.Contains("已超过允许编辑的期限", http.Get("/MIS/weixin_oa/work_log_reply.aspx?target=" + t + "&recdate=2001-01-01"));
+    }
+
+    [Fact]
+    public void LogTests_WorkLogReplyIframe_AppendsTheReplyToTheLog()
+    {
+        string u = U("wli"), t = U("wlj");
+        var http = WxStaff(u);
+        Staff(t);
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+        DayLog(t, day, "the log");
+        string id = Id("select id from workrep where username='" + t + "'");
+        Assert.Equal("1", http.Post("/MIS/weixin_oa/work_log_reply_iframe.aspx", "id=" + id + "&target=" + t + "&recdate=" + day + "&audit_content=well+done&save_me=yes").Trim());
+        Assert.Contains("well done", Convert.ToString(Db.Scalar("select upfile from workrep where id=" + id)));
+        Assert.Equal("1", Convert.ToString(Db.Scalar("select count(*) from workrep_for_day where username='" + t + "' and action='批示'")));
+        // without save_me only the two notices are written
+        http.Post("/MIS/weixin_oa/work_log_reply_iframe.aspx", "target=" + t + "&recdate=" + day + "&audit_content=noted");
+        Assert.Equal("1", Convert.ToString(Db.Scalar("select count(*) from msg where Receive='" + t + "' and content like '%批复了您%noted%'")));
+    }
+
+    [Fact]
+    public void LogTests_WorkLogSub_DrawsTheRequestedWeek()
+    {
+        string u = U("wls");
+        // callers: work_log_sub.aspx?day=0&year=..&week=..&username=..; week 10 of 2024 runs Sunday 3 to Saturday 9 March
+        string body = new Http().Get("/MIS/weixin_oa/work_log_sub.aspx?day=0&year=2024&week=10&username=" + u);
+        Assert.Contains("load_worklogsub_week('2024','9')", body);
+        Assert.Contains("load_worklogsub_week('2024','11')", body);
+        Assert.Contains("open_mbapp('2024-03-03','cl3')", body);
+        Assert.Contains("open_mbapp('2024-03-09','cl9')", body);
+        Assert.Contains("value=\"" + u + "\"", body);
+        Assert.Contains("load_worklogsub_week('2023','53')", new Http().Get("/MIS/weixin_oa/work_log_sub.aspx?day=0&year=2024&week=1"));
+    }
+
+    [Fact]
+    public void LogTests_WorkflowAddList_ListsTheFlowsTheUserMayStart()
+    {
+        string u = U("wfl");
+        var http = WxStaff(u);
+        Db.Exec("insert into mis_workflow_flow(flow_name,flow_code,flow_sort,flow_type,apply_popedom,flow_status,big_sort_sortnumber) values('Open " + u + "','W" + u + "','S" + u + "','0','0',0,1)");
+        Db.Exec("insert into mis_workflow_flow(flow_name,flow_code,flow_sort,apply_popedom,flow_status) values('Stopped " + u + "','X" + u + "','S" + u + "','0',4)");
+        string body = http.Get("/MIS/weixin_oa/workflow_add_list.aspx");
+        Assert.Contains("workflow_add_wxoa.asp?flow_code=W" + u, body);
+        Assert.Contains("Open " + u, body);
+        Assert.Contains(">S" + u + "<", body);
+        Assert.DoesNotContain("Stopped " + u, body);
+        Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/workflow_add_list.aspx"));
+    }
+
+    [Fact]
+    public void LogTests_WorkflowAdd_PreparesTheFormAndItsMonitorStrip()
+    {
+        string u = U("wfa");
+        // the page works as the fixed user demo_user (first commit), who must exist in a department and position
+        Staff("demo_user");
+        Db.Exec("insert into mis_workflow_flow(flow_name,flow_code,flow_innerid,flow_type,flow_templet_code,apply_popedom,flow_status) values('F','F" + u + "','I" + u + "','0','T" + u + "','0',0)");
+        Db.Exec("insert into mis_workflow_templet(templet_code,templet_newest,templet_innerid,templet_forms_code) values('T" + u + "',0,'TI" + u + "','<input name=CS01 >')");
+        Db.Exec("insert into mis_workflow_flow_list(flow_list_innerid,pre_node,next_node,node_name) values('I" + u + "','1CS','node_2','申请'),('I" + u + "','node_2','node_3','部门审核'),('I" + u + "','node_3','','归档')");
+        var http = new Http();
+        string body = http.Get("/MIS/app_msg/workflow_add.aspx?flow_code=F" + u);
+        if (http.Status == 302)   // first use of the order serial: the page makes its row, then reloads itself
+        {
+            Assert.Contains("flow_code=F" + u, http.Location);
+            body = http.Get("/MIS/app_msg/workflow_add.aspx?flow_code=F" + u);
+        }
+        Assert.Equal(200, http.Status);
+        Assert.DoesNotContain("alert(", body);
+        Assert.Contains("部门审核", Convert.ToString(Db.Scalar("select flow_monitor_code from mis_workflow_monitor where flow_list_innerid='I" + u + "'")));
+        Assert.Contains("流程编号传入错误", new Http().Get("/MIS/app_msg/workflow_add.aspx"));
+        Assert.Contains("模板错误", new Http().Get("/MIS/app_msg/workflow_add.aspx?flow_code=none" + u));
+    }
+
     [Fact]
     public void LogTests_RetiredPages_PrintTheirNotice()
     {

@@ -188,4 +188,113 @@ public class LoginTests
         Assert.Contains("'lt_pick'", http.Get("/MIS/weixin_oa/select_list_user_ajax.aspx?dept_all_code=LT9901").Replace("\"", "'"));
         Assert.Contains("alert('账号信息已过期", new Http().Get("/MIS/weixin_oa/select_list_user.aspx"));
     }
+
+    static void PriverioExec(string sql)
+    {
+        using (var c = new System.Data.SqlClient.SqlConnection(SiteFixture.ConnString.Replace("Initial Catalog=oa;", "Initial Catalog=oa_priverio;")))
+        {
+            c.Open();
+            new System.Data.SqlClient.SqlCommand(sql, c).ExecuteNonQuery();
+        }
+    }
+
+    static object PriverioScalar(string sql)
+    {
+        using (var c = new System.Data.SqlClient.SqlConnection(SiteFixture.ConnString.Replace("Initial Catalog=oa;", "Initial Catalog=oa_priverio;")))
+        {
+            c.Open();
+            return new System.Data.SqlClient.SqlCommand(sql, c).ExecuteScalar();
+        }
+    }
+
+    [Fact]
+    public void AppPeoplePickerGivesDepartmentsAndPeople()
+    {
+        string q = Login.AppQuery("lt_sel");
+        Db.Exec("insert into dept (dept,dept_all_code,dept_level,dept_short_name,label) values ('lt-sel-dept','LT204',1,'ltsel',0)");
+        Db.Exec("update userinf set userdept='lt-sel-dept',dept_all_code='LT204',post_name='lt-post',email='lt@x' where username='lt_sel'");
+        string auth = q.Substring(0, q.IndexOf("&phone_sn=")) + q.Substring(q.IndexOf("&page_sn="));
+        var http = new Http();
+        Assert.Contains("<option value=\"LT204\" selected>ltsel</option>", http.Get("/MIS/weixin_oa/select_user.ashx?getslcitem=yes&" + auth));
+        Assert.Contains("select_list_user_checkval('lt_sel','lt_sel','lt-sel-dept',this,'lt@x')", http.Get("/MIS/weixin_oa/select_user.ashx?getdeptuser=yes&dept_all_code=LT204&" + auth));
+        Assert.Contains("username:\"lt_sel\"", System.Net.WebUtility.HtmlDecode(Uri.UnescapeDataString(http.Get("/MIS/weixin_oa/select_user.ashx?getdeptuser=yes&returnobj=yes&usernamelist=lt_sel&" + auth))).Replace("&quot;", "\""));
+        Assert.StartsWith("验证未通过", http.Get("/MIS/weixin_oa/select_user.ashx?getslcitem=yes&username=lt_sel&page_sn=bad"));
+    }
+
+    [Fact]
+    public void WeixinRedirectsStartTheOAuthWithTheSettingsAddresses()
+    {
+        var http = new Http();
+        // WeChat public account (216): host from 100234 and app id from 100236 of the vendor database
+        using (new TempSetting(100234, "info_content_0", "wx.example", "oa_priverio"))
+        using (new TempSetting(100236, "info_content_0", "lt-appid@@lt-secret", "oa_priverio"))
+        {
+            http.Get("/MIS/weixin_oa/weixin_redirect.aspx?request_url=weixin_mydesk_redirect");
+            Assert.Equal(302, http.Status);
+            Assert.Matches("/connect/oauth2/authorize\\?appid=lt-appid&redirect_uri=http://wx.example/mis/weixin_oa/weixin_mydesk_redirect.aspx&response_type=code&scope=snsapi_base&state=[0-9]{8}#wechat_redirect$", Uri.UnescapeDataString(http.Location));
+        }
+        // "quavovex" account (245): host from 100204 and app id from 100236 of the site's database; state keeps the target
+        using (new TempSetting(100204, "info_content_0", "oa.example:81"))
+        using (new TempSetting(100236, "info_content_0", "lt-qv-appid@@lt-secret@@tpl"))
+        {
+            http.Get("/MIS/weixin_oa/QuavovexWeixinRedirect.aspx?state=weixin_news_redirect");
+            Assert.Equal(302, http.Status);
+            Assert.Matches("/connect/oauth2/authorize\\?appid=lt-qv-appid&redirect_uri=http://oa.example:81/mis/weixin_oa/QuavovexWeixinRedirectUrlGo.aspx&response_type=code&scope=snsapi_base&state=[0-9]{8}weixin_news_redirect#wechat_redirect$", Uri.UnescapeDataString(http.Location));
+
+            // WeChat Work (217): corp id from the admin's T100489, host from 100204; the page sends the browser on by script
+            Db.Exec("delete from all_personal_value where info_code='T100489' and username='admin';insert into all_personal_value (info_code,username,T_value) values ('T100489','admin','lt-corp,1000002,lt-secret')");
+            try
+            {
+                string page = http.Get("/MIS/weixin_oa_qiye/weixin_redirect.aspx?request_url=leave");
+                Assert.Matches("window.location.href = '[^']*/connect/oauth2/authorize\\?appid=lt-corp&redirect_uri=http://oa.example:81/mis/weixin_oa_qiye/leave.aspx&response_type=code&scope=snsapi_base&state=qywxapp#wechat_redirect'", Uri.UnescapeDataString(page));
+            }
+            finally
+            {
+                Db.Exec("delete from all_personal_value where info_code='T100489' and username='admin'");
+            }
+            Assert.Contains("未完成相关配置", http.Get("/MIS/weixin_oa_qiye/weixin_redirect.aspx?request_url=leave"));
+        }
+        using (new TempSetting(100204, "info_content_0", ""))
+            Assert.Equal("未设置OA连接域名，设置位置：全局信息设置100204", http.Get("/MIS/weixin_oa/QuavovexWeixinRedirect.aspx?state=weixin_news_redirect"));
+    }
+
+    [Fact]
+    public void WeixinSmsRelayQueuesMessagesOfCustomersUnderContract()
+    {
+        PriverioExec("insert into customer_go2url (company_sn,over_time) values ('lt-co-ok',dateadd(d,30,getdate()));insert into customer_go2url (company_sn,over_time) values ('lt-co-old',dateadd(d,-1,getdate()))");
+        var http = new Http();
+        string r = http.Post("/MIS/weixin_oa/weixin_sms_receive.aspx", "company_sn=lt-co-ok&send_content=" + Uri.EscapeDataString("lt-o1$ss$hello one$cs$lt-o2$ss$hello two$cs$"));
+        Assert.EndsWith("ok", r);
+        Assert.Equal(2, Convert.ToInt32(PriverioScalar("select count(*) from weixin_sms_push_list where company_sn='lt-co-ok'")));
+        Assert.Equal("hello two", PriverioScalar("select push_content from weixin_sms_push_list where company_sn='lt-co-ok' and push_openid='lt-o2'"));
+        Assert.Equal("error", http.Post("/MIS/weixin_oa/weixin_sms_receive.aspx", "company_sn=lt-co-old&send_content=" + Uri.EscapeDataString("lt-o3$ss$x$cs$")));
+        Assert.Equal(0, Convert.ToInt32(PriverioScalar("select count(*) from weixin_sms_push_list where company_sn='lt-co-old'")));
+    }
+
+    [Fact]
+    public void QuavovexLoginClientForwardsBindsOrStartsTheOAuth()
+    {
+        var http = new Http();
+        http.Get("/MIS/weixin_oa/Quavovex_login_client.aspx?curpg=index_mydesk");
+        Assert.Equal(302, http.Status);
+        Assert.EndsWith("QuavovexWeixinRedirect.aspx?state=weixin_mydesk_redirect", http.Location);
+
+        // a bound openid goes on to login_check_user with the packed username, openid, state and page
+        Db.Exec("insert into weixin_client (openid,status,username,oa_website) values ('lt-qv-openid',0,'lt_qv','http://oa.example/')");
+        http.Get("/MIS/weixin_oa/Quavovex_login_client.aspx?now_openid=lt-qv-openid&state=12345678&curpg=index_newmsg");
+        Assert.Equal(302, http.Status);
+        Func<string, string> b64 = v => Convert.ToBase64String(Encoding.UTF8.GetBytes(v));
+        Assert.EndsWith("login_check_user.aspx?" + b64("lt_qv") + "csuncsun" + b64("lt-qv-openid") + "csuncsun" + b64("12345678") + "csun" + b64("index_newmsg") + "csun" + b64("self"), Uri.UnescapeDataString(http.Location));
+
+        // the login form binds a new openid to the user and hands the login on
+        http.Post("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=lt-qv-new&state=1&curpg=index_newmsg", "__VIEWSTATE=&username=lt_qv2&password=pw2&allaroundcode=c");
+        Assert.Equal(302, http.Status);
+        Assert.Contains("login_check_user.aspx?" + b64("lt_qv2") + "csun" + b64("pw2") + "csun" + b64("lt-qv-new"), Uri.UnescapeDataString(http.Location));
+        Assert.Equal("lt_qv2", Db.Scalar("select username from weixin_client where openid='lt-qv-new'"));
+
+        // clinf=yes drops the binding (and, without a state, starts over)
+        http.Get("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=lt-qv-openid&clinf=yes&curpg=index_newmsg");
+        Assert.EndsWith("QuavovexWeixinRedirect.aspx?state=weixin_news_redirect", http.Location);
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from weixin_client where openid='lt-qv-openid'")));
+    }
 }

@@ -60,14 +60,6 @@ public class MailTests
         return Db.Scalar("select id from hm_outemail_setting where inputor='" + u + "'").ToString();
     }
 
-    static bool tmpOps;   // TEMP-MAILCHECK
-    public MailTests()
-    {
-        if (tmpOps) return; tmpOps = true;
-        var psi = new System.Diagnostics.ProcessStartInfo("bash", "-c \"PGPASSWORD=postgres psql -h 127.0.0.1 -U postgres -d oa -f /tmp/mail/ops.sql\"") { UseShellExecute = false };
-        System.Diagnostics.Process.Start(psi).WaitForExit();
-    }
-
     static int Count(string sql) { return Convert.ToInt32(Db.Scalar(sql)); }
 
     [Fact]

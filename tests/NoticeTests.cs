@@ -134,7 +134,7 @@ public class NoticeTests
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from app_menu_flag where username='" + user + "'")));
     }
 
-    [Fact(Skip = "stand-in: text column compared with a number (new_memo.memo_type=0, mis_print_out_order_inf.order_from=0) fails: citext = integer")]
+    [Fact]
     public void NoticeTests_badge_counts_include_unread_notice()
     {
         string user = U("nb");

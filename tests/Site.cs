@@ -153,3 +153,46 @@ public static class Login
         http.Cookies.Add(new Uri(SiteFixture.Url), new Cookie(name, value));
     }
 }
+
+// A global setting (the all_around_information row of one interid) set for the length of a test and put back after:
+// using (new TempSetting(100204, "info_content_0", "127.0.0.1:8080")) { ... }; catalog "oa_priverio" is the vendor
+// database that DbconnPriverio reads.
+public sealed class TempSetting : IDisposable
+{
+    readonly string conn, where;
+    readonly System.Data.DataTable old = new System.Data.DataTable();
+
+    public TempSetting(int interid, string column, string value, string catalog = "oa")
+    {
+        conn = SiteFixture.ConnString.Replace("Initial Catalog=oa;", "Initial Catalog=" + catalog + ";");
+        where = " from all_around_information where interid=" + interid;
+        using (var c = new SqlConnection(conn))
+        {
+            c.Open();
+            new SqlDataAdapter("select *" + where, c).Fill(old);
+            new SqlCommand("delete" + where + ";insert into all_around_information (interid," + column + ") values (" + interid + ",N'" + value.Replace("'", "''") + "')", c).ExecuteNonQuery();
+        }
+    }
+
+    public void Dispose()
+    {
+        using (var c = new SqlConnection(conn))
+        {
+            c.Open();
+            new SqlCommand("delete" + where, c).ExecuteNonQuery();
+            foreach (System.Data.DataRow r in old.Rows)
+            {
+                var cmd = new SqlCommand("", c);
+                var cols = new List<string>();
+                foreach (System.Data.DataColumn col in old.Columns)
+                    if (col.ColumnName.ToLower() != "id" && r[col] != DBNull.Value)
+                    {
+                        cols.Add(col.ColumnName);
+                        cmd.Parameters.AddWithValue("@" + col.ColumnName, r[col]);
+                    }
+                cmd.CommandText = "insert into all_around_information (" + string.Join(",", cols) + ") values (@" + string.Join(",@", cols) + ")";
+                cmd.ExecuteNonQuery();
+            }
+        }
+    }
+}

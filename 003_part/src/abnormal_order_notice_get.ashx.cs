@@ -11,7 +11,8 @@ using System.Data;
 /// </summary>
 public class abnormal_order_notice_get : IHttpHandler
 {
-    private const string salt_value = "SALT_PLACEHOLDER";
+    // one secret with the sender (360 abnormal_order_notice_post): appSettings abnormal_notice_salt
+    private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
 
     public void ProcessRequest(HttpContext context)
     {

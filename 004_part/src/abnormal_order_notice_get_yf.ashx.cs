@@ -13,6 +13,8 @@ using send_wx_sms_Namespace;
 
 public class abnormal_order_notice_get_yf : IHttpHandler
 {
+    // one secret with the sender (360 abnormal_order_notice_post): appSettings abnormal_notice_salt
+    private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
 
     public void ProcessRequest(HttpContext context)
     {
@@ -21,18 +23,18 @@ public class abnormal_order_notice_get_yf : IHttpHandler
         DateTime t = DateTime.UtcNow;
         DateTime datetimeDelay = t.AddHours(-1);//-1小时
         string timenumberDelay = datetimeDelay.ToString("yyyyMMddHH");
-        string pwddelay = FormsAuthentication.HashPasswordForStoringInConfigFile("YOUR_TOKEN_PREFIX" + timenumberDelay + "YOUR_TOKEN_SUFFIX", "SHA1");
+        string pwddelay = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + timenumberDelay + salt_value, "SHA1");
         pwddelay = pwddelay.ToUpper();
 
         t = DateTime.UtcNow;
         string timenumber = t.ToString("yyyyMMddHH");
-        string pwd = FormsAuthentication.HashPasswordForStoringInConfigFile("YOUR_TOKEN_PREFIX" + timenumber + "YOUR_TOKEN_SUFFIX", "SHA1");
+        string pwd = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + timenumber + salt_value, "SHA1");
         pwd = pwd.ToUpper();
 
         t = DateTime.UtcNow;
         DateTime datetimeMore = t.AddHours(1);//+1小时
         string timenumberMore = datetimeMore.ToString("yyyyMMddHH");
-        string pwdMore = FormsAuthentication.HashPasswordForStoringInConfigFile("YOUR_TOKEN_PREFIX" + timenumberMore + "YOUR_TOKEN_SUFFIX", "SHA1");
+        string pwdMore = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + timenumberMore + salt_value, "SHA1");
         pwdMore = pwdMore.ToUpper();
 
 

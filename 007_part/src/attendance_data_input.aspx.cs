@@ -188,7 +188,7 @@ public partial class MIS_hr_attendance_data_input : System.Web.UI.Page
                         + "LEFT OUTER JOIN dept ON userinf.dept_inner_id = dept.inner_id "
                     + "LEFT OUTER JOIN attendance_data_mgn "
                     + "ON dbo.userinf.ID = attendance_data_mgn.userinfid and att_date='" + SqlText(att_date) + "' WHERE "
-                    + "userinf.dept_all_code " + qlb + " and label < 6 ORDER BY dept.dept_all_code,pri ASC";
+                    + "userinf.dept_all_code " + qlb + " and dept.label < 6 ORDER BY dept.dept_all_code,mis_position.pri ASC";
 
         if (dept_all_code + "CS" == "allCS")
         {
@@ -232,7 +232,7 @@ public partial class MIS_hr_attendance_data_input : System.Web.UI.Page
                          + "LEFT OUTER JOIN dept ON userinf.dept_inner_id = dept.inner_id "
                      + "LEFT OUTER JOIN attendance_data_mgn "
                      + "ON dbo.userinf.ID = attendance_data_mgn.userinfid and att_date='" + SqlText(att_date) + "' WHERE "
-                     + "" + qlb + " and label < 6 ORDER BY dept.dept_all_code,pri ASC";
+                     + "" + qlb + " and dept.label < 6 ORDER BY dept.dept_all_code,mis_position.pri ASC";
 
         }
 

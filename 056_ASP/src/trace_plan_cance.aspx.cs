@@ -462,6 +462,7 @@ public partial class MIS_crm_client_trace_plan_finish : System.Web.UI.Page
 
         //自已所属区域的客户、
         sql = sql + " or (cArea_all_code in (SELECT DISTINCT mis_resource.resource_name_code FROM mis_resource RIGHT OUTER JOIN popedom_user ON mis_resource.resource_all_code = popedom_user.Y_InterID WHERE (mis_resource.popedom_inner_id = N'05.101949') AND (popedom_user.popedom > 0) and (popedom_user.username = '" + SqlEscape(user_username) + "' OR popedom_user.position_inner_id = '" + user_positon_inner_id + "' OR popedom_user.position_inner_id = '" + user_assist_positon_inner_id + "')))";
+        sql = sql + ")";
 
         DataSet ds = MyConn.GetDataSet(sql, "menuTable");
         DataTable Tables = ds.Tables["menuTable"];

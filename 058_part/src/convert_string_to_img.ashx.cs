@@ -189,11 +189,11 @@ public class convert_string_to_img : IHttpHandler
                             extension = "jpg";
                         }
                         DateTime tdNow = System.DateTime.Now;
-                        string gname = tdNow.ToString("yyyyMMddHHmmssfff");
+                        string gname = tdNow.ToString("yyyyMMddHHmmssfff") + GenerateUniqueText(8); // one random part for the file and its URL (each called GenerateUniqueText itself, so the URL named no file)
                         string fileurl = Server.MapPath("~") + "files\\attmgn\\"
                             + tdNow.Year.ToString() + "\\"
                             + tdNow.Month.ToString() + "\\" + username
-                            + gname + GenerateUniqueText(8) + iptacurnum + "." + extension;
+                            + gname + iptacurnum + "." + extension;
                         string fpath = Server.MapPath("~") + "files\\attmgn\\"
                             + tdNow.Year.ToString() + "\\"
                             + tdNow.Month.ToString() + "\\";
@@ -212,9 +212,9 @@ public class convert_string_to_img : IHttpHandler
                         src = "/files/attmgn/"
                             + tdNow.Year.ToString() + "/"
                             + tdNow.Month.ToString() + "/" + username
-                            + gname + GenerateUniqueText(8) + iptacurnum + "." + extension;
+                            + gname + iptacurnum + "." + extension;
                         string furlfinal = src;
-                        image.Save(fileurl);
+                        image.Save(Path.GetFullPath(fileurl)); // GetFullPath: libgdiplus (Mono) writes a path as given, backslashes included
                         // Every occurrence of this exact src string in the record is replaced, so
                         // repeated identical images all point to the file saved for the first one.
                         fdata = fdata.Replace(mc.Groups[1].Value, furlfinal);

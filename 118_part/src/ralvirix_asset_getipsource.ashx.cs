@@ -195,7 +195,7 @@ public class getIPSource : IHttpHandler
 		    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;		
         
 	        // 构造请求URL（URL编码防止特殊字符错误）
-	        string url = $"https://ip9.com.cn/get?ip={HttpUtility.UrlEncode(ip)}";
+	        string url = $"{System.Configuration.ConfigurationManager.AppSettings["IpLookupUrl"]}?ip={HttpUtility.UrlEncode(ip)}";
 	        HttpWebRequest request = null;
 	        HttpWebResponse response = null;
 	

@@ -7,6 +7,8 @@ using System.Net;
 using System.Security.Cryptography;
 
 public class poll_ten_seconds : IHttpHandler {
+    // one secret with 360 abnormal_order_notice_post, which it calls: appSettings abnormal_notice_salt
+    private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
 
     public void ProcessRequest(HttpContext context) {
         context.Response.ContentType = "text/html";
@@ -17,15 +19,15 @@ public class poll_ten_seconds : IHttpHandler {
         string post_password_temp = "";
 
         post_password_previous_hour = DateTime.UtcNow.AddHours(-1).ToString("yyyyMMddHH");
-        post_password_previous_hour = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(("SALT_PREFIX" + post_password_previous_hour + "SALT_SUFFIX"), "SHA1");
+        post_password_previous_hour = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(("click" + post_password_previous_hour + salt_value), "SHA1");
         post_password_previous_hour = post_password_previous_hour.ToUpper();
 
         post_password = DateTime.UtcNow.ToString("yyyyMMddHH");
-        post_password = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(("SALT_PREFIX" + post_password + "SALT_SUFFIX"), "SHA1");
+        post_password = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(("click" + post_password + salt_value), "SHA1");
         post_password = post_password.ToUpper();
 
         post_password_next_hour = DateTime.UtcNow.AddHours(1).ToString("yyyyMMddHH");
-        post_password_next_hour = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(("SALT_PREFIX" + post_password_next_hour + "SALT_SUFFIX"), "SHA1");
+        post_password_next_hour = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(("click" + post_password_next_hour + salt_value), "SHA1");
         post_password_next_hour = post_password_next_hour.ToUpper();
 
         post_password_temp = Common.FilterWord(HttpContext.Current.Request["post_password"]);
@@ -135,9 +137,9 @@ public class poll_ten_seconds : IHttpHandler {
         if ((custom_client_website+"CS") != ("CS"))
         {
             string post_password = DateTime.UtcNow.ToString("yyyyMMddHH");
-            post_password = "SALT_PREFIX" + post_password + "SALT_SUFFIX";
+            post_password = "click" + post_password + salt_value;
             post_password = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(post_password, "SHA1");
-            string url = "http://" + custom_client_website+"/mis/poll_service/abnormal_order_notice_post.asp";
+            string url = "http://" + custom_client_website+"/mis/poll_service/abnormal_order_notice_post.ashx";
             string param = "post_password=" + post_password;
             this.PostDefault(url, param);
 
@@ -156,7 +158,7 @@ public class poll_ten_seconds : IHttpHandler {
         {
             System.Random randomClass = new System.Random();
             string post_password = DateTime.UtcNow.ToString("yyyyMMddHH");
-            post_password = "SALT_PREFIX" + post_password + "SALT_SUFFIX";
+            post_password = "click" + post_password + salt_value;
             post_password = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(post_password, "SHA1");
             Encoding originalEncoding = Encoding.GetEncoding("gb2312");
             String url = "http://" + custom_client_website + "/pms/receive_wai_message.ashx";

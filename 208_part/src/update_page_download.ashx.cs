@@ -55,7 +55,7 @@ public class update_page_download : System.Web.IHttpHandler
 
         if (page_site + "CS" != "CS")
         {
-            string url = @"http://updates.vendor.example/files/update_page" + page_site;
+            string url = System.Configuration.ConfigurationManager.AppSettings["UpdatePageUrl"] + page_site;
             string name = Path.GetFileName(url);
             string path = HttpContext.Current.Server.MapPath("/");
             path += page_site.Replace("/", @"\");
@@ -73,7 +73,7 @@ public class update_page_download : System.Web.IHttpHandler
 
         if (page_compiled_name + "CS" != "CS")
         {
-            string url = @"http://updates.vendor.example/files/update_page" + page_compiled_name;
+            string url = System.Configuration.ConfigurationManager.AppSettings["UpdatePageUrl"] + page_compiled_name;
             string path = HttpContext.Current.Server.MapPath("/");
             path += page_compiled_name.Replace("/", @"\");
             if (url + "CS" != "CS")
@@ -87,7 +87,7 @@ public class update_page_download : System.Web.IHttpHandler
 
         if (page_dll_name + "CS" != "CS")
         {
-            string url = @"http://updates.vendor.example/files/update_page" + page_dll_name;
+            string url = System.Configuration.ConfigurationManager.AppSettings["UpdatePageUrl"] + page_dll_name;
             string path = HttpContext.Current.Server.MapPath("/");
             path += page_dll_name.Replace("/", @"\");
             if (url + "CS" != "CS")

@@ -14,6 +14,9 @@ using System.Security.Cryptography;
 
 public class abnormal_order_notice_post : IHttpHandler
 {
+    // one secret with the collector (003 abnormal_order_notice_get) and the poller (181 poll_ten_seconds)
+    private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
+
     public void ProcessRequest(HttpContext context)
     {
         context.Response.ContentType = "text/html";
@@ -24,17 +27,17 @@ public class abnormal_order_notice_post : IHttpHandler
         DateTime dt;
         dt = System.DateTime.UtcNow.AddHours(-1);
         flag1 = dt.ToString("yyyyMMddHH");
-        flag1 = FormsAuthentication.HashPasswordForStoringInConfigFile("SALT_PREFIX_PLACEHOLDER" + flag1 + "SALT_SUFFIX_PLACEHOLDER", "SHA1");
+        flag1 = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag1 + salt_value, "SHA1");
         flag1 = flag1.ToUpper();
 
         dt = System.DateTime.UtcNow;
         flag = dt.ToString("yyyyMMddHH");
-        flag = FormsAuthentication.HashPasswordForStoringInConfigFile("SALT_PREFIX_PLACEHOLDER" + flag + "SALT_SUFFIX_PLACEHOLDER", "SHA1");
+        flag = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag + salt_value, "SHA1");
         flag = flag.ToUpper();
 
         dt = System.DateTime.UtcNow.AddHours(1);
         flag2 = dt.ToString("yyyyMMddHH");
-        flag2 = FormsAuthentication.HashPasswordForStoringInConfigFile("SALT_PREFIX_PLACEHOLDER" + flag2 + "SALT_SUFFIX_PLACEHOLDER", "SHA1");
+        flag2 = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag2 + salt_value, "SHA1");
         flag2 = flag2.ToUpper();
 
         String post_password;
@@ -78,7 +81,7 @@ public class abnormal_order_notice_post : IHttpHandler
             if (sms_dt != null && sms_dt.Rows.Count > 0)
             {
                 flag = System.DateTime.UtcNow.ToString("yyyyMMddHH");
-                flag = FormsAuthentication.HashPasswordForStoringInConfigFile("SALT_PREFIX_PLACEHOLDER" + flag + "SALT_SUFFIX_PLACEHOLDER", "SHA1");
+                flag = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag + salt_value, "SHA1");
 
                 String id;
                 String abnormal_type;
@@ -90,7 +93,7 @@ public class abnormal_order_notice_post : IHttpHandler
                 input_time = sms_dt.Rows[0]["input_time"].ToString();
 
                 //服务商接收信息地址
-                String Url = "http://www.jalnevik.cn:88/mis/poll_service/abnormal_order_notice_get.ashx";
+                String Url = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_get_url"];
                 String postdata = "post_password=" + flag;
                 postdata = postdata + "&client_name=" + client_name;
                 postdata = postdata + "&abnormal_type=" + abnormal_type;

@@ -185,6 +185,8 @@ static class Databases
         CREATE FUNCTION charindex(text, text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT position(lower($1) IN lower($2))';
         CREATE FUNCTION charindex(text, text, integer) RETURNS integer LANGUAGE sql IMMUTABLE AS $$
           SELECT CASE WHEN p = 0 THEN 0 ELSE p + greatest($3, 1) - 1 END FROM (SELECT position(lower($1) IN lower(substr($2, greatest($3, 1)))) AS p) x $$;
+        CREATE FUNCTION ltrim(numeric) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1::text';
+        CREATE FUNCTION rtrim(numeric) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1::text';
         CREATE FUNCTION space(integer) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT repeat('' '', $1)';
         CREATE FUNCTION replicate(text, integer) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT repeat($1, $2)';
         CREATE FUNCTION stuff(text, integer, integer, text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT overlay($1 PLACING $4 FROM $2 FOR $3)';

@@ -540,7 +540,7 @@ class Executor
     void Fail(string msg, int number = 50000)
     {
         Errors++;
-        if (Session.LogOn || w.Log) Console.WriteLine("  error: " + msg);
+        Console.WriteLine("  error: " + msg);
         w.Error(msg, number);
         w.Done(DoneTok, TokenWriter.More | TokenWriter.Err, 0, 0);
     }
@@ -616,6 +616,37 @@ class Executor
             case "RAISERROR": Fail(t.Count > 2 && t[2].K == K.Str ? t[2].T[1..^1].Replace("''", "'") : "RAISERROR"); return;
             case "EXEC": case "EXECUTE": throw new Exception("EXEC of stored procedures is not supported by the SQL Server stand-in.");
             case "END": case "ELSE": throw new Exception($"Incorrect syntax near the keyword '{t[0].T}'.");
+        }
+        // UPDATE t SET @v = expr, col = @v ... : the variables take their values from the row first
+        // (one-row updates, as the code sends them), then the update runs with them.
+        if (k0 == "UPDATE")
+        {
+            int set = -1, end = t.Count, d = 0;
+            for (int i = 1; i < t.Count; i++)
+            {
+                if (t[i].T == "(") d++; else if (t[i].T == ")") d--;
+                if (d != 0 || t[i].K != K.Word) continue;
+                if (set < 0 && t[i].U == "SET") set = i;
+                else if (set >= 0 && t[i].U is "WHERE" or "FROM") { end = i; break; }
+            }
+            for (int i = set + 1; set > 0 && i < end; )
+            {
+                int j = i; d = 0;
+                while (j < end && !(d == 0 && t[j].T == ",")) { if (t[j].T == "(") d++; else if (t[j].T == ")") d--; j++; }
+                if (t[i].K == K.Var && !t[i].T.StartsWith("@@") && i + 1 < j && t[i + 1].T == "=")
+                {
+                    var q = new List<Tok> { new Tok(K.Word, "SELECT") };
+                    q.AddRange(t.GetRange(i + 2, j - i - 2));
+                    q.Add(new Tok(K.Word, "FROM")); q.AddRange(t.GetRange(1, set - 1)); q.AddRange(t.GetRange(end, t.Count - end));
+                    vars[t[i].T] = Scalar(rw.Statement(q));
+                    int cut = j < end ? j + 1 : j;
+                    if (j == end && t[i - 1].T == ",") { i--; }
+                    t.RemoveRange(i, cut - i); end -= cut - i;
+                    continue;
+                }
+                i = j + 1;
+            }
+            if (set > 0 && end == set + 1) { w.Done(DoneTok, (ushort)(TokenWriter.More | TokenWriter.Count), 0xC5, 1); return; }
         }
         // SELECT @a = x, @b = y FROM ... : assignment select
         var assign = new List<string>();

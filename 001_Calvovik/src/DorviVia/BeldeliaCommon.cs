@@ -18,6 +18,12 @@ namespace DorviVia
     /// </summary>
     public class BeldeliaCommon
     {
+        // WeChat's API is reached at the address of appSettings WeixinApiUrl (Web.config).
+        private static string WeixinApiUrl
+        {
+            get { return (System.Configuration.ConfigurationManager.AppSettings["WeixinApiUrl"] ?? "").TrimEnd('/'); }
+        }
+
         public BeldeliaCommon()
         {
         }
@@ -98,7 +104,7 @@ namespace DorviVia
                 }
                 else
                 {
-                    string url = "https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
+                    string url = WeixinApiUrl + "/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
                     string strjson = HttpGet(url, "GET");
                     if (strjson + "CS" != "CS")
                     {
@@ -126,7 +132,7 @@ namespace DorviVia
             else
             {
                 // The insert path runs whenever the stored value read back is null or empty.
-                string url = "https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
+                string url = WeixinApiUrl + "/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
                 string strjson = HttpGet(url, "GET");
                 if (strjson + "CS" != "CS")
                 {
@@ -346,7 +352,7 @@ namespace DorviVia
                     {
                         //拼接请求模板信息的json包
                         string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"你有新的消息，请点击查看！\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + DateTime.Now.ToString("yyyy年MM月dd日") + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_second + "\",\"color\":\"#173177\"}}}";
-                        string url = "https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
+                        string url = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
                         string jsonStr = HttpPost(url, jsonmsg);
                         if (jsonStr + "CS" != "CS")
                         {
@@ -404,7 +410,7 @@ namespace DorviVia
                     {
                         //拼接请求模板信息的json包
                         string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"keyword3\": {\"value\":\"" + send_info_keyword3 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
-                        string url = "https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
+                        string url = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
                         string jsonStr = HttpPost(url, jsonmsg);
                         if (jsonStr + "CS" != "CS")
                         {
@@ -457,7 +463,7 @@ namespace DorviVia
                     {
                         //拼接请求模板信息的json包
                         string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
-                        string url = "https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
+                        string url = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
                         string jsonStr = HttpPost(url, jsonmsg);
                         if (jsonStr + "CS" != "CS")
                         {
@@ -487,7 +493,7 @@ namespace DorviVia
             string strOpenId = "";
             // weixin_code is the one-time code from the OAuth redirect. Values go into the query
             // string without URL encoding.
-            string url = "https://api.weixin.qq.com/sns/oauth2/access_token?appid=" + weinxin_CorpID + "&secret=" + weixin_Secret + "&code=" + weixin_code + "&grant_type=authorization_code";
+            string url = WeixinApiUrl + "/sns/oauth2/access_token?appid=" + weinxin_CorpID + "&secret=" + weixin_Secret + "&code=" + weixin_code + "&grant_type=authorization_code";
             string strjson = HttpGet(url, "GET");
             if (strjson + "CS" != "CS")
             {
@@ -563,7 +569,7 @@ namespace DorviVia
                 }
                 else
                 {
-                    string url = "https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
+                    string url = WeixinApiUrl + "/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
                     string strjson = HttpGet(url, "GET");
                     if (strjson + "CS" != "CS")
                     {
@@ -585,7 +591,7 @@ namespace DorviVia
             }
             else
             {
-                string url = "https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
+                string url = WeixinApiUrl + "/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
                 string strjson = HttpGet(url, "GET");
                 if (strjson + "CS" != "CS")
                 {
@@ -615,7 +621,7 @@ namespace DorviVia
         {
 
             // Returns the raw token JSON, or null on failure, with no caching or parsing.
-            string url = "https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid=YOUR_APPID&secret=YOUR_APP_SECRET";
+            string url = WeixinApiUrl + "/cgi-bin/token?grant_type=client_credential&appid=YOUR_APPID&secret=YOUR_APP_SECRET";
             string strjson = HttpGet(url, "GET");
             return strjson;
         }

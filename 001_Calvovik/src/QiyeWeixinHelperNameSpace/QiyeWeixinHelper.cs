@@ -17,6 +17,12 @@ namespace QiyeWeixinHelperNameSpace
     /// </summary>
     public class QiyeWeixinHelper
     {
+        // WeChat Work's API is reached at the address of appSettings QiyeWeixinApiUrl (Web.config).
+        private static string QiyeWeixinApiUrl
+        {
+            get { return (System.Configuration.ConfigurationManager.AppSettings["QiyeWeixinApiUrl"] ?? "").TrimEnd('/'); }
+        }
+
         public string CorpId
         {
             get;
@@ -129,7 +135,7 @@ namespace QiyeWeixinHelperNameSpace
             //重新加载AccsssToken
             if (data_refresh)
             {
-                string get_url = "https://qyapi.weixin.qq.com/cgi-bin/gettoken?corpid=" + weinxin_CorpID + "&corpsecret=" + weixin_Secret;
+                string get_url = QiyeWeixinApiUrl + "/cgi-bin/gettoken?corpid=" + weinxin_CorpID + "&corpsecret=" + weixin_Secret;
                 string returnStr = HttpGet(get_url, "GET");
                 // HttpGet returns null on failure, and null + "CS" is "CS", so the cache is left
                 // as it was and "" is returned.
@@ -147,7 +153,7 @@ namespace QiyeWeixinHelperNameSpace
             //开始初始化
             if (data_empty)
             {
-                string get_url = "https://qyapi.weixin.qq.com/cgi-bin/gettoken?corpid=" + weinxin_CorpID + "&corpsecret=" + weixin_Secret;
+                string get_url = QiyeWeixinApiUrl + "/cgi-bin/gettoken?corpid=" + weinxin_CorpID + "&corpsecret=" + weixin_Secret;
                 string returnStr = HttpGet(get_url, "GET");
                 if (returnStr + "CS" != "CS")
                 {
@@ -172,7 +178,7 @@ namespace QiyeWeixinHelperNameSpace
         public string GetUserID(string ACCESS_TOKEN, string CODE)
         {
             string result = "";
-            string get_url = @"https://qyapi.weixin.qq.com/cgi-bin/user/getuserinfo?access_token=" + ACCESS_TOKEN + "&code=" + CODE;
+            string get_url = QiyeWeixinApiUrl + @"/cgi-bin/user/getuserinfo?access_token=" + ACCESS_TOKEN + "&code=" + CODE;
             string returnStr = HttpGet(get_url, "GET");
             if (returnStr + "CS" != "CS")
             {
@@ -269,7 +275,7 @@ namespace QiyeWeixinHelperNameSpace
             //重新加载ticket
             if (data_refresh)
             {
-                string get_url = @"https://qyapi.weixin.qq.com/cgi-bin/get_jsapi_ticket?access_token=" + ACCESS_TOKEN;
+                string get_url = QiyeWeixinApiUrl + @"/cgi-bin/get_jsapi_ticket?access_token=" + ACCESS_TOKEN;
                 string returnStr = HttpGet(get_url, "GET");
                 if (returnStr + "CS" != "CS" && returnStr.Contains("\"ticket\""))
                 {
@@ -283,7 +289,7 @@ namespace QiyeWeixinHelperNameSpace
             //开始初始化
             if (data_empty)
             {
-                string get_url = @"https://qyapi.weixin.qq.com/cgi-bin/get_jsapi_ticket?access_token=" + ACCESS_TOKEN;
+                string get_url = QiyeWeixinApiUrl + @"/cgi-bin/get_jsapi_ticket?access_token=" + ACCESS_TOKEN;
                 string returnStr = HttpGet(get_url, "GET");
                 if (returnStr + "CS" != "CS" && returnStr.Contains("\"ticket\""))
                 {
@@ -653,7 +659,7 @@ namespace QiyeWeixinHelperNameSpace
                 string msgparamcard = "\"title\":\"新消息提醒\",\"description\":\""+push_title+"\",\"url\":\""+weixinurl+"\",\"btntxt\":\"查看详情\"";
                 msgparam = msgparam + ",\"textcard\":{" + msgparamcard + "}";
                 string jsonparam = "{" + msgparam + "}";
-                string postreturn = HttpPostJson("https://qyapi.weixin.qq.com/cgi-bin/message/send?access_token=" + ACCESS_TOKEN, jsonparam);
+                string postreturn = HttpPostJson(QiyeWeixinApiUrl + "/cgi-bin/message/send?access_token=" + ACCESS_TOKEN, jsonparam);
                 // HttpPostJson returns "" on failure, so result is "" in that case too.
                 if (postreturn.Contains("errmsg"))
                 {

@@ -12,6 +12,12 @@ namespace WeixinfuwuNameSpace
 {
     public class Weixinfuwu
     {
+        // WeChat's API is reached at the address of appSettings WeixinApiUrl (Web.config).
+        private static string WeixinApiUrl
+        {
+            get { return (System.Configuration.ConfigurationManager.AppSettings["WeixinApiUrl"] ?? "").TrimEnd('/'); }
+        }
+
         public Weixinfuwu()
         { }
         /// <summary>
@@ -87,7 +93,7 @@ namespace WeixinfuwuNameSpace
                     //获取微信中的token和expires_in
                     string myResult = ""; //返回结果 
                     string expires_in = "";
-                    string TokenUrl = "https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
+                    string TokenUrl = WeixinApiUrl + "/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
                     myResult = Weixinfuwu.HttpGet(TokenUrl, "GET");
                     // With no reply, nothing is stored and "" is returned. A reply without
                     // access_token stores an empty token field, which forces a refresh on the next
@@ -111,7 +117,7 @@ namespace WeixinfuwuNameSpace
                 //获取微信中的token和expires_in
                 string myResult = "";
                 string expires_in = "";
-                string TokenUrl = "https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
+                string TokenUrl = WeixinApiUrl + "/cgi-bin/token?grant_type=client_credential&appid=" + weinxin_CorpID + "&secret=" + weixin_Secret;
                 myResult = Weixinfuwu.HttpGet(TokenUrl, "GET");
                 if (myResult + "CS" != "CS")
                 {
@@ -324,7 +330,7 @@ namespace WeixinfuwuNameSpace
                         //消息体
                         string jsonbody = "\"data\":{\"first\": {\"value\":\"你有新的消息，请点击查看！\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + DateTime.Now.ToString("yyyy年MM月dd日") + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_second + "\",\"color\":\"#173177\"}}}";
                         jsondata = jsondata + jsonbody;
-                        string SendMesUrl = "https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + token;
+                        string SendMesUrl = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + token;
                         string re = HttpPost(SendMesUrl, jsondata);
                         if (re + "CS" != "CS")
                         {
@@ -388,7 +394,7 @@ namespace WeixinfuwuNameSpace
                         //消息体
                         string jsonbody = "\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"keyword3\": {\"value\":\"" + send_info_keyword3 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
                         jsondata = jsondata + jsonbody;
-                        string SendMesUrl = "https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + token;
+                        string SendMesUrl = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + token;
                         string re = HttpPost(SendMesUrl, jsondata);
                         if (re + "CS" != "CS")
                         {
@@ -445,7 +451,7 @@ namespace WeixinfuwuNameSpace
                         //消息体
                         string jsonbody = "\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
                         jsondata = jsondata + jsonbody;
-                        string SendMesUrl = "https://api.weixin.qq.com/cgi-bin/message/template/send?access_token=" + token;
+                        string SendMesUrl = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + token;
                         string re = HttpPost(SendMesUrl, jsondata);
                         if (re + "CS" != "CS")
                         {
@@ -478,7 +484,7 @@ namespace WeixinfuwuNameSpace
             // Exchanges a web sign-in code for the user's openid. Returns "" when the request
             // fails or the reply has no openid.
             string myopenid = "";
-            string myTokenUrl = "https://api.weixin.qq.com/sns/oauth2/access_token?appid=" + weinxin_CorpID + "&secret=" + weixin_Secret + "&code=" + weixin_code + "&grant_type=authorization_code";
+            string myTokenUrl = WeixinApiUrl + "/sns/oauth2/access_token?appid=" + weinxin_CorpID + "&secret=" + weixin_Secret + "&code=" + weixin_code + "&grant_type=authorization_code";
             string myResult = HttpGet(myTokenUrl, "GET");
             if (myResult + "CS" != "CS")
             {
@@ -550,7 +556,7 @@ namespace WeixinfuwuNameSpace
                     string expires_in = "";
                     // A refresh with an invalid ACCESS_TOKEN stores an empty ticket, which forces
                     // another refresh on the next call.
-                    string TokenUrl = "https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
+                    string TokenUrl = WeixinApiUrl + "/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
                     myResult = Weixinfuwu.HttpGet(TokenUrl, "GET");
                     if (myResult + "CS" != "CS")
                     {
@@ -569,7 +575,7 @@ namespace WeixinfuwuNameSpace
                 //获取微信中的jsapi_ticket和expires_in
                 string myResult = "";
                 string expires_in = "";
-                string TokenUrl = "https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
+                string TokenUrl = WeixinApiUrl + "/cgi-bin/ticket/getticket?access_token=" + ACCESS_TOKEN + "&type=jsapi";
                 myResult = Weixinfuwu.HttpGet(TokenUrl, "GET");
                 if (myResult + "CS" != "CS")
                 {

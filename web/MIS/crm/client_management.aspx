@@ -28,7 +28,7 @@
 <input type="hidden" id="word" runat="server" />
 <div id="span_close_loading" runat="server"></div>
 <table id="result_table">
-<asp:Repeater ID="Repeater1" runat="server"><ItemTemplate><tr class="client_row"><td><%# Eval("c_flow_id") %></td><td><%# Eval("cCompany") %></td></tr></ItemTemplate></asp:Repeater>
+<asp:Repeater ID="Repeater1" runat="server"><ItemTemplate><tr class="client_row"><td><%# Eval("c_flow_id") %></td><td><%# Eval("cCompany") %></td><td><%# Getclient_status(Eval("client_status").ToString()) %></td><td><%# Eval("cUser") %></td><td><%# GetDateFormatDay(Eval("history_time").ToString()) %></td></tr></ItemTemplate></asp:Repeater>
 </table>
 <webdiyer:AspNetPager ID="AspNetPager1" runat="server" OnPageChanged="AspNetPager1_PageChanged" />
 </form>

@@ -1,4 +1,5 @@
 <%@ Page Language="C#" AutoEventWireup="true" Debug="false"  EnableEventValidation="false" inherits="MIS_hr_emp_work_arrange_print" %>
+<%@ Import Namespace="System.Linq" %>
 <% 
     Response.Write("<html><head>");
     Response.Write("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />");

@@ -227,7 +227,7 @@
 	<td></td>
 	<td colspan="2" style="text-align: center;">
 		<div style="height: 1.6em;">&nbsp;</div> 
-		<input type="text" id="sendbtn" value="确认提交" readonly="" style="border: 0px;background-color: #00a1ea;color: #fff;text-align: center;font-size: 1em;border-radius: 0.44em;width:100%;height: 2.6em;font-size:0.9em" onclick="changebg('sendbtn');checkform();" runat="server" />
+		<input type="text" id="sendbtn" value="确认提交" readonly="" style="border: 0px;background-color: #00a1ea;color: #fff;text-align: center;border-radius: 0.44em;width:100%;height: 2.6em;font-size:0.9em" onclick="changebg('sendbtn');checkform();" runat="server" />
         <input type="hidden" name="sendbtn" value="确认提交" runat="server" />
   		<input type="hidden" id="all_file_id" name="all_file_id" value="" runat="server" />
 	</td>

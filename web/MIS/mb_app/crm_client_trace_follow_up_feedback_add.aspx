@@ -7,6 +7,7 @@
 <input type="hidden" id="post_url" runat="server" />
 <input type="hidden" id="phone_sn" runat="server" />
 <input type="hidden" id="login_type" runat="server" />
+<input type="hidden" id="edit_popedom" value="<%= edit_popedom %>" />
 </form>
 </body>
 </html>

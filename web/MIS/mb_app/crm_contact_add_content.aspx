@@ -99,7 +99,7 @@
 	<td></td>
 	<td colspan="2" style="text-align: center;">
 		<div style="height: 1.6em;">&nbsp;</div> 
-		<input type="text" id="sendbtn" value="确认提交" readonly="" runat="server" style="border: 0px;background-color: #00a1ea;color: #fff;text-align: center;font-size: 1em;border-radius: 0.44em;width:100%;height: 2.6em;font-size:0.9em" onclick="javascript:changebg('sendbtn');checkform();" />
+		<input type="text" id="sendbtn" value="确认提交" readonly="" runat="server" style="border: 0px;background-color: #00a1ea;color: #fff;text-align: center;border-radius: 0.44em;width:100%;height: 2.6em;font-size:0.9em" onclick="javascript:changebg('sendbtn');checkform();" />
         <input type="hidden" id="submit_check" value="0" runat="server" />
 	</td>
 	<td></td>

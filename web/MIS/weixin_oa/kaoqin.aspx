@@ -1,7 +1,6 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="kaoqin.aspx.cs" Inherits="MIS_weixin_oa_kaoqin" %>
 <%@ Import namespace="System.Data" %>
 <%@ Import namespace="System.Data.SqlClient" %>
-<%@ Import namespace="ClassLibrary1" %>
 <%@ Import namespace="System.Web.UI" %>
 <%@ Import namespace="System.Web.UI.WebControls"%>
 <div style="position: relative;background-color:#fff;height:100%;">
