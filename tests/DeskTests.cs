@@ -41,6 +41,7 @@ public class DeskTests
     {
         string u = ChatWebTests.User("dkp");
         string today = DateTime.Now.ToString("yyMMdd");
+        Db.Exec("delete from all_personal_value where info_code in ('M100232','T100233','T100292')");
         Db.Exec("insert into all_personal_value (info_code,M_value) values ('M100232','100101," + today + "')");
         Db.Exec("insert into all_personal_value (info_code,T_value,M_value) values ('T100233','00:00-23:59:59','00:00-23:59:59')");
         Db.Exec("insert into all_personal_value (info_code,N_value,D_value) values ('T100292',60,'2010-01-01')");

@@ -22,7 +22,7 @@ public class NoticeTests
         string code = (100000000 + new Random(Guid.NewGuid().GetHashCode()).Next(899999999)).ToString() + "0";   // 10 digits
         string pos = code.Substring(1, 8);
         Db.Exec("insert into dept (inner_id,dept,deptcode,dept_all_code,dept_level,dept_short_name) values ('" + code + "','D" + code + "','DC','" + code + "',1,'DS')");
-        Db.Exec("insert into mis_position (inner_id,position_name,position_all_code,position_level,pri) values (" + pos + ",'P','" + code + "',1,1)");
+        Db.Exec("insert into mis_position (inner_id,position_name,position_all_code,position_level,pri) values ('" + pos + "','P','" + code + "',1,1)");
         Db.Exec("update userinf set joindate='2015-01-01',dept_inner_id='" + code + "',userdept='D" + code + "',position_inner_id='" + pos + "',position_all_code='" + code + "' where username='" + user + "'");
     }
 
