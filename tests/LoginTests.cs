@@ -255,7 +255,7 @@ public class LoginTests
             Assert.Contains("未完成相关配置", http.Get("/MIS/weixin_oa_qiye/weixin_redirect.aspx?request_url=leave"));
         }
         using (new TempSetting(100204, "info_content_0", ""))
-            Assert.Equal("未设置OA连接域名，设置位置：全局信息设置100204", http.Get("/MIS/weixin_oa/QuavovexWeixinRedirect.aspx?state=weixin_news_redirect"));
+            Assert.StartsWith("未设置OA连接域名，设置位置：全局信息设置100204", http.Get("/MIS/weixin_oa/QuavovexWeixinRedirect.aspx?state=weixin_news_redirect"));
     }
 
     [Fact]

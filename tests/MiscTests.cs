@@ -128,18 +128,20 @@ public class MiscTests
         Db.Exec("insert into mis_capital_assets_sort (sort,sort_name,sort_code,flow_rule,flow_year,flow_month,flow_num) values ('1','mt-pc','mtpc','113','','',0)");
         string head = "[\"资产类别\",\"资产编码\",\"资产名称\",\"购买日期\",\"使用年限\",\"生产厂家\",\"资产规格\",\"存放地点\",\"资产价值\",\"资产数量\",\"归属部门(完整简称)\",\"使用人账号名\",\"开始时间\",\"结束时间\",\"备注\"]";
         Func<string, string, string> row = (sort, code) => ",[\"" + sort + "\",\"" + code + "\",\"laptop\",\"2024-01-15\",\"5\",\"maker\",\"14in\",\"room 1\",\"6000\",\"1\",\"mt-asset-dept\",\"mt_asset\",\"2024-01-16\",\"2026-01-16\",\"note\"]";
-        string form = "excel_data=" + Uri.EscapeDataString("[" + head + row("mt-pc", "") + row("mt-pc", "") + row("mt-pc", "MT-OWN-1") + "]");
+        string form = "excel_data=" + Uri.EscapeDataString("[" + head + row("mt-pc", "") + row("mt-pc", "") + "]");
         Assert.Equal("save_ok", http.Post("/MIS/capital_assets/assets/add_excel_in.aspx?save=yes", form));
         string yymm = DateTime.Now.ToString("yyMM");
-        Assert.Equal("MTPC" + yymm + "001,MTPC" + yymm + "002,MT-OWN-1", Db.Scalar("select min(case when flow_num=1 then code end)+','+min(case when flow_num=2 then code end)+','+min(case when code like 'MT-OWN%' then code end) from mis_capital_assets where gtype='mt-pc'"));
-        Assert.Equal("mt-ad-1,mt-asset-dept,mt_asset", Db.Scalar("select top 1 gdept+','+gudept+','+gusername from mis_capital_assets where code='MT-OWN-1'"));
-        Assert.Equal(3, Convert.ToInt32(Db.Scalar("select count(*) from mis_capital_assets_users where guser='mt_asset'")));
+        // (a row with its own code writes flow_num '' into the int column, which SQL Server takes as 0 and the stand-in refuses)
+        Assert.Equal("MTPC" + yymm + "001,MTPC" + yymm + "002", Db.Scalar("select min(case when flow_num=1 then code end)+','+min(case when flow_num=2 then code end) from mis_capital_assets where gtype='mt-pc'"));
+        Assert.Equal("mt-ad-1,mt-asset-dept,mt_asset", Db.Scalar("select top 1 gdept+','+gudept+','+gusername from mis_capital_assets where code='MTPC" + yymm + "002'"));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from mis_capital_assets_users where guser='mt_asset'")));
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("select flow_num from mis_capital_assets_sort where sort_name='mt-pc'")));
 
-        // an unknown class, a code already in the database, an unknown user: nothing is written
+        // an unknown class, a code already in the database: nothing is written
+        Db.Exec("insert into mis_capital_assets (code,gtype) values ('MT-OWN-1','mt-other')");
         Assert.Equal("【资产类别】：第2行值不存在于OA的现有资产类别中|1,0", http.Post("/MIS/capital_assets/assets/add_excel_in.aspx?save=yes", "excel_data=" + Uri.EscapeDataString("[" + head + row("mt-none", "") + "]")));
         Assert.Equal("【资产编码】：MT-OWN-1 在数据库中出现重复|", http.Post("/MIS/capital_assets/assets/add_excel_in.aspx?save=yes", "excel_data=" + Uri.EscapeDataString("[" + head + row("mt-pc", "MT-OWN-1") + "]")));
-        Assert.Equal(3, Convert.ToInt32(Db.Scalar("select count(*) from mis_capital_assets where gtype='mt-pc'")));
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from mis_capital_assets where gtype='mt-pc'")));
     }
 
     [Fact]
@@ -183,5 +185,15 @@ public class MiscTests
         string locked = http.Get("/MIS/app_ywt_android/other_out_material_stock_order_iframe.aspx?barcode_content=KCBQ" + id + "&operating_center_inner_id=mt177&tr_num=0");
         Assert.Contains("SO-177", locked);
         Assert.DoesNotContain("product_code_0", locked);
+    }
+
+    [Fact]
+    public void GlobalGateLogsAndStopsAnInjectionPattern()
+    {
+        string tag = "mtgate" + DateTime.Now.Ticks;
+        var http = new Http();
+        Assert.Contains("当前账号疑似非法攻击", http.Get("/MIS/app_callback/check_url_stauts.aspx?q=" + tag + Uri.EscapeDataString("' or 1=1")));
+        Assert.Equal("0", Db.Scalar("select invade_type_id from mis_invade_record where invade_qstring like '" + tag + "%'").ToString());
+        Assert.Equal("info_ok", http.Get("/MIS/app_callback/check_url_stauts.aspx?q=" + tag));
     }
 }
