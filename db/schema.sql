@@ -1840,7 +1840,7 @@ CREATE TABLE overtrue_improving (
     inputor_username nvarchar(50) NULL,
     tracker_email nvarchar(500) NULL,
     readuserid ntext NULL,
-    execute_result int NULL DEFAULT 0,
+    execute_result nvarchar(50) NULL,
     delable int NULL DEFAULT 0,
     input_time datetime NULL DEFAULT getdate(),
     update_time datetime NULL DEFAULT getdate()

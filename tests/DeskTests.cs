@@ -139,11 +139,15 @@ public class DeskTests
         string posted = null;
         var served = new Thread(() =>
         {
-            var ctx = listener.GetContext();
-            posted = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            var ok = Encoding.UTF8.GetBytes("{\"code\":0}");
-            ctx.Response.OutputStream.Write(ok, 0, ok.Length);
-            ctx.Response.Close();
+            try
+            {
+                var ctx = listener.GetContext();
+                posted = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                var ok = Encoding.UTF8.GetBytes("{\"code\":0}");
+                ctx.Response.OutputStream.Write(ok, 0, ok.Length);
+                ctx.Response.Close();
+            }
+            catch (Exception) { }
         });
         served.Start();
         try

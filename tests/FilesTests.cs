@@ -102,10 +102,14 @@ public class FilesTests
         listener.Start();
         var served = new Thread(() =>
         {
-            var ctx = listener.GetContext();
-            var bytes = Encoding.UTF8.GetBytes("new text");
-            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            ctx.Response.Close();
+            try
+            {
+                var ctx = listener.GetContext();
+                var bytes = Encoding.UTF8.GetBytes("new text");
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.Close();
+            }
+            catch (Exception) { }
         });
         served.Start();
         try

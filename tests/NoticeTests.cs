@@ -145,7 +145,7 @@ public class NoticeTests
         Assert.True(app.Contains("{\"sub_sort\":\"notice_list\",\"count\":\"") && !app.Contains("\"notice_list\",\"count\":\"0\""), app);
     }
 
-    [Fact(Skip = "stand-in: year() on a text column (meetingsummary.meetingday) fails: function year(citext) does not exist")]
+    [Fact]
     public void NoticeTests_desk_count_includes_unread_notice()
     {
         // PC desktop client: tokenusername + hardware code bound to the user; answer "<total>|message|..." URL-encoded.

@@ -12,6 +12,11 @@ public class business_card_recognition : IHttpHandler
 {
 
     protected HttpContext hc;
+    // the vendor's card-recognition (OCR) centre is reached at the address of appSettings BusinessCardRecognitionUrl (Web.config)
+    private static string RecognitionUrl
+    {
+        get { return System.Configuration.ConfigurationManager.AppSettings["BusinessCardRecognitionUrl"]; }
+    }
     public void ProcessRequest(HttpContext context)
     {
           hc = context;
@@ -78,9 +83,9 @@ public class business_card_recognition : IHttpHandler
                 string extPhoto = "jpg";
                 DateTime mtn = DateTime.Now;
                 string myPhotoName = mtn.ToString("yyyyMMddHHmmss");
-                strOfficePhotoServerPath = hc.Server.MapPath("~") + "files\\business_card\\" + username + myPhotoName + "." + extPhoto;
+                strOfficePhotoServerPath = hc.Server.MapPath("~") + "files/business_card/" + username + myPhotoName + "." + extPhoto;
 
-                string MapPathPublicFileDir = hc.Server.MapPath("~") + "files\\business_card\\";
+                string MapPathPublicFileDir = hc.Server.MapPath("~") + "files/business_card/";
                 string fullPublicFileDir = Path.GetFullPath(MapPathPublicFileDir);
                 string fullPhotoPath = Path.GetFullPath(strOfficePhotoServerPath);
                 if (!fullPhotoPath.StartsWith(fullPublicFileDir, StringComparison.OrdinalIgnoreCase))
@@ -99,7 +104,7 @@ public class business_card_recognition : IHttpHandler
                 string imgfilepath = "/files/business_card/" + username + myPhotoName + "." + extPhoto; 
                 
                 string companysn = getCompanySn() ;
-                string zz = rest("http://recognition-center.example/mis/uploader/business_card_recognition_center.ashx", "company_sn=" + companysn + "&imgurl=" + hc.Server.UrlEncode(imgurl));
+                string zz = rest(RecognitionUrl, "company_sn=" + companysn + "&imgurl=" + hc.Server.UrlEncode(imgurl));
                 msg += "{\"save_sucess\":\"1\",";
                 msg += "\"imgurl\":\"" + hc.Server.UrlEncode(imgfilepath) + "\",";
                 msg += "\"cardinf\":" + zz + "}";

@@ -67,7 +67,7 @@ public class poll_ten_seconds : IHttpHandler {
                 custom_client_website = urlTable.Rows[0]["info_content_0"].ToString();
                 if (custom_client_website == "quavovex")
                 {
-                    String url = "http://oa.customer-a.example/mis/weixin_oa/weixin_sms_send.ashx";
+                    String url = System.Configuration.ConfigurationManager.AppSettings["QuavovexWeixinSmsSendUrl"];
                     String param = "";
                     Encoding encode = System.Text.Encoding.UTF8;
                     this.PostWebRequest(url, param, encode);
@@ -121,7 +121,7 @@ public class poll_ten_seconds : IHttpHandler {
             new_car_number = news_infoTable.Rows[0]["car_number"].ToString();
             new_oa_website = news_infoTable.Rows[0]["oa_website"].ToString();
 
-            WeixinfuwuNameSpace.Weixinfuwu.HttpGet("http://www.vendor.example/mis/weixin_pms/save_car_number.aspx?car_number=" + HttpContext.Current.Server.UrlEncode(new_car_number) + "&oa_website=" + new_oa_website, "");
+            WeixinfuwuNameSpace.Weixinfuwu.HttpGet(System.Configuration.ConfigurationManager.AppSettings["PmsSaveCarNumberUrl"] + "?car_number=" + HttpContext.Current.Server.UrlEncode(new_car_number) + "&oa_website=" + new_oa_website, "");
             string temp_id_SQL = "update ng_car_in_list set upload_state='1',upload_time=getdate() where id='" + temp_id.Replace("'", "''") + "';";
             p_db_conn.ExecSQL(temp_id_SQL);
         }

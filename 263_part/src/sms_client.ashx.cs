@@ -11,6 +11,11 @@ using DbConnNameSpace;
 
 public class sms_client : IHttpHandler
 {
+    // the vendor's SMS centre is reached at the address of appSettings SmsCenterUrl (Web.config)
+    private static string SmsCenterUrl
+    {
+        get { return System.Configuration.ConfigurationManager.AppSettings["SmsCenterUrl"]; }
+    }
 
     public void ProcessRequest(HttpContext context)
     {
@@ -25,7 +30,7 @@ public class sms_client : IHttpHandler
         }
 
         string return_value = "";
-        string posturl = "http://www.sms-center.example/mis/uploader/sms_center.ashx";
+        string posturl = SmsCenterUrl;
         string postData = "";
 
         string sNlw = Common.FilterWord(context.Request["nlw"]);

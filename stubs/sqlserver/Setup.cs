@@ -176,6 +176,9 @@ static class Databases
         CREATE FUNCTION year(timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT extract(year FROM $1)::int';
         CREATE FUNCTION month(timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT extract(month FROM $1)::int';
         CREATE FUNCTION day(timestamp) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT extract(day FROM $1)::int';
+        CREATE FUNCTION year(text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT year($1::timestamp)';
+        CREATE FUNCTION month(text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT month($1::timestamp)';
+        CREATE FUNCTION day(text) RETURNS integer LANGUAGE sql IMMUTABLE AS 'SELECT day($1::timestamp)';
         CREATE FUNCTION tsql_isnull(anycompatible, anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS 'SELECT coalesce($1, $2)';
         CREATE FUNCTION tsql_isnull(boolean, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT coalesce($1, $2::boolean)';
         CREATE FUNCTION iif(boolean, anycompatible, anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS 'SELECT CASE WHEN $1 THEN $2 ELSE $3 END';
