@@ -1250,6 +1250,7 @@ CREATE TABLE meetingsummary (
     popedom_position_only ntext NULL,
     popedom_position_like ntext NULL,
     popedom_user ntext NULL,
+    readuserid ntext NULL,
     input_time datetime NULL DEFAULT getdate()
 );
 -- used by: 156 meeting_list, 157 meeting_show, 302 meeting_list_more

@@ -39,5 +39,6 @@ public class BuildTests
         Assert.Contains("TestCo的服务器环境检测正确", http.Get("/MIS/app_callback/checkerror.aspx"));
         http.Get("/MIS/app_callback/checkerror.aspx");
         Assert.Equal(1, (int)Db.Scalar("select count(*) from all_personal_value where info_code='N100357'"));
+        Db.Exec("delete from all_around_information where interid=100024");
     }
 }

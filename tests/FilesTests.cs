@@ -114,7 +114,7 @@ public class FilesTests
         served.Start();
         try
         {
-            string tk = Sha1("jalnevik" + visitcode, false);
+            string tk = Sha1(Convert.ToString(Db.Scalar("select info_content_0 from all_around_information where interid=100024")) + "jalnevik" + visitcode, false);
             string body = new Http().Send("POST", "/MIS/uploader/onlyoffice/cb.aspx?visitcode=" + visitcode + "&tk=" + tk + "&oauser=" + u,
                 "{\"key\":\"k1\",\"status\":2,\"url\":\"http://127.0.0.1:" + port + "/f.docx\"}", "application/json");
             Assert.Equal("{\"error\":0}", body);

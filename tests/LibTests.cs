@@ -19,7 +19,7 @@ public class LibTests
     }
 
     // WeChat's API as WeixinApiUrl / QiyeWeixinApiUrl (tests/App.config) address it: answered inside the test.
-    const string WeixinApi = "http://127.0.0.1:17092/";
+    const string WeixinApi = "http://127.0.0.1:17192/";
 
     sealed class FakeApi : IDisposable
     {

@@ -22,7 +22,7 @@ public class OutsideTests
         {
             listener.Prefixes.Add(prefix);
             listener.Start();
-            System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+            new System.Threading.Thread(() =>
             {
                 while (listener.IsListening)
                 {
@@ -32,10 +32,11 @@ public class OutsideTests
                     try { body = Regex.Unescape(body); } catch (ArgumentException) { }
                     lock (got) got.Add(c.Request.HttpMethod + " " + c.Request.Url.PathAndQuery + "\n" + body);
                     byte[] bytes = Encoding.UTF8.GetBytes(answer(c.Request.Url.AbsolutePath));
+                    c.Response.KeepAlive = false;
                     c.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     c.Response.Close();
                 }
-            });
+            }) { IsBackground = true }.Start();
         }
 
         // the first recorded request whose first line contains part ("" if none)
@@ -99,7 +100,7 @@ public class OutsideTests
     static void QiyeUser(string username, string openid)
     {
         Login.User(username);
-        Db.Exec("update userinf set dept_inner_id='os-dept' where username='" + username + "'");
+        Db.Exec("update userinf set dept_inner_id='100002' where username='" + username + "'");
         Db.Exec("insert into userinf_weixin (username,openid,platform) values ('" + username + "','" + openid + "','weixin_qiye')");
     }
 
@@ -130,9 +131,10 @@ public class OutsideTests
         using (var dd = DingTalk())
         {
             string page = new Http().Get("/MIS/dingding_oa/dd_share_iframe.aspx?cd=1&lnk=" + Uri.EscapeDataString(Link));
+            File.WriteAllText("/tmp/outside/dbg_dd.txt", page);
             Assert.Contains("jt:dd-ticket", page);
             Assert.Contains("var CorpId= \"local-dingtalk-corpid\"", page);
-            AssertSigned(page, "SHA256", "dd-ticket", Link);
+            AssertSigned(page, "SHA1", "dd-ticket", Link);
             Assert.NotEqual("", dd.Find("/dingtalk/get_jsapi_ticket?access_token=dd-token"));
         }
     }
@@ -304,7 +306,9 @@ public class OutsideTests
             Assert.Equal("{\"save_sucess\":\"1\",\"imgurl\":\"%2ffiles%2fbusiness_card%2f" + name + "\",\"cardinf\":{\"name\":\"Zhang San\"}}", answer);
             Assert.True(File.Exists(Path.Combine(dir, name)));
             File.Delete(Path.Combine(dir, name));
-            Assert.Contains("POST /ocr/business_card_recognition_center.ashx\ncompany_sn=os-company-9&imgurl=http%3a%2f%2f127.0.0.1%3a8080%2ffiles%2fbusiness_card%2f" + name, ocr.Find("/ocr/"));
+            File.WriteAllText("/tmp/outside/dbg_card.txt", ocr.Find("/ocr/"));
+            // (imgurl is http://<Host>/files/business_card/<name>; behind nginx the host comes without its port)
+            Assert.Matches("^POST /ocr/business_card_recognition_center.ashx\ncompany_sn=os-company-9&imgurl=http%3a%2f%2f127.0.0.1(%3a8080)?%2ffiles%2fbusiness_card%2f" + name + "$", ocr.Find("/ocr/"));
         }
     }
 
@@ -325,7 +329,7 @@ public class OutsideTests
         using (new TempSetting(100236, "info_content_0", "wx-app@@wx-secret@@tmpl-q"))
         using (var wx = Weixin())
         {
-            new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken());
+            File.WriteAllText("/tmp/outside/dbg_qv.txt", new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken()) + "\n" + wx.Find(""));
             string sent = wx.Find("/weixin/cgi-bin/message/template/send?access_token=wx-token");
             Assert.Contains("\"touser\":\"os-qv-o1\",\"template_id\":\"tmpl-q\"", sent);
             Assert.Contains("/mis/weixin_oa/login_check_user.aspx?", sent);
@@ -343,7 +347,8 @@ public class OutsideTests
         using (new TempSetting(100204, "info_content_0", "127.0.0.1:17098"))
         using (var vendor = new Service("http://127.0.0.1:17098/", path => "ok"))
         {
-            new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken());
+            File.WriteAllText("/tmp/outside/dbg_pr.txt", new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken()));
+            File.WriteAllText("/tmp/outside/dbg_pr2.txt", vendor.Find("GET") + "|" + vendor.Find("abnormal") + "|" + Db.Scalar("select count(*) from ng_car_in_list where car_number='A12345' and upload_state=0") + "|" + Db.Scalar("select top 1 id from ng_car_in_list where upload_state='0' order by id asc"));
             Assert.NotEqual("", vendor.Find("GET /mis/weixin_pms/save_car_number.aspx?car_number=A12345&oa_website=oa.test"));
             string token = PollToken();
             Assert.Contains("\npost_password=" + token, vendor.Find("POST /pms/receive_wai_message.ashx"));

@@ -52,7 +52,8 @@ public class MIS_dingding_oa_dd_share_iframe : System.Web.UI.Page
         curUrl = share_link;
         this.param = "jsapi_ticket=" + this.jsapi_ticket + "&noncestr=" + this.noncestr + "&timestamp=" + this.timestamp + "&url=" + this.curUrl + "";
 
-        this.signature = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(param, "SHA256");
+        // SHA-1 as DingTalk's JSAPI signature is (HashPasswordForStoringInConfigFile takes only SHA1 and MD5: "SHA256" threw)
+        this.signature = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(param, "SHA1");
         //转换为小写
         this.signature = signature.ToLower();
     }

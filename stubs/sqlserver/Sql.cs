@@ -617,6 +617,7 @@ class Executor
             case "EXEC": case "EXECUTE": throw new Exception("EXEC of stored procedures is not supported by the SQL Server stand-in.");
             case "END": case "ELSE": throw new Exception($"Incorrect syntax near the keyword '{t[0].T}'.");
         }
+        if (k0 is "INSERT" or "UPDATE") EmptyStrings(t);
         // UPDATE t SET @v = expr, col = @v ... : the variables take their values from the row first
         // (one-row updates, as the code sends them), then the update runs with them.
         if (k0 == "UPDATE")
@@ -684,6 +685,56 @@ class Executor
             }
             return 0;
         });
+    }
+
+    // SQL Server reads '' as 0 in a number column and as 1900-01-01 in a datetime column; PostgreSQL refuses
+    // it. For INSERT ... (cols) VALUES (...) and UPDATE ... SET col = '' the empty strings are turned into
+    // those values by the column's type.
+    void EmptyStrings(List<Tok> t)
+    {
+        bool Empty(Tok k) => k.K == K.Str && k.T == "''" || k.K == K.Var && vars.TryGetValue(k.T, out var v) && v is string sv && sv == "";
+        if (!t.Exists(Empty)) return;
+        var cols = new List<(string col, int at)>();
+        string table = null;
+        int Close(int i) { int d = 0; for (; i < t.Count; i++) { if (t[i].T == "(") d++; else if (t[i].T == ")" && --d == 0) return i; } return t.Count; }
+        List<(int a, int b)> Items(int open, int close)
+        {
+            var r = new List<(int, int)>(); int d = 0, a = open + 1;
+            for (int i = open + 1; i < close; i++)
+            {
+                if (t[i].T == "(") d++; else if (t[i].T == ")") d--;
+                else if (t[i].T == "," && d == 0) { r.Add((a, i)); a = i + 1; }
+            }
+            r.Add((a, close)); return r;
+        }
+        if (t[0].U == "INSERT")
+        {
+            int open = t.FindIndex(k => k.T == "("), vi = t.FindIndex(k => k.U == "VALUES");
+            if (open < 2 || vi < open || t[open - 1].U == "VALUES") return;
+            table = t[open - 1].T;
+            var names = Items(open, Close(open)); int vo = vi + 1;
+            if (vo >= t.Count || t[vo].T != "(") return;
+            var vals = Items(vo, Close(vo));
+            for (int i = 0; i < names.Count && i < vals.Count; i++)
+                if (vals[i].b - vals[i].a == 1 && Empty(t[vals[i].a])) cols.Add((t[names[i].a].T, vals[i].a));
+        }
+        else if (t[0].U == "UPDATE")
+        {
+            table = t[1].T;
+            for (int i = 3; i + 2 < t.Count; i++)
+                if (t[i + 1].T == "=" && Empty(t[i + 2]) && (t[i - 1].U == "SET" || t[i - 1].T == ",") && (i + 3 == t.Count || t[i + 3].T == "," || t[i + 3].K == K.Word))
+                    cols.Add((t[i].T, i + 2));
+        }
+        if (table == null || cols.Count == 0) return;
+        string Name(string n) => n.Trim('[', ']', '"').Split('.')[^1].ToLowerInvariant().Replace("'", "");
+        var types = Pg("SELECT column_name::text, data_type::text FROM information_schema.columns WHERE table_schema = 'public' AND table_name = '" + Name(table) + "'",
+            rd => { var m = new Dictionary<string, string>(); while (rd.Read()) m[rd.GetString(0)] = rd.GetString(1); return m; });
+        foreach (var (col, at) in cols)
+            if (types.TryGetValue(Name(col), out var type))
+            {
+                if (type is "integer" or "smallint" or "bigint" or "numeric" or "real" or "double precision" or "boolean") t[at] = new Tok(K.Num, "0");
+                else if (type.StartsWith("timestamp") || type == "date") t[at] = new Tok(K.Str, "'1900-01-01'");
+            }
     }
 
     void Declare(List<Tok> t)
