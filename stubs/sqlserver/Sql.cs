@@ -168,9 +168,9 @@ class Parser
                     {
                         bool part = u switch
                         {
-                            "SELECT" => prev is "UNION" or "ALL" or "EXCEPT" or "INTERSECT" or "AS" || (kw == "INSERT" && !seenSelVals),
+                            "SELECT" => prev is "UNION" or "ALL" or "EXCEPT" or "INTERSECT" or "AS" || (kw is "INSERT" or "WITH" && !seenSelVals),
                             "SET" => (kw == "UPDATE" && !seenSet) || kw == "ALTER",
-                            "INSERT" or "UPDATE" or "DELETE" => prev is "ON" or "FOR" or "AFTER" or "OF" or "," or "INSTEAD" || kw == "CREATE",
+                            "INSERT" or "UPDATE" or "DELETE" => prev is "ON" or "FOR" or "AFTER" or "OF" or "," or "INSTEAD" || kw == "CREATE" || (kw == "WITH" && !seenSelVals),
                             "DROP" or "ALTER" => kw == "ALTER",
                             "EXEC" or "EXECUTE" => kw == "INSERT" && !seenSelVals,
                             _ => false
@@ -254,6 +254,10 @@ class Rewriter
         if (k0 == "ALTER" && k1 == "TABLE") return AlterTable(t);
         if (k0 == "INSERT" && k1 != "INTO") t.Insert(1, new Tok(K.Word, "INTO"));
         if (k0 == "DELETE" && k1 != "FROM") t.Insert(1, new Tok(K.Word, "FROM"));
+        // common table expressions may refer to themselves; OPTION (MAXRECURSION n) has no PostgreSQL form
+        if (k0 == "WITH" && k1 != "RECURSIVE") t.Insert(1, new Tok(K.Word, "RECURSIVE"));
+        int opt = t.FindLastIndex(k => k.U == "OPTION");
+        if (opt > 0 && opt + 1 < t.Count && t[opt + 1].T == "(" && t[^1].T == ")") t.RemoveRange(opt, t.Count - opt);
         return Expr(t, 0, t.Count);
     }
 
