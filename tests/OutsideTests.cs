@@ -13,6 +13,7 @@ using Xunit;
 public class OutsideTests
 {
     // A stand-in service: answers each request with answer(path) and records "METHOD path?query" + "\n" + body.
+    // It closes each connection, so that the site keeps no pooled connection to a listener a later test has closed.
     sealed class Service : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
@@ -131,7 +132,6 @@ public class OutsideTests
         using (var dd = DingTalk())
         {
             string page = new Http().Get("/MIS/dingding_oa/dd_share_iframe.aspx?cd=1&lnk=" + Uri.EscapeDataString(Link));
-            File.WriteAllText("/tmp/outside/dbg_dd.txt", page);
             Assert.Contains("jt:dd-ticket", page);
             Assert.Contains("var CorpId= \"local-dingtalk-corpid\"", page);
             AssertSigned(page, "SHA1", "dd-ticket", Link);
@@ -306,7 +306,6 @@ public class OutsideTests
             Assert.Equal("{\"save_sucess\":\"1\",\"imgurl\":\"%2ffiles%2fbusiness_card%2f" + name + "\",\"cardinf\":{\"name\":\"Zhang San\"}}", answer);
             Assert.True(File.Exists(Path.Combine(dir, name)));
             File.Delete(Path.Combine(dir, name));
-            File.WriteAllText("/tmp/outside/dbg_card.txt", ocr.Find("/ocr/"));
             // (imgurl is http://<Host>/files/business_card/<name>; behind nginx the host comes without its port)
             Assert.Matches("^POST /ocr/business_card_recognition_center.ashx\ncompany_sn=os-company-9&imgurl=http%3a%2f%2f127.0.0.1(%3a8080)?%2ffiles%2fbusiness_card%2f" + name + "$", ocr.Find("/ocr/"));
         }
@@ -329,7 +328,7 @@ public class OutsideTests
         using (new TempSetting(100236, "info_content_0", "wx-app@@wx-secret@@tmpl-q"))
         using (var wx = Weixin())
         {
-            File.WriteAllText("/tmp/outside/dbg_qv.txt", new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken()) + "\n" + wx.Find(""));
+            new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken());
             string sent = wx.Find("/weixin/cgi-bin/message/template/send?access_token=wx-token");
             Assert.Contains("\"touser\":\"os-qv-o1\",\"template_id\":\"tmpl-q\"", sent);
             Assert.Contains("/mis/weixin_oa/login_check_user.aspx?", sent);
@@ -347,8 +346,7 @@ public class OutsideTests
         using (new TempSetting(100204, "info_content_0", "127.0.0.1:17098"))
         using (var vendor = new Service("http://127.0.0.1:17098/", path => "ok"))
         {
-            File.WriteAllText("/tmp/outside/dbg_pr.txt", new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken()));
-            File.WriteAllText("/tmp/outside/dbg_pr2.txt", vendor.Find("GET") + "|" + vendor.Find("abnormal") + "|" + Db.Scalar("select count(*) from ng_car_in_list where car_number='A12345' and upload_state=0") + "|" + Db.Scalar("select top 1 id from ng_car_in_list where upload_state='0' order by id asc"));
+            new Http().Get("/MIS/poll_service/poll_ten_seconds.ashx?post_password=" + PollToken());
             Assert.NotEqual("", vendor.Find("GET /mis/weixin_pms/save_car_number.aspx?car_number=A12345&oa_website=oa.test"));
             string token = PollToken();
             Assert.Contains("\npost_password=" + token, vendor.Find("POST /pms/receive_wai_message.ashx"));
