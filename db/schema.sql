@@ -2526,3 +2526,17 @@ CREATE TABLE scm_product_stock_list_id_to_batch_no (
     roll_no nvarchar(100) NULL,
     split_roll_no nvarchar(100) NULL
 );
+
+-- used by: 001 CheckAppPagesn.check_pagesn_ywt (device id of the "ywt" app's users)
+CREATE TABLE userinf_app_ywt (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    phone_sn nvarchar(200) NULL
+);
+
+-- used by: 001 CheckAppPagesn.check_pagesn_rc (device id of the outside users' "rc" app)
+CREATE TABLE out_userinf_app_rc (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    username nvarchar(50) NULL,
+    phone_sn nvarchar(200) NULL
+);

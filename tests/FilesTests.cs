@@ -383,4 +383,17 @@ public class FilesTests
         foreach (var p in new[] { "file_mgn_show_content", "file_mgn_list", "file_mgn_show", "file_mgn_list_ajax", "attachment_page", "file_upload" })
             Assert.Contains("latest version of APP", new Http().Get("/MIS/app_msg/" + p + ".aspx"));
     }
+
+    [Fact]
+    public void FilesTests_RepairNetdiskCompany_RelinksMovedFoldersAndRebuildsTheirPaths()
+    {
+        string u = U("rep");
+        Func<string, string, string> row = (name, pnd) => Str("insert into mis_netdisk_company (file_name,parent_node,old_id,old_pnd) values ('" + name + "','0','o" + u + name + "','" + pnd + "'); select SCOPE_IDENTITY()");
+        string root = row("r", "0"), a = row("a", "o" + u + "r"), b = row("b", "o" + u + "a");
+        new Http().Get("/MIS/netdisk_company/repair_netdisk_company_bug.ashx");
+        Assert.Equal("0", Str("select parent_node from mis_netdisk_company where id=" + b));   // only with move=yes
+        new Http().Get("/MIS/netdisk_company/repair_netdisk_company_bug.ashx?move=yes");
+        Assert.Equal(root + "|0/" + root, Str("select parent_node+'|'+file_node_path from mis_netdisk_company where id=" + a));
+        Assert.Equal(a + "|0/" + root + "/" + a, Str("select parent_node+'|'+file_node_path from mis_netdisk_company where id=" + b));
+    }
 }

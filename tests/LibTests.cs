@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 // Library jobs of 001_Calvovik that no page calls: called straight from Site.dll.
@@ -46,6 +47,24 @@ public class LibTests
         }
 
         public void Dispose() { listener.Close(); }
+    }
+
+    // Runs code that writes into the current Response, inside a stand-in request; returns what it wrote.
+    // (Under Mono, settings can't be read inside it: the code run here must not use DbConn.)
+    static string InPage(Action code)
+    {
+        var output = new System.IO.StringWriter();
+        System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("lib.aspx", "http://127.0.0.1/lib.aspx", ""), new System.Web.HttpResponse(output));
+        try { code(); }
+        catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+        finally { System.Web.HttpContext.Current = null; }
+        return output.ToString();
+    }
+
+    static string Sha1(string s)
+    {
+        using (var sha = System.Security.Cryptography.SHA1.Create())
+            return BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(s))).Replace("-", "").ToLower();
     }
 
     [Fact]
@@ -241,5 +260,127 @@ public class LibTests
                 Assert.True(png.Length > 1000);
             }
         }
+    }
+
+    [Fact]
+    public void Order_numbers_start_a_new_sort_then_count_up_with_prefix_date_part_and_padding()
+    {
+        Login.User("lib_flow1");
+        var f = new OrderFlowIdNameSpace.OrderFlowId();
+        // an unknown sort gets its row, then a reload script goes to the Response (none outside a request)
+        Assert.Throws<NullReferenceException>(() => f.Get_flow_id("lib_flow1", "lib_sort_new"));
+        string prefix = Db.Scalar("select order_prefix from mis_order_flow_id where order_sort='lib_sort_new' and order_serial=0 and order_serial_mode='2' and order_serial_len=3").ToString();
+        Assert.Matches("^CS[0-9][0-9]$", prefix);
+        string day = DateTime.Now.ToString("yyMMdd");
+        Assert.Equal(prefix + day + "001", f.Get_flow_id("lib_flow1", "lib_sort_new"));
+        Assert.Equal(prefix + day + "002", f.Get_flow_id("lib_flow1", "lib_sort_new"));
+
+        // mode 0 (yearly) restarts in a new year; mode 1 (monthly) goes on within the month
+        Db.Exec("insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('lib_sort_y',41,'LY','0',4,'2001','1','1')");
+        Assert.Equal("LY" + DateTime.Now.ToString("yy") + "0001", f.Get_flow_id("lib_flow1", "lib_sort_y"));
+        Db.Exec("insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('lib_sort_m',7,'LM','1',2,'"
+            + DateTime.Now.Year + "','" + DateTime.Now.Month + "','1')");
+        Assert.Equal("LM" + DateTime.Now.ToString("yyMM") + "08", f.Get_flow_id("lib_flow1", "lib_sort_m"));
+    }
+
+    [Fact]
+    public void Sqlkey_app_token_check_takes_the_hourly_sha1_of_user_and_given_device_in_either_case()
+    {
+        string hour = DateTime.Now.ToString("yyyyMMddHH");
+        var k = new SqlKey();
+        Assert.Equal(0, k.checkPagesn("lib_any", Sha1("lib_anyph9" + hour).ToUpper(), "ph9"));
+        Assert.Equal(0, k.checkPagesn("lib_any", Sha1("lib_anyph9" + hour), "ph9"));
+        Assert.Equal(2, k.checkPagesn("lib_any", Sha1("lib_anyph8" + hour), "ph9"));
+    }
+
+    [Fact]
+    public void Black_ip_state_tells_blocked_unlisted_and_exempt_addresses()
+    {
+        Db.Exec("insert into mis_black_list (IP,banner_name,banner_username) values ('10.77.1.5','lib','lib')");
+        var k = new SqlKey();
+        Assert.Equal(1, k.check_black_ip_state("10.77.1.5", 1));
+        Assert.Equal(4, k.check_black_ip_state("10.77.1.5", 0));
+        Assert.Equal(0, k.check_black_ip_state("10.77.1.6", 1));
+        Assert.Equal(4, k.check_black_ip_state("127.0.0.1", 1));
+    }
+
+    [Fact]
+    public void Extension_list_check_gives_each_extension_neither_configured_nor_always_allowed()
+    {
+        string[] exts = { ".JPG", "xyz", "Docx", "qq" };
+        Assert.Equal(",xyz,qq", new CheckFileExtnamespace.CheckFileExt().CheckErrorFileExt(exts));
+        Assert.Equal("jpg", exts[0]);
+    }
+
+    [Fact]
+    public void Alert_scripts_carry_the_escaped_message_and_nothing_is_written_for_an_empty_one()
+    {
+        var h = new HtmEndNameSpace.HtmEnd();
+        Assert.Contains("alert('it\\u0027s');history.back();</script>", InPage(() => h.GetHtmEnd("it's")));
+        Assert.Contains("alert('a\\\"b');</script>", InPage(() => h.GetAlert("a\"b")));
+        Assert.Contains("alert('done');</script>", InPage(() => h.GetAlertEnd("done")));
+        Assert.Contains("alert('go');window.location.href ='/x.aspx?a=1\\u0027';</script>", InPage(() => h.GetAlertUrl("go", "/x.aspx?a=1'")));
+        Assert.Equal("", InPage(() => { h.GetHtmEnd(""); h.GetAlertEnd(null); }));
+    }
+
+    [Fact]
+    public void System_messages_reach_each_listed_user_and_with_pushing_on_also_queue_a_wechat_push()
+    {
+        Login.User("lib_msg1");
+        Login.User("lib_msg2");
+        Db.Exec("update userinf set dept_inner_id='100002' where username='lib_msg1'");
+        Db.Exec("insert into userinf_weixin (username,openid,platform) values ('lib_msg1','lib-openid-m1','weixin')");
+        object old = Db.Scalar("select info_content_2 from all_around_information where interid=100241");
+        Db.Exec("IF NOT EXISTS (select id from all_around_information where interid=100241) insert into all_around_information (interid) values (100241)");
+        Db.Exec("update all_around_information set info_content_2='1' where interid=100241");
+        try
+        {
+            Assert.Equal(0, new send_msg_Namespace.send_msg().Send_mail(",lib_msg1, lib_msg2,", "lib title", "it's here"));
+        }
+        finally
+        {
+            Db.Exec("update all_around_information set info_content_2=" + (old == null || old is DBNull ? "NULL" : "'" + old.ToString().Replace("'", "''") + "'") + " where interid=100241");
+        }
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from msg where Send='admin' and content='it''s here' and (Receive='lib_msg1' or Receive='lib_msg2')")));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select app_new_msg from userinf where username='lib_msg2'")));
+        Assert.Equal("newmsg$@$lib title", Db.Scalar("select push_content from weixin_sms_push_list where push_openid='lib-openid-m1'"));
+    }
+
+    [Fact]
+    public void Site_error_handler_files_a_server_alarm_with_the_url()
+    {
+        string tag = "lib_err" + DateTime.Now.Ticks;
+        new Http().Get("/MIS/" + tag + ".aspx");
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from mis_client_abnormal_log where abnormal_type='星云MIS服务器报警' and abnormal_content like '%" + tag + "%'")));
+        Db.Exec("delete from mis_black_list where IP='127.0.0.1'");
+    }
+
+    [Fact]
+    public void Stock_out_writes_the_ledger_lowers_the_total_and_the_stock_on_hand_or_for_a_sale_the_ordered_quantity()
+    {
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Db.Exec("insert into scm_product_stock (operating_center_inner_id,product_code,able_quantity,sum_quantity,out_quantity) values ('100779','LIB-O1',10,10,3)");
+        Assert.Equal(0, erp.erp_stock_running_out_insert(100779, "lib center", 100779, "LIB-O1", "lib paper", "领料出库", "OUT-LIB1", "1",
+            "B1", 1, 0, 4m, "lib_user", "lib name", 1.2m, 100m, 0, "", "", "", "scm_other_out_order", 0, 2.5m, ""));
+        Assert.Equal(0, erp.erp_stock_running_out_insert(100779, "lib center", 100779, "LIB-O1", "lib paper", "销售出库", "OUT-LIB2", "1",
+            "B1", 1, 0, 1m, "lib_user", "lib name", 1.2m, 100m, 0, "", "", "", "scm_deliver_goods_order", 1, 2.5m, ""));
+        Assert.Equal("5|6|2", string.Join("|", new[] { "sum_quantity", "able_quantity", "out_quantity" }.Select(c =>
+            Convert.ToDecimal(Db.Scalar("select " + c + " from scm_product_stock where operating_center_inner_id='100779' and product_code='LIB-O1'")).ToString("0"))));
+        Assert.Equal("0|10|6", Convert.ToInt32(Db.Scalar("select running_type from scm_product_running_list where order_code='OUT-LIB1'"))
+            + "|" + Convert.ToDecimal(Db.Scalar("select begin_quantity from scm_product_running_list where order_code='OUT-LIB1'")).ToString("0")
+            + "|" + Convert.ToDecimal(Db.Scalar("select end_quantity from scm_product_running_list where order_code='OUT-LIB1'")).ToString("0"));
+        Assert.Equal(-4m, Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where soruce='OUT-LIB1'")));
+    }
+
+    [Fact]
+    public void Truck_registered_without_container_is_let_out_by_hand_closing_its_report_and_the_delivery_return()
+    {
+        Assert.Equal("OK|0", PMSCommon.send_carid("LIB-C1", "0"));
+        Assert.Equal("1|0", Db.Scalar("select trans_type+'|'+report_state from ng_car_driver_report where car_number='LIB-C1'"));
+        string detail = Db.Scalar("insert into ng_tr_delivery_order_detail (car_number,ht_return) values ('LIB-C1','0'); select SCOPE_IDENTITY()").ToString();
+        Db.Exec("update ng_car_driver_report set delivery_id='" + detail + "',delivery_id_2='' where car_number='LIB-C1'");
+        PMSCommon.allow_open("LIB-C1");
+        Assert.Equal("1", Db.Scalar("select report_state from ng_car_driver_report where car_number='LIB-C1'"));
+        Assert.Equal("2", Db.Scalar("select ht_return from ng_tr_delivery_order_detail where id=" + detail));
     }
 }
