@@ -2540,3 +2540,64 @@ CREATE TABLE out_userinf_app_rc (
     username nvarchar(50) NULL,
     phone_sn nvarchar(200) NULL
 );
+
+-- used by: [lib] ErpReloadStock.erp_reload_stock_out_quantity / erp_reload_stock_delivery_order_quantity (client order headers)
+CREATE TABLE scm_client_order_contract (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    contract_id nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpReloadStock.erp_reload_stock_out_quantity / erp_reload_stock_delivery_order_quantity (client order lines)
+CREATE TABLE scm_client_order_contract_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    contract_id nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    operating_center_inner_id nvarchar(50) NULL,
+    order_quantity decimal(18,8) NULL DEFAULT 0,
+    finished_order_quantity decimal(18,8) NULL DEFAULT 0,
+    delete_order_quantity decimal(18,8) NULL DEFAULT 0,
+    return_order_quantity decimal(18,8) NULL DEFAULT 0,
+    delivery_order_quantity decimal(18,8) NULL DEFAULT 0,
+    replace_send_product_code nvarchar(100) NULL,
+    orderstat tinyint NULL DEFAULT 0
+);
+
+-- used by: [lib] ErpReloadStock.erp_reload_stock_delivery_order_quantity (delivery order headers)
+CREATE TABLE scm_deliver_goods_order (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_id nvarchar(50) NULL,
+    operating_center_inner_id nvarchar(50) NULL,
+    send_operating_center_inner_id nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpReloadStock.erp_reload_stock_delivery_order_quantity (delivery order lines)
+CREATE TABLE scm_deliver_goods_order_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_id nvarchar(50) NULL,
+    product_code nvarchar(100) NULL,
+    pre_quantity decimal(18,8) NULL DEFAULT 0,
+    contract_sub_id int NULL,
+    orderstat tinyint NULL DEFAULT 0,
+    sended tinyint NULL DEFAULT 0
+);
+
+-- used by: [lib] ErpReloadStock.erp_reload_stock_purchase_order_quantity (material receipts: MR in, TH returns)
+CREATE TABLE scm_materiel_into_stock_order (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_id nvarchar(50) NULL,
+    orderstat tinyint NULL DEFAULT 0,
+    order_sort nvarchar(10) NULL
+);
+
+-- used by: [lib] ErpReloadStock.erp_reload_stock_purchase_order_quantity (material receipt lines)
+CREATE TABLE scm_materiel_into_stock_order_list (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    order_id nvarchar(50) NULL,
+    purchase_order_sub_id int NULL,
+    orderstat tinyint NULL DEFAULT 0,
+    receive_quantity decimal(18,8) NULL DEFAULT 0,
+    consignment_quantity decimal(18,8) NULL DEFAULT 0,
+    return_quantity decimal(18,8) NULL DEFAULT 0,
+    delete_quantity decimal(18,8) NULL DEFAULT 0,
+    into_stock_weight decimal(18,8) NULL DEFAULT 0
+);

@@ -383,4 +383,31 @@ public class LibTests
         Assert.Equal("1", Db.Scalar("select report_state from ng_car_driver_report where car_number='LIB-C1'"));
         Assert.Equal("2", Db.Scalar("select ht_return from ng_tr_delivery_order_detail where id=" + detail));
     }
+
+    [Fact]
+    public void Reload_out_quantity_is_what_open_client_orders_still_want_and_the_rest_is_available()
+    {
+        Db.Exec("insert into scm_product_stock (operating_center_inner_id,product_code,sum_quantity) values ('100780','LIB-S1',30)");
+        Db.Exec("insert into scm_client_order_contract (contract_id) values ('LIB-CC1')");
+        Db.Exec("insert into scm_client_order_contract_list (contract_id,product_code,operating_center_inner_id,order_quantity,finished_order_quantity,delete_order_quantity,return_order_quantity,orderstat) values ('LIB-CC1','LIB-S1','100780',20,5,1,2,0)");
+        Db.Exec("insert into scm_client_order_contract_list (contract_id,product_code,operating_center_inner_id,order_quantity,orderstat) values ('LIB-CC1','LIB-S1','100780',50,1)");
+
+        Assert.Equal(0, new ErpReloadStockNameSpace.ErpReloadStock().erp_reload_stock_out_quantity("100780", "&|&LIB-S1&|&"));
+        Assert.Equal("16|14", Convert.ToDecimal(Db.Scalar("select out_quantity from scm_product_stock where operating_center_inner_id='100780' and product_code='LIB-S1'")).ToString("0")
+            + "|" + Convert.ToDecimal(Db.Scalar("select able_quantity from scm_product_stock where operating_center_inner_id='100780' and product_code='LIB-S1'")).ToString("0"));
+    }
+
+    [Fact]
+    public void Reload_delivery_quantity_resets_and_adds_the_unsent_delivery_lines_to_stock_and_order_line()
+    {
+        Db.Exec("insert into scm_product_stock (operating_center_inner_id,product_code,delivery_order_quantity) values ('100781','LIB-D1',99)");
+        string line = Db.Scalar("insert into scm_client_order_contract_list (contract_id,product_code,operating_center_inner_id,delivery_order_quantity) values ('LIB-CC2','LIB-D1','100781',50); select SCOPE_IDENTITY()").ToString();
+        Db.Exec("insert into scm_deliver_goods_order (order_id,operating_center_inner_id,send_operating_center_inner_id) values ('LIB-DG1','100781','0')");
+        Db.Exec("insert into scm_deliver_goods_order_list (order_id,product_code,pre_quantity,contract_sub_id,orderstat,sended) values ('LIB-DG1','LIB-D1',7," + line + ",0,0)");
+        Db.Exec("insert into scm_deliver_goods_order_list (order_id,product_code,pre_quantity,contract_sub_id,orderstat,sended) values ('LIB-DG1','LIB-D1',3," + line + ",1,0)");
+
+        Assert.Equal(0, new ErpReloadStockNameSpace.ErpReloadStock().erp_reload_stock_delivery_order_quantity("LIB-D1", ""));
+        Assert.Equal("7|7", Convert.ToDecimal(Db.Scalar("select delivery_order_quantity from scm_product_stock where product_code='LIB-D1'")).ToString("0")
+            + "|" + Convert.ToDecimal(Db.Scalar("select delivery_order_quantity from scm_client_order_contract_list where id=" + line)).ToString("0"));
+    }
 }

@@ -18,6 +18,7 @@ public class SiteFixture
     {
         var psi = new ProcessStartInfo("bash", "\"" + Path.Combine(Repo, "start") + "\"") { UseShellExecute = false };
         psi.EnvironmentVariables["RESET_DB"] = "1";
+        psi.EnvironmentVariables["OUTSIDE_STANDIN"] = "0"; // the tests answer the outside services themselves
         using (var p = Process.Start(psi))
         {
             p.WaitForExit();

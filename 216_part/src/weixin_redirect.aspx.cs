@@ -68,7 +68,7 @@ public partial class MIS_weixin_oa_weixin_redirect : System.Web.UI.Page
             int random_num = getRandomNum(1, 99999999);
             string state = random_num.ToString().PadLeft(8, '0');
 
-            string url = "https://open.weixin.qq.com/connect/oauth2/authorize?appid=" + appid_ + "&redirect_uri=" + redirect_uri_ + "&response_type=code&scope=snsapi_base&state=" + state + "#wechat_redirect";
+            string url = System.Configuration.ConfigurationManager.AppSettings["WeixinOpenUrl"] + "/connect/oauth2/authorize?appid=" + appid_ + "&redirect_uri=" + redirect_uri_ + "&response_type=code&scope=snsapi_base&state=" + state + "#wechat_redirect";
             Response.Redirect(url);
 
         }

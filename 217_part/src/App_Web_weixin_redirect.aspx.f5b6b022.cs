@@ -55,7 +55,7 @@ public class MIS_weixin_oa_qiye_weixin_redirect : System.Web.UI.Page, System.Web
                 // The return address is always http, built from getHostPort() and request_url with
                 // ".aspx" added, e.g. "leave" becomes ".../weixin_oa_qiye/leave.aspx".
                 string returnUrlStr=Server.UrlEncode("http://"+port+"/mis/weixin_oa_qiye/"+request_url+".aspx");
-                string returnUrlStr1="https://open.weixin.qq.com/connect/oauth2/authorize?appid="+agentId+"&redirect_uri="+returnUrlStr+"&response_type=code&scope=snsapi_base&state=qywxapp#wechat_redirect";
+                string returnUrlStr1=System.Configuration.ConfigurationManager.AppSettings["WeixinOpenUrl"] + "/connect/oauth2/authorize?appid="+agentId+"&redirect_uri="+returnUrlStr+"&response_type=code&scope=snsapi_base&state=qywxapp#wechat_redirect";
                 global_url=returnUrlStr1;
               }
               catch (System.Exception)

@@ -65,7 +65,7 @@ public partial class MIS_weixin_oa_QuavovexWeixinRedirect : System.Web.UI.Page
             string state_1 = str_random + state;
             // The callback URL is already encoded; state is appended raw, so characters like & or
             // # in it would alter the query.
-            string url_1 = "https://open.weixin.qq.com/connect/oauth2/authorize?appid=" + APPID + "&redirect_uri=" + url + "&response_type=code&scope=snsapi_base&state=" + state_1 + "#wechat_redirect";
+            string url_1 = System.Configuration.ConfigurationManager.AppSettings["WeixinOpenUrl"] + "/connect/oauth2/authorize?appid=" + APPID + "&redirect_uri=" + url + "&response_type=code&scope=snsapi_base&state=" + state_1 + "#wechat_redirect";
             Response.Redirect(url_1);
         }
 
