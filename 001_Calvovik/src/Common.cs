@@ -649,12 +649,12 @@ public class Common
         }
         return str_img;
     }
-    //保存COOKIE
     //保存COOKIE（浏览器会话期内有效）
     public static void SaveCookie(string CookieName, string CookieValue)
     {
         SaveCookie(CookieName, CookieValue, 0);
     }
+    //保存COOKIE
     public static void SaveCookie(string CookieName, string CookieValue, double CookieTime)
     {
         HttpCookie mycookie = new HttpCookie(CookieName);
