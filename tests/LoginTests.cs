@@ -157,6 +157,30 @@ public class LoginTests
     }
 
     [Fact]
+    public void WeixinLoginCheckUserBindsTheOpenidAndSetsTheCookies()
+    {
+        // 243's form -> 146: the password is checked, the openid bound, the cookies set (Login.Wx)
+        var http = new Http();
+        Login.Wx(http, "lt_join");
+        Assert.Equal("weixin", Db.Scalar("select platform from userinf_weixin where username='lt_join' and openid='openid-lt_join'"));
+        Assert.DoesNotContain("账号信息已过期", http.Get("/MIS/weixin_oa/select_list_user.aspx"));
+        // 147 hands on the bound openid without a password: let in by the binding, on to curpg
+        Db.Exec("update weixin_client set oa_website='" + SiteFixture.Url + "' where openid='openid-lt_join'");
+        var again = new Http();
+        again.Get("/MIS/weixin_oa/login_client.aspx?openid=openid-lt_join&state=1&curpg=index_mydesk");
+        again.Get("/MIS/weixin_oa/login_check_user.aspx" + again.Location.Substring(again.Location.IndexOf('?')));
+        Assert.EndsWith("/MIS/weixin_oa/index_mydesk.aspx", again.Location);
+        Assert.DoesNotContain("账号信息已过期", again.Get("/MIS/weixin_oa/select_list_user.aspx"));
+        // 145 with a wrong password: refused, nothing bound, no cookies
+        var bad = new Http();
+        string pass = bad.Post("/MIS/weixin_oa_qiye/login_check_company.aspx", "username=lt_join&password=wrong&openid=lt-join-bad&allaroundcode=c&state=1");
+        string url = System.Net.WebUtility.HtmlDecode(Uri.UnescapeDataString(pass.Substring("pass{CS}".Length)));
+        Assert.Contains("alert('密码错误')", bad.Get("/MIS/weixin_oa_qiye/" + url));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from userinf_weixin where openid='lt-join-bad'")));
+        Assert.Contains("账号信息已过期", bad.Get("/MIS/weixin_oa/select_list_user.aspx"));
+    }
+
+    [Fact]
     public void WeixinQiyeLoginCheckCompanyHandsOnTheLoginUrl()
     {
         var http = new Http();

@@ -111,13 +111,17 @@ public static class Login
     }
 
     // WeChat / WeChat Work / DingTalk pages (wx_GetUserEfficacy): cookies oabusyusername + oabusywxopenid of a
-    // binding in userinf_weixin. No page of the first commit sets these cookies, so the binding and cookies are made here.
+    // binding in userinf_weixin, made by the WeChat login: the login form (243) hands username, password (CSHash of "pw")
+    // and openid "openid-<username>" to login_check_user (146), which binds the openid and sets the cookies.
     public static void Wx(Http http, string username)
     {
         User(username);
-        Db.Exec("insert into userinf_weixin (username,openid,platform) values ('" + username + "','openid-" + username + "','weixin')");
-        Cookie(http, "oabusyusername", username);
-        Cookie(http, "oabusywxopenid", "openid-" + username);
+        using (var sha = System.Security.Cryptography.SHA1.Create())
+            Db.Exec("update userinf set password='" + BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes("pw"))).Replace("-", "").ToLower() + "' where username='" + username + "'");
+        http.Post("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=openid-" + username + "&state=1&curpg=index_newmsg", "__VIEWSTATE=&username=" + username + "&password=pw&allaroundcode=c");
+        string to = http.Location ?? "";
+        http.Get("/MIS/weixin_oa/" + to.Substring(to.LastIndexOf('/') + 1));
+        if (http.Status != 302 || !(http.Location ?? "").EndsWith("/MIS/weixin_oa/index_newmsg.aspx")) throw new Exception("WeChat login refused " + username + ": " + to);
     }
 
     // Pages inside the app (AppXxt_GetUserEfficacy): cookies oabusyusername + oabusyappverifycode of a

@@ -16,6 +16,13 @@ public partial class MIS_weixin_oa_login_check_user : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
         _SQLAccessor sa = new _SQLAccessor();
+        //145, 147, 148, 243 send Base64 parts (145, 148 through Common.HtmlToText) joined by "csun" (147: "fenvalia" before curpg): username, password, openid, allaroundcode, state, curpg[, check]
+        string[] packed = Common.TextToHtml(HttpUtility.HtmlDecode(HttpUtility.UrlDecode(Request.RawUrl.Substring(Request.RawUrl.IndexOf('?') + 1)))).Replace("fenvalia", "csun").Split(new string[] { "csun" }, StringSplitOptions.None);
+        if (packed.Length > 5)
+        {
+            wx_login(packed);
+            return;
+        }
 
         string SYM_HStitle;
         SYM_HStitle = sa.SQLReader("SELECT state FROM empinf where am_id = '" + SqlText(state) + "' ").ToString();
@@ -147,6 +154,28 @@ public partial class MIS_weixin_oa_login_check_user : System.Web.UI.Page
                 needchange_pwd = "0";
             }            
         }
+    }
+    //packed login: the password (CSHash, as userinf keeps it) or an existing binding lets the user in; binds the openid, sets the WeChat cookies and goes on to curpg
+    private void wx_login(string[] packed)
+    {
+        _SQLAccessor sa = new _SQLAccessor();
+        Base64NameSpace.Base64 b = new Base64NameSpace.Base64();
+        string username = b.deCode_base64(packed[0]), pwd = b.deCode_base64(packed[1]), wx_openid = b.deCode_base64(packed[2]);
+        curpg = b.deCode_base64(packed[5]);
+        string platform = Request.Path.ToLower().Contains("weixin_oa_qiye") ? "weixin_qiye" : "weixin";
+        string wx_id = sa.SQLReader("select top 1 id from userinf_weixin where username='" + SqlText(username) + "' and openid='" + SqlText(wx_openid) + "'").ToString();
+        if ((wx_id == "" || pwd != "") && sa.SQLReader("select top 1 id from userinf where username='" + SqlText(username) + "' and password='" + SqlText(new CSHashNamespace.CSHash().GetCSHash(pwd)) + "' and forbid='no'").ToString() == "")
+        {
+            Response.Write("<script>alert('密码错误')</script>");
+            return;
+        }
+        if (wx_id == "")
+        {
+            sa.SQLExcute("insert into userinf_weixin(username,openid,platform) values('" + SqlText(username) + "','" + SqlText(wx_openid) + "','" + platform + "')");
+        }
+        Common.SaveCookie("oabusyusername", username);
+        Common.SaveCookie("oabusywxopenid", wx_openid);
+        Response.Redirect("/MIS/weixin_oa/" + (curpg.StartsWith("index_") ? "" : "index_") + curpg + ".aspx");
     }
     private static string SqlText(string value)
     {
