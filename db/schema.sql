@@ -2197,7 +2197,8 @@ CREATE TABLE scm_stock_allocation (
     id int IDENTITY(1,1) PRIMARY KEY,
     sid nvarchar(50) NULL,
     name nvarchar(200) NULL,
-    all_code nvarchar(100) NULL
+    all_code nvarchar(100) NULL,
+    all_name nvarchar(200) NULL
 );
 
 -- used by: 177 other_out_material_stock_order_iframe (stock rolls)
@@ -2220,7 +2221,15 @@ CREATE TABLE scm_product_stock_list (
     stock_weight decimal(18,4) NULL DEFAULT 0,
     soruce nvarchar(100) NULL,
     input_time datetime NULL DEFAULT getdate(),
-    inputor nvarchar(50) NULL
+    inputor nvarchar(50) NULL,
+    stock_price decimal(18,8) NULL DEFAULT 0,
+    attributes_info nvarchar(500) NULL,
+    supplier_code nvarchar(100) NULL,
+    supplier_name nvarchar(200) NULL,
+    sign_flag nvarchar(10) NULL,
+    edit_time datetime NULL,
+    editor nvarchar(50) NULL,
+    lend_quantity decimal(18,4) NULL DEFAULT 0
 );
 
 -- used by: 177 other_out_material_stock_order_iframe (batches locked by customer orders)
@@ -2454,7 +2463,10 @@ CREATE TABLE scm_product_running_list (
     in_price decimal(18,8) NULL DEFAULT 0,
     out_price decimal(18,8) NULL DEFAULT 0,
     produce_time datetime NULL,
-    running_weight decimal(18,4) NULL DEFAULT 0
+    running_weight decimal(18,4) NULL DEFAULT 0,
+    sign_flag nvarchar(10) NULL,
+    attributes_info nvarchar(500) NULL,
+    supplier nvarchar(200) NULL
 );
 
 -- used by: [lib] ErpReloadStockNameSpace.ErpReloadStock (purchase orders)
@@ -2600,4 +2612,65 @@ CREATE TABLE scm_materiel_into_stock_order_list (
     return_quantity decimal(18,8) NULL DEFAULT 0,
     delete_quantity decimal(18,8) NULL DEFAULT 0,
     into_stock_weight decimal(18,8) NULL DEFAULT 0
+);
+
+-- used by: [lib] ErpStockRunning batch stock-in / stock-out (one row per batch, roll and split roll)
+CREATE TABLE scm_product_batch_no_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    batch_no nvarchar(100) NULL,
+    roll_no nvarchar(100) NULL,
+    split_roll_no nvarchar(100) NULL,
+    product_sort nvarchar(100) NULL,
+    product_code nvarchar(100) NULL,
+    product_name nvarchar(200) NULL,
+    produce_time datetime NULL,
+    into_stock_type nvarchar(100) NULL,
+    into_stock_order_id nvarchar(100) NULL,
+    warehouse_inner_id nvarchar(50) NULL,
+    warehouse_location nvarchar(200) NULL,
+    enter_warehouse_time datetime NULL,
+    producer_supplier_code nvarchar(100) NULL,
+    producer_supplier nvarchar(200) NULL,
+    reference_price decimal(18,8) NULL DEFAULT 0,
+    quantity decimal(18,8) NULL DEFAULT 0,
+    quantity_weight decimal(18,8) NULL DEFAULT 0,
+    quality_status nvarchar(50) NULL,
+    other_remark1 nvarchar(500) NULL,
+    out_stock_flag int NULL DEFAULT 0,
+    out_stock_quantity decimal(18,8) NULL DEFAULT 0,
+    out_stock_quantity_weight decimal(18,8) NULL DEFAULT 0,
+    last_out_stock_time datetime NULL,
+    last_out_stock_username nvarchar(50) NULL,
+    last_out_stock_name nvarchar(50) NULL,
+    input_time datetime NULL DEFAULT getdate(),
+    inputor nvarchar(50) NULL,
+    inputor_name nvarchar(50) NULL,
+    edit_time datetime NULL,
+    editor nvarchar(50) NULL,
+    editor_name nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpStockRunning erp_stock_check_fifo / erp_stock_check_sent_list (each user's working copy of the stock rows)
+CREATE TABLE scm_product_stock_list_temporary (
+    id int NULL,
+    batch_no nvarchar(100) NULL,
+    product_code nvarchar(100) NULL,
+    product_name nvarchar(200) NULL,
+    warehouse_location nvarchar(200) NULL,
+    warehouse_inner_id nvarchar(50) NULL,
+    operating_center_inner_id nvarchar(50) NULL,
+    produce_time datetime NULL,
+    enter_warehouse_time datetime NULL,
+    quality_status nvarchar(50) NULL,
+    quantity decimal(18,4) NULL DEFAULT 0,
+    lend_quantity decimal(18,4) NULL DEFAULT 0,
+    input_time datetime NULL,
+    inputor nvarchar(50) NULL,
+    stock_width nvarchar(50) NULL,
+    stock_length nvarchar(50) NULL,
+    roll_no nvarchar(100) NULL,
+    split_roll_no nvarchar(100) NULL,
+    supplier_code nvarchar(100) NULL,
+    supplier_name nvarchar(200) NULL,
+    edit_time datetime NULL
 );

@@ -410,4 +410,81 @@ public class LibTests
         Assert.Equal("7|7", Convert.ToDecimal(Db.Scalar("select delivery_order_quantity from scm_product_stock where product_code='LIB-D1'")).ToString("0")
             + "|" + Convert.ToDecimal(Db.Scalar("select delivery_order_quantity from scm_client_order_contract_list where id=" + line)).ToString("0"));
     }
+
+    [Fact]
+    public void Batch_stock_in_files_lots_and_batches_then_fifo_out_takes_the_oldest_lot_first_and_out_by_id_takes_from_the_named_lot()
+    {
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Db.Exec("insert into scm_stock_allocation (sid,name,all_name,all_code) values ('9182','lib shelf 2','lib shelf 2','000100782001')");
+        foreach (var lot in new[] { "LA&|&3&|&2026-01-01", "LB&|&5&|&2026-01-05" })
+        {
+            var v = lot.Split(new[] { "&|&" }, StringSplitOptions.None);
+            Assert.Equal(0, erp.erp_stock_running_stock_in("LIB-B1&|&lib roll&|&9182&|&" + v[1] + "&|&0&|&" + v[0] + "&|&1&|&0&|&1.2&|&100&|&0&|&" + v[2] + "&|&&|&SUP1&|&lib supplier&|&2.5",
+                "0&|&IN-" + v[0] + "&|&0&|&&|&&|&采购入库&|&scm_purchase_order&|&", "lib name&|&lib_user", "", ""));
+        }
+        Func<string, string> stock = c => Convert.ToDecimal(Db.Scalar("select " + c + " from scm_product_stock where operating_center_inner_id='100782' and product_code='LIB-B1'")).ToString("0");
+        Assert.Equal("8|8", stock("sum_quantity") + "|" + stock("able_quantity"));
+        Assert.Equal("lib supplier|3", Db.Scalar("select producer_supplier from scm_product_batch_no_inf where product_code='LIB-B1' and batch_no='LA'")
+            + "|" + Convert.ToDecimal(Db.Scalar("select quantity from scm_product_batch_no_inf where product_code='LIB-B1' and batch_no='LA'")).ToString("0"));
+
+        Assert.Equal(0, erp.erp_stock_running_out_fifo("0&|&LIB-B1&|&4&|&000100782", "0&|&OUT-F1&|&0&|&&|&&|&领料出库&|&scm_other_out_order&|&", "lib name&|&lib_user", "", ""));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from scm_product_stock_list where product_code='LIB-B1' and batch_no='LA'")));
+        Assert.Equal("4", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where product_code='LIB-B1' and batch_no='LB'")).ToString("0"));
+        Func<string, string> ledger = batch => string.Join(":", new[] { "quantity", "begin_quantity", "end_quantity" }.Select(c =>
+            Convert.ToDecimal(Db.Scalar("select " + c + " from scm_product_running_list where order_code='OUT-F1' and batch_no='" + batch + "'")).ToString("0")));
+        Assert.Equal("3:8:5|1:5:4", ledger("LA") + "|" + ledger("LB"));
+        Assert.Equal("1|3", Db.Scalar("select out_stock_flag from scm_product_batch_no_inf where product_code='LIB-B1' and batch_no='LA'")
+            + "|" + Convert.ToDecimal(Db.Scalar("select out_stock_quantity from scm_product_batch_no_inf where product_code='LIB-B1' and batch_no='LA'")).ToString("0"));
+
+        string lb = Db.Scalar("select id from scm_product_stock_list where product_code='LIB-B1' and batch_no='LB'").ToString();
+        Assert.Equal(0, erp.erp_stock_running_out_sent_id("," + lb + ":1,", "0&|&OUT-S1&|&0&|&&|&&|&领料出库&|&scm_other_out_order&|&", "lib name&|&lib_user", "", ""));
+        Assert.Equal("3|3|3", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + lb)).ToString("0") + "|" + stock("sum_quantity") + "|" + stock("able_quantity"));
+        Assert.Equal("出库ID：" + lb, Db.Scalar("select running_remark from scm_product_running_list where order_code='OUT-S1'"));
+    }
+
+    [Fact]
+    public void Stock_out_checks_pass_when_the_allowed_rows_cover_the_quantities_and_stop_the_request_when_short()
+    {
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Db.Exec("insert into scm_stock_allocation (sid,name,all_name,all_code) values ('9183','lib shelf 3','lib shelf 3','000100783001')");
+        string lot1 = Db.Scalar("insert into scm_product_stock_list (product_code,warehouse_inner_id,quantity,produce_time) values ('LIB-K1','9183',3,'2026-01-01'); select SCOPE_IDENTITY()").ToString();
+        string lot2 = Db.Scalar("insert into scm_product_stock_list (product_code,warehouse_inner_id,quantity,produce_time) values ('LIB-K1','9183',5,'2026-01-05'); select SCOPE_IDENTITY()").ToString();
+
+        // FIFO: 4 takes all of the older row and 1 of the newer in the user's working copy
+        Assert.Equal(0, erp.erp_stock_check_fifo("LIB-K1&|&4&|&000100783", "lib_chk1"));
+        Assert.Equal(lot2 + ":4", Db.Scalar("select id from scm_product_stock_list_temporary where inputor='lib_chk1'") + ":"
+            + Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list_temporary where inputor='lib_chk1'")).ToString("0"));
+        // short: the refusal goes to the Response (none outside a request)
+        Assert.Throws<NullReferenceException>(() => erp.erp_stock_check_fifo("LIB-K1&|&9&|&000100783", "lib_chk1"));
+
+        Assert.Equal(0, erp.erp_stock_check_sent_list("," + lot1 + ":3," + lot2 + ":2,", "lib_chk2"));
+        Assert.Equal("3", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list_temporary where inputor='lib_chk2'")).ToString("0"));
+        Assert.Throws<NullReferenceException>(() => erp.erp_stock_check_sent_list("," + lot1 + ":4,", "lib_chk2"));
+    }
+
+    [Fact]
+    public void Stock_row_out_by_part_out_whole_and_back_in_each_write_the_ledger_and_move_the_totals()
+    {
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Db.Exec("insert into scm_stock_allocation (sid,name,all_name,all_code) values ('9184','lib shelf 4','lib shelf 4','000100784001')");
+        Db.Exec("insert into scm_product_stock (operating_center_inner_id,product_code,able_quantity,sum_quantity) values ('100784','LIB-U1',10,10)");
+        int r1 = Convert.ToInt32(Db.Scalar("insert into scm_product_stock_list (product_code,warehouse_inner_id,quantity) values ('LIB-U1','9184',4); select SCOPE_IDENTITY()"));
+        int r2 = Convert.ToInt32(Db.Scalar("insert into scm_product_stock_list (product_code,warehouse_inner_id,quantity) values ('LIB-U1','9184',6); select SCOPE_IDENTITY()"));
+        Func<string> totals = () => string.Join("|", new[] { "sum_quantity", "able_quantity" }.Select(c =>
+            Convert.ToDecimal(Db.Scalar("select " + c + " from scm_product_stock where operating_center_inner_id='100784' and product_code='LIB-U1'")).ToString("0")));
+
+        Assert.Equal(0, erp.erp_stock_running_out_update(0, 9184, "LIB-U1", "领料出库", "OUT-U1", "0", "", 0, 0, 2m, "lib_user", "lib name", 0, 0, 0, r2, "", "", "", "scm_other_out_order", 0, 1m));
+        Assert.Equal("4|8|8", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + r2)).ToString("0") + "|" + totals());
+        Assert.Equal("100784|10|8", Db.Scalar("select operating_center_inner_id from scm_product_running_list where order_code='OUT-U1'")
+            + "|" + Convert.ToDecimal(Db.Scalar("select begin_quantity from scm_product_running_list where order_code='OUT-U1'")).ToString("0")
+            + "|" + Convert.ToDecimal(Db.Scalar("select end_quantity from scm_product_running_list where order_code='OUT-U1'")).ToString("0"));
+
+        Assert.Equal(0, erp.erp_stock_running_out_del(0, 9184, "LIB-U1", "领料出库", "OUT-U2", "0", "", 0, 0, 4m, "lib_user", "lib name", 0, 0, 0, r1, "", "", "", "scm_other_out_order", 0, 1m));
+        Assert.Equal("0|4|4", Db.Scalar("select count(*) from scm_product_stock_list where id=" + r1) + "|" + totals());
+
+        Assert.Equal(0, erp.erp_stock_running_in_update(0, 9184, "LIB-U1", "退料入库", "IN-U3", "0", "", 0, 0, 3m, "lib_user", "lib name", 0, 0, 0, r2, "", "", "", "scm_other_in_order", 1m));
+        Assert.Equal("7|IN-U3|7|7", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + r2)).ToString("0")
+            + "|" + Db.Scalar("select soruce from scm_product_stock_list where id=" + r2) + "|" + totals());
+        Assert.Equal("1", Db.Scalar("select running_type from scm_product_running_list where order_code='IN-U3'").ToString());
+    }
 }
