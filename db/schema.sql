@@ -2674,3 +2674,83 @@ CREATE TABLE scm_product_stock_list_temporary (
     supplier_name nvarchar(200) NULL,
     edit_time datetime NULL
 );
+
+-- used by: [lib] PMSCommon.update_yard_center_control (yard design cell -> yard row/columns)
+CREATE TABLE ng_storage_yard_design_to_yard (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    design_area_code nvarchar(50) NULL,
+    design_row nvarchar(20) NULL,
+    design_col nvarchar(20) NULL,
+    yard_all_code nvarchar(50) NULL,
+    yard_row nvarchar(20) NULL,
+    yard_col nvarchar(20) NULL,
+    yard_col2 nvarchar(20) NULL,
+    yard_col3 nvarchar(20) NULL
+);
+
+-- used by: [lib] PMSCommon.update_yard_center_control (yard design: cell type d_3..d_8 = storeys)
+CREATE TABLE ng_storage_yard_design (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    yard_all_code nvarchar(50) NULL,
+    row_no nvarchar(20) NULL,
+    col_1 nvarchar(20) NULL, col_2 nvarchar(20) NULL, col_3 nvarchar(20) NULL, col_4 nvarchar(20) NULL, col_5 nvarchar(20) NULL,
+    col_6 nvarchar(20) NULL, col_7 nvarchar(20) NULL, col_8 nvarchar(20) NULL, col_9 nvarchar(20) NULL, col_10 nvarchar(20) NULL
+);
+
+-- used by: [lib] PMSCommon.update_yard_center_control (containers in the yard)
+CREATE TABLE ng_yard_stock (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    y_area_code nvarchar(50) NULL,
+    y_column nvarchar(20) NULL,
+    y_location nvarchar(20) NULL,
+    y_storey nvarchar(20) NULL,
+    y_nei_wai nvarchar(10) NULL,
+    container_code nvarchar(50) NULL,
+    container_type nvarchar(50) NULL,
+    size_number nvarchar(50) NULL,
+    stock_lock nvarchar(10) NULL
+);
+
+-- used by: [lib] PMSCommon.update_yard_center_control (control-centre picture of each design cell)
+CREATE TABLE ng_yard_stock_center_control_inf (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    yard_all_code nvarchar(50) NULL,
+    row_no nvarchar(20) NULL,
+    col_1 nvarchar(max) NULL, col_2 nvarchar(max) NULL, col_3 nvarchar(max) NULL, col_4 nvarchar(max) NULL, col_5 nvarchar(max) NULL,
+    col_6 nvarchar(max) NULL, col_7 nvarchar(max) NULL, col_8 nvarchar(max) NULL, col_9 nvarchar(max) NULL, col_10 nvarchar(max) NULL
+);
+
+-- used by: [lib] PMSCommon.update_yard_center_control (history of control-centre cell pictures)
+CREATE TABLE ng_yard_stock_center_control_running (
+    id int IDENTITY(1,1) PRIMARY KEY,
+    yard_all_code nvarchar(50) NULL,
+    container_code nvarchar(50) NULL,
+    inner_id nvarchar(50) NULL,
+    size_number nvarchar(50) NULL,
+    container_type nvarchar(50) NULL,
+    stock_lock nvarchar(10) NULL,
+    y_location nvarchar(20) NULL,
+    design_row nvarchar(20) NULL,
+    design_col nvarchar(20) NULL,
+    design_content nvarchar(max) NULL,
+    input_time datetime NULL,
+    input_name nvarchar(50) NULL,
+    inputor nvarchar(50) NULL
+);
+
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no (label rows of each order kind)
+CREATE TABLE scm_purchase_order_batch_list (id int IDENTITY(1,1) PRIMARY KEY, batch_no nvarchar(100) NULL, roll_no nvarchar(100) NULL, split_roll_no nvarchar(100) NULL);
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no
+CREATE TABLE scm_consigned_processing_list_into_stock_lable (id int IDENTITY(1,1) PRIMARY KEY, batch_no nvarchar(100) NULL, roll_no nvarchar(100) NULL, split_roll_no nvarchar(100) NULL);
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no
+CREATE TABLE scm_other_in_order_batch_list (id int IDENTITY(1,1) PRIMARY KEY, batch_no nvarchar(100) NULL, roll_no nvarchar(100) NULL, split_roll_no nvarchar(100) NULL);
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no
+CREATE TABLE scm_other_return_batch_list (id int IDENTITY(1,1) PRIMARY KEY, batch_no nvarchar(100) NULL, roll_no nvarchar(100) NULL, split_roll_no nvarchar(100) NULL);
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no
+CREATE TABLE scm_produce_order_batch_list (id int IDENTITY(1,1) PRIMARY KEY, batch_no nvarchar(100) NULL, roll_no nvarchar(100) NULL, split_roll_no nvarchar(100) NULL);
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no (material used by production)
+CREATE TABLE scm_produce_order_cp_batch_list (id int IDENTITY(1,1) PRIMARY KEY, materiel_batch_no nvarchar(100) NULL, materiel_roll_no nvarchar(100) NULL, materiel_split_roll_no nvarchar(100) NULL);
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no
+CREATE TABLE scm_produce_plan_order_stock_lable (id int IDENTITY(1,1) PRIMARY KEY, batch_no nvarchar(100) NULL, roll_no nvarchar(100) NULL, split_roll_no nvarchar(100) NULL);
+-- used by: [lib] ErpStockRunning.get_purchase_max_roll_no / get_purchase_max_split_roll_no
+CREATE TABLE scm_product_split_direct_in_batch_list (id int IDENTITY(1,1) PRIMARY KEY, batch_no nvarchar(100) NULL, roll_no nvarchar(100) NULL, split_roll_no nvarchar(100) NULL);

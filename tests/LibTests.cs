@@ -50,9 +50,14 @@ public class LibTests
     }
 
     // Runs code that writes into the current Response, inside a stand-in request; returns what it wrote.
-    // (Under Mono, settings can't be read inside it: the code run here must not use DbConn.)
+    // (Under Mono, settings are read inside it only once the application path is set: done here.)
     static string InPage(Action code)
     {
+        if (AppDomain.CurrentDomain.GetData(".appPath") == null)
+        {
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        }
         var output = new System.IO.StringWriter();
         System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("lib.aspx", "http://127.0.0.1/lib.aspx", ""), new System.Web.HttpResponse(output));
         try { code(); }
@@ -486,5 +491,55 @@ public class LibTests
         Assert.Equal("7|IN-U3|7|7", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + r2)).ToString("0")
             + "|" + Db.Scalar("select soruce from scm_product_stock_list where id=" + r2) + "|" + totals());
         Assert.Equal("1", Db.Scalar("select running_type from scm_product_running_list where order_code='IN-U3'").ToString());
+    }
+
+    [Fact]
+    public void Reload_purchase_order_sums_its_receipts_and_returns_into_each_line_and_sets_line_and_order_states()
+    {
+        Db.Exec("insert into scm_purchase_order (order_id) values ('LIB-PR1')");
+        string l1 = Db.Scalar("insert into scm_purchase_order_list (order_ID,order_quantity) values ('LIB-PR1',10); select SCOPE_IDENTITY()").ToString();
+        string l2 = Db.Scalar("insert into scm_purchase_order_list (order_ID,order_quantity) values ('LIB-PR1',5); select SCOPE_IDENTITY()").ToString();
+        Db.Exec("insert into scm_materiel_into_stock_order (order_id,order_sort) values ('LIB-MR1','MR')");
+        Db.Exec("insert into scm_materiel_into_stock_order (order_id,order_sort) values ('LIB-TH1','TH')");
+        Db.Exec("insert into scm_materiel_into_stock_order_list (order_id,purchase_order_sub_id,orderstat,receive_quantity,into_stock_weight) values ('LIB-MR1'," + l1 + ",1,4,2.5)");
+        Db.Exec("insert into scm_materiel_into_stock_order_list (order_id,purchase_order_sub_id,orderstat,consignment_quantity) values ('LIB-MR1'," + l1 + ",0,3)");
+        Db.Exec("insert into scm_materiel_into_stock_order_list (order_id,purchase_order_sub_id,orderstat,receive_quantity) values ('LIB-MR1'," + l2 + ",1,5)");
+        Db.Exec("insert into scm_materiel_into_stock_order_list (order_id,purchase_order_sub_id,orderstat,receive_quantity) values ('LIB-TH1'," + l1 + ",1,1)");
+
+        InPage(() => Assert.Equal(0, new ErpReloadStockNameSpace.ErpReloadStock().erp_reload_stock_purchase_order_quantity("LIB-PR1")));
+        Func<string, string> line = id => string.Join("|", new[] { "into_stock_quantity", "return_order_quantity", "delivery_order_quantity", "into_stock_quantity_weight", "orderstat" }.Select(c =>
+            Convert.ToDecimal(Db.Scalar("select " + c + " from scm_purchase_order_list where id=" + id)).ToString("0.#")));
+        Assert.Equal("4|-1|3|2.5|2", line(l1));
+        Assert.Equal("5|0|0|0|1", line(l2));
+        Assert.Equal("2", Db.Scalar("select orderstat from scm_purchase_order where order_id='LIB-PR1'").ToString());
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from mis_action_log where source_id='LIB-PR1'")));
+    }
+
+    [Fact]
+    public void Yard_control_cell_is_drawn_storey_by_storey_from_the_containers_and_saved_with_its_history()
+    {
+        Db.Exec("insert into ng_storage_yard_design_to_yard (design_area_code,design_row,design_col,yard_all_code,yard_row,yard_col,yard_col2,yard_col3) values ('LIBY','1','2','LIBY','5','3','4','')");
+        Db.Exec("insert into ng_storage_yard_design (yard_all_code,row_no,col_2) values ('LIBY','1','d_3')");
+        Db.Exec("insert into ng_yard_stock_center_control_inf (yard_all_code,row_no) values ('LIBY','1')");
+        Db.Exec("insert into ng_yard_stock (y_area_code,y_column,y_location,y_storey,y_nei_wai,container_code,container_type,size_number) values ('LIBY','003','005','001','0','ABCU9','重柜','20GP')");
+
+        PMSCommon.update_yard_center_control("LIBY", "1", "2", "lib name", "lib_user");
+        string cell = Db.Scalar("select col_2 from ng_yard_stock_center_control_inf where yard_all_code='LIBY' and row_no='1'").ToString();
+        var ids = System.Text.RegularExpressions.Regex.Matches(cell, "id=\"([^\"]+)\"").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value);
+        Assert.Equal("design_1_2_3_l,design_1_2_3_r,design_1_2_2_l,design_1_2_2_r,ABCU9_1_2_1_l_20_z_n,design_1_2_1_r", string.Join(",", ids));
+        Assert.Equal(cell, Db.Scalar("select design_content from ng_yard_stock_center_control_running where yard_all_code='LIBY' and design_col='2' and inputor='lib_user'"));
+        Assert.Equal(0, PMSCommon.update_yard_center_control("LIBY", "1", "2;drop", "lib name", "lib_user"));
+    }
+
+    [Fact]
+    public void Stock_rows_alike_are_merged_into_the_oldest_row()
+    {
+        Db.Exec("insert into scm_stock_allocation (sid,name,all_name,all_code) values ('9185','lib shelf 5','lib shelf 5','000100785001')");
+        Func<string, string, int> row = (roll, qty) => Convert.ToInt32(Db.Scalar("insert into scm_product_stock_list (operating_center_inner_id,warehouse_inner_id,product_code,quality_status,produce_time,batch_no,roll_no,split_roll_no,quantity) values ('100785','9185','LIB-H1','0','2026-01-01','HB1','" + roll + "','0'," + qty + "); select SCOPE_IDENTITY()"));
+        int a = row("2", "3"), b = row("2", "4"), c = row("3", "1");
+        Assert.Equal(0, new ErpStockRunningNameSpace.ErpStockRunning().erp_stock_running_stock_list_hebing("LIB-H1"));
+        Assert.Equal("7|0|1", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + a)).ToString("0")
+            + "|" + Db.Scalar("select count(*) from scm_product_stock_list where id=" + b)
+            + "|" + Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + c)).ToString("0"));
     }
 }
