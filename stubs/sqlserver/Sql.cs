@@ -304,6 +304,9 @@ class Rewriter
             if (u == "INTO" && i + 1 < b && t[i + 1].T.StartsWith('#') && t[a].U == "SELECT") { o.Add("INTO TEMP"); continue; }
             if (k.T.StartsWith('#')) { o.Add("\"" + k.T.ToLowerInvariant() + "\""); continue; }
             if (u == "CURRENT_TIMESTAMP") { o.Add("localtimestamp"); continue; }
+            // SQL Server sorts NULL below every value
+            if (u == "DESC" && k.K == K.Word) { o.Add("DESC NULLS LAST"); continue; }
+            if (u == "ASC" && k.K == K.Word) { o.Add("ASC NULLS FIRST"); continue; }
             if (call)
             {
                 int j = Match(t, i + 1);
