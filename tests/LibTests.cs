@@ -26,6 +26,7 @@ public class LibTests
     {
         readonly System.Net.HttpListener listener = new System.Net.HttpListener();
         public readonly List<string> Requests = new List<string>();
+        public readonly List<string> Bodies = new List<string>();
 
         public FakeApi(Func<string, string> answer)
         {
@@ -33,16 +34,20 @@ public class LibTests
             listener.Start();
             System.Threading.ThreadPool.QueueUserWorkItem(_ =>
             {
-                while (listener.IsListening)
+                try
                 {
-                    System.Net.HttpListenerContext c;
-                    try { c = listener.GetContext(); } catch { return; }
-                    lock (Requests) Requests.Add(c.Request.RawUrl);
-                    byte[] body = System.Text.Encoding.UTF8.GetBytes(answer(c.Request.RawUrl));
-                    c.Response.ContentType = "application/json";
-                    c.Response.OutputStream.Write(body, 0, body.Length);
-                    c.Response.Close();
+                    while (listener.IsListening)
+                    {
+                        System.Net.HttpListenerContext c = listener.GetContext();
+                        string posted = new System.IO.StreamReader(c.Request.InputStream, System.Text.Encoding.UTF8).ReadToEnd();
+                        lock (Requests) { Requests.Add(c.Request.RawUrl); Bodies.Add(posted); }
+                        byte[] body = System.Text.Encoding.UTF8.GetBytes(answer(c.Request.RawUrl + " " + posted));
+                        c.Response.ContentType = "application/json";
+                        c.Response.OutputStream.Write(body, 0, body.Length);
+                        c.Response.Close();
+                    }
                 }
+                catch (Exception) { }
             });
         }
 
@@ -541,5 +546,132 @@ public class LibTests
         Assert.Equal("7|0|1", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + a)).ToString("0")
             + "|" + Db.Scalar("select count(*) from scm_product_stock_list where id=" + b)
             + "|" + Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where id=" + c)).ToString("0"));
+    }
+
+    [Fact]
+    public void Max_roll_and_split_roll_numbers_are_the_highest_used_for_the_batch_over_every_label_and_stock_table()
+    {
+        Db.Exec("insert into scm_purchase_order_batch_list (batch_no,roll_no,split_roll_no) values ('LIB-MX','3','2')");
+        Db.Exec("insert into scm_produce_order_cp_batch_list (materiel_batch_no,materiel_roll_no,materiel_split_roll_no) values ('LIB-MX','7','1')");
+        Db.Exec("insert into scm_product_running_list (batch_no,roll_no,split_roll_no) values ('LIB-MX','3','5')");
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Assert.Equal(7, erp.get_purchase_max_roll_no("LIB-MX"));
+        Assert.Equal(5, erp.get_purchase_max_split_roll_no("LIB-MX", "3"));
+        Assert.Equal(0, erp.get_purchase_max_roll_no("LIB-MX-NONE"));
+    }
+
+    [Fact]
+    public void Stock_check_logs_totals_that_differ_from_the_rows_and_the_last_ledger_balance_and_alerts_the_page()
+    {
+        Db.Exec("insert into scm_product_stock (operating_center_inner_id,product_code,sum_quantity) values ('100000','LIB-CK1',10)");
+        Db.Exec("insert into scm_product_stock_list (operating_center_inner_id,product_code,quantity) values ('100000','LIB-CK1',7)");
+        Db.Exec("insert into scm_product_running_list (operating_center_inner_id,product_code,end_quantity) values ('100000','LIB-CK1',9)");
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Assert.Contains("库存及流水发生逻辑错误", InPage(() => erp.erp_stock_running_list_check("&|&LIB-CK1&|&")));
+        Assert.Contains("库存及流水发生逻辑错误", InPage(() => erp.erp_stock_running_list_check("LIB-CK1", "lib page")));
+        Assert.Equal("；APP物料：LIB-CK1，库存总数：10，明细总数：7；APP物料：LIB-CK1，库存总数：10，流水最后期末值：9",
+            Db.Scalar("select abnormal_content from mis_client_abnormal_log where abnormal_type='ERP流水库存错误' and abnormal_content like '；APP物料：LIB-CK1%'"));
+        Assert.Equal("；物料：LIB-CK1，库存总数：10，明细总数：7；物料：LIB-CK1，库存总数：10，流水最后期末值：9，lib page",
+            Db.Scalar("select abnormal_content from mis_client_abnormal_log where abnormal_type='ERP流水库存错误' and abnormal_content like '；物料：LIB-CK1%'"));
+    }
+
+    [Fact]
+    public void Weight_stock_in_and_out_calls_move_quantity_and_weight_on_the_row_the_totals_and_the_ledger()
+    {
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        Db.Exec("insert into scm_stock_allocation (sid,name,all_name,all_code) values ('9186','lib shelf 6','lib shelf 6','000100786001')");
+        Db.Exec("insert into scm_product_stock (operating_center_inner_id,product_code,able_quantity,sum_quantity) values ('100786','LIB-W1',10,10)");
+        Assert.Equal(0, erp.erp_stock_running_weight_in_insert(0, "lib center", 9186, "LIB-W1", "lib paper", "采购入库", "IN-W1", "0", "WB", 1, 0, 5m, "lib_user", "lib name", 0, 0, 0, "", "", "", "scm_purchase_order", 1m, "", 2.5m));
+        int row = Convert.ToInt32(Db.Scalar("select id from scm_product_stock_list where soruce='IN-W1'"));
+        Assert.Equal(0, erp.erp_stock_running_weight_in_update(0, 9186, "LIB-W1", "退料入库", "IN-W2", "0", "", 0, 0, 1m, "lib_user", "lib name", 0, 0, 0, row, "", "", "", "scm_other_in_order", 1m, "", 0.5m));
+        Assert.Equal(0, erp.erp_stock_running_weight_out_update(0, 9186, "LIB-W1", "领料出库", "OUT-W3", "0", "", 0, 0, 2m, "lib_user", "lib name", 0, 0, 0, row, "", "", "", "scm_other_out_order", 0, 1m, "", 1m));
+        Func<string, string> rowv = c => Convert.ToDecimal(Db.Scalar("select " + c + " from scm_product_stock_list where id=" + row)).ToString("0.#");
+        Assert.Equal("4|2|IN-W2", rowv("quantity") + "|" + rowv("stock_weight") + "|" + Db.Scalar("select soruce from scm_product_stock_list where id=" + row));
+        Assert.Equal(0, erp.erp_stock_running_weight_out_insert(0, "lib center", 9186, "LIB-W1", "lib paper", "领料出库", "OUT-W4", "0", "", 0, 0, 1m, "lib_user", "lib name", 0, 0, 0, "", "", "", "scm_other_out_order", 0, 1m, "", 0.5m));
+        Assert.Equal("-1|-0.5", Convert.ToDecimal(Db.Scalar("select quantity from scm_product_stock_list where soruce='OUT-W4'")).ToString("0.#")
+            + "|" + Convert.ToDecimal(Db.Scalar("select stock_weight from scm_product_stock_list where soruce='OUT-W4'")).ToString("0.#"));
+        Assert.Equal(0, erp.erp_stock_running_weight_out_del(0, 9186, "LIB-W1", "领料出库", "OUT-W5", "0", "", 0, 0, 4m, "lib_user", "lib name", 0, 0, 0, row, "", "", "", "scm_other_out_order", 0, 1m, "", 2m));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from scm_product_stock_list where id=" + row)));
+        Assert.Equal("9|9", string.Join("|", new[] { "sum_quantity", "able_quantity" }.Select(c =>
+            Convert.ToDecimal(Db.Scalar("select " + c + " from scm_product_stock where operating_center_inner_id='100786' and product_code='LIB-W1'")).ToString("0"))));
+        Assert.Equal("IN-W1:1:15:2.5,IN-W2:1:16:0.5,OUT-W3:0:14:1,OUT-W4:0:13:0.5,OUT-W5:0:9:2", string.Join(",", new[] { "IN-W1", "IN-W2", "OUT-W3", "OUT-W4", "OUT-W5" }.Select(o =>
+            o + ":" + Db.Scalar("select running_type from scm_product_running_list where order_code='" + o + "'")
+            + ":" + Convert.ToDecimal(Db.Scalar("select end_quantity from scm_product_running_list where order_code='" + o + "'")).ToString("0")
+            + ":" + Convert.ToDecimal(Db.Scalar("select running_weight from scm_product_running_list where order_code='" + o + "'")).ToString("0.#"))));
+    }
+
+    [Fact]
+    public void Label_scan_gives_type_id_batch_roll_and_split_roll_from_the_label_row_or_the_scanned_text_and_refuses_an_unknown_label()
+    {
+        var erp = new ErpStockRunningNameSpace.ErpStockRunning();
+        string id = Db.Scalar("insert into scm_other_return_batch_list (batch_no,roll_no,split_roll_no) values ('LIB-QB','4','1'); select SCOPE_IDENTITY()").ToString();
+        string r = null;
+        InPage(() => r = erp.erp_lable_qrcode_batch_info("QTTL" + id));
+        Assert.Equal("QTTL," + id + ",LIB-QB,4,1", r);
+        Assert.Equal(",88,LIB-FB,3,2", erp.erp_lable_qrcode_batch_info("88;a;b;c;LIB-FB;3;x;y;2"));
+        Assert.Equal("PLID,12,,,", erp.erp_lable_qrcode_batch_info("PLID12"));
+        Assert.Contains("找不到QTTL999999999对应的QTTL标签信息", InPage(() => erp.erp_lable_qrcode_batch_info("QTTL999999999")));
+    }
+
+    [Fact]
+    public void Template_messages_are_posted_to_the_configured_api_with_the_stored_template_and_a_wechat_error_is_reported()
+    {
+        object old = Db.Scalar("select info_content_0 from all_around_information where interid=100236");
+        Db.Exec("IF NOT EXISTS (select id from all_around_information where interid=100236) insert into all_around_information (interid) values (100236)");
+        Db.Exec("update all_around_information set info_content_0='APPW@@SECW@@TPL-LIB' where interid=100236");
+        Db.Exec("delete from all_personal_value where info_code='T100123'");
+        try
+        {
+            using (var api = new FakeApi(req =>
+                req.StartsWith("/weixin/cgi-bin/token?grant_type=client_credential&appid=APPW&secret=SECW") ? "{\"access_token\":\"TKW\",\"expires_in\":7200}"
+                : req.StartsWith("/weixin/cgi-bin/message/template/send?access_token=TKW ") && !req.Contains("\"touser\":\"OPEN-BAD\"") ? "{\"errcode\":0,\"errmsg\":\"ok\"}"
+                : "{\"errcode\":40003,\"errmsg\":\"invalid openid\"}"))
+            {
+                var w = new WeixinfuwuNameSpace.Weixinfuwu();
+                var b = new DorviVia.BeldeliaCommon();
+                var got = new List<string>();
+                string page = InPage(() =>
+                {
+                    got.Add(w.SendWexinMsg("lib first", "lib second", "OPEN-1", "http://x/1"));
+                    got.Add(w.SendWexinMsgNew("f", "k1", "k2", "k3", "rm", "OPEN-1", "http://x/2"));
+                    got.Add(w.SendWexinMsgNew2("f", "k1", "k2", "rm", "OPEN-1", "http://x/3"));
+                    got.Add(b.SendWexinMsg("lib first", "lib second", "OPEN-1", "http://x/1"));
+                    got.Add(b.SendWexinMsgNew("f", "k1", "k2", "k3", "rm", "OPEN-1", "http://x/2"));
+                    got.Add(b.SendWexinMsgNew2("f", "k1", "k2", "rm", "OPEN-1", "http://x/3"));
+                    got.Add(w.SendWexinMsgNew("f", "k1", "k2", "k3", "rm", "OPEN-BAD", "http://x/4"));
+                    got.Add(b.SendWexinMsg("lib first", "lib second", "OPEN-BAD", "http://x/1"));
+                });
+                Assert.Equal("发送成功！|0|0|发送成功！|0|0|1|发送成功！", string.Join("|", got));
+                Assert.Equal("微信模板消息发送失败，请重试！", page);
+                List<string> sent;
+                lock (api.Requests) sent = api.Bodies.Where((x, i) => api.Requests[i].StartsWith("/weixin/cgi-bin/message/template/send?access_token=TKW")).ToList();
+                Assert.Equal(8, sent.Count);
+                Assert.All(sent, x => Assert.Contains("\"template_id\":\"TPL-LIB\"", x));
+                Assert.Contains("lib first", sent[0]);
+                Assert.Contains("k3", sent[1]);
+            }
+        }
+        finally
+        {
+            Db.Exec("update all_around_information set info_content_0=" + (old == null || old is DBNull ? "NULL" : "'" + old.ToString().Replace("'", "''") + "'") + " where interid=100236");
+        }
+    }
+
+    [Fact]
+    public void App_page_sign_of_the_ywt_and_rc_apps_is_the_hourly_lower_sha1_of_user_and_the_stored_device()
+    {
+        Db.Exec("insert into userinf_app_ywt (username,phone_sn) values ('lib_ywt1','ph-y')");
+        Db.Exec("insert into out_userinf_app_rc (username,phone_sn) values ('lib_rc1','ph-r')");
+        string hour = DateTime.Now.ToString("yyyyMMddHH");
+        var c = new CheckAppPagesnNamespace.CheckAppPagesn();
+        var got = new List<int>();
+        InPage(() =>
+        {
+            got.Add(c.check_pagesn_ywt("lib_ywt1", Sha1("lib_ywt1ph-y" + hour)));
+            got.Add(c.check_pagesn_ywt("lib_ywt1", Sha1("lib_ywt1ph-y" + hour).ToUpper()));
+            got.Add(c.check_pagesn_rc("lib_rc1", Sha1("lib_rc1ph-r" + hour)));
+            got.Add(c.check_pagesn_rc("lib_rc1", Sha1("lib_rc1ph-y" + hour)));
+        });
+        Assert.Equal("1,0,1,0", string.Join(",", got));
     }
 }
