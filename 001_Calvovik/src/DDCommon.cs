@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Text;
 using System.Web;
 using QiyeWeixinHelperNameSpace;
 
@@ -133,35 +130,6 @@ public class DDCommon
         post.Add("userid_list", userid_list);
         post.Add("msg", msg);
         string json = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(post);
-        return HttpPostJson(ApiUrl + "/topapi/message/corpconversation/asyncsend_v2?access_token=" + HttpUtility.UrlEncode(access_token), json);
-    }
-
-    /// <summary>
-    /// POST JSON，失败返回""
-    /// </summary>
-    private string HttpPostJson(string posturl, string postData)
-    {
-        try
-        {
-            byte[] data = Encoding.UTF8.GetBytes(postData);
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(posturl);
-            request.Method = "POST";
-            request.ContentType = "application/json;charset=UTF-8";
-            request.Timeout = 10000;
-            request.ContentLength = data.Length;
-            using (Stream outstream = request.GetRequestStream())
-            {
-                outstream.Write(data, 0, data.Length);
-            }
-            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-            using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-            {
-                return sr.ReadToEnd();
-            }
-        }
-        catch (Exception)
-        {
-            return "";
-        }
+        return new QiyeWeixinHelper().HttpPostJson(ApiUrl + "/topapi/message/corpconversation/asyncsend_v2?access_token=" + HttpUtility.UrlEncode(access_token), json);
     }
 }

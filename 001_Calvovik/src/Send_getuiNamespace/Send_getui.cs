@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
-using System.Net;
-using System.Text;
 using System.Web.Script.Serialization;
 using DbConnNameSpace;
 
@@ -82,40 +79,12 @@ namespace Send_getuiNamespace
             post_data.Add("title", "新消息提醒");
             post_data.Add("content", title ?? "");
             string json = new JavaScriptSerializer().Serialize(post_data);
-            if (HttpPostJson(push_url, json) != null)
+            //推送接口失败时返回空串
+            if (new QiyeWeixinHelperNameSpace.QiyeWeixinHelper().HttpPostJson(push_url, json) + "CS" != "CS")
             {
                 send_count = cid_list.Count;
             }
             return send_count;
-        }
-
-        /// <summary>
-        /// POST JSON，失败返回null
-        /// </summary>
-        private string HttpPostJson(string posturl, string postData)
-        {
-            try
-            {
-                byte[] data = Encoding.UTF8.GetBytes(postData);
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(posturl);
-                request.Method = "POST";
-                request.ContentType = "application/json;charset=UTF-8";
-                request.Timeout = 10000;
-                request.ContentLength = data.Length;
-                using (Stream outstream = request.GetRequestStream())
-                {
-                    outstream.Write(data, 0, data.Length);
-                }
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                {
-                    return sr.ReadToEnd();
-                }
-            }
-            catch (Exception)
-            {
-                return null;
-            }
         }
     }
 }
