@@ -5,6 +5,7 @@ using System.Threading;
 using System.Security.Cryptography;
 using System.Text;
 using Xunit;
+using static Hashes;
 
 // Desk, messages, polling and app settings: [desk] in shared/JOBS.md.
 [Collection("site")]
@@ -121,12 +122,6 @@ public class DeskTests
         Assert.Equal("参数错误", h.Get("/MIS/app_msg/main_newmsg.aspx?username=" + u));
     }
 
-    static string Sha1(string s)
-    {
-        using (var sha = SHA1.Create())
-            return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "");
-    }
-
     // Getui push service stand-in: the site posts to GetuiPushUrl (web/Web.config, 127.0.0.1:17091); this records one post.
     [Fact]
     public void GetuiSendPushesToRegisteredDevices()
@@ -152,7 +147,7 @@ public class DeskTests
         served.Start();
         try
         {
-            string code = Sha1("<salt-prefix>" + DateTime.Now.ToString("yyyyMMddHH") + "<salt-suffix>").ToLower();
+            string code = Sha1("<salt-prefix>" + DateTime.Now.ToString("yyyyMMddHH") + "<salt-suffix>");
             Assert.Equal("1", new Http().Get("/MIS/app_callback/getui_send.aspx?send_code=" + code + "&audit_usernames=" + u + "&send_content=hello"));
             served.Join(5000);
             Assert.Contains("cid" + u, posted);
@@ -169,7 +164,7 @@ public class DeskTests
     public void AbnormalReportBecomesStaffMessagesAndFollowUp()
     {
         string tag = "ab" + DateTime.Now.Ticks;
-        string token = Sha1("click" + DateTime.UtcNow.ToString("yyyyMMddHH") + "local-abnormal-notice-salt"); // appSettings abnormal_notice_salt
+        string token = Sha1("click" + DateTime.UtcNow.ToString("yyyyMMddHH") + "local-abnormal-notice-salt", false); // appSettings abnormal_notice_salt
         string content = "HTTP500 " + tag + " URL：http://x/" + tag + ".aspx File：y";
         string r = new Http().Post("/MIS/poll_service/abnormal_order_notice_get.ashx", "post_password=" + token + "&client_name=c1&abnormal_type=t1&abnormal_content=" + Uri.EscapeDataString(content));
         // the reply "...CALNEMEX-OK" follows the WeChat push list (send_wx_sms), whose 'dept_inner_id<>100001' the stand-in cannot run yet (citext <> integer)

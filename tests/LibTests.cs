@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
+using static Hashes;
 
 // Library jobs of 001_Calvovik that no page calls: called straight from Site.dll.
 [Collection("site")]
@@ -69,12 +70,6 @@ public class LibTests
         catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
         finally { System.Web.HttpContext.Current = null; }
         return output.ToString();
-    }
-
-    static string Sha1(string s)
-    {
-        using (var sha = System.Security.Cryptography.SHA1.Create())
-            return BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(s))).Replace("-", "").ToLower();
     }
 
     [Fact]

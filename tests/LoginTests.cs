@@ -1,17 +1,12 @@
 using System;
 using System.Text;
 using Xunit;
+using static Hashes;
 
 // [login] group: desktop-client identity endpoints, WeChat / WeChat Work logins and logouts, app logout.
 [Collection("site")]
 public class LoginTests
 {
-    static string Sha1(string s)
-    {
-        using (var sha = System.Security.Cryptography.SHA1.Create())
-            return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "").ToLower();
-    }
-
     [Fact]
     public void PcDeskTempCodeIsIssuedOnlyForTheBoundHardware()
     {

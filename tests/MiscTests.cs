@@ -1,17 +1,12 @@
 using System;
 using System.Text;
 using Xunit;
+using static Hashes;
 
 // [misc] group: cloud-print client handlers, app callbacks, retired and placeholder pages.
 [Collection("site")]
 public class MiscTests
 {
-    static string Sha1(string s)
-    {
-        using (var sha = System.Security.Cryptography.SHA1.Create())
-            return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "").ToLower();
-    }
-
     // the cloud-print client's hourly token: lower SHA1(userinf.password + UTC yyyyMMddHH)
     static string Token() { return Sha1("pw" + DateTime.UtcNow.ToString("yyyyMMddHH")); }
 

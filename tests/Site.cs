@@ -58,6 +58,19 @@ public static class Db
     }
 }
 
+// Hex SHA1 of a string's UTF-8 bytes, as the site's hourly tokens and page_sn are made.
+public static class Hashes
+{
+    public static string Sha1(string s, bool lower = true)
+    {
+        using (var sha = System.Security.Cryptography.SHA1.Create())
+        {
+            string h = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "");
+            return lower ? h.ToLower() : h;
+        }
+    }
+}
+
 public class Http
 {
     public readonly CookieContainer Cookies = new CookieContainer();
@@ -141,11 +154,7 @@ public static class Login
         User(username);
         string phone = "phone-" + username;
         Db.Exec("if not exists (select id from userinf_app where username='" + username + "') insert into userinf_app (username,phone_sn,app_status) values ('" + username + "','" + phone + "',1)");
-        using (var sha = System.Security.Cryptography.SHA1.Create())
-        {
-            var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(username + phone + DateTime.Now.ToString("yyyyMMddHH")));
-            return "username=" + username + "&phone_sn=" + phone + "&page_sn=" + BitConverter.ToString(hash).Replace("-", "").ToLower();
-        }
+        return "username=" + username + "&phone_sn=" + phone + "&page_sn=" + Hashes.Sha1(username + phone + DateTime.Now.ToString("yyyyMMddHH"));
     }
 
     public static void User(string username)
