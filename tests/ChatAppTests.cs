@@ -197,7 +197,7 @@ public class ChatAppTests
         var h = new Http();
         string r = h.Send("POST", "/MIS/app_callback/uploadimg_chat_sendinfo.aspx?username=" + a + "&page_sn=" + Sn(a) + "&imgstream=1&sort=kaoqin",
             Uri.EscapeDataString("data:image/png;base64," + png) + "\r\n", "text/plain");
-        Assert.StartsWith("save_ok{cs}http://127.0.0.1", r);
+        Assert.StartsWith("save_ok{cs}http://127.0.0.1:8080/files/", r);
         Assert.Contains("/files/attmgn/" + DateTime.Now.Year + "/" + DateTime.Now.Month + "/", r);
         Assert.EndsWith(a + ".png", r);
         string rel = r.Substring(r.IndexOf("/files/"));

@@ -306,8 +306,8 @@ public class OutsideTests
             Assert.Equal("{\"save_sucess\":\"1\",\"imgurl\":\"%2ffiles%2fbusiness_card%2f" + name + "\",\"cardinf\":{\"name\":\"Zhang San\"}}", answer);
             Assert.True(File.Exists(Path.Combine(dir, name)));
             File.Delete(Path.Combine(dir, name));
-            // (imgurl is http://<Host>/files/business_card/<name>; behind nginx the host comes without its port)
-            Assert.Matches("^POST /ocr/business_card_recognition_center.ashx\ncompany_sn=os-company-9&imgurl=http%3a%2f%2f127.0.0.1(%3a8080)?%2ffiles%2fbusiness_card%2f" + name + "$", ocr.Find("/ocr/"));
+            // (imgurl is http://<Host>/files/business_card/<name>, the Host header with its port)
+            Assert.Matches("^POST /ocr/business_card_recognition_center.ashx\ncompany_sn=os-company-9&imgurl=http%3a%2f%2f127.0.0.1%3a8080%2ffiles%2fbusiness_card%2f" + name + "$", ocr.Find("/ocr/"));
         }
     }
 
