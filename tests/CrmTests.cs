@@ -183,7 +183,6 @@ public class CrmAppTests
         var u = Crm.U("ph");
         Login.User(u);
         var dir = System.IO.Path.Combine(SiteFixture.Repo, "web/Files/upload/image");
-        System.IO.Directory.CreateDirectory(dir);   // the deployed site's upload folder
         var q = "/MIS/app_callback/uploadimg_crm_client_trace_log_add.aspx?" + Crm.AppQuery(u, "p");
         var b = "----crm" + u;
         var body = "--" + b + "\r\nContent-Disposition: form-data; name=\"f\"; filename=\"a.jpg\"\r\nContent-Type: image/jpeg\r\n\r\nJPEG" + u + "\r\n--" + b + "--\r\n";
