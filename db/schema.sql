@@ -105,7 +105,7 @@ CREATE TABLE all_personal_value (
     info_code nvarchar(50) NULL,
     username nvarchar(50) NULL,
     T_value ntext NULL,
-    N_value int NULL DEFAULT 0,
+    N_value bigint NULL DEFAULT 0,
     D_value datetime NULL,
     M_value ntext NULL,
     info_msg0 nvarchar(500) NULL,
@@ -147,6 +147,10 @@ CREATE TABLE all_around_information (
 );
 -- 100292: IP white list (info_content_0, comma separated) and black list keep days (info_content_2_bak), read on every request by DbConn.checkBlack and SqlKey
 INSERT INTO all_around_information (interid, info_content_0, info_content_2, info_content_2_bak) VALUES (100292, N'127.0.0.1', N'', N'15');
+-- 100204: this site's host, for the links the chat history, push and WeChat pages build; 100234: the same, read from
+-- the vendor database (oa_priverio, loaded from this file too) by 216 weixin_redirect for its redirect_uri
+INSERT INTO all_around_information (interid, info_content_0) VALUES (100204, N'127.0.0.1:8080');
+INSERT INTO all_around_information (interid, info_content_0) VALUES (100234, N'127.0.0.1:8080');
 
 -- used by: (shared) mobile app devices of a user (push client ids, app settings)
 CREATE TABLE userinf_app (
@@ -188,7 +192,7 @@ CREATE TABLE dept (
     dept_all_code nvarchar(100) NULL,
     dept_level int NULL DEFAULT 0,
     dept_short_name nvarchar(100) NULL,
-    dept_using int NULL DEFAULT 1,
+    dept_using int NULL DEFAULT 0,
     label int NULL DEFAULT 0
 );
 
@@ -202,7 +206,7 @@ CREATE TABLE mis_position (
     dept_all_code nvarchar(100) NULL,
     pri int NULL DEFAULT 0,
     userlevel int NULL DEFAULT 0,
-    usering int NULL DEFAULT 1,
+    usering int NULL DEFAULT 0,
     day_report_module nvarchar(100) NULL
 );
 

@@ -84,11 +84,14 @@ public class ChatAppTests
     public void HistoryInfo_lists_last_messages_and_marks_them_read()
     {
         string a = User("cha"), b = User("chb");
+        Msg(a, b, "<img src=\"/Files/upload/image/p" + a + ".jpg\">", null);
         int id = Msg(a, b, "hi there", null);
         Msg(a, User("chc"), "other chat", null);
         string r = new Http().Get("/MIS/app_callback/chat_history_info.aspx?" + App(b) + "&chat_username=" + a);
         Assert.StartsWith("[{\"id\":\"" + id + "\",\"send\":\"" + a + "\"", r);
         Assert.Contains("hi%20there", r);
+        // image links get this site's host (setting 100204)
+        Assert.Contains("src%3d%22http%3a%2f%2f127.0.0.1%3a8080%2fFiles%2fupload%2fimage%2fp" + a + ".jpg", r);
         Assert.DoesNotContain("other", r);
         Assert.Equal(1, N("select ReadFlag from msg where Id=" + id));
         Assert.Equal(0, N("select app_new_msg from userinf where username='" + b + "'"));

@@ -85,9 +85,14 @@ public class HrTests
         string u = AttendanceTestsHelp.NewUser("hrv");
         Db.Exec("update userinf set dept_inner_id='V" + u + "' where username='" + u + "'");
         var h = AttendanceTestsHelp.Web(u);
-        string twice = h.Post("/MIS/hr/emp_work_arrange_verify.aspx", "send=yes&dept_like=&dept_only=&position_code=&nowork=&worker=" + u + "," + u + "&fn=f1");
+        // a department and a position as they are added (in use unless marked otherwise)
+        string d = AttendanceTestsHelp.Dept();
+        Db.Exec("insert into mis_position (inner_id,position_name) values ('Q" + d + "','P" + d + "')");
+        string twice = h.Post("/MIS/hr/emp_work_arrange_verify.aspx", "send=yes&dept_like=&dept_only=" + d + "," + d + "&position_code=Q" + d + ",Q" + d + "&nowork=&worker=" + u + "," + u + "&fn=f1");
         Assert.Contains("校验未通过", twice);
         Assert.Contains("【人员】多次出现：N" + u, twice);
+        Assert.Contains("【仅本部门】多次出现：D" + d, twice);
+        Assert.Contains("【岗位】多次出现：P" + d, twice);
         Assert.Contains("var allow_send = \"0\";", twice);
         string once = h.Post("/MIS/hr/emp_work_arrange_verify.aspx", "send=yes&dept_like=&dept_only=&position_code=&nowork=&worker=" + u + "&fn=f1");
         Assert.Contains("校验已通过", once);

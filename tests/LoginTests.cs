@@ -244,13 +244,12 @@ public class LoginTests
     public void WeixinRedirectsStartTheOAuthWithTheSettingsAddresses()
     {
         var http = new Http();
-        // WeChat public account (216): host from 100234 and app id from 100236 of the vendor database
-        using (new TempSetting(100234, "info_content_0", "wx.example", "oa_priverio"))
+        // WeChat public account (216): host from 100234 (this site, as shipped) and app id from 100236 of the vendor database
         using (new TempSetting(100236, "info_content_0", "lt-appid@@lt-secret", "oa_priverio"))
         {
             http.Get("/MIS/weixin_oa/weixin_redirect.aspx?request_url=weixin_mydesk_redirect");
             Assert.Equal(302, http.Status);
-            Assert.Matches("/connect/oauth2/authorize\\?appid=lt-appid&redirect_uri=http://wx.example/mis/weixin_oa/weixin_mydesk_redirect.aspx&response_type=code&scope=snsapi_base&state=[0-9]{8}#wechat_redirect$", Uri.UnescapeDataString(http.Location));
+            Assert.Matches("/connect/oauth2/authorize\\?appid=lt-appid&redirect_uri=http://127.0.0.1:8080/mis/weixin_oa/weixin_mydesk_redirect.aspx&response_type=code&scope=snsapi_base&state=[0-9]{8}#wechat_redirect$", Uri.UnescapeDataString(http.Location));
         }
         // "quavovex" account (245): host from 100204 and app id from 100236 of the site's database; state keeps the target
         using (new TempSetting(100204, "info_content_0", "oa.example:81"))
