@@ -70,9 +70,12 @@ public class AttendanceTests
         Assert.StartsWith("[{\"id\":\"", list);
         Assert.Contains("\"longitude\":\"120.1\"", list);
 
+        // a clock-in photo older than the kept days (N100596, 365 by default) is cleared by the next look-up
+        Db.Exec("insert into hr_attendance_kqimg (username,T_value,input_time) values ('" + u + "','/old.jpg','2012-01-01')");
         string last = h.Get("/MIS/app_callback/get_last_kaoqin.aspx?" + Login.AppQuery(u));
         Assert.StartsWith("[{\"address\":\"Road+1\",", last);
         Assert.Contains("\"jd\":\"120.1\"", last);
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from hr_attendance_kqimg where username='" + u + "'")));
 
         // the next page below an id: the punch is below id+1, nothing is below it
         int id = Convert.ToInt32(Db.Scalar("select id from hr_attendance_time_list where inputor='" + u + "'"));

@@ -253,6 +253,16 @@ class Rewriter
         }
         if (k0 == "ALTER" && k1 == "TABLE") return AlterTable(t);
         if (k0 == "INSERT" && k1 != "INTO") t.Insert(1, new Tok(K.Word, "INTO"));
+        // DELETE TOP (n) [FROM] t WHERE ...: DELETE FROM t WHERE ctid IN (SELECT TOP (n) ctid FROM t WHERE ...)
+        if (k0 == "DELETE" && k1 == "TOP" && t[2].T == "(")
+        {
+            int m = Match(t, 2), f = t[m + 1].U == "FROM" ? m + 2 : m + 1;
+            var sel = new List<Tok> { t[0], new Tok(K.Word, "FROM"), t[f], new Tok(K.Word, "WHERE"), new Tok(K.Word, "ctid"), new Tok(K.Word, "IN"),
+                new Tok(K.Op, "("), new Tok(K.Word, "SELECT") };
+            sel.AddRange(t.GetRange(1, m));
+            sel.Add(new Tok(K.Word, "ctid")); sel.Add(new Tok(K.Word, "FROM")); sel.AddRange(t.GetRange(f, t.Count - f)); sel.Add(new Tok(K.Op, ")"));
+            t = sel; k1 = "FROM";
+        }
         if (k0 == "DELETE" && k1 != "FROM") t.Insert(1, new Tok(K.Word, "FROM"));
         // common table expressions may refer to themselves; OPTION (MAXRECURSION n) has no PostgreSQL form
         if (k0 == "WITH" && k1 != "RECURSIVE") t.Insert(1, new Tok(K.Word, "RECURSIVE"));
@@ -624,7 +634,7 @@ class Executor
             case "EXEC": case "EXECUTE": throw new Exception("EXEC of stored procedures is not supported by the SQL Server stand-in.");
             case "END": case "ELSE": throw new Exception($"Incorrect syntax near the keyword '{t[0].T}'.");
         }
-        if (k0 is "INSERT" or "UPDATE") EmptyStrings(t);
+        EmptyStrings(t);
         // UPDATE t SET @v = expr, col = @v ... : the variables take their values from the row first
         // (one-row updates, as the code sends them), then the update runs with them.
         if (k0 == "UPDATE")
@@ -695,8 +705,8 @@ class Executor
     }
 
     // SQL Server reads '' as 0 in a number column and as 1900-01-01 in a datetime column; PostgreSQL refuses
-    // it. For INSERT ... (cols) VALUES (...) and UPDATE ... SET col = '' the empty strings are turned into
-    // those values by the column's type.
+    // it. For INSERT ... (cols) VALUES (...), UPDATE ... SET col = '' and col <op> '' in any statement the empty
+    // strings are turned into those values by the column's type (in the tables the statement names).
     void EmptyStrings(List<Tok> t)
     {
         bool Empty(Tok k) => k.K == K.Str && k.T == "''" || k.K == K.Var && vars.TryGetValue(k.T, out var v) && v is string sv && sv == "";
@@ -732,9 +742,15 @@ class Executor
                 if (t[i + 1].T == "=" && Empty(t[i + 2]) && (t[i - 1].U == "SET" || t[i - 1].T == ",") && (i + 3 == t.Count || t[i + 3].T == "," || t[i + 3].K == K.Word))
                     cols.Add((t[i].T, i + 2));
         }
-        if (table == null || cols.Count == 0) return;
-        string Name(string n) => n.Trim('[', ']', '"').Split('.')[^1].ToLowerInvariant().Replace("'", "");
-        var types = Pg("SELECT column_name::text, data_type::text FROM information_schema.columns WHERE table_schema = 'public' AND table_name = '" + Name(table) + "'",
+        var tables = new List<string> { table };
+        for (int i = 1; i + 2 < t.Count; i++)
+        {
+            if (t[i - 1].U is "FROM" or "JOIN" && t[i].K is K.Word or K.QId) tables.Add(t[i].T);
+            if (t[i + 1].T is "=" or "<>" or "!=" or ">" or "<" or ">=" or "<=" && Empty(t[i + 2]) && t[i].K is K.Word or K.QId) cols.Add((t[i].T, i + 2));
+        }
+        if (cols.Count == 0) return;
+        string Name(string n) => (n ?? "").Trim('[', ']', '"').Split('.')[^1].ToLowerInvariant().Replace("'", "");
+        var types = Pg("SELECT column_name::text, data_type::text FROM information_schema.columns WHERE table_schema = 'public' AND table_name IN ('" + string.Join("','", tables.Select(Name)) + "')",
             rd => { var m = new Dictionary<string, string>(); while (rd.Read()) m[rd.GetString(0)] = rd.GetString(1); return m; });
         foreach (var (col, at) in cols)
             if (types.TryGetValue(Name(col), out var type))
