@@ -139,6 +139,31 @@ public class ChatWebWeixinTests
         Assert.Contains("账号信息已过期", new Http().Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=x"));
     }
 
+    // JPush (JPushApiUrl, 127.0.0.1:17091/jpush/): a chat message is pushed to the receiver's alias
+    [Fact]
+    public void WeixinSendPushesThroughJPush()
+    {
+        string a = ChatWebTests.User("wxj"), b = ChatWebTests.User("wxk");
+        var listener = new HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:17091/jpush/");
+        listener.Start();
+        try
+        {
+            var posted = listener.GetContextAsync().ContinueWith(t =>
+            {
+                string body = new System.IO.StreamReader(t.Result.Request.InputStream).ReadToEnd();
+                t.Result.Response.Close();
+                return t.Result.Request.Url.AbsolutePath + " " + body;
+            });
+            Assert.StartsWith("save_success$", Wx(a).Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=pushme"));
+            Assert.True(posted.Wait(5000));
+            Assert.Contains("/jpush/v3/push {", posted.Result);
+            Assert.Contains("\"alias\":[\"" + b + "\"]", posted.Result);
+            Assert.Contains("pushme", posted.Result);
+        }
+        finally { listener.Close(); }
+    }
+
     [Fact]
     public void WeixinGroupHistoryMarksRead()
     {

@@ -1,8 +1,8 @@
 // Plain stand-in for the outside services the site calls: WeChat, WeChat Work (and WeChat's OAuth page),
-// DingTalk, the Getui push service, the SMS centre, the business-card OCR service, the vendor's update-page,
+// DingTalk, the Getui and JPush push services, the SMS centre, the business-card OCR service, the vendor's update-page,
 // IP look-up and car-number services. These are sign-in, messaging and vendor services that can't be had here;
 // this is not any of them. It listens on 127.0.0.1 at the ports of the Web.config settings (WeixinApiUrl,
-// QiyeWeixinApiUrl, WeixinOpenUrl, DingTalkApiUrl, GetuiPushUrl, SmsCenterUrl, BusinessCardRecognitionUrl,
+// QiyeWeixinApiUrl, WeixinOpenUrl, DingTalkApiUrl, GetuiPushUrl, JPushApiUrl, SmsCenterUrl, BusinessCardRecognitionUrl,
 // UpdatePageUrl, IpLookupUrl, PmsSaveCarNumberUrl) and gives the plain answers the code reads: a token, a
 // ticket, an openid or user id for a code, "ok" for a send; the OAuth page sends the browser straight back to
 // redirect_uri with a code. Each request is appended to the log file given as the first argument.
@@ -42,6 +42,7 @@ void Serve(HttpListenerContext c)
         : path.EndsWith("/oauth2/access_token") ? "{\"access_token\":\"web-token\",\"expires_in\":7200,\"openid\":\"openid-" + q["code"] + "\",\"scope\":\"snsapi_base\"}"
         : path.EndsWith("/getuserinfo") ? "{\"errcode\":0,\"errmsg\":\"ok\",\"UserId\":\"user-" + q["code"] + "\",\"userid\":\"user-" + q["code"] + "\"}"
         : path.StartsWith("/getui/") ? "{\"code\":0,\"msg\":\"success\"}"
+        : path.StartsWith("/jpush/") ? "{\"sendno\":\"0\",\"msg_id\":\"" + DateTime.Now.Ticks + "\"}"
         : path.StartsWith("/get") ? "{\"ret\":\"ok\",\"ip\":\"" + q["ip"] + "\",\"data\":[\"\",\"\",\"\"]}"
         : path.StartsWith("/files/") ? ""
         : "{\"errcode\":0,\"errmsg\":\"ok\"}";
