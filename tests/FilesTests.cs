@@ -154,6 +154,26 @@ public class FilesTests
         Assert.Contains("非法入侵", new Http().Get("/MIS/uploader/check_office_pdf_oldver.ashx?sort=personal_file&c=" + c));
     }
 
+    // no PDF beside it yet: LibreOffice (soffice) writes it there
+    [Fact]
+    public void FilesTests_CheckOfficePdf_ConvertsADocxBesideIt()
+    {
+        string u = U("pdc");
+        var http = new Http();
+        Login.Wx(http, u);
+        string dir = Path.Combine(Web, "files/webfile/" + u);
+        Directory.CreateDirectory(dir);
+        string[] parts = {
+            "[Content_Types].xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Override PartName=\"/word/document.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml\"/></Types>",
+            "_rels/.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"r1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>",
+            "word/document.xml", "<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p><w:r><w:t>" + u + "</w:t></w:r></w:p></w:body></w:document>" };
+        using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, "b.docx")), System.IO.Compression.ZipArchiveMode.Create))
+            for (int i = 0; i < parts.Length; i += 2)
+                using (var w = new StreamWriter(zip.CreateEntry(parts[i]).Open())) w.Write(parts[i + 1]);
+        Assert.Equal("saveok", http.Get("/MIS/uploader/check_office_pdf_oldver.ashx?sort=personal_file&c=" + Uri.EscapeDataString("/" + u + "/b.docx")));
+        Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(dir, "b.pdf")));
+    }
+
     [Fact]
     public void FilesTests_ErrorAshx_ReportsTheEnvironmentAndSeedsN100357()
     {
