@@ -120,6 +120,10 @@ public class LoginTests
         http.Get("/MIS/weixin_oa_qiye/login_client.aspx?openid=qy-openid-1&state=12345678&curpg=index_newmsg");
         Assert.Equal(302, http.Status);
         Assert.Contains("login_check_user.aspx?", http.Location);
+        // an unbound openid gets the login form, which posts to login_check_company with the openid
+        string pass = http.PostForm("/MIS/weixin_oa_qiye/login_client.aspx?openid=qy-openid-new&state=12345678&curpg=index_newmsg", "username=lt_qy&password=pw&allaroundcode=c");
+        Assert.StartsWith("pass{CS}", pass);
+        Assert.Contains("csun" + Convert.ToBase64String(Encoding.UTF8.GetBytes("qy-openid-new")).TrimEnd('='), Uri.UnescapeDataString(Uri.UnescapeDataString(pass)));
         http.Get("/MIS/weixin_oa_qiye/login_client.aspx?curpg=index_newmsg");
         Assert.Equal(302, http.Status);
         Assert.Contains("weixin_redirect.aspx?request_url=", http.Location);
@@ -147,7 +151,10 @@ public class LoginTests
         Db.Exec("insert into empinf (am_id,einf_ts,pwd,state,status,lastlogtime,loginDefend) values ('lt_emp','0','right-pw','職員','在職',getdate(),0)");
         var http = new Http();
         Assert.Contains("alert('密码错误')", http.Get("/MIS/weixin_oa/login_check_user.aspx?state=lt_emp&curpg=index&info_pw=wrong"));
-        Assert.DoesNotContain("alert(", http.Get("/MIS/weixin_oa/login_check_user.aspx?state=lt_emp&curpg=index&info_pw=right-pw"));
+        string page = http.Get("/MIS/weixin_oa/login_check_user.aspx?state=lt_emp&curpg=index&info_pw=right-pw");
+        Assert.DoesNotContain("alert(", page);
+        Assert.Contains("value=\"lt_emp\"", page);
+        Assert.Contains("window.location = '" + SiteFixture.Url + "/mis/weixin_oa/index_newmsg.aspx'", page);
         Assert.Equal("0,1", Db.Scalar("select min(login_flag)+','+max(login_flag) from emp_login_history where am_id='lt_emp'"));
     }
 
@@ -183,6 +190,28 @@ public class LoginTests
         Assert.StartsWith("pass{CS}", r);
         Assert.Contains("login_check_user.aspx", Uri.UnescapeDataString(r));
         Assert.Equal("参数丢失，请重新进入。", http.Post("/MIS/weixin_oa_qiye/login_check_company.aspx", "username=lt_co&password=pw1&allaroundcode=c1"));
+    }
+
+    [Fact]
+    public void DingTalkLoginCheckUserBindsTheUseridAndGoesOn()
+    {
+        // the DingTalk login form posts to client_login_check_company, whose answer names dd_login_check_user
+        Login.User("lt_dd");
+        Db.Exec("update userinf set password='" + Sha1("pw") + "' where username='lt_dd'");
+        Func<Http, string, string> login = (h, form) =>
+        {
+            string pass = h.Post("/MIS/dingding_oa/client_login_check_company.aspx", form);
+            return h.Get("/MIS/dingding_oa/" + System.Net.WebUtility.HtmlDecode(Uri.UnescapeDataString(pass.Substring("pass{CS}".Length))));
+        };
+        var http = new Http();
+        string page = login(http, "username=lt_dd&password=pw&userid=lt-dd-user&state=s&allaroundcode=c");
+        Assert.Contains("id=\"username\" name=\"username\" maxlength=\"25\" value=\"lt_dd\"", page);
+        Assert.Contains("window.location = '" + SiteFixture.Url + "/mis/weixin_oa/index_newmsg.aspx'", page);
+        Assert.Equal("dingding", Db.Scalar("select platform from userinf_weixin where username='lt_dd' and openid='lt-dd-user'"));
+        Assert.DoesNotContain("账号信息已过期", http.Get("/MIS/weixin_oa/select_list_user.aspx"));
+        var bad = new Http();
+        Assert.Contains("alert('密码错误')", login(bad, "username=lt_dd&password=wrong&userid=lt-dd-bad&state=s&allaroundcode=c"));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from userinf_weixin where openid='lt-dd-bad'")));
     }
 
     [Fact]
@@ -305,8 +334,8 @@ public class LoginTests
         Func<string, string> b64 = v => Convert.ToBase64String(Encoding.UTF8.GetBytes(v));
         Assert.EndsWith("login_check_user.aspx?" + b64("lt_qv") + "csuncsun" + b64("lt-qv-openid") + "csuncsun" + b64("12345678") + "csun" + b64("index_newmsg") + "csun" + b64("self"), Uri.UnescapeDataString(http.Location));
 
-        // the login form binds a new openid to the user and hands the login on
-        http.Post("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=lt-qv-new&state=1&curpg=index_newmsg", "__VIEWSTATE=&username=lt_qv2&password=pw2&allaroundcode=c");
+        // the login form, read from the page, binds a new openid to the user and hands the login on
+        http.PostForm("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=lt-qv-new&state=1&curpg=index_newmsg", "username=lt_qv2&password=pw2&allaroundcode=c");
         Assert.Equal(302, http.Status);
         Assert.Contains("login_check_user.aspx?" + b64("lt_qv2") + "csun" + b64("pw2") + "csun" + b64("lt-qv-new"), Uri.UnescapeDataString(http.Location));
         Assert.Equal("lt_qv2", Db.Scalar("select username from weixin_client where openid='lt-qv-new'"));

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Starts the site once per run (../start, with a fresh database) and gives the tests HTTP and SQL helpers.
@@ -103,6 +104,30 @@ public class Http
         }
     }
 
+    // GETs the page at path and posts its form back to the form's action: the page's own inputs (__VIEWSTATE and
+    // the other hidden ones included) with the given fields ("name=value&...", values unescaped) typed into its inputs.
+    public string PostForm(string path, string fields)
+    {
+        string page = Get(path);
+        var form = Regex.Match(page, "<form[^>]*action=\"([^\"]*)\"[\\s\\S]*?</form>");
+        if (!form.Success) throw new Exception("no form at " + path + ": " + page);
+        var values = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(form.Value, "<input[^>]*>"))
+        {
+            string name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
+            if (name != "") values[name] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+        }
+        foreach (string f in fields.Split('&'))
+        {
+            string name = f.Substring(0, f.IndexOf('='));
+            if (!values.ContainsKey(name)) throw new Exception("no input " + name + " in the form at " + path);
+            values[name] = f.Substring(f.IndexOf('=') + 1);
+        }
+        var body = new List<string>();
+        foreach (var kv in values) body.Add(kv.Key + "=" + Uri.EscapeDataString(kv.Value));
+        return Post(new Uri(new Uri(SiteFixture.Url + path), WebUtility.HtmlDecode(form.Groups[1].Value)).PathAndQuery, string.Join("&", body));
+    }
+
     public int Status;
     public string Location;
 }
@@ -124,14 +149,13 @@ public static class Login
     }
 
     // WeChat / WeChat Work / DingTalk pages (wx_GetUserEfficacy): cookies oabusyusername + oabusywxopenid of a
-    // binding in userinf_weixin, made by the WeChat login: the login form (243) hands username, password (CSHash of "pw")
+    // binding in userinf_weixin, made by the WeChat login: the login form (243), read from the page, hands username, password (CSHash of "pw")
     // and openid "openid-<username>" to login_check_user (146), which binds the openid and sets the cookies.
     public static void Wx(Http http, string username)
     {
         User(username);
-        using (var sha = System.Security.Cryptography.SHA1.Create())
-            Db.Exec("update userinf set password='" + BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes("pw"))).Replace("-", "").ToLower() + "' where username='" + username + "'");
-        http.Post("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=openid-" + username + "&state=1&curpg=index_newmsg", "__VIEWSTATE=&username=" + username + "&password=pw&allaroundcode=c");
+        Db.Exec("update userinf set password='" + Hashes.Sha1("pw") + "' where username='" + username + "'");
+        http.PostForm("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=openid-" + username + "&state=1&curpg=index_newmsg", "username=" + username + "&password=pw&allaroundcode=c");
         string to = http.Location ?? "";
         http.Get("/MIS/weixin_oa/" + to.Substring(to.LastIndexOf('/') + 1));
         if (http.Status != 302 || !(http.Location ?? "").EndsWith("/MIS/weixin_oa/index_newmsg.aspx")) throw new Exception("WeChat login refused " + username + ": " + to);
