@@ -178,21 +178,41 @@ public class ChatWebWeixinTests
         Assert.StartsWith("save_ok", h.Get("/MIS/weixin_oa/chat_group_select_member.aspx?meeting_id=" + mid + "&saveme=yes&mtjoiner=D1:N" + c + ":" + c));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select user_flag from multi_meeting where meeting_id='" + mid + "' and username='" + c + "'")));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from msg where meeting_id='" + mid + "' and Content like '%N" + c + "%加入%'")));
+        Assert.Contains("N" + c + " &nbsp; P1", h.Get("/MIS/weixin_oa/chat_group_select_member.aspx?meeting_id=" + mid + "&sub=yes"));
         Assert.StartsWith("save_ok", h.Get("/MIS/weixin_oa/chat_group_select_member.aspx?meeting_id=" + mid + "&saveme=yes&sub=yes&mtjoiner=D1:N" + c + ":" + c));
         Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from multi_meeting where meeting_id='" + mid + "' and username='" + c + "'")));
     }
 
-    // Screens whose content is built by their markup's script only check the WeChat login.
+    // Chat screens check the WeChat login, then show the partner / the group they were asked for.
     [Fact]
     public void WeixinShellPagesCheckLogin()
     {
-        string a = ChatWebTests.User("wxs");
+        string a = ChatWebTests.User("wxs"), mid = "i" + a;
+        Db.Exec("insert into multi_meeting (meeting_id,username,name,user_flag,enter_flag,meeting_subject) values ('" + mid + "','" + a + "','Na',0,0,'subj" + a + "')");
         var h = Wx(a);
-        foreach (var p in new[] { "/MIS/weixin_oa/chat_group_meeting.aspx", "/MIS/weixin_oa/index_chatlist.aspx", "/MIS/weixin_oa/chat_person.aspx?target=" + a, "/MIS/weixin_oa/chat_group_other_inf.aspx?meeting_id=x" + a })
+        foreach (var p in new[] { "/MIS/weixin_oa/chat_group_meeting.aspx", "/MIS/weixin_oa/index_chatlist.aspx", "/MIS/weixin_oa/chat_person.aspx?target=" + a, "/MIS/weixin_oa/chat_group_other_inf.aspx?meeting_id=" + mid })
         {
             Assert.DoesNotContain("账号信息已过期", h.Get(p));
             Assert.Equal(200, h.Status);
             Assert.Contains("账号信息已过期", new Http().Get(p));
         }
+        Assert.Contains("var chat_name = \"N" + a + "\"", h.Get("/MIS/weixin_oa/chat_person.aspx?target=" + a));
+        string inf = h.Get("/MIS/weixin_oa/chat_group_other_inf.aspx?meeting_id=" + mid);
+        Assert.Contains("subj" + a, inf);
+        Assert.Contains("chat_userinfo.aspx?target=" + a + "\"><span>I" + a + "</span>Na</a>", inf);
+        Assert.Contains("&amp;sub=yes", inf);
+    }
+
+    [Fact]
+    public void WeixinCardAddsAndRemovesFavorite()
+    {
+        string a = ChatWebTests.User("wxf"), b = ChatWebTests.User("wxe");
+        var h = Wx(a);
+        Assert.Equal("1", h.Post("/mis/weixin_oa/add_username_2_favorites.aspx", "chat_username=" + a + "&target=" + b));
+        Assert.Equal("0", h.Post("/mis/weixin_oa/add_username_2_favorites.aspx", "chat_username=" + a + "&target=" + b));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from Onlineuser_Favorites where myname='" + a + "' and username='" + b + "'")));
+        Assert.Contains("移出常联列表", h.Get("/MIS/weixin_oa/chat_userinfo.aspx?target=" + b));
+        Assert.Equal("1", h.Post("/mis/weixin_oa/delete_username_from_favorites.aspx", "chat_username=" + a + "&target=" + b));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from Onlineuser_Favorites where myname='" + a + "'")));
     }
 }

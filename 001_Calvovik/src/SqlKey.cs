@@ -44,7 +44,7 @@ public class SqlKey
     /// 检测服务器参数
     /// </总结>
     const string StrKeyWordServerVariables = "'|\\b(and|or)\\b.+?(>|<|=|\\bin\\b|\\blike\\b)|/\\*.+?\\*/|<\\s*script\\b|" +
-        "\\bEXEC\\b|UNION.+?SELECT|UPDATE.+?SET|INSERT\\s+INTO.+?VALUES|(SELECT|DELETE).+?FROM|" +
+        "\\bEXEC\\b|UNION.+?SELECT|UPDATE.+?SET|INSERT\\s+INTO.+?VALUES|\\b(SELECT|DELETE)\\b.+?FROM|" +
         "(CREATE|ALTER|DROP|TRUNCATE)\\s+(TABLE|DATABASE)";
 
     HttpRequest request;
