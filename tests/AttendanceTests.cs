@@ -91,6 +91,8 @@ public class AttendanceTests
         string today = DateTime.Now.ToString("yyyy-MM-dd");
         string body = h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + today + "&dept_all_code=C" + dept + "&saveflag=yes&att_user=" + worker + "&att_status=1&remark=sick");
         Assert.Contains("保存成功", body);
+        Assert.Contains("N" + worker + "<input type=\"hidden\" name=\"att_user\" value=\"" + worker + "\"", body);
+        Assert.Contains("name=\"remark\" value=\"sick\"", body);
         Assert.Equal("1|sick|" + editor, Convert.ToString(Db.Scalar("select cast(att_status as nvarchar(10))+'|'+remark+'|'+inputor from attendance_data_mgn where username='" + worker + "'")));
         // saving again updates the day's row
         h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + today + "&dept_all_code=C" + dept + "&saveflag=yes&att_user=" + worker + "&att_status=4&remark=x");
@@ -115,6 +117,9 @@ public class AttendanceTests
         h.Post("/MIS/hr/attendance_data_setting.aspx", form.Replace("=e1", "=e2"));
         Assert.Equal("e2|E1", Convert.ToString(Db.Scalar("select cast(T_value as nvarchar(100))+'|'+cast(M_value as nvarchar(100)) from all_personal_value where info_code='T100267' and N_value=" + dept)));
         Assert.Equal("b1", Convert.ToString(Db.Scalar("select cast(T_value as nvarchar(100)) from all_personal_value where info_code='T100268' and N_value=" + dept)));
+        string list = h.Get("/MIS/hr/attendance_data_setting.aspx");
+        Assert.Contains("S" + dept + "<input type=\"hidden\" name=\"dept_innerid\" value=\"" + dept + "\"", list);
+        Assert.Contains("name=\"hidden_alloweditor\" value=\"e2\"", list);
         Assert.Contains("仅网管使用，您无权访问。", AttendanceTestsHelp.Web(AttendanceTestsHelp.NewUser("adn")).Get("/MIS/hr/attendance_data_setting.aspx"));
     }
 
@@ -145,13 +150,15 @@ public class AttendanceTests
     public void Attendance_shell_pages_answer_a_logged_in_user_and_turn_away_others()
     {
         string u = AttendanceTestsHelp.NewUser("adh");
+        string dept = AttendanceTestsHelp.Dept(u);
         var h = AttendanceTestsHelp.Web(u);
         var stale = new Http();
         stale.Cookies.Add(new Uri(SiteFixture.Url), new System.Net.Cookie("oabusyusername", u));
         foreach (var p in new[] { "/MIS/hr/attendance_data_add.aspx", "/MIS/hr/attendance_data_today.aspx" })
         {
-            Assert.Contains("window.top.show_loading()", h.Get(p));
-            Assert.Equal(200, h.Status);
+            string page = h.Get(p);
+            Assert.Contains("window.top.show_loading()", page);
+            Assert.Contains("name=\"dept_all_code\" value=\"C" + dept + "\"", page);   // the form for the frame starts at the user's department
             Assert.Contains("账号信息已过期", stale.Get(p));
         }
     }
@@ -176,11 +183,10 @@ public class AttendanceTests
         foreach (var p in new[] { "/MIS/weixin_oa/kaoqin_list.aspx", "/MIS/weixin_oa/kaoqin_list_other.aspx", "/MIS/weixin_oa/kaoqin.aspx" })
         {
             Assert.Contains("账号信息已过期", anon.Get(p));
-            Assert.DoesNotContain("账号信息已过期", wx.Get(p));
-            Assert.Equal(200, wx.Status);
+            Assert.Contains("var username = \"" + u + "\";", wx.Get(p));
         }
         Assert.Contains("身份验证信息失效", anon.Get("/MIS/weixin_oa/kaoqin_list_other_weui.aspx"));
-        Assert.DoesNotContain("身份验证信息失效", wx.Get("/MIS/weixin_oa/kaoqin_list_other_weui.aspx"));
+        Assert.Contains("var username = \"" + u + "\";", wx.Get("/MIS/weixin_oa/kaoqin_list_other_weui.aspx"));
         // the clock-in pages hand the user and the punch id to their script
         foreach (var p in new[] { "/MIS/weixin_oa/kaoqin.aspx", "/MIS/weixin_oa/kaoqin_weui.aspx" })
         {

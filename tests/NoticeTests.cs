@@ -85,8 +85,9 @@ public class NoticeTests
         Login.Wx(http, user);
         Staff(user);
         int id = Notice(title);
-        http.Get("/MIS/app_msg/notice_show_content.aspx?id=" + id);
-        Assert.Equal(200, http.Status);
+        string page = http.Get("/MIS/app_msg/notice_show_content.aspx?id=" + id);
+        Assert.Contains(title, page);
+        Assert.Contains(("body of " + title).ToLower(), page);   // the code lower-cases the body it shows
         Assert.Contains("(" + UserId(user) + ")", (string)Db.Scalar("select readuserid from newnotice where ID=" + id));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from file_brower_log where file_sort='notice' and file_id='" + id + "' and username='" + user + "'")));
     }

@@ -1,1 +1,21 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_hr_attendance_data_today" %>
+<html xmlns="http://www.w3.org/1999/xhtml">
+<head>
+    <title>考勤数据查询</title>
+    <link href="../../oa/default.css" rel="stylesheet" type="text/css" />
+</head>
+<body topmargin="0" leftmargin="0" marginheight="0" marginwidth="0" class="bodycolor">
+<%=index_top_content%>
+<%=search_term_up_content%>
+    <form id="form1" method="get" target="att_frame" action="attendance_data_look.aspx">
+        日期：<input type="text" name="att_date" value="<%=nowdate.ToString("yyyy-MM-dd")%>" style="width:90px;" />
+        &nbsp;部门代码：<input type="text" name="dept_all_code" value="<%=Server.HtmlEncode(user_dept_all_code)%>" style="width:120px;" />
+        &nbsp;含下级<input type="checkbox" name="showsub" value="yes" />
+        &nbsp;<input type="submit" value="确定" class="button_40px" />
+    </form>
+<%=search_term_down_content%>
+<%=search_result_up_content%>
+    <iframe name="att_frame" id="att_frame" src="attendance_data_look.aspx?att_date=<%=nowdate.ToString("yyyy-MM-dd")%>&dept_all_code=<%=Server.UrlEncode(user_dept_all_code)%>" frameborder="0" style="width:100%;height:480px;"></iframe>
+<%=search_result_down_content%>
+</body>
+</html>
