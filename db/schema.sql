@@ -1304,17 +1304,18 @@ CREATE TABLE workrep_for_day (
     action_content ntext NULL
 );
 
--- used by: 236 work_log_reply_iframe, 232 work_log_edit_s_ajax: who follows whose work logs (T100025)
+-- used by: 236 work_log_reply_iframe, 232 work_log_edit_s_ajax, 238 work_log_sub: who follows whose work logs (T100025)
 CREATE TABLE mis_workrep_forward (
     id int IDENTITY(1,1) PRIMARY KEY,
     info_code nvarchar(50) NULL,
     username nvarchar(50) NULL,
     T_value ntext NULL,
     W_value ntext NULL,
-    followed_position ntext NULL
+    followed_position ntext NULL,
+    designator nvarchar(50) NULL
 );
 
--- used by: 238 work_log_sub: done-work records shown as icons in the week grid
+-- used by: 238 work_log_sub: done-work records shown as icons in the week grid (release_time as text, matched by LIKE)
 CREATE TABLE doneworkrec1 (
     id int IDENTITY(1,1) PRIMARY KEY,
     T_id nvarchar(50) NULL,
@@ -1322,7 +1323,7 @@ CREATE TABLE doneworkrec1 (
     size nvarchar(50) NULL,
     folder nvarchar(200) NULL,
     small_img nvarchar(200) NULL,
-    release_time datetime NULL,
+    release_time nvarchar(50) NULL,
     release_man nvarchar(50) NULL
 );
 

@@ -301,9 +301,11 @@ public class FilesTests
         var http = new Http();
         Login.Wx(http, u);
         const string P = "/MIS/uploader/preview_oldver.aspx?code_type=personal_file&code_sub_type=docx&code_id=";
-        // the shell has no markup of its own in the repo: an accepted file gives an empty page
-        Assert.Equal("", http.Get(P + Uri.EscapeDataString("/" + u + "/a.docx")).Trim());
+        // an accepted file: the page names it and shows it through the PDF check_office_pdf_oldver makes
+        string body = http.Get(P + Uri.EscapeDataString("/" + u + "/a.docx"));
         Assert.Equal(200, http.Status);
+        Assert.Contains(">/" + u + "/a.docx</div>", body);
+        Assert.Contains("check_office_pdf_oldver.ashx?sort=", body);
         Assert.Contains("文件路径存在特殊字符", http.Get(P + Uri.EscapeDataString("/" + u + "/a b.docx")));
         Assert.Contains("非法入侵", new Http().Get(P + "x"));
     }

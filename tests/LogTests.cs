@@ -132,12 +132,20 @@ public class LogTests
         string day = DateTime.Now.ToString("yyyy-MM-dd");
         DayLog(u, day, "today log");
         Db.Exec("insert into inf_feedback(sort,feedback_user,feedback_dept,remark,sort_billno) values('工作日志计划','" + u + "','" + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + "','plan','p')");
-        // both shells have no markup of their own in the repo: they answer an empty page once the day's log and plan are loaded
-        Assert.Equal("", http.Get("/MIS/weixin_oa/work_log_edit.aspx?recdate=" + day).Trim());
-        Assert.Equal(200, http.Status);
+        Db.Exec("update userinf set name='Name " + u + "' where username='" + u + "'");
+        // the editor shows the day's log and next day's plan in the form that posts to work_log_edit_s_ajax
+        string edit = http.Get("/MIS/weixin_oa/work_log_edit.aspx?recdate=" + day);
+        Assert.Contains(">today log</textarea>", edit);
+        Assert.Contains("value=\"title " + u + "\"", edit);
+        Assert.Contains(">plan</textarea>", edit);
+        Assert.Contains("action=\"work_log_edit_s_ajax.aspx\"", edit);
         Assert.NotEqual("0", Convert.ToString(Db.Scalar("select count(*) from all_personal_value where info_code='N100027'")));
-        Assert.Equal("", http.Get("/MIS/weixin_oa/work_log_my.aspx?myyear=2024&mymonth=3&target=" + u).Trim());
-        Assert.Equal(200, http.Status);
+        Assert.Contains("已超过允许编辑的期限", http.Get("/MIS/weixin_oa/work_log_edit.aspx?recdate=2001-01-01"));
+        // the month view names the user and loads the month's days from work_log_my_ajax
+        string my = http.Get("/MIS/weixin_oa/work_log_my.aspx?myyear=2024&mymonth=3&target=" + u);
+        Assert.Contains("Name " + u + " 2024-03", my);
+        Assert.Contains("mymonth=2\">上月", my);
+        Assert.Contains("work_log_my_ajax.aspx?target=", my);
         Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/work_log_edit.aspx"));
         Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/work_log_my.aspx"));
     }
@@ -191,6 +199,25 @@ public class LogTests
     }
 
     [Fact]
+    public void LogTests_WorkLogSub_ListsSubordinatesSharersAndDesignated()
+    {
+        string u = U("wlb"), sub = U("wlc"), shr = U("wld"), dgn = U("wle");
+        foreach (var x in new[] { u, sub, shr, dgn }) Login.User(x);
+        Db.Exec("update userinf set userdept='D' where username in ('" + sub + "','" + shr + "','" + dgn + "')");
+        Db.Exec("insert into mis_position(inner_id,position_all_code) values('P" + u + "','P" + u + "'),('P" + sub + "','P" + u + "01')");
+        Db.Exec("update userinf set position_inner_id='P'+username where username in ('" + u + "','" + sub + "')");
+        Db.Exec("insert into mis_workrep_forward(info_code,username,T_value,W_value) values('T100025','" + shr + "','," + u + ",','1'),('T100025','" + u + "','," + dgn + ",','2')");
+        Db.Exec("insert into doneworkrec1(T_id,skillsname,folder,small_img,release_time,release_man) values('1','Job " + sub + "','f/','i.png','2024-03-05 00:00:00','" + sub + "')");
+        string body = new Http().Get("/MIS/weixin_oa/work_log_sub.aspx?day=0&year=2024&week=10&username=" + u);
+        Assert.Contains("month_view('2024-03-03','" + sub + "'", body);
+        Assert.Contains("title='Job " + sub + "'", body);
+        Assert.Contains("share_view('2024-03-03','" + shr + "'", body);
+        Assert.Contains("dgn_view('2024-03-03','" + dgn + "'", body);
+        Assert.DoesNotContain("暂无下属", body);
+        Assert.DoesNotContain("'" + u + "',this.id", body);
+    }
+
+    [Fact]
     public void LogTests_WorkflowAddList_ListsTheFlowsTheUserMayStart()
     {
         string u = U("wfl");
@@ -211,7 +238,7 @@ public class LogTests
         string u = U("wfa");
         // the page works as the fixed user demo_user (first commit), who must exist in a department and position
         Staff("demo_user");
-        Db.Exec("insert into mis_workflow_flow(flow_name,flow_code,flow_innerid,flow_type,flow_templet_code,apply_popedom,flow_status) values('F','F" + u + "','I" + u + "','0','T" + u + "','0',0)");
+        Db.Exec("insert into mis_workflow_flow(flow_name,flow_code,flow_innerid,flow_type,flow_templet_code,apply_popedom,flow_status) values('Flow " + u + "','F" + u + "','I" + u + "','0','T" + u + "','0',0)");
         Db.Exec("insert into mis_workflow_templet(templet_code,templet_newest,templet_innerid,templet_forms_code) values('T" + u + "',0,'TI" + u + "','<input name=CS01 >')");
         Db.Exec("insert into mis_workflow_flow_list(flow_list_innerid,pre_node,next_node,node_name) values('I" + u + "','1CS','node_2','申请'),('I" + u + "','node_2','node_3','部门审核'),('I" + u + "','node_3','','归档')");
         var http = new Http();
@@ -223,6 +250,10 @@ public class LogTests
         }
         Assert.Equal(200, http.Status);
         Assert.DoesNotContain("alert(", body);
+        // the form shows the flow, its template's inputs and the monitor strip the page builds on first use
+        Assert.Contains("Flow " + u, body);
+        Assert.Contains("<input name=CS01 >", body);
+        Assert.Contains("部门审核", body);
         Assert.Contains("部门审核", Convert.ToString(Db.Scalar("select flow_monitor_code from mis_workflow_monitor where flow_list_innerid='I" + u + "'")));
         Assert.Contains("流程编号传入错误", new Http().Get("/MIS/app_msg/workflow_add.aspx"));
         Assert.Contains("模板错误", new Http().Get("/MIS/app_msg/workflow_add.aspx?flow_code=none" + u));
