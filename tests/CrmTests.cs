@@ -294,11 +294,14 @@ public partial class CrmWebTests
     public void ShareManagement_ListsSharedClients()
     {
         var u = Crm.U("sm");
-        Client(u + "S", ",check_username", ",',x,'");
+        Client(u + "S", ",check_username,check_name", ",',x,','看" + u + "'");
         Client(u + "N", "", "");
         var r = Pc(u, "19.101728").Post("/MIS/crm/client_share_management.aspx", "is_share_state=1&cCompany=" + u);
         Assert.Contains(">" + u + "S<", r);
+        Assert.Contains("看" + u, r);
         Assert.DoesNotContain(">" + u + "N<", r);
+        Assert.Contains("recovery_order();", r);
+        Assert.Contains("name=\"is_share_state\"", r);
     }
 
     [Fact]
@@ -411,9 +414,11 @@ public partial class CrmWebTests
         var u = Crm.U("cm");
         var h = Crm.PcLogin(u);
         Db.Exec("insert into popedom_user (username,Y_InterID,popedom) values ('" + u + "','19.101723',3)");
+        // a configured result column: custom field 1 named 合同<u>
+        Db.Exec("insert into scm_page_setup_filed (page_code,show_filed_id,defined_filed_name,filed_sort) values ('crm_client_management','custom_field_1','合同" + u + "','自定义文本')");
         for (int i = 1; i <= 3; i++)
-            Db.Exec("insert into CRM_client (c_flow_id,cCompany,client_status,cUser,cUsername,client_protect_status,history_time) values ('"
-                + u + "F" + i + "','公司" + u + "_" + i + "',1,'业务员','" + u + "',0,dateadd(hh,-" + i + ",getdate()))");
+            Db.Exec("insert into CRM_client (c_flow_id,cCompany,client_status,cUser,cUsername,client_protect_status,history_time,custom_field_1) values ('"
+                + u + "F" + i + "','公司" + u + "_" + i + "',1,'业务员','" + u + "',0,dateadd(hh,-" + i + ",getdate()),'值" + u + i + "')");
         // protected and owned by someone else: hidden from a user without right 19.101724
         Db.Exec("insert into CRM_client (c_flow_id,cCompany,client_status,cUsername,client_protect_status,history_time) values ('"
             + u + "F9','公司" + u + "_9',1,'other',1,getdate())");
@@ -424,6 +429,12 @@ public partial class CrmWebTests
         Assert.DoesNotContain(u + "F3", r);
         Assert.DoesNotContain(u + "F9", r);
         Assert.Contains("当前第1/2页 共3条记录 每页2条", r);
+        Assert.Contains(">合同" + u + "</td>", r);
+        Assert.Contains(">值" + u + "1</td>", r);
+        // the search form and the result buttons
+        Assert.Contains("查询条件", r);
+        Assert.Contains("id=\"cCompany_td\"", r);
+        Assert.Contains("edit_order();", r);
         // the pager's link posts back with the page's view state
         var r2 = h.Post("/MIS/crm/client_management.aspx", form + "&__EVENTTARGET=AspNetPager1&__EVENTARGUMENT=2&__VIEWSTATE="
             + Hidden(r, "__VIEWSTATE") + "&__EVENTVALIDATION=" + Hidden(r, "__EVENTVALIDATION"));

@@ -1,36 +1,49 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_crm_client_management" %>
 <%@ Register Assembly="Site" Namespace="Wuqi.Webdiyer" TagPrefix="webdiyer" %>
 <html>
-<head><meta http-equiv="Content-Type" content="text/html; charset=utf-8" /><title></title></head>
+<head><meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
+<%=BackgroundUINameSpace.BackgroundUI.skin_file_response%>
+<title>维护客户信息</title>
+<script type="text/javascript" src="../js/common.js"></script>
+<script type="text/javascript">
+<%=JS_load_col_js_function%>
+<%=javascript_text%>
+function search_submit() { document.getElementById('word').value = ''; <%=javascript_submit%> return true; }
+function out_excel() { document.getElementById('word').value = 'yes'; document.getElementById('form1').submit(); document.getElementById('word').value = ''; }
+function checked_cid() { var a = document.getElementsByName('check_cid'); for (var i = 0; i < a.length; i++) { if (a[i].checked) return a[i].value; } alert('请先选择客户！'); return ''; }
+function edit_order() { var cid = checked_cid(); if (cid != '') window.open('client_info_edit_order.asp?cid=' + cid, '', 'toolbar=no,scrollbars=yes,resizable=1,menubar=no,width=1000,height=600'); }
+function view_order() { var cid = checked_cid(); if (cid != '') window.open('client_info_view_order.asp?cid=' + cid, '', 'toolbar=no,scrollbars=yes,resizable=1,menubar=no,width=1000,height=600'); }
+</script>
+</head>
 <body>
 <form id="form1" runat="server">
-<input type="text" id="c_flow_id" runat="server" />
-<input type="text" id="cCompany" runat="server" />
-<select id="cTrade" runat="server"></select>
-<select id="client_status" runat="server"></select>
-<select id="cType" runat="server"></select>
-<select id="client_property" runat="server"></select>
-<input type="text" id="cUser" runat="server" />
-<input type="hidden" id="cUsername" runat="server" />
-<select id="client_source" runat="server"></select>
-<input type="hidden" id="area_innerid" runat="server" />
-<input type="hidden" id="area_all_code" runat="server" />
-<input type="text" id="area_all_name" runat="server" />
-<input type="text" id="city_all_name" runat="server" />
-<input type="text" id="product_info" runat="server" />
-<input type="text" id="cHomepage" runat="server" />
-<input type="text" id="cAddress" runat="server" />
-<input type="text" id="history_time_start" runat="server" />
-<input type="text" id="history_time_end" runat="server" />
-<input type="checkbox" id="show_product_info" runat="server" />
-<input type="checkbox" id="show_cInfo" runat="server" />
-<input type="text" id="show_row" runat="server" />
+<%=index_top_content%>
+<%=search_term_up_content%>
+<%=page_content%>
+<table id="main_table" width="99%" border="1" cellspacing="0" cellpadding="0" style="border-collapse:collapse;<%=main_table_display%>">
+<tr height="24"><td>客户编号</td><td id="c_flow_id_td"><input type="text" id="c_flow_id" runat="server" /></td><td>客户名称</td><td id="cCompany_td"><input type="text" id="cCompany" runat="server" /></td><td>所属行业</td><td id="cTrade_td"><select id="cTrade" runat="server"></select></td><td>客户状态</td><td id="client_status_td"><select id="client_status" runat="server"></select></td></tr>
+<tr height="24"><td>客户等级</td><td id="cType_td"><select id="cType" runat="server"></select></td><td>客户性质</td><td id="client_property_td"><select id="client_property" runat="server"></select></td><td>主业务员</td><td id="cUser_td"><input type="text" id="cUser" runat="server" onclick="window.open('/mis/crm/crm_user_list_choose_content.asp','','toolbar=no,scrollbars=yes,resizable=1,menubar=no,width=600,height=480');" /><input type="hidden" id="cUsername" runat="server" /></td><td>客户来源</td><td id="client_source_td"><select id="client_source" runat="server"></select></td></tr>
+<tr height="24"><td>客户区域</td><td id="area_innerid_td"><input type="text" id="area_all_name" runat="server" onclick="window.open('/mis/crm/crm_area_list_choose_content.asp','','toolbar=no,scrollbars=yes,resizable=1,menubar=no,width=600,height=480');" /><input type="hidden" id="area_innerid" runat="server" /><input type="hidden" id="area_all_code" runat="server" /></td><td>所属省市</td><td id="city_all_name_td"><input type="text" id="city_all_name" runat="server" /></td><td>所需产品</td><td id="product_info_td"><input type="text" id="product_info" runat="server" /></td><td>客户网站</td><td id="cHomepage_td"><input type="text" id="cHomepage" runat="server" /></td></tr>
+<tr height="24"><td>客户地址</td><td id="cAddress_td" colspan="3"><input type="text" id="cAddress" runat="server" /></td><td>最近操作时间</td><td id="history_time_td" colspan="3"><input type="text" id="history_time_start" runat="server" onclick="SelectDate(this);" />至<input type="text" id="history_time_end" runat="server" onclick="SelectDate(this);" /></td></tr>
+</table>
+<div style="padding-top:5px;">每页<input type="text" id="show_row" runat="server" size="3" />条 <input type="checkbox" id="show_product_info" runat="server" value="1" />显示所需产品 <input type="checkbox" id="show_cInfo" runat="server" value="1" />导出客户简介
+<input type="submit" value="查询" class="button_60px button_ui_deepbrown" onclick="return search_submit();" /> <input type="button" value="导出" class="button_60px button_ui_deepbrown" onclick="out_excel();" /> <%=button_client_management_weixin_group%> <%=button_batch_change_cUsername%></div>
 <input type="hidden" id="word" runat="server" />
-<div id="span_close_loading" runat="server"></div>
-<table id="result_table">
-<asp:Repeater ID="Repeater1" runat="server"><ItemTemplate><tr class="client_row"><td><%# Eval("c_flow_id") %></td><td><%# Eval("cCompany") %></td><td><%# Getclient_status(Eval("client_status").ToString()) %></td><td><%# Eval("cUser") %></td><td><%# GetDateFormatDay(Eval("history_time").ToString()) %></td></tr></ItemTemplate></asp:Repeater>
+<%=search_term_down_content%>
+<script type="text/javascript">
+<%=replace_default_control%>
+<%=repeat_data_soruce_filed%>
+<%=JS_load_custum_filed_value%>
+<%=javascript_auto%>
+</script>
+<%=search_result_up_content%>
+<table id="result_table" width="<%=GetTableWidth()%>" border="1" cellspacing="0" cellpadding="0" style="border-collapse:collapse;">
+<tr height="24"><td style="<%=table_show_no_style("序号","''","40px","center")%>">序号</td><td style="<%=table_show_no_style("客户编码","''","100px","center")%>">客户编码</td><td style="<%=table_show_no_style("自定义编码","none","100px","center")%>">自定义编码</td><td style="<%=table_show_no_style("客户名称","''","200px","center")%>">客户名称</td><td style="<%=table_show_no_style("客户地址","none","100px","center")%>">客户地址</td><td style="<%=table_show_no_style("微信群组","none","100px","center")%>">微信群组</td><td style="<%=table_show_no_style("联系人","none","100px","center")%>">联系人</td><td style="<%=table_show_no_style("客户状态","''","80px","center")%>">客户状态</td><td style="<%=table_show_no_style("企业规模","none","80px","center")%>">企业规模</td><td style="<%=table_show_no_style("经营状况","none","80px","center")%>">经营状况</td><td style="<%=table_show_no_style("财务状况","none","80px","center")%>">财务状况</td><td style="<%=table_show_no_style("企业性质","none","80px","center")%>">企业性质</td><td style="<%=table_show_no_style("客户等级","none","80px","center")%>">客户等级</td><td style="<%=table_show_no_style("客户群组","none","80px","center")%>">客户群组</td><td style="<%=table_show_no_style("主业务员","''","80px","center")%>">主业务员</td><td style="<%=table_show_no_style("首次接触日期","none","80px","center")%>">首次接触日期</td><td style="<%=table_show_no_style("单位电话","none","80px","center")%>">单位电话</td><td style="<%=table_show_no_style("单位传真","none","80px","center")%>">单位传真</td><td style="<%=table_show_no_style("单位网址","none","200px","center")%>">单位网址</td><td style="<%=table_show_no_style("单位Email","none","150px","center")%>">单位Email</td><td style="<%=table_show_no_style("最近操作时间","''","80px","center")%>">最近操作时间</td><td style="<%=table_show_no_style("注册时间","none","80px","center")%>">注册时间</td><td style="<%=table_show_no_style("录入时间","none","80px","center")%>">录入时间</td><%=show_product_check == "1" ? "<td>产品编码</td><td>需求数量</td><td>产品名称</td>" : ""%><%=string.Concat(Array.ConvertAll(result_filed_list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), f => "<td style=\"" + table_show_no_style(f.Split('$')[1], "''", "100px", "center") + "\">" + f.Split('$')[1] + "</td>"))%></tr>
+<asp:Repeater ID="Repeater1" runat="server"><ItemTemplate><tr height="24" class="client_row"><td style="<%# table_show_no_style("序号","''","40px","center")%>"><input type="radio" name="check_cid" value="<%# Eval("cid") %>" /><%# Container.ItemIndex + 1 %></td><td style="<%# table_show_no_style("客户编码","''","100px","center")%>"><%# Eval("c_flow_id") %></td><td style="<%# table_show_no_style("自定义编码","none","100px","center")%>"><%# Eval("c_own_id") %></td><td style="<%# table_show_no_style("客户名称","''","200px","center")%>"><%# Eval("cCompany") %></td><td style="<%# table_show_no_style("客户地址","none","100px","center")%>"><%# Eval("cAddress") %></td><td style="<%# table_show_no_style("微信群组","none","100px","center")%>"><%# Eval("weixin_group") %></td><td style="<%# table_show_no_style("联系人","none","100px","center")%>"><%# Eval("cLinkman") %></td><td style="<%# table_show_no_style("客户状态","''","80px","center")%>"><%# Getclient_status(Eval("client_status").ToString()) %></td><td style="<%# table_show_no_style("企业规模","none","80px","center")%>"><%# Eval("client_size") %></td><td style="<%# table_show_no_style("经营状况","none","80px","center")%>"><%# Eval("client_operation") %></td><td style="<%# table_show_no_style("财务状况","none","80px","center")%>"><%# Eval("client_finances") %></td><td style="<%# table_show_no_style("企业性质","none","80px","center")%>"><%# Getclient_property(Eval("client_property").ToString()) %></td><td style="<%# table_show_no_style("客户等级","none","80px","center")%>"><%# Eval("cType") %></td><td style="<%# table_show_no_style("客户群组","none","80px","center")%>"><%# Eval("client_group") %></td><td style="<%# table_show_no_style("主业务员","''","80px","center")%>"><%# Eval("cUser") %></td><td style="<%# table_show_no_style("首次接触日期","none","80px","center")%>"><%# GetDateFormatDay(Eval("first_contact_time").ToString()) %></td><td style="<%# table_show_no_style("单位电话","none","80px","center")%>"><%# Eval("cTel") %></td><td style="<%# table_show_no_style("单位传真","none","80px","center")%>"><%# Eval("cFax") %></td><td style="<%# table_show_no_style("单位网址","none","200px","center")%>"><%# Eval("cHomepage") %></td><td style="<%# table_show_no_style("单位Email","none","150px","center")%>"><%# Eval("cEmail") %></td><td style="<%# table_show_no_style("最近操作时间","''","80px","center")%>"><%# GetDateFormatDay(Eval("history_time").ToString()) %></td><td style="<%# table_show_no_style("注册时间","none","80px","center")%>"><%# GetDateFormatDay(Eval("registration_time").ToString()) %></td><td style="<%# table_show_no_style("录入时间","none","80px","center")%>"><%# GetDateFormatDay(Eval("input_time").ToString()) %></td><%# show_product_check == "1" ? "<td>" + Eval("product_code") + "</td><td>" + Eval("demanded_quantity") + "</td><td>" + Eval("product_name") + "</td>" : "" %><%# string.Concat(Array.ConvertAll(result_filed_list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), f => "<td style=\"" + table_show_no_style(f.Split('$')[1], "''", "100px", "center") + "\">" + (f.Split('$')[2] == "" ? Eval(f.Split('$')[0]) : "<script type=\"text/javascript\">document.write(" + f.Split('$')[2] + "('" + HttpUtility.JavaScriptStringEncode(Eval(f.Split('$')[0]).ToString()) + "'));</script>") + "</td>")) %></tr></ItemTemplate></asp:Repeater>
 </table>
 <webdiyer:AspNetPager ID="AspNetPager1" runat="server" OnPageChanged="AspNetPager1_PageChanged" />
+<%=search_result_down_content%>
+<div id="span_close_loading" runat="server"></div>
 </form>
 </body>
 </html>
