@@ -547,6 +547,30 @@ public partial class CrmWebTests
         Assert.Equal(u, Field(r, "c_flow_id"));
     }
 
+    // The form's script posts each field as encodeURIComponent(value) with "%" written "_||_".
+    static string Js(string v) { return Uri.EscapeDataString(Uri.EscapeDataString(v).Replace("%", "_||_")); }
+
+    [Fact]
+    public void ClientAddHandler_SavesTheMobileForm_AndOpensTheClient()
+    {
+        var u = Crm.U("ca");
+        var h = App(u);
+        Db.Exec("if not exists (select id from mis_order_flow_id where order_sort='CRM_client') insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('CRM_client',0,'KH','0',4,'" + DateTime.Now.Year + "','1','1')");
+        Db.Exec("insert into crm_industry (industry,industry_all_code) values ('行业" + u + "','I" + u + "')");
+        Db.Exec("insert into scm_page_setup_filed (page_code,show_filed_id,defined_filed_name,filed_sort) values ('crm_client_management','custom_field_2','备注" + u + "','自定义文本')");
+        var r = h.Post("/mis/crm/client_add_mb.ashx?timestamp=1", "cCompany=" + Js("新公司 " + u) + "&cTel=" + Js("0571-1") + "&cUsername=" + u + "&cUser=" + Js("张三")
+            + "&industry_all_code=I" + u + "&client_status=2&client_protect_status=1&client_property=0&cAddress=" + Js("路1号") + "&custom_field_2=" + Js("值&" + u));
+        Assert.StartsWith("save_data_true", r);
+        var cid = r.Substring(14);
+        Assert.Equal("新公司 " + u + "|0571-1|行业" + u + "|2|值&" + u + "|" + u, Convert.ToString(Db.Scalar(
+            "select cCompany+'|'+cTel+'|'+industry+'|'+ltrim(client_status)+'|'+custom_field_2+'|'+inputor from CRM_client where cid=" + cid)));
+        Assert.StartsWith("KH", Convert.ToString(Db.Scalar("select c_flow_id from CRM_client where cid=" + cid)));
+        // the script then opens ?client_id=<new id>&modid=: the new client's page
+        h.Get("/mis/crm/client_add_mb.ashx?client_id=" + cid + "&modid=");
+        Assert.Equal("新公司 " + u, Field(h.Get(h.Location), "cCompany"));
+        Assert.Equal("info_error", new Http().Post("/mis/crm/client_add_mb.ashx", "cCompany=x"));
+    }
+
     [Fact]
     public void ContactAdd_PrefillsClient()
     {
