@@ -208,6 +208,30 @@ public class DeskTests
         Assert.Equal("openid参数无法获取。", new Http().Get("/MIS/weixin_oa/weixin_mydesk_redirect.aspx"));
     }
 
+    // The desk's script asks show_doto (workflows waiting for my approval) and show_domange (my own workflows
+    // still in approval) for the page count (dosum), then for each page's items (dolist, ids normalDoto_N / domangeDoto_N).
+    [Fact]
+    public void WeixinDeskListsToDoAndOverseenWorkflows()
+    {
+        string u = ChatWebTests.User("dkd");
+        var h = ChatWebWeixinTests.Wx(u);
+        for (int i = 1; i <= 3; i++)
+            Db.Exec("insert into mis_workflow_forms_list (flow_order_id,subject,inputor,input_username,current_auditor,apply_state,input_time) values ('W" + u + i + "','请审" + u + i + "','张三','other',',x," + u + ",',0,dateadd(mi," + i + ",getdate()))");
+        Db.Exec("insert into mis_workflow_forms_list (flow_order_id,subject,inputor,input_username,current_auditor,apply_state) values ('D" + u + "','已结" + u + "','张三','other',',"  + u + ",',1)");
+        Db.Exec("insert into mis_workflow_forms_list (flow_order_id,subject,inputor,input_username,current_auditor,apply_state) values ('M" + u + "','我的" + u + "','N" + u + "','" + u + "',',y,',0)");
+        Assert.Equal("2", h.Post("/MIS/weixin_oa/show_doto.aspx?act_type=dosum", "RowPage=4&doLimit=2&normalPageNo=1&i_person_id="));
+        string p2 = h.Post("/MIS/weixin_oa/show_doto.aspx?act_type=dolist", "RowPage=4&doLimit=2&normalPageNo=2&i_person_id=");
+        Assert.Contains("id=\"normalDoto_3\"", p2);
+        Assert.Contains("请审" + u + "1", p2);
+        Assert.DoesNotContain("请审" + u + "3", p2);
+        Assert.DoesNotContain("已结" + u, h.Post("/MIS/weixin_oa/show_doto.aspx?act_type=dolist", "RowPage=4&doLimit=15&normalPageNo=1&i_person_id="));
+        Assert.Equal("1", h.Post("/MIS/weixin_oa/show_domange.aspx?act_type=dosum", "RowPage=4&doLimit=15&domangePageNo=1&i_person_id="));
+        string m = h.Post("/MIS/weixin_oa/show_domange.aspx?act_type=dolist", "RowPage=4&doLimit=15&domangePageNo=1&i_person_id=");
+        Assert.Contains("id=\"domangeDoto_1\"", m);
+        Assert.Contains("我的" + u, m);
+        Assert.Equal("", new Http().Post("/MIS/weixin_oa/show_doto.aspx?act_type=dosum", "doLimit=15"));
+    }
+
     [Fact]
     public void AppDeskNewMessagesListsPendingMemo()
     {
