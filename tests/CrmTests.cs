@@ -293,11 +293,14 @@ public partial class CrmWebTests
     public void ShareManagement_ListsSharedClients()
     {
         var u = Crm.U("sm");
-        Client(u + "S", ",check_username", ",',x,'");
+        Client(u + "S", ",check_username,check_name", ",',x,','看" + u + "'");
         Client(u + "N", "", "");
         var r = Pc(u, "19.101728").Post("/MIS/crm/client_share_management.aspx", "is_share_state=1&cCompany=" + u);
         Assert.Contains(">" + u + "S<", r);
+        Assert.Contains("看" + u, r);
         Assert.DoesNotContain(">" + u + "N<", r);
+        Assert.Contains("recovery_order();", r);
+        Assert.Contains("name=\"is_share_state\"", r);
     }
 
     [Fact]
@@ -410,9 +413,11 @@ public partial class CrmWebTests
         var u = Crm.U("cm");
         var h = Crm.PcLogin(u);
         Db.Exec("insert into popedom_user (username,Y_InterID,popedom) values ('" + u + "','19.101723',3)");
+        // a configured result column: custom field 1 named 合同<u>
+        Db.Exec("insert into scm_page_setup_filed (page_code,show_filed_id,defined_filed_name,filed_sort) values ('crm_client_management','custom_field_1','合同" + u + "','自定义文本')");
         for (int i = 1; i <= 3; i++)
-            Db.Exec("insert into CRM_client (c_flow_id,cCompany,client_status,cUser,cUsername,client_protect_status,history_time) values ('"
-                + u + "F" + i + "','公司" + u + "_" + i + "',1,'业务员','" + u + "',0,dateadd(hh,-" + i + ",getdate()))");
+            Db.Exec("insert into CRM_client (c_flow_id,cCompany,client_status,cUser,cUsername,client_protect_status,history_time,custom_field_1) values ('"
+                + u + "F" + i + "','公司" + u + "_" + i + "',1,'业务员','" + u + "',0,dateadd(hh,-" + i + ",getdate()),'值" + u + i + "')");
         // protected and owned by someone else: hidden from a user without right 19.101724
         Db.Exec("insert into CRM_client (c_flow_id,cCompany,client_status,cUsername,client_protect_status,history_time) values ('"
             + u + "F9','公司" + u + "_9',1,'other',1,getdate())");
@@ -423,6 +428,12 @@ public partial class CrmWebTests
         Assert.DoesNotContain(u + "F3", r);
         Assert.DoesNotContain(u + "F9", r);
         Assert.Contains("当前第1/2页 共3条记录 每页2条", r);
+        Assert.Contains(">合同" + u + "</td>", r);
+        Assert.Contains(">值" + u + "1</td>", r);
+        // the search form and the result buttons
+        Assert.Contains("查询条件", r);
+        Assert.Contains("id=\"cCompany_td\"", r);
+        Assert.Contains("edit_order();", r);
         // the pager's link posts back with the page's view state
         var r2 = h.Post("/MIS/crm/client_management.aspx", form + "&__EVENTTARGET=AspNetPager1&__EVENTARGUMENT=2&__VIEWSTATE="
             + Hidden(r, "__VIEWSTATE") + "&__EVENTVALIDATION=" + Hidden(r, "__EVENTVALIDATION"));
@@ -533,6 +544,30 @@ public partial class CrmWebTests
         var r = h.Get("/MIS/mb_app/crm_client_edit.aspx?cid=" + cid);
         Assert.Equal("公司" + u, Field(r, "cCompany"));
         Assert.Equal(u, Field(r, "c_flow_id"));
+    }
+
+    // The form's script posts each field as encodeURIComponent(value) with "%" written "_||_".
+    static string Js(string v) { return Uri.EscapeDataString(Uri.EscapeDataString(v).Replace("%", "_||_")); }
+
+    [Fact]
+    public void ClientAddHandler_SavesTheMobileForm_AndOpensTheClient()
+    {
+        var u = Crm.U("ca");
+        var h = App(u);
+        Db.Exec("if not exists (select id from mis_order_flow_id where order_sort='CRM_client') insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('CRM_client',0,'KH','0',4,'" + DateTime.Now.Year + "','1','1')");
+        Db.Exec("insert into crm_industry (industry,industry_all_code) values ('行业" + u + "','I" + u + "')");
+        Db.Exec("insert into scm_page_setup_filed (page_code,show_filed_id,defined_filed_name,filed_sort) values ('crm_client_management','custom_field_2','备注" + u + "','自定义文本')");
+        var r = h.Post("/mis/crm/client_add_mb.ashx?timestamp=1", "cCompany=" + Js("新公司 " + u) + "&cTel=" + Js("0571-1") + "&cUsername=" + u + "&cUser=" + Js("张三")
+            + "&industry_all_code=I" + u + "&client_status=2&client_protect_status=1&client_property=0&cAddress=" + Js("路1号") + "&custom_field_2=" + Js("值&" + u));
+        Assert.StartsWith("save_data_true", r);
+        var cid = r.Substring(14);
+        Assert.Equal("新公司 " + u + "|0571-1|行业" + u + "|2|值&" + u + "|" + u, Convert.ToString(Db.Scalar(
+            "select cCompany+'|'+cTel+'|'+industry+'|'+ltrim(client_status)+'|'+custom_field_2+'|'+inputor from CRM_client where cid=" + cid)));
+        Assert.StartsWith("KH", Convert.ToString(Db.Scalar("select c_flow_id from CRM_client where cid=" + cid)));
+        // the script then opens ?client_id=<new id>&modid=: the new client's page
+        h.Get("/mis/crm/client_add_mb.ashx?client_id=" + cid + "&modid=");
+        Assert.Equal("新公司 " + u, Field(h.Get(h.Location), "cCompany"));
+        Assert.Equal("info_error", new Http().Post("/mis/crm/client_add_mb.ashx", "cCompany=x"));
     }
 
     [Fact]
