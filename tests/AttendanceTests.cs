@@ -262,6 +262,43 @@ public class AttendanceTests
     }
 
     [Fact]
+    public void Wechat_clock_in_page_saves_punches_through_save_kaoqin_and_reads_the_last()
+    {
+        string u = AttendanceTestsHelp.NewUser("kqd");
+        var wx = AttendanceTestsHelp.Wx(u);
+        string api = "/MIS/API/GD/API_weixin_daily.aspx?action=";
+        string punch = "[{\"empno\":\"" + u + "\",\"addressname\":\"当前坐标：120.1,30.2\",\"lat\":\"30.2\",\"addressdetail\":\"D1\",\"lng\":\"120.1\",\"type\":\"1\",\"content\":\"c\"}]";
+        Assert.Equal("{\"code\":0,\"msg\":\"您没有考勤权限\"}", wx.Post(api + "addkaoqin", punch));
+        Assert.Contains("未找到", wx.Get(api + "getkaoqin&phone_sn=" + u + "&id="));
+        AttendanceTestsHelp.Grant(u, "00.101895");
+        Assert.Equal("{\"code\":1}", wx.Post(api + "addkaoqin", punch));
+        Assert.Equal("120.1|30.2", Convert.ToString(Db.Scalar("select longitude+'|'+latitude from hr_attendance_time_list where inputor='" + u + "' and address='当前坐标：120.1,30.2'")));
+        // the page's second way: a picture key first (no picture is sent), then the punch with its address in addressdetail
+        Assert.Equal("[]", wx.Post(api + "addimg_v2&id=15667", "[{\"key\":\"taskid_N" + u + "\",\"fileName\":\"paizhao.jpg\"}]"));
+        Assert.Equal("{\"code\":1}", wx.Post(api + "addkaoqin_v2", punch.Replace("当前坐标：120.1,30.2", "").Replace("D1", "Lane 7")));
+        Assert.Contains("\"addressname\":\"Lane 7\",\"empname\":\"N" + u + "\"", wx.Get(api + "getkaoqin&phone_sn=" + u + "&id="));
+        int first = Convert.ToInt32(Db.Scalar("select min(id) from hr_attendance_time_list where inputor='" + u + "'"));
+        Assert.Contains("\"addressname\":\"当前坐标：120.1,30.2\"", wx.Get(api + "getkaoqin&phone_sn=" + u + "&id=" + first));
+        Assert.Contains("账号信息已过期", new Http().Post(api + "addkaoqin", punch));
+    }
+
+    [Fact]
+    public void Wechat_clock_in_map_page_gets_the_last_punch_and_its_photos()
+    {
+        string u = AttendanceTestsHelp.NewUser("kqm");
+        var wx = AttendanceTestsHelp.Wx(u);
+        Assert.Equal("[{\"id\":null,\"kaoqintime\":null,\"address\":null,\"longitude\":null,\"latitude\":null}]", wx.Post("/MIS/weixin_oa/kaoqin_AjaxService.aspx", "option=getKaoqinLocation&username=" + u));
+        int id = AttendanceTestsHelp.Punch(u, "Map1");
+        Db.Exec("insert into hr_attendance_kqimg(username,T_value,D_value) values('" + u + "','/files/attmgn/kq" + u + ".jpg',getdate())");
+        string last = wx.Post("/MIS/weixin_oa/kaoqin_AjaxService.aspx", "option=getKaoqinLocation&username=" + u);
+        Assert.StartsWith("[{\"id\":" + id + ",\"kaoqintime\":\"" + DateTime.Now.ToString("yyyy-MM-dd "), last);
+        Assert.EndsWith("\"address\":\"Map1\",\"longitude\":\"120.5\",\"latitude\":\"30.5\"}]", last);
+        string imgs = wx.Get("/MIS/weixin_oa/getImgs.aspx?username=" + u + "&date=" + DateTime.Now.ToString("yyyy-MM-dd") + "&id=" + id + "&serverid=serverid0");
+        Assert.StartsWith("{\"imgs\":\"<attachments><attachment><filename>kq" + u + ".jpg</filename><src>http://127.0.0.1", imgs);
+        Assert.EndsWith("/files/attmgn/kq" + u + ".jpg</src></attachment></attachments>\"}", imgs);
+    }
+
+    [Fact]
     public void Retired_attendance_pages_print_their_notice()
     {
         var h = new Http();

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="MIS_weixin_oa_kaoqin_AjaxService" %>
