@@ -1051,6 +1051,24 @@ CREATE TABLE work_liaison_feedback (
     feedback_time datetime NULL DEFAULT getdate()
 );
 
+-- used by: 230 work_liaison_show (a liaison with its audit and reply opinions); work_liaison keeps no deletion
+-- flag, and a liaison that asks no reply date shows its sending time there (the page reads a date)
+CREATE VIEW View_work_liaison_content_auditTypes AS
+SELECT w.id, w.work_liaison_id, 0 AS is_del, w.auditornot AS need_audit, w.senduserdept AS senduserdept_other,
+    w.sender AS senduserid, w.sender_name AS user_name, w.type_name, w.title, w.content, w.input_time,
+    w.sendto_zs_name, w.sendto_cs_name, isnull(w.feedback_time, w.input_time) AS feedback_time,
+    (SELECT STRING_AGG(a.audit_name + N'：' + isnull(a.audit_result, N'') + N' ' + isnull(CAST(a.audit_opinion AS nvarchar(max)), N''), N'<br/>')
+        FROM work_liaison_audit a WHERE a.send_id = w.id AND a.audit_state = N'已审') AS audit_html,
+    CASE WHEN w.audit_types = N'1' THEN N'审核' ELSE N'会签' END AS audit_types_name,
+    (SELECT STRING_AGG(f.feedback_name + N'：' + isnull(CAST(f.feedback_content AS nvarchar(max)), N''), N'<br/>')
+        FROM work_liaison_feedback f WHERE f.send_id = w.id) AS reply_html
+FROM work_liaison w;
+
+-- used by: 230 work_liaison_show (the main receivers, who handle a liaison)
+CREATE VIEW view_work_liaison_sendto AS
+SELECT w.work_liaison_id, u.username AS sendtouserid
+FROM work_liaison w INNER JOIN userinf u ON w.sendto_zs_username LIKE N'%,' + u.username + N',%';
+
 -- used by: [liaison] work_liaison_add / work_liaison_list (liaison types)
 CREATE TABLE texttype (
     id int IDENTITY(1,1) PRIMARY KEY,

@@ -159,12 +159,31 @@ public class LiaisonTests
     }
 
     [Fact]
+    public void LiaisonTests_show_gives_liaison_with_replies_to_its_receiver()
+    {
+        var http = new Http();
+        string user = U("lw"), title = U("T"), reply = U("R");
+        Login.Wx(http, user);
+        Db.Exec("insert into popedom_user (username,Y_InterID,popedom) values ('" + user + "','5102',3)");
+        int id = Liaison(U("s"), user, null, title);
+        Db.Exec("insert into work_liaison_feedback (send_id,work_liaison_id,feedback_content,feedback_name) values (" + id + ",'MIS-T-" + title + "','" + reply + "','" + user + "')");
+        string page = http.Get("/MIS/weixin_oa/work_liaison_show.aspx?id=" + id);
+        Assert.Equal(200, http.Status);
+        Assert.Contains(title, page);
+        Assert.Contains(reply, page);
+        Assert.Contains("work_liaison_detail_reply.aspx?id=" + id, page);
+    }
+
+    [Fact]
     public void LiaisonTests_show_without_function_right_goes_to_no_auth()
     {
         var http = new Http();
+        Login.Wx(http, U("ln"));
         http.Get("/MIS/weixin_oa/work_liaison_show.aspx?id=1");
         Assert.Equal(302, http.Status);
         Assert.Contains("no_auth.aspx", http.Location);
+        http.Get("/MIS/weixin_oa/no_auth.aspx");
+        Assert.Equal(200, http.Status);
     }
 
     [Fact]

@@ -88,7 +88,7 @@ public partial class MIS_weixin_oa_work_liaison_show:MIS_weixin_oa_work_liaison_
                 isMyHandler = true;
             }
 
-            if(HttpContext.Current.User.Identity.Name.ToString() == senduserid)
+            if(userid == senduserid)
             {
                 isMyHandler = true;         //如果本人是发出人，那么也是本人的待办事项
             }
