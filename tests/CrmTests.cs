@@ -291,6 +291,16 @@ public partial class CrmWebTests
     }
 
     [Fact]
+    public void ClientAdd_LoadsTheXmlHttpScriptItsTabsNeed()
+    {
+        var u = Crm.U("ax");
+        Assert.Contains("src=\"../../inc/js/xmlhttp.js\"", Pc(u, "19.101722").Get("/MIS/crm/client_add.aspx"));
+        var h = new Http();
+        Assert.Contains("function createXmlHttp(", h.Get("/inc/js/xmlhttp.js"));
+        Assert.Equal(200, h.Status);
+    }
+
+    [Fact]
     public void ShareManagement_ListsSharedClients()
     {
         var u = Crm.U("sm");
@@ -525,6 +535,19 @@ public partial class CrmWebTests
     }
 
     [Fact]
+    public void MobileClientAdd_LoadsTheScriptsItsSaveCalls()
+    {
+        var u = Crm.U("cj");
+        var h = App(u);
+        var r = h.Get("/MIS/mb_app/crm_client_add.aspx");
+        Assert.Contains("src=\"/content/js/jquery-1.11.1.min.js?v=20221011\"", r);
+        Assert.Contains("jQuery v1.11.1", h.Get("/content/js/jquery-1.11.1.min.js?v=20221011"));
+        Assert.Contains("src=\"/js/common.js?v=20230906\"", r);
+        string js = h.Get("/js/common.js?v=20230906");
+        foreach (var f in new[] { "changebg", "getCookie", "show_alert" }) Assert.Contains("function " + f + "(", js);
+    }
+
+    [Fact]
     public void ClientAddAndEdit_FillSalespersonAndClient()
     {
         var u = Crm.U("ce");
@@ -582,8 +605,15 @@ public partial class CrmWebTests
         var cid = Client(u);
         var rid = Plan(u, cid);
         var r = h.Get("/MIS/mb_app/crm_client_trace_plan_finish.aspx?rId=" + rid);
+        Assert.Equal("text/html; charset=utf-8", h.ContentType);   // the page names no charset of its own
         Assert.Equal(u, Field(r, "c_flow_id"));
         Assert.Equal("目的" + u, Field(r, "all_check_box_id"));
+        foreach (var js in new[] { "jquery-2.2.4.min.js|jQuery v2.2.4", "sha1.min.js|sha1", "api_finish.js|function select_plan(" })
+        {
+            Assert.Contains("src=\"js/" + js.Split('|')[0] + "\"", r);
+            Assert.Contains(js.Split('|')[1], h.Get("/MIS/mb_app/js/" + js.Split('|')[0]));
+            Assert.Equal(200, h.Status);
+        }
         Assert.Contains("19.101731", h.Get("/MIS/mb_app/crm_client_trace_plan_notice.aspx?cid=" + cid));
         Db.Exec("insert into popedom_user (username,Y_InterID,popedom) values ('" + u + "','19.101731',3)");
         Assert.Contains("公司" + u, h.Get("/MIS/mb_app/crm_client_trace_plan_notice.aspx?cid=" + cid));

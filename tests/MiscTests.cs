@@ -78,6 +78,9 @@ public class MiscTests
         string page = http.Get("/SELREVO/system_setup/load_goods_time.aspx");
         Assert.Contains("mt-morning", page);
         Assert.Contains("天津", page);
+        Assert.Contains("document.getElementById(\"submit_str\").value=type;", page);
+        string js = http.Get("/js/main.js");
+        foreach (var f in new[] { "checkNeed", "selectRow", "myTrim" }) Assert.Contains("function " + f + "(", js);
 
         string vs = System.Text.RegularExpressions.Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
         string form = "__VIEWSTATE=" + Uri.EscapeDataString(vs) + "&submit_str=add&time_name=mt-evening&max_car_number=3&time_sort=2";

@@ -99,12 +99,14 @@ public class Http
         {
             Status = (int)resp.StatusCode;
             Location = resp.Headers["Location"];
+            ContentType = resp.ContentType;
             return r.ReadToEnd();
         }
     }
 
     public int Status;
     public string Location;
+    public string ContentType;
 }
 
 // Logs a test user in the way each client does, so that UserEfficacy accepts the calls; creates the user rows

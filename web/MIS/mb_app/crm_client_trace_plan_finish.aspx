@@ -10,6 +10,7 @@
 <script src="func.asp" charset="utf-8"></script>
 <script src="js/dropScroll.js" charset="utf-8"></script>
 <script src="js/jquery-2.2.4.min.js" charset="utf-8"></script>
+<script src="js/sha1.min.js" charset="utf-8"></script>
 <script src="js/api.js" charset="utf-8"></script>
 <script src="js/api_finish.js" charset="utf-8"></script>
 <script src="js/api_sms.js" charset="utf-8"></script>

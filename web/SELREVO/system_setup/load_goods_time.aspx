@@ -29,6 +29,7 @@
                     return false;
                 }
 
+                document.getElementById("submit_str").value=type;
                 if(type=="add")
 				{
 					form1.action="load_goods_time.aspx?actionType=add";
@@ -109,6 +110,7 @@
 		<td align="center">
             <input id="info_id" name="info_id" type="hidden" value="" runat="server">
             <input type="hidden" id="tr_num" name="tr_num" value="" runat="server">
+            <input type="hidden" id="submit_str" name="submit_str" value="">
             <input type="button" name="btn_add" id="btn_add" value="添 加" onclick="javascript:check_form('add');">
             <input type="button" name="btn_delete" id="btn_delete" value="删 除" onclick="javascript:check_form('delete');">
             <input type="button" name="btn_clear" id="btn_clear" value="重 置" onclick="document.form1.reset();">
