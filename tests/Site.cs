@@ -100,6 +100,7 @@ public class Http
         {
             Status = (int)resp.StatusCode;
             Location = resp.Headers["Location"];
+            ContentType = resp.ContentType;
             return r.ReadToEnd();
         }
     }
@@ -130,6 +131,7 @@ public class Http
 
     public int Status;
     public string Location;
+    public string ContentType;
 }
 
 // Logs a test user in the way each client does, so that UserEfficacy accepts the calls; creates the user rows
