@@ -114,6 +114,7 @@ public class AttendanceTests
         string admin = AttendanceTestsHelp.NewUser("ads");
         AttendanceTestsHelp.Grant(admin, "00.100185");
         string dept = "3" + AttendanceTestsHelp.Dept();   // past int's range: the page reads the id as a long
+        Db.Exec("update dept set inner_id='" + dept + "',dept_short_name='S" + dept + "' where inner_id='" + dept.Substring(1) + "'");
         var h = AttendanceTestsHelp.Web(admin);
         string form = "saveflag=yes&dept_innerid=" + dept + "&hidden_alloweditor=e1&alloweditor=E1&hidden_alloweditor_add=b1&alloweditor_add=B1";
         Assert.Contains("保存成功", h.Post("/MIS/hr/attendance_data_setting.aspx", form));
