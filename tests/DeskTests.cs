@@ -230,6 +230,13 @@ public class DeskTests
         Assert.Contains("id=\"domangeDoto_1\"", m);
         Assert.Contains("我的" + u, m);
         Assert.Equal("", new Http().Post("/MIS/weixin_oa/show_doto.aspx?act_type=dosum", "doLimit=15"));
+        string desk = h.Get("/MIS/weixin_oa/index_mydesk.aspx");   // the desk holds both lists and asks for them on load
+        Assert.Contains("id=\"normalDoto\"", desk);
+        Assert.Contains("id=\"domangeDoto\"", desk);
+        Assert.Contains("normalDOSum();", desk);
+        Assert.Contains("domangeDOSum();", desk);
+        foreach (var js in new[] { "jquery-2.1.4.js|jQuery JavaScript Library v2.1.4", "weui.min.js|topTips" })
+            Assert.Contains(js.Split('|')[1], h.Get("/MIS/weixin_oa/js/" + js.Split('|')[0]));
     }
 
     [Fact]

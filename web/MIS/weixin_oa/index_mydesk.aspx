@@ -12,6 +12,7 @@
 <% =send_content %>
 </head>
 <script src="js/jquery-2.1.4.js"></script>
+<script src="js/weui.min.js"></script>
 <script>
 weui.topTips();
 var $loadingToast = $('#loadingToast');
@@ -317,9 +318,13 @@ function change_confirmOPT(e){
 	<div class="container" id="container">
 		<div class="container-hd">
 			<h1 class="container-hd-heading">我的桌面</h1>
-			<p class="container-hd-desc">欢迎您，</p>
+			<p class="container-hd-desc">欢迎您，<%=username %></p>
 		</div>
 		<div class="container-bd">
+			<div class="weui-cells__title">待我审批</div>
+			<div class="weui-cells" id="normalDoto"></div>
+			<div class="weui-cells__title">我的申请</div>
+			<div class="weui-cells" id="domangeDoto"></div>
 		</div>
 	</div>
 	<div id="loadingToast" class="weui_loading_toast" style="display:none;opacity:99">
@@ -342,5 +347,9 @@ function change_confirmOPT(e){
 			<p class="weui_toast_content">服务加载中，请稍候...</p>
 		</div>
 	</div>
+<script>
+normalDOSum();
+domangeDOSum();
+</script>
 </body>
 </html>
