@@ -151,6 +151,8 @@ INSERT INTO all_around_information (interid, info_content_0, info_content_2, inf
 -- the vendor database (oa_priverio, loaded from this file too) by 216 weixin_redirect for its redirect_uri
 INSERT INTO all_around_information (interid, info_content_0) VALUES (100204, N'127.0.0.1:8080');
 INSERT INTO all_around_information (interid, info_content_0) VALUES (100234, N'127.0.0.1:8080');
+-- 100024: the unit's name (info_content_0) and unique code (info_content_1), which the WeChat home needs to start
+INSERT INTO all_around_information (interid, info_content_0, info_content_1) VALUES (100024, N'本单位', N'local');
 
 -- used by: (shared) mobile app devices of a user (push client ids, app settings)
 CREATE TABLE userinf_app (

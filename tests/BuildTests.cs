@@ -33,12 +33,12 @@ public class BuildTests
     [Fact]
     public void CheckErrorNamesTheCompanyAndSeedsItsSettingOnce()
     {
-        Db.Exec("delete from all_around_information where interid=100024");
-        Db.Exec("insert into all_around_information(interid,info_content_0) values(100024,'TestCo')");
-        var http = new Http();
-        Assert.Contains("TestCo的服务器环境检测正确", http.Get("/MIS/app_callback/checkerror.aspx"));
-        http.Get("/MIS/app_callback/checkerror.aspx");
-        Assert.Equal(1, (int)Db.Scalar("select count(*) from all_personal_value where info_code='N100357'"));
-        Db.Exec("delete from all_around_information where interid=100024");
+        using (new TempSetting(100024, "info_content_0", "TestCo"))
+        {
+            var http = new Http();
+            Assert.Contains("TestCo的服务器环境检测正确", http.Get("/MIS/app_callback/checkerror.aspx"));
+            http.Get("/MIS/app_callback/checkerror.aspx");
+            Assert.Equal(1, (int)Db.Scalar("select count(*) from all_personal_value where info_code='N100357'"));
+        }
     }
 }

@@ -272,12 +272,14 @@ public class DeskTests
     {
         string a = ChatWebTests.User("dkn"), b = ChatWebTests.User("dko");
         Staff(a);
-        Db.Exec("IF NOT EXISTS (select id from all_around_information where interid=100024) insert into all_around_information (interid,info_content_0,info_content_1) values (100024,'desk','sn1')");
-        Db.Exec("update all_around_information set info_content_1='sn1' where interid=100024 and (info_content_1 is null or info_content_1 like '')");
         Db.Exec("insert into msg (Send,Receive,content) values ('" + b + "','" + a + "','nm" + a + "')");
         // a notice for everyone, to a user without joindate (the notice's date is compared with '')
         Db.Exec("insert into newnotice (title,noticedate,popedom,readuserid,input_time) values ('nt" + a + "',getdate(),'0','',getdate())");
-        string r = ChatWebWeixinTests.Wx(a).Get("/MIS/weixin_oa/index_newmsg.aspx?refresh=yes");
+        var h = ChatWebWeixinTests.Wx(a);
+        string shell = h.Get("/MIS/weixin_oa/index_newmsg.aspx");   // the home shows its loading bubble, then asks for the list
+        Assert.Contains("数据加载中，请稍候...", shell);
+        Assert.Contains("\"index_newmsg.aspx?refresh=yes&timestamp=\"", shell);
+        string r = h.Get("/MIS/weixin_oa/index_newmsg.aspx?refresh=yes");
         Assert.True(r.Contains("refresh_newmsg()") && r.Contains("N" + b) && r.Contains("nt" + a), System.Text.RegularExpressions.Regex.Replace(r, "<[^>]*>", " "));
     }
 }
