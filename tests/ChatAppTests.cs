@@ -75,7 +75,7 @@ public class ChatAppTests
     {
         string a = User("cta"), b = User("ctb");
         var h = new Http();
-        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_test.aspx?" + App(a) + "&chat_username=" + b + "&send_msg_content=picname$p1"));
+        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_test.aspx?" + App(a) + "&chat_username=" + b + "&send_msg_content=picname$p1"));
         Assert.Contains("/Files/upload/image/p1.jpg", S("select content from msg where Send='" + a + "'"));
         Assert.Equal("check_error", h.Get("/MIS/app_callback/chat_test.aspx?username=" + a + "&phone_sn=x&page_sn=bad&chat_username=" + b + "&send_msg_content=x"));
     }
@@ -118,13 +118,13 @@ public class ChatAppTests
     {
         string a = User("cfa"), b = User("cfb");
         var h = new Http();
-        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_add_favorites.aspx?" + App(a) + "&chat_username=" + b));
+        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_add_favorites.aspx?" + App(a) + "&chat_username=" + b));
         Assert.Equal(1, N("select count(*) from Onlineuser_Favorites where myname='" + a + "' and username='" + b + "'"));
         // already in the list
         Assert.Equal("{\"send_sucess\":\"3\"}", h.Get("/MIS/app_callback/chat_add_favorites.aspx?" + App(a) + "&chat_username=" + b));
         Assert.Contains("\"chat_username\":\"" + b + "\"", h.Get("/MIS/app_callback/chat_favorites_list.aspx?" + App(a)));
         Assert.Contains("N" + b, h.Get("/MIS/app_callback/onlineuser_favorites_user.aspx?" + App(a)));
-        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_delete_favorites.aspx?" + App(a) + "&chat_username=" + b));
+        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_delete_favorites.aspx?" + App(a) + "&chat_username=" + b));
         Assert.Equal(0, N("select count(*) from Onlineuser_Favorites where myname='" + a + "'"));
         Assert.Equal("check_error", h.Get("/MIS/app_callback/chat_favorites_list.aspx?username=" + a + "&phone_sn=x&page_sn=bad"));
     }
@@ -135,7 +135,7 @@ public class ChatAppTests
         string a = User("cma"), b = User("cmb");
         var h = new Http();
         string subject = "Subj" + a;
-        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_add_meeting.aspx?" + App(a) + "&meeting_subject=" + subject + "&description=About"));
+        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_add_meeting.aspx?" + App(a) + "&meeting_subject=" + subject + "&description=About"));
         string m = S("select meeting_id from multi_meeting where meeting_subject='" + subject + "'");
         Assert.StartsWith(a, m);
         Assert.Equal(1, N("select count(*) from mis_action_log where inputor='" + a + "'"));
@@ -143,7 +143,7 @@ public class ChatAppTests
         Member("x" + a, b, 0);
         Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_add_meeting.aspx?" + App(a) + "&meeting_subject=Sx" + a));
 
-        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_meeting_joiner_add.aspx?" + App(a) + "&meeting_id=" + m + "&checked_username_list=" + b));
+        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_joiner_add.aspx?" + App(a) + "&meeting_id=" + m + "&checked_username_list=" + b));
         Assert.Equal(1, N("select user_flag from multi_meeting where meeting_id='" + m + "' and username='" + b + "'"));
         string list = h.Get("/MIS/app_callback/chat_meeting_user_list.aspx?" + App(a) + "&meeting_id=" + m);
         Assert.Contains("\"meeting_username\":\"" + a + "\"", list);
@@ -184,10 +184,10 @@ public class ChatAppTests
         string m = "d" + a;
         Member(m, a, 0); Member(m, b, 1);
         var h = new Http();
-        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_meeting_delete_user.aspx?" + App(a) + "&meeting_id=" + m + "&chat_username=" + b));
+        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_delete_user.aspx?" + App(a) + "&meeting_id=" + m + "&chat_username=" + b));
         Assert.Equal(0, N("select count(*) from multi_meeting where meeting_id='" + m + "' and username='" + b + "'"));
         Assert.Contains("N" + b, S("select Content from msg where meeting_id='" + m + "'"));
-        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_meeting_delete.aspx?" + App(a) + "&meeting_id=" + m + "&chat_username=" + a));
+        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_delete.aspx?" + App(a) + "&meeting_id=" + m + "&chat_username=" + a));
         Assert.Equal(4, N("select over_flag from multi_meeting where meeting_id='" + m + "'"));
     }
 
@@ -291,7 +291,7 @@ public class ChatAppTests
     {
         string a = User("cpd"), b = User("cpe");
         Db.Exec("update userinf_app set down_pic_user=',' where username='" + b + "'");
-        Assert.Equal("{\"send_sucess\":\"0\"}", new Http().Get("/MIS/app_callback/chat_update_down_pic_user.aspx?" + App(a) + "&chat_username=" + b));
+        Assert.Equal("{\"send_sucess\":\"1\"}", new Http().Get("/MIS/app_callback/chat_update_down_pic_user.aspx?" + App(a) + "&chat_username=" + b));
         Assert.Equal(",," + a + ",", S("select down_pic_user from userinf_app where username='" + b + "'"));
     }
 

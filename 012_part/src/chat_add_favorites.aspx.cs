@@ -95,8 +95,8 @@ public partial class MIS_app_callback_chat_add_favorites : System.Web.UI.Page
                 // quotes are doubled.
                 string strSql = "Insert Into Onlineuser_Favorites (myname,username) Values( '" + SqlQuote(user_username) + "','" + SqlQuote(chat_username) + "');";
                 int intResult = objdb.ExecSQL(strSql);
-                // If zero rows are affected, the insert is treated as failed.
-                if (intResult == 0)
+                // A non-zero result means the insert failed.
+                if (intResult != 0)
                 {
                     //添加失败
                     add_del_favorites_json = "{\"send_sucess\":\"0\"}";

@@ -115,9 +115,9 @@ public partial class MIS_app_callback_chat_add_meeting : System.Web.UI.Page
                 //如果該會議沒有被記錄，則開始新建立會議
                 string strsql = "";
                 strsql = "insert into multi_meeting (meeting_id,meeting_subject,description,username,name,userdept) values ('" + sql_text(meeting_id) + "','" + sql_text(meeting_subject) + "','" + sql_text(description) + "','" + sql_text(user_username) + "','" + sql_text(user_name) + "','" + sql_text(user_dept) + "');";
-                // ExecSQL returning 0 is reported as send_sucess "0". Any other count reports "1".
+                // A failed insert (ExecSQL not 0) is reported as send_sucess "0", a saved one as "1".
                 int result = conn1.ExecSQL(strsql);
-                if (result == 0)
+                if (result != 0)
                 {
                     rtn_json = "{\"send_sucess\":\"0\"}";
                 }

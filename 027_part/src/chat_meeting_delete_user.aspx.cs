@@ -96,7 +96,7 @@ public partial class MIS_app_callback_chat_meeting_delete_user : System.Web.UI.P
 			 int exec_result = DbConn_1.ExecSQL(sql_str_del_multi_meeting+sql_Msg+sql_update_flag);
 			 
 			 
-			 if(exec_result == 0)
+			 if(exec_result != 0)
 			 {
 				 delete_chat_friend_result = "{\"send_sucess\":\"0\"}";
 			 }else{

@@ -106,7 +106,7 @@ public class MIS_app_callback_chat_meeting_joiner_add : System.Web.UI.Page
                 sum_exec_stat = sum_exec_stat - (-exec_stat_tmp);
             }
 
-            if (sum_exec_stat == 0)
+            if (sum_exec_stat != 0)
             {
                 send_sucess_str = "{\"send_sucess\":\"0\"}";
             }
@@ -126,7 +126,7 @@ public class MIS_app_callback_chat_meeting_joiner_add : System.Web.UI.Page
 
     private int get_execute_stat(string joiner_username)
     {
-        //1:成功；0:失败
+        //0:成功；1:失败
         int execute_stat = 1;
 
         //检测已经存在，不存在则添加，存在则修改

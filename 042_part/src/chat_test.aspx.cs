@@ -131,7 +131,7 @@ public class MIS_app_callback_chat_test : System.Web.UI.Page
             string insert_msg_sql = "insert into msg (Send,Receive,content,ReadFlag) values ('" + sql_escape(user_username) + "','" + sql_escape(chat_username) + "','" + sql_escape(send_msg_content) + "','" +self_chat+ "');";
             string update_msg_sql = "update userinf set new_msg=1,pc_new_msg=1,app_new_msg=1 where username='" + sql_escape(chat_username) + "';";
             int affected_rows = db_conn_class.ExecSQL(insert_msg_sql + update_msg_sql);
-            if (affected_rows == 0)
+            if (affected_rows != 0)
             {
                 pic_json_string = "{\"send_sucess\":\"0\"}";
             }

@@ -79,7 +79,7 @@ public class MIS_app_callback_chat_delete_favorites : System.Web.UI.Page, IRequi
     string delete_favorites()
     {
         string callback = "";
-        // The default is success, and only a delete that removes no rows changes it.
+        // The default is success, and only a failed delete changes it.
         string callback_info = "{\"send_sucess\":\"1\"}";
 
         if (chat_username + "CS" == "CS")
@@ -95,9 +95,8 @@ public class MIS_app_callback_chat_delete_favorites : System.Web.UI.Page, IRequi
             // removed.
             string sql = "delete from Onlineuser_Favorites where username='" + chat_username.Replace("'", "''") + "' and myname='" + (user_username ?? "").Replace("'", "''") + "';";
             int count = dbc.ExecSQL(sql);
-            // If no row matched, the contact was not a favourite, and the response reports
-            // send_sucess 0.
-            if (count == 0)
+            // A failed delete (ExecSQL not 0) reports send_sucess 0.
+            if (count != 0)
             { callback_info = "{\"send_sucess\":\"0\"}"; }
             else
             {

@@ -83,7 +83,7 @@ public partial class MIS_app_callback_chat_meeting_delete : System.Web.UI.Page
 
             string delete_sql = "update multi_meeting set over_flag=4 where meeting_id='" + SqlQuote(meeting_id) + "';";
             int flag = db.ExecSQL(delete_sql);
-            if (flag == 0)
+            if (flag != 0)
             {
                 response_json = "{\"send_sucess\":\"0\"}";
             }

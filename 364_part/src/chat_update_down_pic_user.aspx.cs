@@ -100,9 +100,8 @@ public partial class MIS_app_callback_chat_update_down_pic_user : System.Web.UI.
             // NULL.
             string update_sql = "update userinf_app set down_pic_user=down_pic_user+',"+SqlText(user_username)+",' where username='" + SqlText(chat_username) + "';";
             int flage_update = my_db.ExecSQL(update_sql);
-            // A zero result from ExecSQL, for example when no row matches chat_username, is
-            // reported to the app as send_sucess "0".
-            if (flage_update == 0)
+            // A failed update (ExecSQL not 0) is reported to the app as send_sucess "0".
+            if (flage_update != 0)
             {
                 result_user_info = "{\"send_sucess\":\"0\"}";
             }
