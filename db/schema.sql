@@ -1367,6 +1367,10 @@ CREATE TABLE mis_order_flow_id (
     inputor nvarchar(50) NULL,
     input_time datetime NULL DEFAULT getdate()
 );
+-- numbers of new CRM clients and visit records; Get_flow_id otherwise makes the row on first use and asks the page
+-- to reload, which the mobile forms' AJAX saves can't follow
+INSERT INTO mis_order_flow_id (order_sort, order_serial, order_prefix, order_serial_mode, order_serial_len, order_year, order_month, order_day) VALUES (N'CRM_client', 0, N'KH', N'0', 4, N'2000', N'1', N'1');
+INSERT INTO mis_order_flow_id (order_sort, order_serial, order_prefix, order_serial_mode, order_serial_len, order_year, order_month, order_day) VALUES (N'CRM_records', 0, N'BF', N'0', 4, N'2000', N'1', N'1');
 
 -- used by: 239 workflow_add, 240 workflow_add_list: workflows
 CREATE TABLE mis_workflow_flow (

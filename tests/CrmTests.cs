@@ -69,7 +69,6 @@ public class CrmAppTests
     {
         var u = Crm.U("vs");
         Login.User(u);
-        Db.Exec("if not exists (select id from mis_order_flow_id where order_sort='CRM_records') insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('CRM_records',0,'BF','0',4,'" + DateTime.Now.Year + "','1','1')");
         Client(u, "A", 1, u);
         Db.Exec("insert into CRM_recordsPlan (client_flow_id,rUsername,rDone) values ('" + u + "A','" + u + "',0)");
         var plan = Db.Scalar("select rId from CRM_recordsPlan where client_flow_id='" + u + "A'");
@@ -346,7 +345,6 @@ public partial class CrmWebTests
     public void PlanFinishPage_PostBackClosesPlanIntoRecords()
     {
         var u = Crm.U("pc");
-        Db.Exec("if not exists (select id from mis_order_flow_id where order_sort='CRM_records') insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('CRM_records',0,'BF','0',4,'" + DateTime.Now.Year + "','1','1')");
         Client(u, ",cUsername", ",'" + u + "'");
         Db.Exec("insert into CRM_recordsPlan (client_flow_id,client_name,rUsername,rUser,rDate,rType,rDone) values ('" + u + "','公司" + u + "','" + u + "','x',getdate(),'目的',0)");
         var rid = Db.Scalar("select rId from CRM_recordsPlan where client_flow_id='" + u + "'");
@@ -577,7 +575,6 @@ public partial class CrmWebTests
     {
         var u = Crm.U("ca");
         var h = App(u);
-        Db.Exec("if not exists (select id from mis_order_flow_id where order_sort='CRM_client') insert into mis_order_flow_id (order_sort,order_serial,order_prefix,order_serial_mode,order_serial_len,order_year,order_month,order_day) values ('CRM_client',0,'KH','0',4,'" + DateTime.Now.Year + "','1','1')");
         Db.Exec("insert into crm_industry (industry,industry_all_code) values ('行业" + u + "','I" + u + "')");
         Db.Exec("insert into scm_page_setup_filed (page_code,show_filed_id,defined_filed_name,filed_sort) values ('crm_client_management','custom_field_2','备注" + u + "','自定义文本')");
         var r = h.Post("/mis/crm/client_add_mb.ashx?timestamp=1", "cCompany=" + Js("新公司 " + u) + "&cTel=" + Js("0571-1") + "&cUsername=" + u + "&cUser=" + Js("张三")
