@@ -156,6 +156,31 @@ public class MailTests
     }
 
     [Fact]
+    public void MailTests_pop3_fetch_files_the_mail_and_delete_removes_it_from_the_server()
+    {
+        var http = new Http();
+        Login.Web(http, "mt_pop1");
+        string box = Mailbox("mtpop", "Pop one", "Pop two");
+        string acc;
+        string sid = Setup("mt_pop1", box, out acc);
+        Db.Exec("update hm_outemail_setting set port_imap=1110,pop_connect=1 where id=" + sid);   // Dovecot's POP3
+
+        Assert.Contains("您收到了 2 封邮件", http.Get("/MIS/email/imap_get_list_byuser.ashx"));
+        Assert.Equal("Out Sender", Db.Scalar("select Message_From from hm_messages where messageaccountid=" + acc + " and Message_Subject='Pop two' and imapsmtp_settid='" + sid + "'"));
+        string id = Db.Scalar("select messageid from hm_messages where messageaccountid=" + acc + " and Message_Subject='Pop one'").ToString();
+
+        Db.Exec("insert into all_personal_value (info_code,N_value,username) values ('N100460',1,'mt_pop1')");
+        string sn;
+        using (var sha = SHA1.Create())
+            sn = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes("SHARED_KEY_PLACEHOLDER" + DateTime.Now.ToString("yyyyMMdd") + DateTime.Now.ToString("HH")))).Replace("-", "").ToLower();
+        Assert.Equal("ok", new Http().Get("/MIS/email/email_del.ashx?messageid=" + id + "&this_username=mt_pop1&sn=" + sn));
+        Assert.Equal(0, Count("select count(*) from hm_messages where messageid=" + id));
+        string left = Imap(box, "EXAMINE INBOX\r\nd FETCH 1:* BODY[HEADER.FIELDS (SUBJECT)]");   // only "Pop one" left the server
+        Assert.Contains("Pop two", left);
+        Assert.DoesNotContain("Pop one", left);
+    }
+
+    [Fact]
     public void MailTests_client_gets_the_users_outside_mail_settings()
     {
         Login.User("mt_cli1");
@@ -192,6 +217,17 @@ public class MailTests
         Login.Web(http, "mt_link1");
         string q = "/MIS/email/server_link_check.ashx?addr_imap=127.0.0.1&port_imap=1143&emailusername=mtlink" + Run
             + "&enable=1&addr_smtp=127.0.0.1&port_smtp=2525&emailpwd=";
+        Assert.Equal("[{\"status\":\"save_ok\",\"key\":\"" + Pw64 + "\"}]", http.Get(q + "oa-mail"));
+        Assert.DoesNotContain("save_ok", http.Get(q + "wrong"));
+    }
+
+    [Fact]
+    public void MailTests_link_check_logs_in_to_pop3_only()
+    {
+        var http = new Http();
+        Login.Web(http, "mt_link2");
+        string q = "/MIS/email/server_link_check.ashx?addr_imap=127.0.0.1&port_imap=1110&pop_connect=1&emailusername=mtlink" + Run
+            + "&enable=1&emailpwd=";   // no SMTP server given: POP3 accounts check no SMTP login
         Assert.Equal("[{\"status\":\"save_ok\",\"key\":\"" + Pw64 + "\"}]", http.Get(q + "oa-mail"));
         Assert.DoesNotContain("save_ok", http.Get(q + "wrong"));
     }
