@@ -131,8 +131,9 @@ public class AttendanceTests
     public void Attendance_data_look_shows_a_day_and_a_range_for_the_department()
     {
         string viewer = AttendanceTestsHelp.NewUser("adl");
-        string worker = AttendanceTestsHelp.NewUser("adx");
-        string dept = AttendanceTestsHelp.Dept(worker);
+        string worker = AttendanceTestsHelp.NewUser("adx"), ranked = AttendanceTestsHelp.NewUser("ady");
+        string dept = AttendanceTestsHelp.Dept(worker, ranked);
+        Db.Exec("insert into mis_position(inner_id,pri) values('P" + dept + "',1); update userinf set position_inner_id='P" + dept + "' where username='" + ranked + "'");
         string id = Convert.ToString(Db.Scalar("select id from userinf where username='" + worker + "'"));
         Db.Exec("insert into attendance_data_mgn(att_date,username,name,att_status,remark,userinfid) values('2030-06-01','" + worker + "','N" + worker + "',1,'trip1'," + id + ")");
         Db.Exec("insert into attendance_data_mgn(att_date,username,name,att_status,remark,userinfid) values('2030-06-02','" + worker + "','N" + worker + "',4,'',"  + id + ")");
@@ -143,6 +144,7 @@ public class AttendanceTests
         Assert.Contains("trip1", day);
         string range = h.Get("/MIS/hr/attendance_data_look.aspx?att_date=2030-06-01&att_date_end=2030-06-03&dept_all_code=C" + dept);
         Assert.Contains("6月3日", range);
+        Assert.InRange(range.IndexOf("N" + worker), 0, range.IndexOf("N" + ranked));   // by position rank, none (NULL) first
         // per day: status and remark; then the counts of present, leave and absent days
         Assert.Contains("<td>请假</td><td>trip1</td><td>旷工</td><td></td><td>&nbsp;</td><td></td><td>0</td><td>1</td><td>1</td>",
             System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(range, "<td[^>]*>", "<td>"), "\\s+", ""));

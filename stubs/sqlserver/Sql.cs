@@ -275,7 +275,9 @@ class Rewriter
     {
         var o = new List<string>();
         var limits = new Dictionary<int, string>();
+        var ord = new Dictionary<int, bool>();   // depth -> ORDER BY there, its item has ASC/DESC; a bare item ascends with NULL first
         int depth = 0;
+        void EndItem(bool next) { if (ord.Remove(depth, out var dir)) { if (!dir) o.Add("NULLS FIRST"); if (next) ord[depth] = false; } }
         for (int i = a; i < b; i++)
         {
             var k = t[i]; string u = k.U, prev = i > a ? t[i - 1].U : "";
@@ -290,7 +292,8 @@ class Rewriter
                         continue;
                     }
                     if (k.T == "(") { depth++; o.Add("("); continue; }
-                    if (k.T == ")") { if (limits.Remove(depth, out var lim)) o.Add("LIMIT " + lim); depth--; o.Add(")"); continue; }
+                    if (k.T == ",") EndItem(true);
+                    if (k.T == ")") { EndItem(false); if (limits.Remove(depth, out var lim)) o.Add("LIMIT " + lim); depth--; o.Add(")"); continue; }
                     o.Add(k.T == "!<" ? ">=" : k.T == "!>" ? "<=" : k.T);
                     continue;
                 case K.Str: o.Add(prev == "AS" ? Ident(Unquote(k.T)) : k.T); continue;
@@ -315,6 +318,9 @@ class Rewriter
             if (k.T.StartsWith('#')) { o.Add("\"" + k.T.ToLowerInvariant() + "\""); continue; }
             if (u == "CURRENT_TIMESTAMP") { o.Add("localtimestamp"); continue; }
             // SQL Server sorts NULL below every value
+            if (u is "UNION" or "EXCEPT" or "INTERSECT" or "FOR" or "OPTION") EndItem(false);
+            if (u == "BY" && prev == "ORDER") ord[depth] = false;
+            if (u is "ASC" or "DESC" && ord.ContainsKey(depth)) ord[depth] = true;
             if (u == "DESC" && k.K == K.Word) { o.Add("DESC NULLS LAST"); continue; }
             if (u == "ASC" && k.K == K.Word) { o.Add("ASC NULLS FIRST"); continue; }
             if (call)
@@ -345,6 +351,7 @@ class Rewriter
             }
             o.Add(k.T);
         }
+        EndItem(false);
         if (limits.Remove(0, out var l0)) o.Add("LIMIT " + l0);
         return string.Join(" ", o);
     }
