@@ -193,24 +193,24 @@ public class LoginTests
     }
 
     [Fact]
-    public void DingTalkLoginCheckUserBindsTheUseridAndGoesOn()
+    public void DingTalkLoginPageBindsTheUseridAndGoesOn()
     {
-        // the DingTalk login form posts to client_login_check_company, whose answer names dd_login_check_user
+        // client_login's form posts to client_login_check_company, whose answer names dd_login_check_user
         Login.User("lt_dd");
         Db.Exec("update userinf set password='" + Sha1("pw") + "' where username='lt_dd'");
-        Func<Http, string, string> login = (h, form) =>
+        Func<Http, string, string, string> login = (h, userid, password) =>
         {
-            string pass = h.Post("/MIS/dingding_oa/client_login_check_company.aspx", form);
-            return h.Get("/MIS/dingding_oa/" + System.Net.WebUtility.HtmlDecode(Uri.UnescapeDataString(pass.Substring("pass{CS}".Length))));
+            string pass = h.PostForm("/mis/dingding_oa/client_login.aspx?state=jalnevik_login&now_dd_userid=" + userid, "username=lt_dd&password=" + password + "&allaroundcode=c");
+            return h.Get("/mis/dingding_oa/" + System.Net.WebUtility.HtmlDecode(Uri.UnescapeDataString(pass.Substring("pass{CS}".Length))));
         };
         var http = new Http();
-        string page = login(http, "username=lt_dd&password=pw&userid=lt-dd-user&state=s&allaroundcode=c");
+        string page = login(http, "lt-dd-user", "pw");
         Assert.Contains("id=\"username\" name=\"username\" maxlength=\"25\" value=\"lt_dd\"", page);
         Assert.Contains("window.location = '" + SiteFixture.Url + "/mis/weixin_oa/index_newmsg.aspx'", page);
         Assert.Equal("dingding", Db.Scalar("select platform from userinf_weixin where username='lt_dd' and openid='lt-dd-user'"));
         Assert.DoesNotContain("账号信息已过期", http.Get("/MIS/weixin_oa/select_list_user.aspx"));
         var bad = new Http();
-        Assert.Contains("alert('密码错误')", login(bad, "username=lt_dd&password=wrong&userid=lt-dd-bad&state=s&allaroundcode=c"));
+        Assert.Contains("alert('密码错误')", login(bad, "lt-dd-bad", "wrong"));
         Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from userinf_weixin where openid='lt-dd-bad'")));
     }
 
