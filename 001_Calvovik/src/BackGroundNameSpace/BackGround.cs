@@ -216,12 +216,12 @@ namespace BackGroundNameSpace
             // Header for pop-up pages: a fixed 26 px title row, then a full-height scrolling div
             // left open for the page body, which Small_index_down closes.
             string oEr = "";
-            if (page_help_id == "")
+            if (page_help_id != "")
             {
                 page_help_id = "<input type=\"button\" value=\"本页面帮助\" onclick=\"window.open('/mis/help/showhelpinf.asp?id=" + @page_help_id + "','_blank','left=50,top=50,width=750,height=500,status=no,resizable=yes,toolbar=no,menubar=no,scrollbars=yes');\" class=\"button_80px\" onmouseout = \"this.style.backgroundPosition = '0 0';\" onmouseover=\"this.style.backgroundPosition = '0 -21px';\">";
             }
 
-            if (model_help_id == "")
+            if (model_help_id != "")
             {
                 model_help_id = "<input type=\"button\" value=\"本模块帮助\" onclick=\"window.open('/mis/help/helpinf.asp?help_menu_inner_id=" + @model_help_id + "','_blank','left=50,top=50,width=750,height=500,status=no,resizable=yes,toolbar=no,menubar=no,scrollbars=yes');\" class=\"button_80px\" onmouseout=\"this.style.backgroundPosition='0 0';\" onmouseover=\"this.style.backgroundPosition = '0 -21px';\">";
             }
