@@ -34,6 +34,7 @@ namespace BackgroundUINameSpace
 
         protected bool background_UI_white;
 
+        [System.ThreadStatic]
         public static string skin_file_response = "";
 
         /// <summary>
