@@ -82,7 +82,11 @@ namespace Calvovik.Api.Helper
         public static string MD5Encrypt32(string text)
         {
             string passwordMD5 = "";
-            byte[] t = md5.ComputeHash(Encoding.UTF8.GetBytes(text));
+            byte[] t;
+            using (MD5 hasher = MD5.Create())
+            {
+                t = hasher.ComputeHash(Encoding.UTF8.GetBytes(text));
+            }
             for (int i = 0; i < t.Length; i++)
             {
                 // Each byte becomes two lowercase hex digits, so the 16-byte digest gives 32
