@@ -91,6 +91,10 @@ namespace CheckAppPagesnNamespace
             page_sn = Common.FilterWord(page_sn);
             int check_pagesn_db_result = 0;
             string phone_sn = get_db_phone_sn(username);
+            if (phone_sn == null)
+            {
+                return check_pagesn_db_result;
+            }
 
             string nowdate, nowdate_1, nowdate_2, nowdateUTC_1, username_string_1, username_string_2, username_string_3, get_username_md5_1, get_username_md5_2, get_username_md5_3;
             string get_username_md5_1_lower, get_username_md5_2_lower, get_username_md5_3_lower;
@@ -150,7 +154,7 @@ namespace CheckAppPagesnNamespace
 
         private string get_db_phone_sn(string username)
         {
-            string phone_sn_result = "";
+            string phone_sn_result = null;
             string selectSQL1 = "select phone_sn from userinf_app where username='" + (username ?? "").Replace("'", "''") + "'";
 
             DbConn objConn = new DbConn();
@@ -172,6 +176,10 @@ namespace CheckAppPagesnNamespace
             int check_pagesn_result = 0;
 
             string phone_sn = get_db_ywt_sn(username);
+            if (phone_sn == null)
+            {
+                return check_pagesn_result;
+            }
 
 
             string nowdate, nowdate_1, nowdate_2, nowdate_3, username_string_1, username_string_2, username_string_3, get_username_md5_1, get_username_md5_2, get_username_md5_3;
@@ -230,6 +238,10 @@ namespace CheckAppPagesnNamespace
             int check_pagesn_result = 0;
 
             string phone_sn = get_db_rc_sn(username);
+            if (phone_sn == null)
+            {
+                return check_pagesn_result;
+            }
 
 
             string nowdate, nowdate_1, nowdate_2, nowdate_3, username_string_1, username_string_2, username_string_3, get_username_md5_1, get_username_md5_2, get_username_md5_3;
@@ -283,7 +295,7 @@ namespace CheckAppPagesnNamespace
 
         private string get_db_ywt_sn(string username)
         {
-            string phone_sn_result = "";
+            string phone_sn_result = null;
             string selectSQL1 = "select phone_sn from userinf_app_ywt where username='" + (username ?? "").Replace("'", "''") + "'";
 
             DbConn objConn = new DbConn();
@@ -301,7 +313,7 @@ namespace CheckAppPagesnNamespace
 
         private string get_db_rc_sn(string username)
         {
-            string phone_sn_result = "";
+            string phone_sn_result = null;
             string selectSQL1 = "select phone_sn from out_userinf_app_rc where username='" + (username ?? "").Replace("'", "''") + "'";
 
             DbConn objConn = new DbConn();
