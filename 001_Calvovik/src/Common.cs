@@ -417,10 +417,10 @@ public class Common
             }
             if (info.IndexOf("<") > -1)
             {
-                info = info.Replace("<script", "&lt;script");
-                info = info.Replace("</script>", "&lt;/script&gt;");
-                info = info.Replace("<iframe", "&lt;iframe");
-                info = info.Replace("</iframe>", "&lt;/iframe&gt;");
+                info = Regex.Replace(info, "<script", "&lt;script", RegexOptions.IgnoreCase);
+                info = Regex.Replace(info, "</script>", "&lt;/script&gt;", RegexOptions.IgnoreCase);
+                info = Regex.Replace(info, "<iframe", "&lt;iframe", RegexOptions.IgnoreCase);
+                info = Regex.Replace(info, "</iframe>", "&lt;/iframe&gt;", RegexOptions.IgnoreCase);
             }
         }
         return info;
@@ -576,10 +576,10 @@ public class Common
         }
         if (result.IndexOf("<") > -1)
         {
-            result = result.Replace("<script", "&lt;script");
-            result = result.Replace("</script>", "&lt;/script&gt;");
-            result = result.Replace("<iframe", "&lt;iframe");
-            result = result.Replace("</iframe>", "&lt;/iframe&gt;");
+            result = Regex.Replace(result, "<script", "&lt;script", RegexOptions.IgnoreCase);
+            result = Regex.Replace(result, "</script>", "&lt;/script&gt;", RegexOptions.IgnoreCase);
+            result = Regex.Replace(result, "<iframe", "&lt;iframe", RegexOptions.IgnoreCase);
+            result = Regex.Replace(result, "</iframe>", "&lt;/iframe&gt;", RegexOptions.IgnoreCase);
         }
         return result;
     }
