@@ -107,8 +107,14 @@ namespace DbconnPriverioNameSpace
             SqlDataAdapter myAdpter = new SqlDataAdapter(sqlStr, myConn);
             myAdpter.SelectCommand.CommandTimeout = 300;
             DataSet ds = new DataSet();
-            myAdpter.Fill(ds, tableName);
-            myConn.Close();
+            try
+            {
+                myAdpter.Fill(ds, tableName);
+            }
+            finally
+            {
+                myConn.Close();
+            }
             return ds;
         }
 
@@ -123,8 +129,14 @@ namespace DbconnPriverioNameSpace
             SqlDataAdapter myAdpter = new SqlDataAdapter(sqlStr, myConn);
             myAdpter.SelectCommand.CommandTimeout = 300;
             DataSet ds = new DataSet();
-            myAdpter.Fill(ds, startRow, endRow, tableName);
-            myConn.Close();
+            try
+            {
+                myAdpter.Fill(ds, startRow, endRow, tableName);
+            }
+            finally
+            {
+                myConn.Close();
+            }
             return ds;
         }
     }
