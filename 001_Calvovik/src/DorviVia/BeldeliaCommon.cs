@@ -143,6 +143,10 @@ namespace DorviVia
                     //保存token
                     string tokenParam = access_token_new + "@@" + expires_in_new + "@@" + DateTime.Now;
                     string selectSQLform = "insert into all_personal_value (info_code,username,T_value) values ('T100123','admin','" + tokenParam.Replace("'", "''") + "');";
+                    if (dt != null && dt.Rows.Count > 0)
+                    {
+                        selectSQLform = "update all_personal_value set T_value='" + tokenParam.Replace("'", "''") + "' WHERE info_code='T100123';";
+                    }
                     int iReplyMsg = dbConn.ExecSQL(selectSQLform);
 
                     if (iReplyMsg != 0)
@@ -214,6 +218,12 @@ namespace DorviVia
         {
             // Accepts a server certificate only when no SSL policy errors were reported.
             return errors == SslPolicyErrors.None;
+        }
+
+        private static string JsonText(string s)
+        {
+            string q = JsonConvert.ToString(s ?? "");
+            return q.Substring(1, q.Length - 2);
         }
         /// <summary>
         /// 发送post请求
@@ -351,7 +361,7 @@ namespace DorviVia
                     if ((template_id + "CS" != "CS")&&(open_id + "CS" != "CS"))
                     {
                         //拼接请求模板信息的json包
-                        string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"你有新的消息，请点击查看！\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + DateTime.Now.ToString("yyyy年MM月dd日") + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_second + "\",\"color\":\"#173177\"}}}";
+                        string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"你有新的消息，请点击查看！\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + JsonText(send_info_frist) + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + DateTime.Now.ToString("yyyy年MM月dd日") + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + JsonText(send_info_second) + "\",\"color\":\"#173177\"}}}";
                         string url = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
                         string jsonStr = HttpPost(url, jsonmsg);
                         if (jsonStr + "CS" != "CS")
@@ -409,7 +419,7 @@ namespace DorviVia
                     if ((template_id + "CS" != "CS") && (open_id + "CS" != "CS"))
                     {
                         //拼接请求模板信息的json包
-                        string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"keyword3\": {\"value\":\"" + send_info_keyword3 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
+                        string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"" + JsonText(send_info_frist) + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + JsonText(send_info_keyword1) + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + JsonText(send_info_keyword2) + "\",\"color\":\"#173177\"},\"keyword3\": {\"value\":\"" + JsonText(send_info_keyword3) + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + JsonText(send_info_remark) + "\",\"color\":\"#173177\"}}}";
                         string url = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
                         string jsonStr = HttpPost(url, jsonmsg);
                         if (jsonStr + "CS" != "CS")
@@ -462,7 +472,7 @@ namespace DorviVia
                     if ((template_id + "CS" != "CS") && (open_id + "CS" != "CS"))
                     {
                         //拼接请求模板信息的json包
-                        string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
+                        string jsonmsg = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",\"data\":{\"first\": {\"value\":\"" + JsonText(send_info_frist) + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + JsonText(send_info_keyword1) + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + JsonText(send_info_keyword2) + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + JsonText(send_info_remark) + "\",\"color\":\"#173177\"}}}";
                         string url = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + ACCESS_TOKEN;
                         string jsonStr = HttpPost(url, jsonmsg);
                         if (jsonStr + "CS" != "CS")
@@ -602,6 +612,10 @@ namespace DorviVia
                     //保存jsapi_ticket
                     string tokenParam = jsapi_ticket_new + "@@" + expires_in_new + "@@" + DateTime.Now;
                     string selectSQLform = "insert into all_personal_value (info_code,username,T_value) values ('T100125','admin','" + tokenParam.Replace("'", "''") + "');";
+                    if (dt != null && dt.Rows.Count > 0)
+                    {
+                        selectSQLform = "update all_personal_value set T_value='" + tokenParam.Replace("'", "''") + "' WHERE info_code='T100125';";
+                    }
                     int iReplyMsg = dbConn.ExecSQL(selectSQLform);
 
                     if (iReplyMsg != 0)
