@@ -299,7 +299,7 @@ public class PMSCommon
         if (con_stop == 0)
         {
             //查询未过卡的需求
-            sql = "select top 1 id,sole_id,delivery_order_id,sub_business_type,container_code,container_code_2,container_company,detail_id_2,sub_status from ng_tr_delivery_order_detail where car_number='" + car_number + "' and (sub_status='15' or sub_status='16') and (container_code='" + container_1 + "' or container_code = '点晴虚拟柜号' or container_code_2 = '点晴虚拟柜号') order by appoint_time desc";
+            sql = "select top 1 id,sole_id,delivery_order_id,sub_business_type,container_code,container_code_2,container_company,detail_id_2,sub_status from ng_tr_delivery_order_detail where car_number='" + car_number + "' and (sub_status='15' or sub_status='16') and (container_code='" + container_1 + "' or container_code_2='" + container_1 + "' or container_code = '点晴虚拟柜号' or container_code_2 = '点晴虚拟柜号') order by appoint_time desc";
             ds = conn.GetDataSet(sql, "datatable");
             dt = ds.Tables["datatable"];
             if (dt != null && dt.Rows.Count > 0)
@@ -508,7 +508,10 @@ public class PMSCommon
                                     string sql_update_2 = "update ng_tr_delivery_order_detail set container_code='" + container_2 + "',container_code_2='" + container_1 + "',size_number='" + sql_container_size + "' where id='" + cr_id_2 + "';";
                                     string sql_update_stock = "update ng_yard_stock set stock_lock=3,locked_order_id='zk_" + cr_sole_id + "' WHERE container_code= '" + container_1 + "';" +
                                     "update ng_yard_stock set stock_lock=3,locked_order_id='zk_" + cr_sole_id + "' WHERE container_code= '" + container_2 + "';";
-                                    conn.ExecSQL(sql_update + sql_update_2 + sql_update_stock);
+                                    if (container_2 + "CS" == "CS")
+                                    {
+                                        conn.ExecSQL(sql_update + sql_update_2 + sql_update_stock);
+                                    }
                                 }
                             }
                             else
@@ -542,7 +545,10 @@ public class PMSCommon
                                     string sql_update_2 = "update ng_tr_delivery_order_detail set container_code='" + container_2 + "',container_code_2='" + container_1 + "',size_number='" + sql_container_size + "' where id='" + cr_id_2 + "';";
                                     string sql_update_stock = "update ng_yard_stock set stock_lock=3,locked_order_id='zk_" + cr_sole_id + "' WHERE container_code= '" + container_1 + "';" +
                                    "update ng_yard_stock set stock_lock=3,locked_order_id='zk_" + cr_sole_id + "' WHERE container_code= '" + container_2 + "';";
-                                    conn.ExecSQL(sql_update + sql_update_2 + sql_update_stock);
+                                    if (con_stop == 0)
+                                    {
+                                        conn.ExecSQL(sql_update + sql_update_2 + sql_update_stock);
+                                    }
                                 }
                             }
                             else
