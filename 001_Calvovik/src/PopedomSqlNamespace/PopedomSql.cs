@@ -57,6 +57,12 @@ namespace PopedomSqlNamespace
                 position_all_code = dtable_popedom.Rows[0]["position_all_code"].ToString();
                 position_level = dtable_popedom.Rows[0]["position_level"].ToString();
             }
+            // No user row, department or main position leaves its level empty: no grant.
+            if (dept_level == "" || position_level == "")
+            {
+                popedom_sql = "1=2";
+                return popedom_sql;
+            }
 
             string sql_popedom_dept_only = "";
             string dept_all_code_allarry = "";//获得的上级权限部门
