@@ -83,6 +83,7 @@ namespace QiyeWeixinHelperNameSpace
                     if (T_access_token + "CS" == "CS" || T_expires_in + "CS" == "CS" || T_dt_now + "CS" == "CS")
                     {
                         d_n = 1;
+                        data_refresh = true;
                     }
                     else
                     {
@@ -231,6 +232,7 @@ namespace QiyeWeixinHelperNameSpace
                     if (T_jsticket + "CS" == "CS" || T_expires_in + "CS" == "CS" || T_dt_now + "CS" == "CS")
                     {
                         d_n = 1;
+                        data_refresh = true;
                     }
                     else
                     {
