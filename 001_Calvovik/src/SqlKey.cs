@@ -161,9 +161,9 @@ public class SqlKey
             {
                 if (key != "__VIEWSTATE" && key != "__EVENTVALIDATION")
                 {
-                    if (CheckKeyWordCookies(request.Cookies[key].ToString()))
+                    if (CheckKeyWordCookies(request.Cookies[key].Value))
                     {
-                        strInfo = request.Cookies[key].ToString();
+                        strInfo = request.Cookies[key].Value;
                         result = strInfo;
                     }
                 }
@@ -609,7 +609,7 @@ public class SqlKey
         string black_list_time;
         black_list_ip = "";
         string sub_ip = check_ips[0] + "." + check_ips[1];
-        black_list_ip = "$127.0$192.168$172.16$172.17$172.18$172.19$172.2$172.21$172.22$172.23$172.24$172.25$172.26$172.27$172.28$172.29$172.30$172.31$";
+        black_list_ip = "$127.0$192.168$172.16$172.17$172.18$172.19$172.20$172.21$172.22$172.23$172.24$172.25$172.26$172.27$172.28$172.29$172.30$172.31$";
         if (Common.Left(careip + "CSC", 3) == "10." || black_list_ip.Contains("$" + sub_ip + "$"))
         {
             is_white_ip = "1";//可以访问
@@ -1126,13 +1126,14 @@ public class SqlKey
             string[] check_ips = login_ip_addr.Split('.');
             if (check_ips.Length == 4)
             {
+                result = 1;
                 for (int i = 0; i < check_ips.Length; i++)
                 {
                     string check_n = check_ips[i];
-                    if (check_n.Length <= 3 && Common.checkDigit(check_n))
+                    if (!(check_n.Length <= 3 && Common.checkDigit(check_n)))
                     {
-                        result = 1;
-                        continue;
+                        result = 0;
+                        break;
                     }
                 }
             }
