@@ -125,9 +125,16 @@ namespace WeixinfuwuNameSpace
                     mytoken = token;
                     expires_in = GetJsonValue(myResult, "expires_in");
                     string value = token + "@@" + expires_in + "@@" + DateTime.Now;
-                    // This branch also runs when the row exists but its T_value is empty; it
-                    // inserts a row under username 'admin'.
-                    sql = "insert into all_personal_value (info_code,username,T_value) values ('T100123','admin','" + value.Replace("'", "''") + "');";
+                    // This branch also runs when the row exists but its T_value is empty; then
+                    // that row is updated, otherwise a row is inserted under username 'admin'.
+                    if (table1_weixintoken != null && table1_weixintoken.Rows.Count > 0)
+                    {
+                        sql = "update all_personal_value set T_value='" + value.Replace("'", "''") + "' WHERE info_code='T100123';";
+                    }
+                    else
+                    {
+                        sql = "insert into all_personal_value (info_code,username,T_value) values ('T100123','admin','" + value.Replace("'", "''") + "');";
+                    }
                     int item = myconn.ExecSQL(sql);
                 }
             }
@@ -324,11 +331,10 @@ namespace WeixinfuwuNameSpace
                     // With an empty template id or open_id, nothing is sent and "" is returned.
                     if (template_id_new + "CS" != "CS" && open_id + "CS" != "CS")
                     {
-                        // Arguments go into the JSON as-is, so a double quote or backslash in them
-                        // would change the body's structure.
+                        // The texts are escaped as JSON string content before going into the body.
                         string jsondata = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id_new + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",";
                         //消息体
-                        string jsonbody = "\"data\":{\"first\": {\"value\":\"你有新的消息，请点击查看！\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + DateTime.Now.ToString("yyyy年MM月dd日") + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_second + "\",\"color\":\"#173177\"}}}";
+                        string jsonbody = "\"data\":{\"first\": {\"value\":\"你有新的消息，请点击查看！\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_frist) + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + DateTime.Now.ToString("yyyy年MM月dd日") + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_second) + "\",\"color\":\"#173177\"}}}";
                         jsondata = jsondata + jsonbody;
                         string SendMesUrl = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + token;
                         string re = HttpPost(SendMesUrl, jsondata);
@@ -392,7 +398,7 @@ namespace WeixinfuwuNameSpace
                     {
                         string jsondata = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id_new + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",";
                         //消息体
-                        string jsonbody = "\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"keyword3\": {\"value\":\"" + send_info_keyword3 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
+                        string jsonbody = "\"data\":{\"first\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_frist) + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_keyword1) + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_keyword2) + "\",\"color\":\"#173177\"},\"keyword3\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_keyword3) + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_remark) + "\",\"color\":\"#173177\"}}}";
                         jsondata = jsondata + jsonbody;
                         string SendMesUrl = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + token;
                         string re = HttpPost(SendMesUrl, jsondata);
@@ -449,7 +455,7 @@ namespace WeixinfuwuNameSpace
                     {
                         string jsondata = "{\"touser\":\"" + open_id + "\",\"template_id\":\"" + template_id_new + "\",\"url\":\"" + open_url + "\",\"topcolor\":\"#FF0000\",";
                         //消息体
-                        string jsonbody = "\"data\":{\"first\": {\"value\":\"" + send_info_frist + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + send_info_keyword1 + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + send_info_keyword2 + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + send_info_remark + "\",\"color\":\"#173177\"}}}";
+                        string jsonbody = "\"data\":{\"first\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_frist) + "\",\"color\":\"#173177\"},\"keyword1\":{\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_keyword1) + "\",\"color\":\"#173177\"},\"keyword2\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_keyword2) + "\",\"color\":\"#173177\"},\"remark\": {\"value\":\"" + HttpUtility.JavaScriptStringEncode(send_info_remark) + "\",\"color\":\"#173177\"}}}";
                         jsondata = jsondata + jsonbody;
                         string SendMesUrl = WeixinApiUrl + "/cgi-bin/message/template/send?access_token=" + token;
                         string re = HttpPost(SendMesUrl, jsondata);
@@ -583,7 +589,14 @@ namespace WeixinfuwuNameSpace
                     myjsapi_ticket = jsapi_ticket;
                     expires_in = GetJsonValue(myResult, "expires_in");
                     string value = jsapi_ticket + "@@" + expires_in + "@@" + DateTime.Now;
-                    sql = "insert into all_personal_value (info_code,username,T_value) values ('T100125','admin','" + value.Replace("'", "''") + "');";
+                    if (table1_weixintoken != null && table1_weixintoken.Rows.Count > 0)
+                    {
+                        sql = "update all_personal_value set T_value='" + value.Replace("'", "''") + "' WHERE info_code='T100125';";
+                    }
+                    else
+                    {
+                        sql = "insert into all_personal_value (info_code,username,T_value) values ('T100125','admin','" + value.Replace("'", "''") + "');";
+                    }
                     int item = myconn.ExecSQL(sql);
                 }
             }
