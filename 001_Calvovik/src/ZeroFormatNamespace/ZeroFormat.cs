@@ -22,12 +22,12 @@ namespace ZeroFormatNamespace
                     info = Left(info, info.Length - 1);
                 }
 
-                double a = double.Parse(info);
+                double a = double.Parse(info, System.Globalization.CultureInfo.InvariantCulture);
                 a = Math.Round(a * 100000000) / 100000000;
-                info = a.ToString();
+                info = a.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 if (info.Contains("E"))
                 {
-                    info = Decimal.Parse(info, System.Globalization.NumberStyles.Float).ToString();//科学计数法转换20141022
+                    info = Decimal.Parse(info, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture);//科学计数法转换20141022
                 }
                 if (Left(info, 1) == ".")
                 {
@@ -50,7 +50,7 @@ namespace ZeroFormatNamespace
             bool IsNumeric = false;
             if (value + "CS" != "CS")
             {
-                IsNumeric = Regex.IsMatch(value, @"^[+-]?\d*[.]?\d*$");
+                IsNumeric = Regex.IsMatch(value, @"^[+-]?(\d+[.]?\d*|[.]\d+)$");
             }
             return IsNumeric;
         }
