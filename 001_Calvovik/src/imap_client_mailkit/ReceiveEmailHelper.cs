@@ -246,12 +246,14 @@ namespace imap_client_mailkit
         #region pop3搜索邮件
         /// <summary>
         /// Lists every message on the server in index order. Example: three messages give uids
-        /// "a,b,c" and arrayUidOrIndex "0,1,2". Both lists are appended to and never cleared, so a
-        /// repeated call adds the same pairs again and lookups take the first match.
+        /// "a,b,c" and arrayUidOrIndex "0,1,2". Both lists are rebuilt from the server on each
+        /// call.
         /// </summary>
         public string PopGetMail()
         {
             string listUid = "";
+            arrayUidOrIndex = "";
+            listPopMessageUid.Clear();
             for (int i = 0; i < pop_client.Count; i++)
             {
                 string uid = pop_client.GetMessageUid(i);
