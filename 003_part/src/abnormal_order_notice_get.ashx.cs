@@ -166,7 +166,7 @@ public class abnormal_order_notice_get : IHttpHandler
                         foreach (string strContenlet in strContent)
                         {
                             string[] strContenletin = strContenlet.Split('&');
-                            if (abnormal_type.IndexOf(strContenletin[0]) > -1 && abnormal_type.IndexOf(strContenletin[1]) > -1)
+                            if (strContenletin.Length > 1 && abnormal_type.IndexOf(strContenletin[0]) > -1 && abnormal_type.IndexOf(strContenletin[1]) > -1)
                             {
                                 send_content = "1";
                             }
