@@ -7,7 +7,7 @@ using System.Web.Mail;
 
 public partial class MIS_hr_attendance_data_input : System.Web.UI.Page
 {
-    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
 
     protected string dept_all_code = "";
     protected string att_date = "";
@@ -140,6 +140,10 @@ public partial class MIS_hr_attendance_data_input : System.Web.UI.Page
                 arr_remark = remark.Replace(" ", "").Split(',');
                 for (int i = 0; i < arr_att_user.Length; i++)
                 {
+                    if (!user_in_scope(arr_att_user[i]))
+                    {
+                        continue;
+                    }
                     string sql = "select * from attendance_data_mgn where username='" + SqlText(arr_att_user[i]) + "' and att_date='" + SqlText(att_date) + "'";
                     DataTable dtselect = connf.GetDataSet(sql, "dtselect").Tables["dtselect"];
                     if (dtselect != null && dtselect.Rows.Count > 0)
@@ -247,6 +251,29 @@ public partial class MIS_hr_attendance_data_input : System.Web.UI.Page
     private static string SqlText(string value)
     {
         return value == null ? null : value.Replace("'", "''");
+    }
+
+
+    private bool user_in_scope(string username)
+    {
+        if (popedom100185 > 0)
+        {
+            return true;
+        }
+        bool sub = (showsub + "CS" == "yesCS");
+        string cond;
+        if (dept_all_code + "CS" == "allCS")
+        {
+            cond = "exists (select 1 from all_personal_value LEFT OUTER JOIN dept ON all_personal_value.N_value = dept.inner_id where info_code='T100267' and '，'+T_value+'，' like '%，'+@editor+'，%' and "
+                + (sub ? "userinf.dept_all_code like dept.dept_all_code+'%'" : "userinf.dept_all_code = dept.dept_all_code") + ")";
+        }
+        else
+        {
+            cond = sub ? "userinf.dept_all_code like @dept_all_code+'%'" : "userinf.dept_all_code =@dept_all_code";
+        }
+        string sql = "select id from userinf where username=@username and " + cond;
+        DataTable dscope = connf.GetDataSet(sql, "dtscope", new string[,] { { "username", username }, { "editor", oabusyusername }, { "dept_all_code", dept_all_code } }).Tables["dtscope"];
+        return dscope != null && dscope.Rows.Count > 0;
     }
 
 
