@@ -13,9 +13,9 @@ using System.Data;
 public partial class MIS_hr_attendance_data_setting : System.Web.UI.Page
 {
     /// <summary>
-    /// Read when the page object is created, so the cookie must already be on the request.
+    /// Read when the page object is created; empty when the cookie is not on the request.
     /// </summary>
-    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
 
     protected string index_top_content = "", search_result_up_content = "", search_result_down_content = "",
         search_term_up_content = "", dept_margin = "", search_term_down_content = "", dept_img = "";
