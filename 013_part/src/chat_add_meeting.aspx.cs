@@ -146,8 +146,8 @@ public partial class MIS_app_callback_chat_add_meeting : System.Web.UI.Page
             }
             else
             {
-                // A duplicate subject sends back the flag from get_add_meeting_stat, which is 1.
-                rtn_json = "{\"send_sucess\":\"" + is_check_meeting + "\"}";
+                // A duplicate subject inserts nothing, so it is reported as send_sucess "0".
+                rtn_json = "{\"send_sucess\":\"0\"}";
             }
 
         }
