@@ -171,9 +171,13 @@ public partial class MIS_app_callback_chat_dept_online_user_count : System.Web.U
         // This is the number of minutes after the last web activity during which a user still
         // counts as online. It defaults to 3 when the setting row is missing.
         int app_oabusyuser_online = get_info_content_0();//分钟
-        // This value is concatenated into the SQL as a number. An empty setting would leave
-        // "pri-()" and break the query.
+        // This value is concatenated into the SQL as a number. An empty setting is taken as 3,
+        // the same cutoff that get_employment uses.
         string oabusyuser_pri = MyAllAroundinfo.Get_allaroundinfo(100074, 2);
+        if (oabusyuser_pri + "" == "")
+        {
+            oabusyuser_pri = "3";
+        }
         int cs_my_pri = get_oabusyuser_pri(username);
    
         DbConn MyConn = new DbConn();
@@ -394,14 +398,14 @@ public partial class MIS_app_callback_chat_dept_online_user_count : System.Web.U
     private int get_oabusyuser_pri(string username)
     {
         // The rank defaults to 12 for an unknown user. A user with no position row gives NULL pri,
-        // and Convert.ToInt32("") throws.
+        // which also keeps the default of 12.
         int result = 12 ;
         DbConn MyConn = new DbConn();
         string sqlstr;
         sqlstr = "SELECT mis_position.pri FROM userinf LEFT OUTER JOIN  mis_position ON userinf.position_inner_id = mis_position.inner_id where userinf.username='" + sql_str(username) + "'";
         DataSet ds = MyConn.GetDataSet(sqlstr, "infoTable");
         DataTable dt = ds.Tables["infoTable"];
-        if (dt != null && dt.Rows.Count > 0)
+        if (dt != null && dt.Rows.Count > 0 && dt.Rows[0]["pri"].ToString() != "")
         {
             result = Convert.ToInt32(dt.Rows[0]["pri"].ToString());		   
         }
