@@ -75,6 +75,15 @@ public class chat_group_add : System.Web.IHttpHandler
         return "'" + SqlText(value) + "'";
     }
 
+    //判断当前用户是否为会议主持人
+    private bool IsMeetingOrganizer()
+    {
+        string sql = "select id from multi_meeting where meeting_id=@meeting_id and username=@username and user_flag=0";
+        DbConnNameSpace.DbConn dbconn_oa = new DbConnNameSpace.DbConn();
+        DataTable dt = dbconn_oa.GetDataSet(sql, "dt_org", new string[,] { { "meeting_id", meeting_id }, { "username", username } }).Tables["dt_org"];
+        return dt != null && dt.Rows.Count > 0;
+    }
+
     //获取群会议中当前的人员
     private void getCurrentMeetingMember()
     {
@@ -99,12 +108,12 @@ public class chat_group_add : System.Web.IHttpHandler
                 string name = dt.Rows[i]["name"].ToString();
                 string post_name = dt.Rows[i]["post_name"].ToString();
                 string userdept = dt.Rows[i]["userdept"].ToString();
-                ret = ret + "<label class=\"weui-cell weui-check__label\" for=\"select_list_user" + id + "\">";
+                ret = ret + "<label class=\"weui-cell weui-check__label\" for=\"select_list_user" + HttpUtility.HtmlAttributeEncode(id) + "\">";
                 ret = ret + "    <div class=\"weui-cell__bd\">";
-                ret = ret + "        <p>" + name + " &nbsp; " + post_name + "</p>";
+                ret = ret + "        <p>" + HttpUtility.HtmlEncode(name) + " &nbsp; " + HttpUtility.HtmlEncode(post_name) + "</p>";
                 ret = ret + "    </div>";
                 ret = ret + "    <div class=\"weui-cell__hd\">";
-                ret = ret + "        <input type=\"checkbox\" class=\"weui-check\" name=\"select_list_user\" id=\"select_list_user" + id + "\" cbxval_username=\"" + username + "\" onclick=\"select_list_user_checkval('" + name + "','" + username + "','" + userdept + "',this,'')\">";
+                ret = ret + "        <input type=\"checkbox\" class=\"weui-check\" name=\"select_list_user\" id=\"select_list_user" + HttpUtility.HtmlAttributeEncode(id) + "\" cbxval_username=\"" + HttpUtility.HtmlAttributeEncode(username) + "\" onclick=\"select_list_user_checkval('" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(name)) + "','" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(username)) + "','" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(userdept)) + "',this,'')\">";
                 ret = ret + "        <i class=\"weui-icon-checked\"></i>";
                 ret = ret + "    </div>";
                 ret = ret + "</label>";
@@ -120,6 +129,11 @@ public class chat_group_add : System.Web.IHttpHandler
         if (meeting_id == "")
         {
             hc.Response.Write("参数遗失，禁止访问");
+            return;
+        }
+        if (!IsMeetingOrganizer())
+        {
+            hc.Response.Write("无权操作此会议");
             return;
         }
         string mtjoiner = SqlText(System.Web.HttpUtility.HtmlDecode(System.Web.HttpUtility.UrlDecode(hc.Request["mtjoiner"])));
@@ -145,7 +159,7 @@ public class chat_group_add : System.Web.IHttpHandler
                 }
             }
             str = str.Trim('、');
-            string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + str + "</font>”彻底移出本次多人会议！')";
+            string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + SqlText(user_name) + "已将“<font color=red>" + str + "</font>”彻底移出本次多人会议！')";
             dbconn_oa.ExecSQL(sql1);
             sql2 = "update multi_meeting set add_user_flag=0,read_flag=0 where enter_flag=0 and meeting_id='" + meeting_id + "'";
             dbconn_oa.ExecSQL(sql2);
@@ -162,6 +176,11 @@ public class chat_group_add : System.Web.IHttpHandler
         if (meeting_id == "")
         {
             hc.Response.Write("参数遗失，禁止访问");
+            return;
+        }
+        if (!IsMeetingOrganizer())
+        {
+            hc.Response.Write("无权操作此会议");
             return;
         }
         string sql_dc1 = "select * from all_personal_value where info_code='N100291'";
@@ -244,14 +263,14 @@ public class chat_group_add : System.Web.IHttpHandler
                 }
                 if (sub + "CS" != "yesCS")
                 {
-                    sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”加入到本次多人会议中！')";
+                    sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + SqlText(user_name) + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”加入到本次多人会议中！')";
                     dbconn_oa.ExecSQL(sql1);
                     sql = "update multi_meeting set add_user_flag=0,read_flag=0 where enter_flag=0 and meeting_id='" + meeting_id + "'";
                     dbconn_oa.ExecSQL(sql);
                 }
                 else
                 {
-                    sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”彻底移出本次多人会议！')";
+                    sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + SqlText(user_name) + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”彻底移出本次多人会议！')";
                     dbconn_oa.ExecSQL(sql1);
                     sql = "update multi_meeting set add_user_flag=0,read_flag=0 where enter_flag=0 and meeting_id='" + meeting_id + "'";
                     dbconn_oa.ExecSQL(sql);
@@ -309,8 +328,8 @@ public class chat_group_add : System.Web.IHttpHandler
                 sql = sql + "'" + meeting_id + "', ";
                 sql = sql + "'" + mtname + "', ";
                 sql = sql + "'" + username + "', ";
-                sql = sql + "'" + user_name + "', ";
-                sql = sql + "'" + user_dept + "', ";
+                sql = sql + "'" + SqlText(user_name) + "', ";
+                sql = sql + "'" + SqlText(user_dept) + "', ";
                 sql = sql + brower_time_flag + ", ";
                 sql = sql + "0)";
                 dbconn_oa.ExecSQL(sql);
@@ -354,14 +373,14 @@ public class chat_group_add : System.Web.IHttpHandler
                 }
                 if (sub + "CS" != "yesCS")
                 {
-                    string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”加入到本次多人会议中！')";
+                    string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + SqlText(user_name) + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”加入到本次多人会议中！')";
                     dbconn_oa.ExecSQL(sql1);
                     sql = "update multi_meeting set add_user_flag=0,read_flag=0 where enter_flag=0 and meeting_id='" + meeting_id + "'";
                     dbconn_oa.ExecSQL(sql);
                 }
                 else
                 {
-                    string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + user_name + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”彻底移出本次多人会议！')";
+                    string sql1 = "insert into Msg (Send,Receive,meeting_id,Content) values('" + username + "','organizer_username','" + meeting_id + "','<b><font color=blue>与会人员更新通知：</font></b>主持人" + SqlText(user_name) + "已将“<font color=red>" + Common.Right(str, str.Length - 1) + "</font>”彻底移出本次多人会议！')";
                     dbconn_oa.ExecSQL(sql1);
                     sql = "update multi_meeting set add_user_flag=0,read_flag=0 where enter_flag=0 and meeting_id='" + meeting_id + "'";
                     dbconn_oa.ExecSQL(sql);
