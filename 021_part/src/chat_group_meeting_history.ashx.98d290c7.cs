@@ -274,9 +274,10 @@ public class chat_group_meeting_history : IHttpHandler
                         {
                             index_p = index_p + 6;
                             int index_d = v2.ToString().IndexOf(" ", index_p);
-                            if (index_d < 0)
+                            int index_gt = v2.ToString().IndexOf(">", index_p);
+                            if (index_d < 0 || (index_gt > -1 && index_gt < index_d))
                             {
-                                index_d = v2.ToString().IndexOf(">", index_p);
+                                index_d = index_gt;
                             }
                             string url = v2.ToString().Substring(index_p, index_d - index_p);
                             url = url.Replace("'", "").Replace("\"", "");		//去引号
