@@ -70,6 +70,7 @@ public class chat_group_meeting_inf : IHttpHandler {
 
         get_user_info(username);
         get_chat_meeting_joiner(meeting_id);
+        if (!meeting_participant.Contains(username)) { return; }
         isPresenter(meeting_id);
         showHtmlContent();
     }
