@@ -123,6 +123,15 @@ public partial class MIS_weixin_oa_chat_group_other_inf : System.Web.UI.Page, IR
        DataTable onemenu = dscustomer.Tables["menuTable"];
        if (onemenu!=null && onemenu.Rows.Count>0)
        {
+           bool is_member = false;
+           foreach (DataRow row in onemenu.Rows)
+           {
+               if (row["username"].ToString() == username) { is_member = true; }
+           }
+           if (!is_member)
+           {
+               return;
+           }
            for (int i = 0; i < onemenu.Rows.Count;i++ )
            {
                meeting_joiner += "@" + onemenu.Rows[i]["username"].ToString() + "@";
