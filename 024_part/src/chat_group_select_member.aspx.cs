@@ -65,6 +65,12 @@ public partial class MIS_weixin_oa_chat_group_select_member : System.Web.UI.Page
         
         if (Request["saveme"] + "CS" == "yesCS")
         {
+            DataTable dt_org = odc.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username and user_flag=0", "dt_org", new string[,] { { "meeting_id", meeting_id }, { "username", username } }).Tables["dt_org"];
+            if (dt_org == null || dt_org.Rows.Count == 0)
+            {
+                Response.Write("无权操作此会议");
+                return;
+            }
             string mtjoiner = HttpUtility.HtmlDecode(HttpUtility.UrlDecode(Request["mtjoiner"] ?? ""));
             string brower_time_flag = Request["brower_time_flag"] ?? "";
             string TIMESTAMP = "", cmdText = "";
@@ -111,7 +117,7 @@ public partial class MIS_weixin_oa_chat_group_select_member : System.Web.UI.Page
                                     string brower_time_flag_1 = dt1.Rows[0]["brower_time_flag"].ToString();
                                     if (cut_mem[2] != username)
                                     {
-                                        cmdText = "update multi_meeting set enter_flag=0,brower_time_flag=" + brower_time_flag_1 + ",start_time=getdate() where username='" + SqlText(cut_mem[2]) + "' and meeting_id='" + SqlText(meeting_id) + "'";
+                                        cmdText = "update multi_meeting set enter_flag=0,brower_time_flag='" + SqlText(brower_time_flag_1) + "',start_time=getdate() where username='" + SqlText(cut_mem[2]) + "' and meeting_id='" + SqlText(meeting_id) + "'";
                                         odc.ExecSQL(cmdText);
                                     }
                                 }
