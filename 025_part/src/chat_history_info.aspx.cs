@@ -87,7 +87,10 @@ public partial class MIS_app_callback_chat_history_info : System.Web.UI.Page
                 string receive = dt.Rows[i]["receive"].ToString();
                 string receiver_name = dt.Rows[i]["receiver_name"].ToString();
                 string readflag = dt.Rows[i]["ReadFlag"].ToString();
-                update_readflag(msg_id);
+                if (receive == user_username)
+                {
+                    update_readflag(msg_id);
+                }
                 //将消息格式化
                 content = HtmlToNtextNode.GetHtml(content);
                 //表情格式化
