@@ -155,6 +155,10 @@ public partial class MIS_app_callback_chat_online_user_count : System.Web.UI.Pag
         AllAroundinfo All = new AllAroundinfo();
         int info_content_0 = get_info_content_0();
         string info_content_1 = All.Get_allaroundinfo(100074, 2);
+        if (info_content_1 + "" == "")
+        {
+            info_content_1 = "3";
+        }
         int pri = get_oabusyuser_pri(username);
         DbConn MyConn = new DbConn();
         // info_content_0 - -1 is info_content_0 + 1, so a setting of 3 gives "< 4" minutes. A user
@@ -196,6 +200,10 @@ public partial class MIS_app_callback_chat_online_user_count : System.Web.UI.Pag
         AllAroundinfo All = new AllAroundinfo();
         int info_content_0 = get_info_content_0();
         string info_content_1 = All.Get_allaroundinfo(100074, 2);
+        if (info_content_1 + "" == "")
+        {
+            info_content_1 = "3";
+        }
         int pri = get_oabusyuser_pri(username);
         DbConn MyConn = new DbConn();
         string myQuery = "select count(username) as online_user_number FROM userinf INNER JOIN dept ON (userinf.userdept = dept.dept) INNER JOIN userlevel ON (userinf.userlevel = userlevel.userlevel) WHERE (dept.label < 7) and (dept.dept_all_code like '" + dept_all_code.Replace("'", "''") + "%') and ((datediff(n,online_time,getdate())<" + (info_content_0 - -1) + ") or (datediff(d,app_online_time,getdate())=0)) and (userinf.hide_login='n' or (userinf.hide_login='y' and ((userlevel.pri-(" + info_content_1 + "))>0 or (userlevel.pri-(" + pri + "))>=0))) and userinf.forbid='no'";
@@ -219,7 +227,10 @@ public partial class MIS_app_callback_chat_online_user_count : System.Web.UI.Pag
         if ((null != dt) && (dt.Rows.Count > 0))
         {
             DataRow infoRCD = dt.Rows[0];
-            result = Convert.ToInt32(infoRCD["pri"].ToString());
+            if (infoRCD["pri"] != DBNull.Value)
+            {
+                result = Convert.ToInt32(infoRCD["pri"].ToString());
+            }
         }
         return result;
     }
