@@ -190,7 +190,10 @@ public class chat_person_history : IHttpHandler {
 					}
 					
 					//need update    ReadFlag
-					update_readflag(msg_id);
+					if (receive == username)
+					{
+						update_readflag(msg_id);
+					}
 					
 					content = Common.TextToHtml(content);
 					
@@ -285,9 +288,10 @@ public class chat_person_history : IHttpHandler {
 					                i_href_begin_go = i_href_begin_go + 6;
 					            
 					                int i_href_end_go = match_a.Value.IndexOf(" ", i_href_begin_go);
-					                if (i_href_end_go < 0)
+					                int i_href_gt_go = match_a.Value.IndexOf(">", i_href_begin_go);
+					                if (i_href_end_go < 0 || (i_href_gt_go > -1 && i_href_gt_go < i_href_end_go))
 					                {
-					                    i_href_end_go = match_a.Value.IndexOf(">", i_href_begin_go);
+					                    i_href_end_go = i_href_gt_go;
 					                }
 					            
 					                string hrefsrc_app_go = match_a.Value.Substring(i_href_begin_go, i_href_end_go - i_href_begin_go);
@@ -510,7 +514,7 @@ public class chat_person_history : IHttpHandler {
 			tagText = sub_ahtml.Replace("<a href=\"", "");
 			Regex tagReg_two = new Regex("\".*?</a>", RegexOptions.IgnoreCase);
 			tagText = tagReg_two.Replace(tagText, "");
-			string web_url = weburl2wx(content);
+			string web_url = weburl2wx(sub_ahtml);
 			string web_url_args = (weburl2wx_args != "")?(",'" + weburl2wx_args + "'"):"";
 			weburl2wx_args = "";
 			sub_afinalhtml = "<a href=\"javascript:void(0);\" onclick=\"openWebPage('" + web_url + "','/mis/mb_app/app_login_web.asp'" + web_url_args + ")\">" + link + "</a>";
@@ -588,8 +592,8 @@ public class chat_person_history : IHttpHandler {
 			else if (content.Contains("/work_log_my.aspx") || content.Contains("/day_work_report/"))
 			{
 				int i_works = content.IndexOf("?");
-				int i_worke = (i_works > -1) ? content.IndexOf("'", i_works) : 1;
-				string works = content.Substring(i_works, i_worke - i_works);
+				int i_worke = (i_works > -1) ? content.IndexOf("'", i_works) : -1;
+				string works = (i_worke > i_works) ? content.Substring(i_works, i_worke - i_works) : "";
 				string tempData;
 				char[] MyChar = { '?' };
 				tempData = works.Trim(MyChar);
