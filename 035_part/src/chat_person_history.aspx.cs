@@ -164,7 +164,10 @@ public partial class MIS_weixin_oa_chat_person_history : System.Web.UI.Page
                     showtimetag = "1";
                 }
 
-                update_readflag(msg_id);
+                if ((receiver + "") == (username + ""))
+                {
+                    update_readflag(msg_id);
+                }
 
                 content = Common.TextToHtml(content);
 
@@ -182,7 +185,7 @@ public partial class MIS_weixin_oa_chat_person_history : System.Web.UI.Page
                 // /Files/upload/image/abc.jpg. Plain text without a '$' passes through unchanged.
                 string[] tmparr = content.Split('$');
                 string show_content = "";
-                if (tmparr.Length > 1)
+                if (tmparr.Length > 1 && (tmparr[0] == "picname" || tmparr[0] == "mp3name"))
                 {
                     // After this line, content holds only the part after the first '$'. Any
                     // further '$' segments are dropped.
@@ -196,11 +199,12 @@ public partial class MIS_weixin_oa_chat_person_history : System.Web.UI.Page
                 else if (tmparr[0] == "mp3name")
                 {
                     string mp3url = "/Files/upload/video/" + tmparr[1] + ".mp3";
+                    content = "<audio src=\"" + mp3url + "\"></audio>";
 
 
 
                     Regex regViolation_mp3 = new Regex("<audio.*?/audio>");
-                    show_content = regViolation_mp3.Replace(content, "<div style=\"width: 7em;text-align:right; \" onclick=\"\" ><img src=\"images/audio64.png\" style=\"width:1.2em;height:1.2em;margin:0.2em auto\"></div>");
+                    show_content = regViolation_mp3.Replace(content, "<div style=\"width: 7em;text-align:right; \" onclick=\"new Audio('" + mp3url + "').play()\" ><img src=\"images/audio64.png\" style=\"width:1.2em;height:1.2em;margin:0.2em auto\"></div>");
 
                 }
                 else
