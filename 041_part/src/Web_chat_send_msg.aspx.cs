@@ -107,6 +107,10 @@ public partial class MIS_weixin_oa_chat_send_msg : System.Web.UI.Page
             if ((meeting_id + "") != "")
             {
                 get_chat_meeting_joiner(meeting_id);//读取此群的所有成员
+                if (!(meeting_joiner + "").Contains("@" + username + "@"))
+                {
+                    return "save_error";
+                }
                 receive = meeting_joiner;
                 sql = "insert into msg (Send,Receive,meeting_id,content) values (@send,@receive,@meeting_id,@content);delete from app_personal_value where info_code='news_msg_meeting_del' and username=@send and T_value=@meeting_id and N_value='4';SELECT @@Identity";
                 sql_2 = "update multi_meeting set read_flag=0,PCReadFlag=0,APPReadFlag=0 where enter_flag=0 and meeting_id=@meeting_id and username<>@send;update multi_meeting set apply_flag=1 where enter_flag=0 and meeting_id=@meeting_id;";
