@@ -25,7 +25,7 @@ public class MIS_crm_client_management : System.Web.UI.Page
     protected string user_assist_position_all_code = "jalnevik2015";
     protected string user_positon_inner_id = "";
     protected string user_assist_positon_inner_id = "";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
     protected string show_product_check = "0";
     protected string index_top_content = ""; //编写顶部一级菜单
     protected string button_client_management_weixin_group = "";//绑定微信群组按钮
@@ -484,7 +484,8 @@ public class MIS_crm_client_management : System.Web.UI.Page
             DateTime final = as_of_date.AddDays(1);
             history_time_end = final.ToString("yyyy-MM-dd");
         }
-        int show_row = Convert.ToInt32(Request.Form["show_row"]);
+        int show_row;
+        int.TryParse(Request.Form["show_row"], out show_row);
         // A missing or empty show_row converts to 0, so it falls back to 30 rows per page.
         if (show_row + "CS" == "CS" || show_row < 1)
         {
@@ -735,7 +736,7 @@ public class MIS_crm_client_management : System.Web.UI.Page
             dtResult.Columns.Add("client_status_txt", typeof(string));            
             foreach (System.Data.DataRow row in dtResult.Rows)
             {
-                row["client_property_txt"] = Getclient_property(row["client_property"].ToString());
+                row["client_property_txt"] = Common.ClearHtml(Getclient_property(row["client_property"].ToString()));
                 row["client_status_txt"] = Getclient_statustxt(row["client_status"].ToString());
                 
             }
@@ -1082,8 +1083,10 @@ public class MIS_crm_client_management : System.Web.UI.Page
 
     protected string Getclient_property(string info_time)
     {
-        info_time = "民营";
-        // The value is overwritten just above, so every row shows 民营.
+        if (info_time + "CS" == "0CS")
+        {
+            info_time = "民营";
+        }
         if (info_time + "CS" == "1CS")
         {
             info_time = "<font color=\"blue\">个体</font>";
@@ -1225,6 +1228,10 @@ public class MIS_crm_client_management : System.Web.UI.Page
             if (user_assist_position_all_code + "CS" == "CS")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if (user_position_all_code + "CS" == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
             }
             user_positon_inner_id = dt.Rows[0]["position_inner_id"].ToString();
             user_assist_positon_inner_id = dt.Rows[0]["assist_position_inner_id"].ToString();
