@@ -12,7 +12,7 @@ public class MIS_crm_client_share_management : System.Web.UI.Page,System.Web.Ses
  protected string user_name = "";
  protected string user_dept = "";
  protected string user_assist_position_all_code = "jalnevik2015";
- protected string user_position_all_code = "";
+ protected string user_position_all_code = "jalnevik2015";
  protected string user_positon_inner_id="0";
  protected string user_assist_positon_inner_id="0";
  
@@ -217,7 +217,7 @@ private void searchOrders()
      }
 
     // 每页显示的记录数
-     int show_row=System.Convert.ToInt32(Request.Form["show_row"]);
+     int show_row=(Request.Form["show_row"]+"CS"=="CS")?0:System.Convert.ToInt32(Request.Form["show_row"]);
      if(show_row+"CS"=="CS" || show_row<1)
      {
       show_row=30;
@@ -694,6 +694,10 @@ protected string GetTableWidth()
        if(user_assist_position_all_code+"CS"=="CS")
        {
         user_assist_position_all_code="jalnevik2015";
+        }
+       if(user_position_all_code+"CS"=="CS")
+       {
+        user_position_all_code="jalnevik2015";
         }
        user_positon_inner_id=dt.Rows[0]["position_inner_id"].ToString();
        user_assist_positon_inner_id=dt.Rows[0]["assist_position_inner_id"].ToString();
