@@ -126,7 +126,7 @@ public partial class MIS_mb_app_crm_client_add : System.Web.UI.Page
                     // IndexOf is a plain substring test, so an id that appears inside a longer id
                     // in page_content counts as present.
                     if (page_content.IndexOf(filed_sort_temp_2[0]) < 0)
-                    { replace_default_control = replace_default_control + "try{document.getElementById('" + filed_sort_temp_2[0] + "_tr').dispaly='none';}catch(err){}" + System.Environment.NewLine; }
+                    { replace_default_control = replace_default_control + "try{document.getElementById('" + filed_sort_temp_2[0] + "_tr').style.display='none';}catch(err){}" + System.Environment.NewLine; }
                 }
             }
 
