@@ -1074,7 +1074,7 @@ namespace ASP {
             // It is written out below.
             this.WriteUTF8ResourceString(@__w, 7799, 3691, false);
             string[] _split0;
-            _split0 = this.custom_filed_save.Split(new char[] {
+            _split0 = (this.custom_filed_save ?? "").Split(new char[] {
                     ','});
             // Each custom field value is URI-encoded, and then every "%" is replaced with "_||_".
             // For example, "a b" becomes "a%20b" and then "a_||_20b". The receiving side has to
