@@ -13,7 +13,7 @@ public partial class MIS_mb_app_crm_client_trace_plan_add_info : System.Web.UI.P
 	protected string user_name = "";
 	protected string user_dept = "";
 	protected string user_assist_position_all_code = "jalnevik2015";
-	protected string user_position_all_code = "";
+	protected string user_position_all_code = "jalnevik2015";
 	protected string user_position_inner_id = "";
 	protected string user_assist_position_inner_id = "";	
 	protected int popedom101724 = 0;
@@ -67,7 +67,9 @@ public partial class MIS_mb_app_crm_client_trace_plan_add_info : System.Web.UI.P
 		get_client_code(client_id);		
 
 		if (popedom101724 < 1) {
-			get_client_info_view_popedom(client_id);
+			if (get_client_info_view_popedom(client_id) < 1) {
+				a.GetHtmEnd("您没有查看该客户的权限！");
+			}
 		}
 		//页面顶部文件搜索区域
 		BackGroundNameSpace.BackGround c = new BackGroundNameSpace.BackGround();
@@ -172,6 +174,9 @@ public partial class MIS_mb_app_crm_client_trace_plan_add_info : System.Web.UI.P
 			if (user_assist_position_all_code + "CS" == "CS") {
 				user_assist_position_all_code = "jalnevik2015";
 			}
+			if (user_position_all_code + "CS" == "CS") {
+				user_position_all_code = "jalnevik2015";
+			}
 			user_position_inner_id = Dt.Rows[0]["position_inner_id"].ToString();
 			user_assist_position_inner_id = Dt.Rows[0]["assist_position_inner_id"].ToString();
 		}	
@@ -242,8 +247,8 @@ public partial class MIS_mb_app_crm_client_trace_plan_add_info : System.Web.UI.P
 			contact_num = 1;
 		    for (i = 0; i < Dt.Rows.Count; i++)
 		    {
-				contact_flow_id = Dt.Rows[i]["contact_flow_id"].ToString();
-				contact_name = Dt.Rows[i]["contact_name"].ToString();
+				contact_flow_id = HttpUtility.HtmlEncode(Dt.Rows[i]["contact_flow_id"].ToString());
+				contact_name = HttpUtility.HtmlEncode(Dt.Rows[i]["contact_name"].ToString());
 				contact_nick_name = Dt.Rows[i]["contact_nick_name"].ToString();
 				contact_email = Dt.Rows[i]["contact_email"].ToString();
 				if (string.IsNullOrEmpty(contact_nick_name))
@@ -263,7 +268,7 @@ public partial class MIS_mb_app_crm_client_trace_plan_add_info : System.Web.UI.P
 	    }
 		string frm = Request["frm"] ?? "";
 		if (frm == "parent") {
-			Response.Write("<script>window.parent.document.getElementById('contact_count').value='" + Dt.Rows.Count.ToString() + "';window.parent.document.getElementById('contact_area').innerHTML='" + client_contact_list + "';</script>");
+			Response.Write("<script>window.parent.document.getElementById('contact_count').value='" + Dt.Rows.Count.ToString() + "';window.parent.document.getElementById('contact_area').innerHTML='" + HttpUtility.JavaScriptStringEncode(client_contact_list) + "';</script>");
 			Response.End();
 		}else{
 			contact_count.Value = Dt.Rows.Count.ToString();
