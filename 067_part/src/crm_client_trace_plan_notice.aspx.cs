@@ -175,7 +175,7 @@ public partial class MIS_mb_app_crm_client_trace_plan_notice : System.Web.UI.Pag
                                                                 "</div>" +
                                                             "</div>" +
                                                             "<div style='float:left;width:72%;' class='etc'>" +
-                                                                "<font style='line-height: 120%'><font style='color:#333333;'>" + objDataSet.Tables[0].Rows[i]["contact_name_list"].ToString() +  "</font>&nbsp;<font style=\"color:#666666;font-size:0.9em\">" + objDataSet.Tables[0].Rows[i]["client_name"].ToString() + "<br/><font style=\"color: darkgrey;font-size: 0.76em\">" + rDate_format + "&nbsp;" + left_date_ms + "</font></font></font>" +
+                                                                "<font style='line-height: 120%'><font style='color:#333333;'>" + HttpUtility.HtmlEncode(objDataSet.Tables[0].Rows[i]["contact_name_list"].ToString()) +  "</font>&nbsp;<font style=\"color:#666666;font-size:0.9em\">" + HttpUtility.HtmlEncode(objDataSet.Tables[0].Rows[i]["client_name"].ToString()) + "<br/><font style=\"color: darkgrey;font-size: 0.76em\">" + rDate_format + "&nbsp;" + left_date_ms + "</font></font></font>" +
                                                             "</div>" +
                                                             "<div style='float:left;width:6%;margin-top:0.85em;' runat='server' >" +
                                                                 "<img border='0' src='images/icon-go-act.png' style='width: 0.8em;height: 0.8em;' align='absmiddle'>" +
@@ -194,7 +194,7 @@ public partial class MIS_mb_app_crm_client_trace_plan_notice : System.Web.UI.Pag
                                                                     "</div>" +
                                                                 "</div>" +
                                                                 "<div style='float:left;width:72%;' class='etc'>" +
-                                                                    "<font style='line-height: 120%'><font style='color:#333333;'>" + objDataSet.Tables[0].Rows[i]["contact_name_list"].ToString() + "</font>&nbsp;<font style=\"color:#666666;font-size:0.9em\">" + objDataSet.Tables[0].Rows[i]["client_name"].ToString() + "<br/><font style=\"color: darkgrey;font-size: 0.76em\">" + rDate_format + "&nbsp;" + left_date_ms + "</font></font></font>" +
+                                                                    "<font style='line-height: 120%'><font style='color:#333333;'>" + HttpUtility.HtmlEncode(objDataSet.Tables[0].Rows[i]["contact_name_list"].ToString()) + "</font>&nbsp;<font style=\"color:#666666;font-size:0.9em\">" + HttpUtility.HtmlEncode(objDataSet.Tables[0].Rows[i]["client_name"].ToString()) + "<br/><font style=\"color: darkgrey;font-size: 0.76em\">" + rDate_format + "&nbsp;" + left_date_ms + "</font></font></font>" +
                                                                 "</div>" +
                                                                 "<div style='float:left;width:6%;margin-top:0.85em;' runat='server' >" +
                                                                     "<img border='0' src='images/icon-go-act.png' style='width: 0.8em;height: 0.8em;' align='absmiddle'>" +
