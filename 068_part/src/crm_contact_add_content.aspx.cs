@@ -44,7 +44,7 @@ public partial class MIS_mb_app_crm_contact_add_content : System.Web.UI.Page, IR
         String uniqueid = Common.GetCookie("oabusyusername");
         username.Value = uniqueid;
         String phone_sn = Common.GetCookie("oabusyphonesn"); 
-        phone_sn = uniqueid;
+        if (phone_sn + "CS" == "CS") phone_sn = uniqueid;
         this.phone_sn.Value = phone_sn;
 
         // A missing frm becomes an empty string so the hidden field renders an empty value rather
