@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.IO;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
@@ -201,10 +202,8 @@ public class email_content_show : IHttpHandler
             }
             if (info.IndexOf("<") > -1)
             {
-                info = info.Replace("<script", "&lt;script");
-                info = info.Replace("</script>", "&lt;/script&gt;");
-                info = info.Replace("<iframe", "&lt;iframe");
-                info = info.Replace("</iframe>", "&lt;/iframe&gt;");
+                info = Regex.Replace(info, "<(/?)(script|iframe|frame|object|embed|applet)", "&lt;$1$2", RegexOptions.IgnoreCase);
+                info = Regex.Replace(info, "<[^>]*>", m => Regex.Replace(Regex.Replace(m.Value, "([\\s/\"'])(on\\w+\\s*=)", "$1data-$2", RegexOptions.IgnoreCase), "javascript\\s*:", "javascript-", RegexOptions.IgnoreCase));
             }
         }
         return info;
