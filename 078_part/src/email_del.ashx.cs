@@ -25,6 +25,7 @@ public class email_del : IHttpHandler
     protected List<userImapSetting> settobjList = new List<userImapSetting>();//删除邮件列表
     protected List<string> emlpathList = new List<string>();//删除邮件时附带删除eml原文件列表
     protected HttpContext hc;
+    protected JArray delErrors = new JArray();//远程删除错误信息列表
 
     //删除邮件时调用接口（如客户端原来是imap,则向服务器发送删邮件命令；）
     public void ProcessRequest(HttpContext context)
@@ -275,8 +276,16 @@ public class email_del : IHttpHandler
             }
         }
 
-        hc.Response.ContentType = "text/plain";
-        hc.Response.Write(messagestr);
+        if (delErrors.Count > 0)
+        {
+            hc.Response.ContentType = "application/json";
+            hc.Response.Write(JsonConvert.SerializeObject(delErrors));
+        }
+        else
+        {
+            hc.Response.ContentType = "text/plain";
+            hc.Response.Write(messagestr);
+        }
 
 
     }
@@ -284,7 +293,7 @@ public class email_del : IHttpHandler
     private void sendDelMark(string settid, string uidlist)
     {
         string err_inf = "";
-        JArray jaerr = new JArray();
+        JArray jaerr = delErrors;
         DbConn dbc = new DbConn();
         string strsql = "select * from hm_outemail_setting where inputor='" + this_username + "' and id='" + settid + "'";
         DataTable dt = dbc.GetDataSet(strsql, "dt1").Tables["dt1"];
@@ -321,24 +330,19 @@ public class email_del : IHttpHandler
             }
             if (err_inf != "")
             {
-                this.hc.Response.ContentType = "application/json";
                 JObject jo = new JObject();
                 jo.Add("errinf", err_inf);
                 jaerr.Add(jo);
-                this.hc.Response.Write(JsonConvert.SerializeObject(jaerr));
-                this.hc.Response.End();
+                return;
             }
             //开始删远程邮件箱,批量
             err_inf = emailHelper.delMail(uidlist);
 
             if (err_inf != "")
             {
-                this.hc.Response.ContentType = "application/json";
                 JObject jo = new JObject();
                 jo.Add("errinf", err_inf);
                 jaerr.Add(jo);
-                this.hc.Response.Write(JsonConvert.SerializeObject(jaerr));
-                this.hc.Response.End();
             }
         }
 
