@@ -17,7 +17,7 @@ using BackgroundUINameSpace;
 public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
 {
     //读取cookies帐号
-    protected string oabusyusername = HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string oabusyusername = HttpContext.Current.Request.Cookies["oabusyusername"] != null ? HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
 
     protected string index_top_content = "";
     protected string cssFile = "";
@@ -97,7 +97,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         }
 
         //保存排班信息
-        if (Request["save_arng"] + "CS" == "yesCS")
+        if (Request["save_arng"] + "CS" == "yesCS" && (popedom100185 > 0 || popedom102478 > 0))
         {
             string save_date = Request["save_date"];
             string aj = save_date.Replace("-", "");
@@ -337,9 +337,9 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                     if (save_date != t_date[i])
                     {
                         sql_del = sql_del + "delete from hr_class_arrange where check_date='" + sqlsafe(t_date[i]) + "'" + checkstr + ";";
-                    }
                     //增加指定日期的排班
                     sql_add = sql_add + "insert into hr_class_arrange(check_date,check_typename,start_time_h1,start_time_m1,start_time_h2,start_time_m2,start_time_h3,start_time_m3,end_time_h1,end_time_m1,end_time_h2,end_time_m2,end_time_h3,end_time_m3,dept_only,dept_only_name,position,position_name,worker_username,worker_name,nowork_username,nowork_name,check_early,check_delay,work_day_time,rest,attendance_need,input_time,inputor) select '" + sqlsafe(t_date[i]) + "',check_typename,start_time_h1,start_time_m1,start_time_h2,start_time_m2,start_time_h3,start_time_m3,end_time_h1,end_time_m1,end_time_h2,end_time_m2,end_time_h3,end_time_m3,dept_only,dept_only_name,position,position_name,worker_username,worker_name,nowork_username,nowork_name,check_early,check_delay,work_day_time,rest,attendance_need,input_time,inputor  from hr_class_arrange where check_date='" + sqlsafe(save_date) + "'" + checkstr + ";";
+                    }
                 }
                 connf.ExecSQL(sql_del);
                 connf.ExecSQL(sql_add);
@@ -357,7 +357,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         }
 
         //删除排班数据
-        if (Request["del_arng"] == "yes")
+        if (Request["del_arng"] == "yes" && (popedom100185 > 0 || popedom102478 > 0))
         {
             string del_date = Request["del_date"];
             string hire_date_start_p = Request["hire_date_start"];
@@ -517,10 +517,10 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         string target = findstr;
 
         int start = 0, n = 0;
-        while ((start = l.IndexOf(target, start)) != -1)
+        while (start <= l.Length && (start = l.IndexOf(target, start)) != -1)
         {
             n++;
-            start += target.Length - 1;
+            start += Math.Max(target.Length - 1, 1);
         }
         return n;
     }
