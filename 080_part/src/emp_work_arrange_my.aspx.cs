@@ -168,16 +168,16 @@ public partial class MIS_hr_emp_work_arrange_my : Page
         string flch = findstr;
         int appear_count = 0;
         int wz = 0;
-        while ((wz = check_appear_count_str.IndexOf(flch, wz)) != -1)
+        while (wz <= check_appear_count_str.Length && (wz = check_appear_count_str.IndexOf(flch, wz)) != -1)
         {
             appear_count += 1;
-            wz = wz + flch.Length - 1;
+            wz = wz + Math.Max(flch.Length - 1, 1);
         }
         return appear_count;
     }
 
     #region *获取用户基础信息
-    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
     protected string user_id = "";
     protected string user_name = "";
     protected string user_check_regular = "";
