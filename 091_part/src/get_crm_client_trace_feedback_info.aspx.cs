@@ -19,7 +19,7 @@ public partial class MIS_app_callback_get_crm_client_trace_feedback_info : Syste
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -46,6 +46,12 @@ public partial class MIS_app_callback_get_crm_client_trace_feedback_info : Syste
         if (check_pagesn == 1)
         {
             get_user_info(username);
+
+            if (new UserPopedomNameSpace.UserPopedom().AppGet_userpopedom(username, "19.101724") < 1 && get_client_trace_view_popedom(rId) != 1)
+            {
+                Response.Write("[]");
+                return;
+            }
 
             string feedback_list = get_feedback_list(rId);
 
@@ -158,6 +164,10 @@ public partial class MIS_app_callback_get_crm_client_trace_feedback_info : Syste
             if (user_assist_position_all_code + "CS" == "CS")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if (user_position_all_code + "CS" == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
             }
         }
     }
