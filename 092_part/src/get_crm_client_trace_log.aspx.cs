@@ -11,7 +11,7 @@ public partial class MIS_app_callback_get_crm_client_trace_log : System.Web.UI.P
     /// non-empty.
     /// </summary>
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
     protected void Page_Load(object sender, EventArgs e)
     {
         //检测用户是否登录/登录已超时
@@ -187,7 +187,7 @@ public partial class MIS_app_callback_get_crm_client_trace_log : System.Web.UI.P
 
         DataTable dtmenu = ds.Tables["menuTable"];
 
-        // If the user has no row in userinf_view, name, dept and position code stay empty and the
+        // If the user has no row in userinf_view, name and dept stay empty and the
         // visibility filter runs with the defaults.
         if (dtmenu != null && dtmenu.Rows.Count > 0)
         {
@@ -200,6 +200,10 @@ public partial class MIS_app_callback_get_crm_client_trace_log : System.Web.UI.P
             if (user_assist_position_all_code + "CS" == "CS")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if (user_position_all_code + "CS" == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
             }
         }
     }
