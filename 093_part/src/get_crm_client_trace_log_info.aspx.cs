@@ -13,7 +13,7 @@ public partial class MIS_app_callback_get_crm_client_trace_log_info : System.Web
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
    
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -311,6 +311,10 @@ public partial class MIS_app_callback_get_crm_client_trace_log_info : System.Web
             if ((user_assist_position_all_code + "CS") == "CS")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if ((user_position_all_code + "CS") == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
             }
         }
     }
