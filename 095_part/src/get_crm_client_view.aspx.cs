@@ -8,7 +8,7 @@ public class MIS_app_callback_get_crm_client_view : System.Web.UI.Page, System.W
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -200,6 +200,10 @@ public class MIS_app_callback_get_crm_client_view : System.Web.UI.Page, System.W
             user_name = dt.Rows[0]["name"].ToString();
             user_dept = dt.Rows[0]["userdept"].ToString();
             user_position_all_code = dt.Rows[0]["position_all_code"].ToString();
+            if (user_position_all_code + "CS" == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
+            }
             user_assist_position_all_code = dt.Rows[0]["assist_position_all_code"].ToString();
             if (user_assist_position_all_code + "CS" == "CS")
             {
