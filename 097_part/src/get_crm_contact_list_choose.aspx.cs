@@ -15,7 +15,7 @@ public partial class MIS_app_callback_get_crm_contact_list_choose : System.Web.U
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
     protected void Page_Load(object sender, EventArgs e)
     {
         username = Request["username"];
@@ -230,6 +230,10 @@ public partial class MIS_app_callback_get_crm_contact_list_choose : System.Web.U
                 user_name = myTable.Rows[0]["name"].ToString();
                 user_dept = myTable.Rows[0]["userdept"].ToString();
                 user_position_all_code = myTable.Rows[0]["position_all_code"].ToString();
+                if (user_position_all_code + "CS" == "CS")
+                {
+                    user_position_all_code = "jalnevik2015";
+                }
                 user_assist_position_all_code = myTable.Rows[0]["assist_position_all_code"].ToString();
                 if (user_assist_position_all_code + "CS" == "CS")
                 {
