@@ -122,7 +122,8 @@ public partial class MIS_app_callback_get_dept_list : System.Web.UI.Page
         DataTable table = ds.Tables["oabusyuser_priTable"];
         if ((table != null) && (table.Rows.Count > 0))
         {
-            result = table.Rows[0]["pri"].ToString();
+            if (table.Rows[0]["pri"] != DBNull.Value)
+                result = table.Rows[0]["pri"].ToString();
         }
         return result;
     }
