@@ -514,7 +514,7 @@ public partial class MIS_app_callback_get_mydesk_new_messages : System.Web.UI.Pa
     }
     /// <summary>
     /// Works the same way as get_notice_list, but reads view_meetingsummary and uses a different
-    /// popedom code. Attendees are matched by a substring of attendstuff3 with no delimiters.
+    /// popedom code. Attendees are matched as a whole comma-separated entry of attendstuff3.
     /// </summary>
     private string get_meeting_list(string nowusername, string maxid)
     {
@@ -529,7 +529,7 @@ public partial class MIS_app_callback_get_mydesk_new_messages : System.Web.UI.Pa
         {
             if (isLimitPop < 1)
             {
-                sql = "SELECT top 10 id, meetingname, input_time, dept_short_name FROM view_meetingsummary where id>" + SqlNumber(maxid) + " and ((" + Pop_sql + ") or popedom='0' or inputor_username='" + SqlText(nowusername) + "' or attendstuff3 like '%" + SqlText(nowusername) + "%') order by id desc ";
+                sql = "SELECT top 10 id, meetingname, input_time, dept_short_name FROM view_meetingsummary where id>" + SqlNumber(maxid) + " and ((" + Pop_sql + ") or popedom='0' or inputor_username='" + SqlText(nowusername) + "' or (','+attendstuff3+',') like '%," + SqlText(nowusername) + ",%') order by id desc ";
             }
             else
             {
@@ -540,7 +540,7 @@ public partial class MIS_app_callback_get_mydesk_new_messages : System.Web.UI.Pa
         {
             if (isLimitPop < 1)
             {
-                sql = "SELECT id, meetingname, input_time, dept_short_name FROM view_meetingsummary where id>" + SqlNumber(maxid) + " and ((" + Pop_sql + ") or popedom='0' or inputor_username='" + SqlText(nowusername) + "' or attendstuff3 like '%" + SqlText(nowusername) + "%') order by id desc ";
+                sql = "SELECT id, meetingname, input_time, dept_short_name FROM view_meetingsummary where id>" + SqlNumber(maxid) + " and ((" + Pop_sql + ") or popedom='0' or inputor_username='" + SqlText(nowusername) + "' or (','+attendstuff3+',') like '%," + SqlText(nowusername) + ",%') order by id desc ";
             }
             else
             {
