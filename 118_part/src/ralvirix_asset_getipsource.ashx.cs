@@ -47,7 +47,7 @@ public class getIPSource : IHttpHandler
                 // Failures are detected by marker text: "unknown" for a non-numeric octet, "ERROR"
                 // for an online lookup exception. Any result containing one of these markers is
                 // treated as an error.
-                if (strResult.IndexOf("IP格式错误") > -1 || strResult.IndexOf("unknown")>-1 || strResult.IndexOf("ERROR")>-1)
+                if (strResult.IndexOf("IP格式错误") > -1 || strResult.IndexOf("unknown")>-1 || strResult.IndexOf("ERROR")>-1 || strResult.Trim() == "")
                 {
                     errNo = 4;
                     String strJsErrMsg = HttpUtility.JavaScriptStringEncode(strResult);
@@ -97,10 +97,22 @@ public class getIPSource : IHttpHandler
                 strResult = strResult.Replace("\"", "");
                 strCityName = Left(strResult, 50);
 
-                // Index 3 is read below, so ip must have at least four dot-separated parts.
-                // Otherwise this throws outside the try block. strIPRange is the first three
-                // octets, e.g. "1.2.3" for 1.2.3.4.
-                IP_Array = ip.Split('.');
+                // Index 3 is read below, so ip must have at least four dot-separated numeric parts.
+                // Otherwise nothing is stored. A '*' octet is stored as 0, as in the lookup.
+                // strIPRange is the first three octets, e.g. "1.2.3" for 1.2.3.4.
+                IP_Array = ip.Replace("*", "0").Split('.');
+                if (IP_Array.Length < 4)
+                {
+                    return;
+                }
+                int ipPart;
+                for (int idx = 0; idx < IP_Array.Length; idx++)
+                {
+                    if (!int.TryParse(IP_Array[idx], out ipPart))
+                    {
+                        return;
+                    }
+                }
                 strIPRange = IP_Array[0] + "."+IP_Array[1]+"."+IP_Array[2];
                 strFileName = "";
                 mydb = new DbConn();
