@@ -9,10 +9,14 @@ using System.Web.UI.WebControls.WebParts;
 public partial class MIS_mb_app_iframe_mydesk_display_setup : System.Web.UI.Page
 {
 
-    protected string user_username = HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string user_username = HttpContext.Current.Request.Cookies["oabusyusername"] != null ? HttpContext.Current.Request.Cookies["oabusyusername"].Value : null;
     
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (user_username == null)
+        {
+            return;
+        }
         DbConnNameSpace.DbConn objDB = new DbConnNameSpace.DbConn();
         String Strsql = "";
         string NewList, OldList;
