@@ -375,6 +375,7 @@ public class imap_get_list : IHttpHandler {
 
                         //记录转发所有的相关accountid列表和folderid列表，指向性是一一对应的（为了一个邮件可以发送到多个accountid去的情况）
                         zhuanfaAccIDList = "";
+                        zhuanfaAddrList = "";
                         saveImapFolderList = "";
                         zhuanfaFolderList = "";
                         if (!checkRuleMactch(subject, emailAddrFrom, rcList, imapFolderList))
@@ -530,16 +531,23 @@ public class imap_get_list : IHttpHandler {
                 //更新查阅指标
                 string uplastupdateuidsql = "update hm_outemail_setting set last_update_uid='" + thisnewuid + "',last_update_uidlist='" + fetchedUidStr + "', last_update_time=getdate() where id='" + SqlText(rowid) + "';";
 
-                dbc.ExecSQL(uplastupdateuidsql);
-
-
-
                 IMAP_t_SeqSet imapUidSetCurrent = IMAP_t_SeqSet.Parse(emailUidStrSep);
                 IMAP_t_Fetch_i[] items1 = new IMAP_t_Fetch_i[2];
                 items1[0] = new IMAP_t_Fetch_i_Rfc822Header();
                 items1[1] = new IMAP_t_Fetch_i_Uid();
 
-                c.Fetch(true, imapUidSetCurrent, items1, fetchHandler);
+                try
+                {
+                    c.Fetch(true, imapUidSetCurrent, items1, fetchHandler);
+                }
+                catch (Exception)
+                {
+                    newmailsql = "";
+                    c.Dispose();
+                    continue;
+                }
+
+                dbc.ExecSQL(uplastupdateuidsql);
 
                 
 
@@ -772,16 +780,18 @@ public class imap_get_list : IHttpHandler {
                                 zhuanfaFolderList = zhuanfaFolderList + "," + match_zhuanfa_to_folderid;
 
                                 zhuanfaAddrList = zhuanfaAddrList + "," + match_zhuanfa_to_addr;
-
-                                match_result = false;
                         }
+                        match_result = false;
                         break;
 
                     case "4CS":
                         //移动到指定的文件夹
                         int tempfolderid=fdlist.FindIndex(tmpobj => tmpobj.folder_name == match_move_folder);
 
-                        saveImapFolderList = saveImapFolderList + "," + fdlist[tempfolderid].foler_id;
+                        if (tempfolderid >= 0)
+                        {
+                            saveImapFolderList = saveImapFolderList + "," + fdlist[tempfolderid].foler_id;
+                        }
                         match_result = false;
 
                         break;
