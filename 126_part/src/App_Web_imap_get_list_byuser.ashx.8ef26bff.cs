@@ -504,6 +504,7 @@ public class imap_get_list_byuser : IHttpHandler
                         catch (Exception mkitMessageException)
                         {
                             //解析出现问题
+                            ObjConn.ExecSQL("update hm_outemail_setting set last_update_uidlist='' where id=@id", new string[,] { { "id", dbrowid } });
                             errinf = linkUserName + "解析内容错误(" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ")：" + mkitMessageException.StackTrace;
                             JObject jo = new JObject();
                             jo.Add("errinf", errinf);
@@ -545,6 +546,8 @@ public class imap_get_list_byuser : IHttpHandler
         saveImapFolderList = "";//默认inbox
         for (int t = 0; t < rclist.Count; t++)
         {
+            bool keepReturn = checkReturn;
+            checkReturn = false;
             string ruleMatch1 = rclist[t].match1;
             string ruleMatch2 = rclist[t].match2;
             string ruleMatchType = rclist[t].match_type;
@@ -619,6 +622,12 @@ public class imap_get_list_byuser : IHttpHandler
                     break;
             }
 
+            if (checkReturn == false)
+            {
+                checkReturn = keepReturn;
+                continue;
+            }
+
             if (checkReturn == true && (ruleMatchAction + "CS") != "1CS") {
                 if ((ruleMatchAction + "CS") == "2CS")
                 {
@@ -628,8 +637,8 @@ public class imap_get_list_byuser : IHttpHandler
                         zhuanfaAccIDList = zhuanfaAccIDList + "," + zhuanfa_addr_accid;
                         zhuanfaFolderList = zhuanfaFolderList + "," + zhuanfa_folderid;
                         zhuanfaAddrList = zhuanfaAddrList + "," + zhuanfa_addr;
-                        checkReturn = false;
                     }
+                    checkReturn = false;
                 }
                 else if ((ruleMatchAction + "CS") == "4CS")
                 {
