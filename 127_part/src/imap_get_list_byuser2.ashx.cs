@@ -543,7 +543,7 @@ public class imap_get_list_byuser2 : IHttpHandler
                         #region 保存图片
                         foreach (var bodyPart in mimeMessageObj.BodyParts)
                         {
-                            HttpContext.Current.Response.Write("bodyPart.ContentId:" + bodyPart.ContentId + "\r\n");
+                            HttpContext.Current.Response.Write("bodyPart.ContentId:" + HttpUtility.HtmlEncode(bodyPart.ContentId) + "\r\n");
                             if (bodyPart.ContentId + "CS" != "CS")
                             {
                                 string baseDir = folder.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
@@ -568,7 +568,7 @@ public class imap_get_list_byuser2 : IHttpHandler
                             }
                         }
                         #endregion
-                        HttpContext.Current.Response.Write("ttl:" + ttl + ";Attachments.Count:" + mimeMessageObj.BodyParts);
+                        HttpContext.Current.Response.Write("ttl:" + HttpUtility.HtmlEncode(ttl) + ";Attachments.Count:" + HttpUtility.HtmlEncode(mimeMessageObj.BodyParts.ToString()));
                     }
                     catch (Exception exReceive)
                     {
@@ -578,7 +578,7 @@ public class imap_get_list_byuser2 : IHttpHandler
                         joinfo.Add("errinf", exReceive.Message + "\r\n" + exReceive.Source + "\r\n" + exReceive.StackTrace);
                         continue;
                     }
-                    return;
+                    continue;
                 }
                 MailInit_Receive.ClientDisconnect();
 
