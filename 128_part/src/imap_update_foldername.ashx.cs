@@ -94,11 +94,14 @@ public class imap_update_foldername : IHttpHandler {
         DataTable dt = dc.GetDataSet(sql, "dt").Tables["dt"];
         if (dt != null && dt.Rows.Count > 0)
         {
-            string fid = dt.Rows[0]["folderid"].ToString();
-            string fname = dt.Rows[0]["foldername"].ToString();
-            string upsql;
-            upsql = "update hm_imapfolders set folder_decode_name='" + SqlEscape(IMAPDeconde(fname)) + "' where folderid='" + SqlEscape(fid) + "'";
-            dc.ExecSQL(upsql);
+            for (int i = 0; i < dt.Rows.Count; i++)
+            {
+                string fid = dt.Rows[i]["folderid"].ToString();
+                string fname = dt.Rows[i]["foldername"].ToString();
+                string upsql;
+                upsql = "update hm_imapfolders set folder_decode_name='" + SqlEscape(IMAPDeconde(fname)) + "' where folderid='" + SqlEscape(fid) + "'";
+                dc.ExecSQL(upsql);
+            }
         }
     }
 
