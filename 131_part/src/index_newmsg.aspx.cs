@@ -1087,7 +1087,7 @@ public partial class MIS_weixin_oa_index_newmsg : System.Web.UI.Page
                         if (last_msg_state == 0)
                         {
                             string url_str = "";
-                            url_str = url_str + show_meun_info("chat_group" + row_meeting_id, meeting_name, "open_chat_group('" + HttpUtility.JavaScriptStringEncode(row_meeting_id) + "','1',this,'" + HttpUtility.JavaScriptStringEncode(meeting_name_2) + "')", show_num, default_cs_interid100025_img, tishi_show, HttpUtility.HtmlEncode(row_name)+"："+content);
+                            url_str = url_str + show_meun_info("chat_group" + row_meeting_id, meeting_name, "open_chat_group('" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(row_meeting_id)) + "','1',this,'" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(meeting_name_2)) + "')", show_num, default_cs_interid100025_img, tishi_show, HttpUtility.HtmlEncode(row_name)+"："+content);
                             lst.Add(new Player(url_str, Convert.ToDateTime(time_show)));
                         }
                     }
