@@ -229,6 +229,11 @@ public partial class MIS_app_callback_kaoqin_other_user_list_more : System.Web.U
             }
         }
 
+        if (user_position_all_code + "CS" == "CS")
+        {
+            user_position_all_code = "jalnevik2015";//如果为空就取一个无法取到数据的值
+        }
+
         string mysql6 = "select timecard_no from userinf where username='" + Sql_escape(username) + "'";
         System.Data.DataSet ds6 = DbConn3.GetDataSet(mysql6, "contact_nameTable");
         DataTable userinfTable6 = ds6.Tables["contact_nameTable"];
