@@ -19,20 +19,28 @@ public partial class MIS_weixin_oa_kaoqin_weui : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        checkCookie();
+        if (checkCookie() != 0)
+        {
+            Response.End();
+            return;
+        }
         // Empty or missing id means the page was opened from the home page, showing map picking.
         id = Request["id"];
     }
 
     /// <summary>
-    /// Always returns 1; it also sets username from the "oabusyusername" cookie, which the page
+    /// Returns the login verification result (0 when valid); when valid it also sets username from the "oabusyusername" cookie, which the page
     /// encodes into the script.
     /// </summary>
     private int checkCookie()
     {
         int ret = 1;
         UserEfficacy userefficacy = new UserEfficacy();
-        userefficacy.mbapp_GetUserEfficacy();
+        ret = userefficacy.mbapp_GetUserEfficacy();
+        if (ret != 0)
+        {
+            return ret;
+        }
         username = Common.GetCookie("oabusyusername");
         return ret;
     }
