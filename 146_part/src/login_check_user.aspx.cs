@@ -25,6 +25,7 @@ public partial class MIS_weixin_oa_login_check_user : System.Web.UI.Page
         }
 
         string SYM_HStitle;
+        state = Request.QueryString["state"];
         SYM_HStitle = sa.SQLReader("SELECT state FROM empinf where am_id = '" + SqlText(state) + "' ").ToString();
         if (SYM_HStitle == "非職員")
         {
@@ -86,9 +87,10 @@ public partial class MIS_weixin_oa_login_check_user : System.Web.UI.Page
                 access_token = get_ac_token(hd_corpid, hd_corpsecret);
             }
             get_ticket = get_jsapi_ticket(access_token);
-            if (String.IsNullOrEmpty(get_ticket))//如果JSapi_ticket过期,则重新获取
+            if (!String.IsNullOrEmpty(get_ticket))//如果JSapi_ticket过期,则重新获取
             {
                 sa.SQLExcute("insert into jsapi_ticket(ticket,savetime) values('" + SqlText(get_ticket) + "','" + System.DateTime.Now + "')");
+                ticket = get_ticket;
 
             }
             else
@@ -151,7 +153,7 @@ public partial class MIS_weixin_oa_login_check_user : System.Web.UI.Page
             }
             else
             {
-                needchange_pwd = "0";
+                if (needchange_pwd != "1") needchange_pwd = "0";
             }            
         }
     }
