@@ -222,9 +222,8 @@ protected string popedom_position_only,popedom_position_like,popedom_user,modify
                 try {
                     fnp = getAllPath(pid);
                 } catch (Exception) {
-                    // A node whose ancestor chain cannot be resolved within the recursion limit is
-                    // removed rather than left with a partial path.
-                    sql += "delete from mis_netdisk_company where id='"+id+"';";
+                    // A node whose ancestor chain cannot be resolved within the recursion limit
+                    // keeps its inserted file_node_path.
                     continue;
                 }
                 // An empty result means no row with that parent id exists, so file_node_path keeps
@@ -241,12 +240,12 @@ protected string popedom_position_only,popedom_position_like,popedom_user,modify
         string nodepath = "";
         // The recursive query walks from this node up through parent_node links;
         // option(maxrecursion 6) makes SQL Server raise an error past six levels, which the caller
-        // treats as a node to drop.
-        string sql = "with CTE as (select id,parent_node from mis_netdisk_company where id='"+id+"' union all select G.id,G.parent_node from CTE inner join mis_netdisk_company as G on CTE.parent_node=G.id)select parent_node from CTE order by id option(maxrecursion 6)";
+        // treats as a node whose path is left as it is.
+        string sql = "with CTE as (select id,parent_node,0 as lvl from mis_netdisk_company where id='"+id+"' union all select G.id,G.parent_node,CTE.lvl+1 from CTE inner join mis_netdisk_company as G on CTE.parent_node=G.id)select parent_node from CTE order by lvl desc option(maxrecursion 6)";
       	DataTable dt = connf.GetDataSet(sql, "dtp").Tables["dtp"];
       	if(dt != null && dt.Rows.Count > 0){
-            // Rows come back ordered by id, not by depth, so the path lists ancestor ids in id
-            // order, followed by the node itself.
+            // Rows come back ordered by depth, deepest ancestor first, so the path lists ancestor
+            // ids from the root down, followed by the node itself.
             for (var h = 0; h < dt.Rows.Count; h++) {
                 nodepath += "/"+dt.Rows[h]["parent_node"].ToString();
             }
