@@ -88,7 +88,12 @@ public class netdisk_personal_old_data_move : IHttpHandler {
         realPath = hc.Server.MapPath("~") + realPath;
         DirectoryInfo root = new DirectoryInfo(realPath);
 
-        WalkDirectoryTree(root);
+        try {
+            WalkDirectoryTree(root);
+        } catch (Exception) {
+            connf.ExecSQL("update all_personal_value set N_value='0' where info_code='N100425' and username=@username", new string[,] { { "username", username } });
+            throw;
+        }
 
         if (newsql != "") {
             connf.ExecSQL(newsql);
@@ -224,7 +229,6 @@ public class netdisk_personal_old_data_move : IHttpHandler {
                 try {
                     nodepath = getAllPath(thisparentid);
                 } catch (Exception) {
-                    updatesql += "delete from mis_netdisk_personal where id='" + thisid + "';" ;
                     continue;
                 }
 
@@ -238,7 +242,7 @@ public class netdisk_personal_old_data_move : IHttpHandler {
 
     private string getAllPath(string id) {
         string allpath = "";
-        string selsql = "with CTE as (select id,parent_node from mis_netdisk_personal where id='" + SqlText(id) + "' union all select G.id,G.parent_node from CTE inner join mis_netdisk_personal as G on CTE.parent_node=G.id)select parent_node from CTE order by id option(maxrecursion 6)";
+        string selsql = "with CTE as (select id,parent_node,0 as lvl from mis_netdisk_personal where id='" + SqlText(id) + "' union all select G.id,G.parent_node,CTE.lvl+1 from CTE inner join mis_netdisk_personal as G on CTE.parent_node=G.id)select parent_node from CTE order by lvl desc option(maxrecursion 6)";
         DataTable dt_info = connf.GetDataSet(selsql, "dtp").Tables["dtp"];
         if (dt_info != null && dt_info.Rows.Count > 0) {
             int xx;
