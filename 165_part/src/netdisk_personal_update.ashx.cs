@@ -252,12 +252,13 @@ public class netdisk_personal_update : IHttpHandler
                     string hash_name = form_file_date_flag + GenerateUniqueText(8) + FileExt;
                     string virtual_path = "/mis/uploader/read.ashx?c=" + fileinf_visitcode;
                     string MD5 = GenerateStringID();
+                    string dest_physical_path = hc.Server.MapPath("~") + checkPath("/files/attmgn/" + myDate.Year.ToString() + "/oldnetdisk_personal/").Replace("/", "\\") + hash_name;
 
                     insert_file_fileinf = "insert into mis_uploader_fileinf(file_name,file_hash_name,file_ext,file_size,file_virtual_path,file_physical_path,MD5,visitcode,inputor,exist_knowledge,exist_netdisk_company,exist_netdisk_personal,exist_email,exist_other)values('"
                      + SqlText(file_name) + "','" + SqlText(hash_name) + "','" + SqlText(FileExt) + "','"
                      + file_size + "','"
                      + virtual_path + "','"
-                     + SqlText(file_physical_path) + "','"
+                     + SqlText(dest_physical_path) + "','"
                      + MD5 + "','"
                      + fileinf_visitcode + "','"
                      + username + "','0','0','1','0','0');";
@@ -441,7 +442,6 @@ public class netdisk_personal_update : IHttpHandler
                 }
                 catch (Exception)
                 {
-                    new_sql += "delete from mis_netdisk_personal where id='" + row_id + "';";
                     continue;
                 }
                 if (node_path != "")
@@ -676,7 +676,6 @@ public class netdisk_personal_update : IHttpHandler
                 }
                 catch (Exception)
                 {
-                    new_sql += "delete from mis_netdisk_personal where id='" + id + "';";
                     continue;
                 }
                 if (file_node_path + "CS" != "CS")
@@ -694,7 +693,7 @@ public class netdisk_personal_update : IHttpHandler
     {
         string path = "";
 
-        string sql = "with CTE as (select id,parent_node from mis_netdisk_personal where id='" + id + "' union all select G.id,G.parent_node from CTE inner join mis_netdisk_personal as G on CTE.parent_node=G.id)select parent_node from CTE order by id option(maxrecursion 6)";
+        string sql = "with CTE as (select id,parent_node,0 as lvl from mis_netdisk_personal where id='" + id + "' union all select G.id,G.parent_node,CTE.lvl+1 from CTE inner join mis_netdisk_personal as G on CTE.parent_node=G.id)select parent_node from CTE order by lvl desc option(maxrecursion 6)";
 
         DataTable dtp = connf.GetDataSet(sql, "dtp").Tables["dtp"];
 
