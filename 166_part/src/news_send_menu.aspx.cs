@@ -69,10 +69,14 @@ public partial class MIS_app_callback_news_send_menu : System.Web.UI.Page
         {
             DbConnNameSpace.DbConn publicDB = new DbConnNameSpace.DbConn();
             int allsavenum = 0;
-            string strSqlDelete = "delete from app_menu_flag where username='" + SqlText(user_username) + "';";
-            int savenumDelete = publicDB.ExecSQL(strSqlDelete);
             string[] all_file_sub_sort_array = all_file_sub_sort.Split(',');
             string[] all_file_sub_sort_last_time_array = all_file_sub_sort_last_time.Split(',');
+            if (all_file_sub_sort_last_time_array.Length < all_file_sub_sort_array.Length)
+            {
+                return "paixu_err";
+            }
+            string strSqlDelete = "delete from app_menu_flag where username='" + SqlText(user_username) + "';";
+            int savenumDelete = publicDB.ExecSQL(strSqlDelete);
             string addSql = "";
             for (int i = 0; i < all_file_sub_sort_array.Length; i++)
             {
