@@ -129,7 +129,7 @@ public partial class MIS_app_callback_notice_show : System.Web.UI.Page
             content = content.Replace(" style=\"FONT-SIZE: 10pt\"", "");
             content = content.Replace("<!--[if !supportLists]-->", "");
             content = content.Replace("<!--[endif]-->", "");
-            int move_left_location = content.IndexOf("absolute; top:", 1);
+            int move_left_location = content.Length > 0 ? content.IndexOf("absolute; top:", 1) : -1;
             content = content.Replace("&quot;", "'");
 
             // Every value is URL-encoded, so quotes and backslashes in the text cannot break the
