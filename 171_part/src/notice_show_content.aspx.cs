@@ -246,7 +246,7 @@ public class MIS_app_msg_notice_show_content : System.Web.UI.Page
 
             print_body = print_body.Replace("{公文内容}", keepformat1(doc_content1));
 
-            print_body = print_body.Replace("{发布范围}", keepformat1(brower_popedom)).Replace("可浏览", "").Replace(",", "、");
+            print_body = print_body.Replace("{发布范围}", keepformat1(brower_popedom.Replace("可浏览", "").Replace(",", "、")));
             allowfb = dt.Rows[0]["allowfeedback"].ToString();
             string re_content = dt.Rows[0]["re_content"].ToString();
 
@@ -301,9 +301,9 @@ public class MIS_app_msg_notice_show_content : System.Web.UI.Page
     private string deal_html(string htmlcontent)
     {
         Regex r = new Regex("<a href=\"/mis/common/.*?</a>", RegexOptions.IgnoreCase);
-        htmlcontent = r.Replace(htmlcontent.ToLower(), ""); //把公文夹去除
+        htmlcontent = r.Replace(htmlcontent, ""); //把公文夹去除
         Regex r1 = new Regex("<img", RegexOptions.IgnoreCase);
-        htmlcontent = r1.Replace(htmlcontent.ToLower(), "<img style=\"max-width:100%;\"");
+        htmlcontent = r1.Replace(htmlcontent, "<img style=\"max-width:100%;\"");
         return htmlcontent;
     }
     private string keepformat1(string str)
