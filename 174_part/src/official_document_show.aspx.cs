@@ -130,10 +130,10 @@ public partial class MIS_weixin_oa_official_document_show : System.Web.UI.Page
         }
 
         Regex regex1 = new Regex("<a href=\"/mis/common/.*?</a>", RegexOptions.IgnoreCase);
-        htmlcontent = regex1.Replace(htmlcontent.ToLower(), "");
+        htmlcontent = regex1.Replace(htmlcontent, "");
 
         Regex regex2 = new Regex("<img", RegexOptions.IgnoreCase);
-        htmlcontent = regex2.Replace(htmlcontent.ToLower(), "<img style=\"max-width:100%;\"");
+        htmlcontent = regex2.Replace(htmlcontent, "<img style=\"max-width:100%;\"");
         return htmlcontent;
     }
 }
