@@ -107,7 +107,7 @@ public class MIS_app_ywt_android_other_out_material_stock_order_iframe : System.
 				//=====================载入自动带出数量==========开始===========
 				string sqlselectdate = "select produce_time from scm_product_stock_list "
 													 + "where produce_time<'" + SqlText(product_date) + "' and product_code='" + SqlText(product_code) + "' and "
-													 + "operating_center_inner_id='" + SqlText(operating_center_inner_id) + "'";
+													 + "operating_center_inner_id='" + SqlText(operating_center_inner_id) + "' and quantity>0 order by produce_time";
 				System.Data.DataSet dsdate = Dbc.GetDataSet(sqlselectdate, "moreTable");
 				System.Data.DataTable dtmoredate = dsdate.Tables["moreTable"];
 				if (dtmoredate != null && dtmoredate.Rows.Count > 0)
@@ -135,8 +135,8 @@ public class MIS_app_ywt_android_other_out_material_stock_order_iframe : System.
 				if (dtproduct != null && dtproduct.Rows.Count > 0)
 				{
 					consignment_unit = dtproduct.Rows[0]["product_unit"].ToString();
-					product_period_validity = System.Convert.ToDouble(dtproduct.Rows[0]["period_of_validity"].ToString());
-					product_height = System.Convert.ToDouble(dtproduct.Rows[0]["y_height"].ToString());
+					product_period_validity = System.Convert.ToDouble(Common.ZeroFormat(dtproduct.Rows[0]["period_of_validity"].ToString()));
+					product_height = System.Convert.ToDouble(Common.ZeroFormat(dtproduct.Rows[0]["y_height"].ToString()));
 					product_img = dtproduct.Rows[0]["y_images"].ToString();
 					product_img = Common.getImg(product_img, "0");
 					if (((product_img + "CS").IndexOf(".jpg") <= -1) && ((product_img + "CS").IndexOf(".png") <= -1) && ((product_img + "CS").IndexOf(".gif") <= -1))
@@ -237,8 +237,8 @@ public class MIS_app_ywt_android_other_out_material_stock_order_iframe : System.
 				mod_ationum = mod_ationum + "<div style=\"margin:0 0.4em auto 0.8em;\">";
 				mod_ationum = mod_ationum + "<div ></div>";
 				mod_ationum = mod_ationum + "<div style=\"margin:0.2em 0.4em auto 0\"> ";
-				mod_ationum = mod_ationum + "<div><span>物料代码:</span><span>" + product_code_wms + "</span><input type=\"hidden\" id=\"product_code_" + tr_num + "\"  name=\"product_code_" + tr_num + "\" value=\"" + product_code_wms + "\" /></div>";
-				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>物料名称:</span><span>" + product_name_en + "</span><input type=\"hidden\" id=\"product_name_" + tr_num + "\"  name=\"product_name_" + tr_num + "\" value=\"" + product_name_en + "\" /></div>";
+				mod_ationum = mod_ationum + "<div><span>物料代码:</span><span>" + System.Web.HttpUtility.HtmlEncode(product_code_wms) + "</span><input type=\"hidden\" id=\"product_code_" + tr_num + "\"  name=\"product_code_" + tr_num + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(product_code_wms) + "\" /></div>";
+				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>物料名称:</span><span>" + System.Web.HttpUtility.HtmlEncode(product_name_en) + "</span><input type=\"hidden\" id=\"product_name_" + tr_num + "\"  name=\"product_name_" + tr_num + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(product_name_en) + "\" /></div>";
 				if ((c_material + "CS") == "1CS" && (c_material_type + "CS") == "1CS")
 				{
 					mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>出库片数:</span><input type=\"text\" name=\"consignment_roll_quantity_" + tr_num + "\" "
@@ -346,10 +346,10 @@ public class MIS_app_ywt_android_other_out_material_stock_order_iframe : System.
 									+ "</div>";
 				mod_ationum = mod_ationum + "<div id=\"more_quantity_info" + tr_num + "\" style=\"display:none\">";
 				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>是否卷料:</span><span>" + c_material + "</span></div>";
-				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>规格:</span><span>" + full_spec_wms + "</span></div>";
-				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>型号:</span><span>" + mold_info_wms + "</span></div>";
-				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>组成材料:</span><span>" + extend_info_wms + "</span></div>";
-				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>辅助信息:</span><span>" + assist_info_wms + "</span></div>";
+				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>规格:</span><span>" + System.Web.HttpUtility.HtmlEncode(full_spec_wms) + "</span></div>";
+				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>型号:</span><span>" + System.Web.HttpUtility.HtmlEncode(mold_info_wms) + "</span></div>";
+				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>组成材料:</span><span>" + System.Web.HttpUtility.HtmlEncode(extend_info_wms) + "</span></div>";
+				mod_ationum = mod_ationum + "<div style=\"padding-top:0.2em;\"><span>辅助信息:</span><span>" + System.Web.HttpUtility.HtmlEncode(assist_info_wms) + "</span></div>";
 				mod_ationum = mod_ationum + "<input type=\"hidden\" id=\"coiled_material_" + tr_num + "\"  name=\"coiled_material_" + tr_num + "\" value=\"" + c_material + "\" />";
 				mod_ationum = mod_ationum + "<input type=\"hidden\" id=\"lable_id_" + tr_num + "\"  name=\"lable_id_" + tr_num + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(lable_id) + "\" />";
 				mod_ationum = mod_ationum + "<input type=\"hidden\" id=\"stock_id_" + tr_num + "\"  name=\"stock_id_" + tr_num + "\" value=\"" + product_stock_list_id + "\" />";
