@@ -1494,7 +1494,7 @@ public partial class MIS_poll : System.Web.UI.Page,System.Web.SessionState.IRequ
         {
             return;
         }
-        string tmz_overtrue_sql = "select id from overtrue_improving where (execute_result='执行中...' or execute_result='未启动' or (execute_result is null)) and datediff(dd,update_time,getdate())=0";
+        string tmz_overtrue_sql = "select id,readuserid from overtrue_improving where (execute_result='执行中...' or execute_result='未启动' or (execute_result is null)) and datediff(dd,update_time,getdate())=0";
         DataTable dt_overtrue = connf.GetDataSet(tmz_overtrue_sql, "dt").Tables["dt"];
         if (dt_overtrue != null && dt_overtrue.Rows.Count > 0)
         {
@@ -2005,7 +2005,7 @@ public partial class MIS_poll : System.Web.UI.Page,System.Web.SessionState.IRequ
         tmpoaUserList = new List<oaUser>(oaUserList.ToArray()); //拷贝一份临时的用户列表
         // Each birthday is moved to this year and compared with today, so a birthday early next
         // year is not seen in late December. Two department codes are left out.
-        string sql3 = "select id from hr_emp_main_inf_view where not (dept_all_code='99_100001' or dept_all_code='98_100000') and datediff(day,'" + DateTime.Now.ToString() + "',rtrim(convert(char,year(getdate())))+'-'+rtrim(convert(char,month(emp_birth_day)))+'-'+rtrim(convert(char,day(emp_birth_day))))>=0 and datediff(day,'" + DateTime.Now.ToString() + "',rtrim(convert(char,year(getdate())))+'-'+rtrim(convert(char,month(emp_birth_day)))+'-'+rtrim(convert(char,day(emp_birth_day))))<='" + birthday_alert + "' and alert_sort<>0";
+        string sql3 = "select id from hr_emp_main_inf_view where not (dept_all_code='99_100001' or dept_all_code='98_100000') and datediff(day,'" + DateTime.Now.ToString() + "',dateadd(year,year(getdate())-year(emp_birth_day),emp_birth_day))>=0 and datediff(day,'" + DateTime.Now.ToString() + "',dateadd(year,year(getdate())-year(emp_birth_day),emp_birth_day))<='" + birthday_alert + "' and alert_sort<>0";
         DataTable dt3 = connf.GetDataSet(sql3, "dt3").Tables["dt3"];
         if (dt3 != null && dt3.Rows.Count > 0)
         {
