@@ -25,7 +25,7 @@ public class release_cuser : IHttpHandler {
         }
         // The days value is concatenated into SQL, so anything non-numeric falls back to 90.
         if (!Common.IsNumeric(days)) { days = "90"; }
-        if (!Common.IsDate(tempdate)) { tempdate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); }
+        if (!Common.IsDate(tempdate)) { tempdate = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss"); }
 
 
         //每24小时释放一次
