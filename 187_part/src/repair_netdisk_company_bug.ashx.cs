@@ -119,7 +119,6 @@ public class repair_netdisk_company_bug : IHttpHandler
                 }
                 catch (Exception)
                 {
-                    sqls += "delete from mis_netdisk_company where id='" + sqlText(id) + "';";
                     is_del =true;
                 }
                 t++;
@@ -147,7 +146,7 @@ public class repair_netdisk_company_bug : IHttpHandler
     private string getAllPath(string id)
     {
         string all_path = "";
-        string sqlt = "with CTE as (select id,parent_node from mis_netdisk_company where id='" + sqlText(id) + "' union all select G.id,G.parent_node from CTE inner join mis_netdisk_company as G on CTE.parent_node=G.id)select parent_node from CTE order by id option(maxrecursion 6)";
+        string sqlt = "with CTE as (select id,parent_node,0 as lvl from mis_netdisk_company where id='" + sqlText(id) + "' union all select G.id,G.parent_node,CTE.lvl+1 from CTE inner join mis_netdisk_company as G on CTE.parent_node=G.id)select parent_node from CTE order by lvl desc option(maxrecursion 6)";
         DataTable dtt = connf.GetDataSet(sqlt, "dtp").Tables["dtp"];
         if (dtt != null && dtt.Rows.Count > 0)
         {
