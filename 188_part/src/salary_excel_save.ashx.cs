@@ -109,6 +109,7 @@ public class salary_excel_save : System.Web.IHttpHandler
             }
         }
 
+        fiArray = fiArray.OrderBy(f => (f.field_id == "@s_year@" || f.field_id == "@s_month@") ? 0 : 1).ToList();//先读取工资年和月
         bool isexitsrecord = false;
         string import_range = "";
         DataTable dtm = cnn.GetDataSet("select top 1 s_time from hr_salary_detail order by s_time desc", "dtm").Tables["dtm"];
