@@ -51,6 +51,9 @@ public partial class MIS_pc_desk_save_chat_meeting : System.Web.UI.Page
                 Response.Write("info_error");
                 Response.End();
             }
+        } else {
+            Response.Write("info_error");
+            Response.End();
         }
         if ((((send_msg_content) + "CS") == "CS")) {
             Response.Write("content_error:" + send_msg_content);
