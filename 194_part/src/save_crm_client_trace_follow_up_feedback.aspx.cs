@@ -15,7 +15,7 @@ public partial class MIS_app_callback_save_crm_client_trace_follow_up_feedback :
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
 
     protected void Page_Load(object sender, EventArgs e)
     { 
@@ -70,6 +70,10 @@ public partial class MIS_app_callback_save_crm_client_trace_follow_up_feedback :
         {
             rId = rId.Replace("_||_", "%");
             rId = HttpUtility.UrlDecode(rId, Encoding.UTF8);
+        }
+        if (new UserPopedomNameSpace.UserPopedom().AppGet_userpopedom(username, "19.101724") < 1 && get_client_trace_view_popedom(rId) != 1)
+        {
+            return "{\"exe_result\":\"error\"}";
         }
         string record_innerid = Request["record_innerid"];//拜访编号
         if (record_innerid + "CS" != "CS")
@@ -271,7 +275,7 @@ public partial class MIS_app_callback_save_crm_client_trace_follow_up_feedback :
         ////针对拜访记录回复的扩展
         string get_scm_feedback_sql = "insert into scm_feedback (source_sort,source_id,feedbackor,feedback_dept,feedback_user_IP,feedback_time,feedback_content) values ('" + scm_feedback_source_sort + "','" + SqlText(scm_feedback_source_id) + "','" + SqlText(scm_feedback_feedbackor) + "','" + SqlText(scm_feedback_feedback_dept) + "','" + SqlText(scm_feedback_feedback_user_ip) + "','" + scm_feedback_feedback_time + "','" + SqlText(scm_feedback_feedback_content) + "');";
         string get_crm_records_sql = "";
-        get_crm_records_sql = "update CRM_records set zf_username='" + SqlText(zf_username) + "',zf_name='" + SqlText(zf_name) + "',record_status='" + r_int_state + "',last_feedback_content='" + SqlText(scm_feedback_feedback_content) + "',last_feedback_username='" + SqlText(user_username) + "',last_feedback_user='" + SqlText(user_name) + "',last_feedback_time='" + scm_feedback_feedback_time + "' where record_innerid='" + SqlText(record_innerid) + "';";
+        get_crm_records_sql = "update CRM_records set zf_username='" + SqlText(zf_username) + "',zf_name='" + SqlText(zf_name) + "',record_status='" + r_int_state + "',last_feedback_content='" + SqlText(scm_feedback_feedback_content) + "',last_feedback_username='" + SqlText(user_username) + "',last_feedback_user='" + SqlText(user_name) + "',last_feedback_time='" + scm_feedback_feedback_time + "' where record_innerid='" + SqlText(record_innerid) + "' and rid='" + SqlText(rId) + "';";
         string get_crm_file_brower_log = "";//结案时清空浏览记录
         if (r_int_state == 1)
         {
@@ -318,7 +322,7 @@ public partial class MIS_app_callback_save_crm_client_trace_follow_up_feedback :
                 {
                     title_in_mail = client_name + "的最新拜访记录回复！";
                 }
-                string content_in_mail = user_name + "于 " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " 对" + client_name + "的拜访记录进行了回复！<br><br>客户名称：" + client_name + "，拜访编号 ：<a href=\"/mis/crm/client_trace_follow_up_feedback.aspx?record_innerid=" + record_innerid + "\" target=\"_blank\"><span style='color:red;font-size:12pt;font-weight:bold;'>" + record_innerid + "</span></a><br>回复内容：<br>" + httonext.GetHtml(chp.GetClearHttp(scm_feedback_feedback_content)) + "<br><br><P align=right>点晴MIS系统管理员<br>" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "</P><br><br><br><P align=center><font color=red><b>本信息为点晴MIS系统自动生成，请勿回复！</b></font></P>";
+                string content_in_mail = user_name + "于 " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " 对" + HttpUtility.HtmlEncode(client_name) + "的拜访记录进行了回复！<br><br>客户名称：" + HttpUtility.HtmlEncode(client_name) + "，拜访编号 ：<a href=\"/mis/crm/client_trace_follow_up_feedback.aspx?record_innerid=" + HttpUtility.HtmlEncode(HttpUtility.UrlEncode(record_innerid)) + "\" target=\"_blank\"><span style='color:red;font-size:12pt;font-weight:bold;'>" + HttpUtility.HtmlEncode(record_innerid) + "</span></a><br>回复内容：<br>" + httonext.GetHtml(chp.GetClearHttp(scm_feedback_feedback_content)) + "<br><br><P align=right>点晴MIS系统管理员<br>" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "</P><br><br><br><P align=center><font color=red><b>本信息为点晴MIS系统自动生成，请勿回复！</b></font></P>";
                 SendMail_p.Send_mail(recipient_name_s, title_in_mail, content_in_mail);//发送站内信，发送邮件
                 //企业微信提醒
                 send_wx_sms_Namespace.send_wx_sms wxSms = new send_wx_sms_Namespace.send_wx_sms();
@@ -452,6 +456,10 @@ public partial class MIS_app_callback_save_crm_client_trace_follow_up_feedback :
             if (user_assist_position_all_code + "CS" == "CS")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if (user_position_all_code + "CS" == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
             }
         }
     }
