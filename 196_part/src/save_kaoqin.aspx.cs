@@ -50,7 +50,7 @@ public partial class MIS_app_callback_save_kaoqin : System.Web.UI.Page
 					if(Request["coordsType"]+""=="wgs84" && longitude+""!="" && latitude+""!="" && timeid+""!="")
 					{
 							DbConnNameSpace.DbConn db_conn = new DbConnNameSpace.DbConn();
-							int result =db_conn.ExecSQL("update hr_attendance_time_list set coordsType='gcj02',longitude='"+SqlText(longitude)+"', latitude='"+SqlText(latitude)+"' where id='"+SqlText(timeid)+"';");
+							int result =db_conn.ExecSQL("update hr_attendance_time_list set coordsType='gcj02',longitude='"+SqlText(longitude)+"', latitude='"+SqlText(latitude)+"' where id='"+SqlText(timeid)+"' and inputor='"+SqlText(username)+"';");
 							Response.Write("[{\"state\":\"ok\"}]");
 							return;
 					}					
