@@ -134,7 +134,7 @@ public partial class MIS_pc_desk_save_meeting_action : System.Web.UI.Page
             {
                 org_name = dat.Rows[0]["name"].ToString();
                 subject = dat.Rows[0]["meeting_subject"].ToString();
-                string sql_select_user = @"select name,username from multi_meeting where username='" + SqlText(act_username) + "' and meeting_id='" + SqlText(meeting_id) + "' and enter_flag=0";
+                string sql_select_user = @"select name,username from multi_meeting where meeting_id='" + SqlText(meeting_id) + "' and enter_flag=0";
                 string sql_old_user = "";
                 DataSet dt_oldSetObj = DbConnObj.GetDataSet(sql_select_user, "user_infTable");
                 DataTable dt_oldLog = dt_oldSetObj.Tables["user_infTable"];
