@@ -101,7 +101,7 @@ public partial class MIS_mb_app_save_uploadfile : System.Web.UI.Page
                     return_pathname = @"\" + pathname1 + @"\" + straight_name;
                     return_pathname = Server.UrlEncode(return_pathname);
 
-                    if(judge_type + "CS" == "1CS"){
+                    if(judge_type + "CS" == "1CS" && Array.IndexOf(new string[] { "doc", "docx", "xls", "xlsx", "ppt", "pptx" }, extname.ToLower()) < 0){
                         Response.Write("请上传office格式文件");
                         Response.End();
                     }
