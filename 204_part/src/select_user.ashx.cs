@@ -145,12 +145,12 @@ public class select_user : System.Web.IHttpHandler
                         string d_post_name = resultTable.Rows[i]["post_name"].ToString();
                         string d_email = resultTable.Rows[i]["email"].ToString();
 
-                        strResult = strResult + "<label class=\"weui-cell weui-check__label\" for=\"select_list_user" + d_id + "\">";
+                        strResult = strResult + "<label class=\"weui-cell weui-check__label\" for=\"select_list_user" + HttpUtility.HtmlEncode(d_id) + "\">";
                         strResult = strResult + "    <div class=\"weui-cell__bd\">";
-                        strResult = strResult + "        <p>" + d_name + " &nbsp; " + d_post_name + "</p>";
+                        strResult = strResult + "        <p>" + HttpUtility.HtmlEncode(d_name) + " &nbsp; " + HttpUtility.HtmlEncode(d_post_name) + "</p>";
                         strResult = strResult + "    </div>";
                         strResult = strResult + "    <div class=\"weui-cell__hd\">";
-                        strResult = strResult + "        <input type=\"checkbox\" class=\"weui-check\" name=\"select_list_user\" id=\"select_list_user" + d_id + "\" cbxval_username=\"" + d_username + "\" cbxval_email=\"" + d_email + "\" onclick=\"select_list_user_checkval('" + d_name + "','" + d_username + "','" + d_userdept + "',this,'" + d_email + "')\">";
+                        strResult = strResult + "        <input type=\"checkbox\" class=\"weui-check\" name=\"select_list_user\" id=\"select_list_user" + HttpUtility.HtmlEncode(d_id) + "\" cbxval_username=\"" + HttpUtility.HtmlEncode(d_username) + "\" cbxval_email=\"" + HttpUtility.HtmlEncode(d_email) + "\" onclick=\"select_list_user_checkval('" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(d_name)) + "','" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(d_username)) + "','" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(d_userdept)) + "',this,'" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(d_email)) + "')\">";
                         strResult = strResult + "        <i class=\"weui-icon-checked\"></i>";
                         strResult = strResult + "    </div>";
                         strResult = strResult + "</label>";
