@@ -278,7 +278,7 @@ public class server_link_check : IHttpHandler
                 string sqlfail = "update hm_outemail_setting set enable='0',connect_failed_inf='" + checkstr + "' where id='" + SqlEscape(ccid) + "'";
                 conn.ExecSQL(sqlfail);
                 checkstr = "外部邮箱连接错误，请联系管理员前往“邮件-员工邮箱管理”检查测试邮箱登录信息，错误：" + checkstr;
-                context.Response.Write("<html><head><title>测试连接</title></head><body><script>alert('" + checkstr + "')</script></body></html>");
+                context.Response.Write("<html><head><title>测试连接</title></head><body><script>alert('" + HttpUtility.JavaScriptStringEncode(checkstr) + "')</script></body></html>");
                 return;
             }
         }
@@ -299,7 +299,7 @@ public class server_link_check : IHttpHandler
                     conn.ExecSQL(sqlfail);
                     checkstr = "外部邮箱连接错误，错误信息：" + checkstr;
 
-                    context.Response.Write("<html><head><title>测试连接</title></head><body><script>alert('" + checkstr + "');try{window.parent.document.getElementById('checkbtn" + ccid + "').disabled='';}catch(err){}</script></body></html>");
+                    context.Response.Write("<html><head><title>测试连接</title></head><body><script>alert('" + HttpUtility.JavaScriptStringEncode(checkstr) + "');try{window.parent.document.getElementById('checkbtn" + ccid + "').disabled='';}catch(err){}</script></body></html>");
                     return;
                 }
                 else
