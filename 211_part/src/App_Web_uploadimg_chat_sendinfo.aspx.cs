@@ -202,15 +202,18 @@ public class MIS_app_callback_uploadimg_chat_sendinfo : System.Web.UI.Page, Syst
 								Response.Write("save_ok{cs}"+tpId);
 							}else{
 								Response.Write("save_err{cs}ImgIsEmpty");
+								return;
 							}
 						} else {
 							Response.Write("save_err{cs}ImgIsEmpty");
+							return;
 						}
 					} else {
 						return;
 					}
 				}catch(Exception ee){
 					Response.Write("save_err{cs}remoteServer:"+ee.Message);
+					return;
 				}
 			} else {
 				// The posted file branch reads only the first uploaded file and always saves it
