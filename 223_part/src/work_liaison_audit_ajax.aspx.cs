@@ -229,11 +229,13 @@ public partial class MIS_weixin_oa_work_liaison_audit_ajax : System.Web.UI.Page
                         email_username = Right(email_username, email_username.Length - 1);
                     }
 
+                    email_username = ClearAppUser(email_username, "work_liaison");
+
                     string[] arratTo = email_username.Split(',');
 
                     int i;
 
-                    int j = arratTo.Length;
+                    int j = (email_username + "CS") != "CS" ? arratTo.Length : 0;
 
                     for (i = 0; i < j; i++)
                     {
@@ -336,7 +338,7 @@ public partial class MIS_weixin_oa_work_liaison_audit_ajax : System.Web.UI.Page
                         sTo = recipientusername + "@" + company_domain;
                     }
 
-                    if ((sTo + "CS") != "CS")
+                    if ((sTo + "CS") != "CS" && (ClearAppUser(sToName, "work_liaison") + "CS") != "CS")
                     {
 
                         strTo = sTo;
@@ -424,9 +426,9 @@ public partial class MIS_weixin_oa_work_liaison_audit_ajax : System.Web.UI.Page
                             strTo = Left(strTo, strTo.Length - 1);
                         }
 
-                        if ((strTo + "CS") != "CS")
+                        if ((ClearAppUser(sToName, "work_liaison") + "CS") == "CS")
                         {
-                            ClearAppUser(strTo, "work_liaison");
+                            continue;
                         }
 
                         string strSubject = "您有新工作联络单:“" + title + "”，请审核！"; //邮箱主题
@@ -480,9 +482,9 @@ public partial class MIS_weixin_oa_work_liaison_audit_ajax : System.Web.UI.Page
             DataTable myDt = myDs.Tables["datatb"];
             if (myDt != null)
             {
-                if (myDt.Rows.Count > 0)
+                foreach (DataRow myDr in myDt.Rows)
                 {
-                    strUserNames = strUserNames.Replace("," + myDt.Rows[0]["username"].ToString() + ",", ",");
+                    strUserNames = strUserNames.Replace("," + myDr["username"].ToString() + ",", ",");
                 }
             }
 
