@@ -139,7 +139,11 @@ public class MIS_weixin_oa_work_liaison_detail_audit : System.Web.UI.Page
                 }
             }
 
-            sql = "select * from work_liaison_audit where send_id='" + SqlQuote(id) + "' and work_liaison_id='" + SqlQuote(work_liaison_id) + "'";
+            sql = "select * from work_liaison_audit where send_id='" + SqlQuote(id) + "'";
+            if (work_liaison_id + "CS" != "CS")
+            {
+                sql = sql + " and work_liaison_id='" + SqlQuote(work_liaison_id) + "'";
+            }
             DataSet ds1_2 = db_conn.GetDataSet(sql, "datast4");
             DataTable dt1_2 = ds1_2.Tables["datast4"];
             if (dt1_2 != null && dt1_2.Rows.Count > 0)
@@ -176,7 +180,7 @@ public class MIS_weixin_oa_work_liaison_detail_audit : System.Web.UI.Page
                     // A single batch halts the form (已中止) and marks every audit row as 已审, whether
                     // it matches by send_id or by work_liaison_id, so no reviewer is left pending
                     // on a halted form.
-                    db_conn.ExecSQL("update work_liaison set state='已中止' where work_liaison_id='" + SqlQuote(work_liaison_id) + "';update work_liaison_audit set audit_state='已审' where send_id='" + SqlQuote(id) + "' or work_liaison_id='" + SqlQuote(work_liaison_id) + "';");
+                    db_conn.ExecSQL("update work_liaison set state='已中止' where work_liaison_id='" + SqlQuote(dt2.Rows[0]["work_liaison_id"].ToString()) + "';update work_liaison_audit set audit_state='已审' where send_id='" + SqlQuote(id) + "' or work_liaison_id='" + SqlQuote(work_liaison_id) + "';");
                 }
             }
 
