@@ -310,7 +310,7 @@ public partial class MIS_weixin_oa_work_log_edit_s_ajax : System.Web.UI.Page
 
 
             plan_str = "和明日计划";
-            plan_content_str = "明日计划内容如下<br><br>简述：" + plan_title + "<br>详情：" + plan_content + "<br><br>";
+            plan_content_str = "明日计划内容如下<br><br>简述：" + HttpUtility.HtmlEncode(plan_title) + "<br>详情：" + plan_content + "<br><br>";
         }
 
         string email_str = "";
@@ -374,7 +374,7 @@ public partial class MIS_weixin_oa_work_log_edit_s_ajax : System.Web.UI.Page
                 string strlink_1 = "try{openWithArgs('/mis/app_msg/work_log_my.aspx','work_log_my','recdate=" + noticeprogram + "');}catch(e){open_pc_web('/mis/day_work_report/displaysubworkrec.asp?username=1&recdate=" + noticeprogram + "',this.id);}";
 
                 string Subjects = user_dept + user_name + "提交了 " + recdate + "的工作日志" + plan_str + "，请查看！";
-                string Contents = user_dept + user_name + "”" + "于 " + DateTime.Now.ToString("yyyy-MM-dd HH:mm") + " 提交了" + recdate + "的工作日志" + plan_str + "，内容如下：<br><br>简述：" + log_title + "<br>详情：" + log_content + "<br><br>" + plan_content_str + "如需批示，请点击此处：<a href=\"javascript:void(0);\" id=\"" + DateTime.Now.ToString("yyyyMMddhhMMss") + "work_log_sub\" onclick=\"" + strlink_1 + "\" style=\"text-decoration:none;\">批示</a>。<br><br><br><P align=right>示例MIS系统管理员<br>" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "</P><br><P align=center><font color=red><b>本邮件为示例MIS管理信息系统自动生成，请勿回复</b></font></P>";
+                string Contents = user_dept + user_name + "”" + "于 " + DateTime.Now.ToString("yyyy-MM-dd HH:mm") + " 提交了" + recdate + "的工作日志" + plan_str + "，内容如下：<br><br>简述：" + HttpUtility.HtmlEncode(log_title) + "<br>详情：" + log_content + "<br><br>" + plan_content_str + "如需批示，请点击此处：<a href=\"javascript:void(0);\" id=\"" + DateTime.Now.ToString("yyyyMMddhhMMss") + "work_log_sub\" onclick=\"" + strlink_1 + "\" style=\"text-decoration:none;\">批示</a>。<br><br><br><P align=right>示例MIS系统管理员<br>" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "</P><br><P align=center><font color=red><b>本邮件为示例MIS管理信息系统自动生成，请勿回复</b></font></P>";
                 Send_in_mailNamespace.Send_in_mail sendmail = new Send_in_mailNamespace.Send_in_mail();
                 sendmail.Send_mail(email_str, Subjects, Contents);
 
