@@ -89,7 +89,7 @@ public class MIS_weixin_oa_work_log_my_ajax : System.Web.UI.Page
 			{
                 open_id = Request["openid"]??"";
 			}
-			Response.Write("<script>alert('账号验证信息已过期，请重新登录验证。');window.location='http://www.oa-portal.example/mis/weixin_oa/login_client.aspx?clinf=yes&curpg=index_mydesk&now_openid="+open_id+"'</script>");
+			Response.Write("<script>alert('账号验证信息已过期，请重新登录验证。');window.location='http://www.oa-portal.example/mis/weixin_oa/login_client.aspx?clinf=yes&curpg=index_mydesk&now_openid="+HttpUtility.UrlEncode(open_id)+"'</script>");
 		}
 		return checkResult;
 	}
