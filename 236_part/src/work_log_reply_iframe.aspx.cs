@@ -311,20 +311,20 @@ public partial class MIS_weixin_oa_work_log_reply_iframe : System.Web.UI.Page
             if (receiver + "CS" != "CS")
             {
                 new_sendto = receiver + "@" + company_domain;
-                string recdate_type1 = recdate + "&type=" + checktype + "&target=" + username;
+                string recdate_type1 = Uri.EscapeDataString(recdate ?? "") + "&type=" + checktype + "&target=" + username;
                 string open_link1 = "try{openWithArgs('/mis/app_msg/work_log_my.aspx','work_log_my','recdate=" +
                 recdate_type1 + "');}catch(e){open_pc_web('/mis/day_work_report/displaytodayworkrec.asp?username=" + username + "&recdate=" + recdate_type1 + "',this.id);}";
                 sendbody = user_dept + user_name + "回复了你，内容如下：<br><br>" + audit_content + "<br><br><a href=\"javascript:void(0);\" id=\"" + System.DateTime.Now.ToString("yyyyMMddhhMMss") + "work_log_sub\" onclick=\"" + open_link1 + "\" style=\"text-decoration:none;\">点此处可回复</a>。<br><br><br><P align=right>点晴MIS系统管理员<br>" + System.DateTime.Now.ToString() + "</P><br><br><P align=center><font color=red><b>本邮件为点晴MIS管理信息系统自动生成，请勿回复！</b></font></P>";
             }
             else if (share_flag + "CS" == "1CS" || share_flag + "CS" == "2CS" || share_flag + "CS" == "4CS")
             {
-                string recdate_type2 = recdate + "&type=" + checktype;
+                string recdate_type2 = Uri.EscapeDataString(recdate ?? "") + "&type=" + checktype;
                 string open_link1 = "try{openWithArgs('/mis/app_msg/work_log_my.aspx','work_log_my','');}catch(e){open_pc_web('/mis/day_work_report/displaytodayworkrec.asp?username=" + EmailReceiver + "&recdate=" + recdate_type2 + "',this.id);}";
                 sendbody = user_dept + user_name + "回复了你，内容如下：<br><br>" + audit_content + "<br><br><a href=\"javascript:void(0);\" id=\"" + System.DateTime.Now.ToString("yyyyMMddhhMMss") + "work_log_share\" onclick=\"" + open_link1 + "\" style=\"text-decoration:none;\">点此处可回复</a>。<br><br><br><P align=right>点晴MIS系统管理员<br>" + System.DateTime.Now.ToString() + "</P><br><br><P align=center><font color=red><b>本邮件为点晴MIS管理信息系统自动生成，请勿回复！</b></font></P>";
             }
             else
             {
-                string recdate_designator = recdate + "&type=#myiframe_";
+                string recdate_designator = Uri.EscapeDataString(recdate ?? "") + "&type=#myiframe_";
                 string open_link1 = "try{openWithArgs('/mis/app_msg/work_log_my.aspx','work_log_my','');}catch(e){open_pc_web('/mis/day_work_report/displaytodayworkrec.asp?username=" + EmailReceiver + "&recdate=" + recdate_designator + "',this.id);}";
                 sendbody = user_dept + user_name + "回复了你，内容如下：<br><br>" + audit_content + "<br><br><a href=\"javascript:void(0);\" id=\"" + System.DateTime.Now.ToString("yyyyMMddhhMMss") + "work_log_designator\" onclick=\"" + open_link1 + "\" style=\"text-decoration:none;\">点此处可回复</a>。<br><br><br><P align=right>点晴MIS系统管理员<br>" + System.DateTime.Now.ToString() + "</P><br><br><P align=center><font color=red><b>本邮件为点晴MIS管理信息系统自动生成，请勿回复！</b></font></P>";
             }
