@@ -32,10 +32,10 @@ public class MIS_mb_app_crm_client_trace_log_add : System.Web.UI.Page, System.We
     protected void Page_Load(object sender, EventArgs e)
     {
         string all_check_box_ids = Request["all_check_box_id"];
-        string username = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value;
-        string phone_sn = System.Web.HttpContext.Current.Request.Cookies["oabusyphonesn"].Value;
-        string login_type = System.Web.HttpContext.Current.Request.Cookies["oabusylogintype"].Value;
-        string post_url = System.Web.HttpUtility.UrlDecode(System.Web.HttpContext.Current.Request.Cookies["oabusyposturl"].Value);
+        string username = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
+        string phone_sn = System.Web.HttpContext.Current.Request.Cookies["oabusyphonesn"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyphonesn"].Value : "";
+        string login_type = System.Web.HttpContext.Current.Request.Cookies["oabusylogintype"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusylogintype"].Value : "";
+        string post_url = System.Web.HttpUtility.UrlDecode(System.Web.HttpContext.Current.Request.Cookies["oabusyposturl"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyposturl"].Value : "");
         this.post_url.Value = post_url;
         this.login_type.Value = login_type;
         this.username.Value = username;
