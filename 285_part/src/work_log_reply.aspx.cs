@@ -35,7 +35,11 @@ public partial class MIS_weixin_oa_work_log_reply : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        checkCookie();
+        checkresult = checkCookie();
+        if (checkresult == 0)
+        {
+            return;
+        }
 
         get_user_info(username);
         get_notice_list();
