@@ -40,10 +40,10 @@ public partial class MIS_crm_iframe_client_info_add_property_right : System.Web.
         if (myTable != null && myTable.Rows.Count > 0)
         {
             Response.Write("<script type=\"text/javascript\" language=\"javascript\">");
-            Response.Write("parent.document.getElementById('property_right_type').value='" + myTable.Rows[0]["property_right_type"].ToString() + "';");
-            Response.Write("parent.document.getElementById('property_right_remark').value='" + myTable.Rows[0]["property_right_remark"].ToString() + "';");
+            Response.Write("parent.document.getElementById('property_right_type').value='" + HttpUtility.JavaScriptStringEncode(myTable.Rows[0]["property_right_type"].ToString()) + "';");
+            Response.Write("parent.document.getElementById('property_right_remark').value='" + HttpUtility.JavaScriptStringEncode(myTable.Rows[0]["property_right_remark"].ToString()) + "';");
             Response.Write("parent.document.getElementById('richedit_property_right_pic_1').contentWindow.document.getElementById('oblog_Composition').contentWindow.document.body.innerHTML='';");
-            Response.Write("parent.document.getElementById('richedit_property_right_pic_1').contentWindow.document.getElementById('oblog_Composition').contentWindow.document.body.innerHTML=parent.document.getElementById('richedit_property_right_pic_1').contentWindow.document.getElementById('oblog_Composition').contentWindow.document.body.innerHTML+'" + myTable.Rows[0]["property_right_pic_1"].ToString() + "';");
+            Response.Write("parent.document.getElementById('richedit_property_right_pic_1').contentWindow.document.getElementById('oblog_Composition').contentWindow.document.body.innerHTML=parent.document.getElementById('richedit_property_right_pic_1').contentWindow.document.getElementById('oblog_Composition').contentWindow.document.body.innerHTML+'" + HttpUtility.JavaScriptStringEncode(myTable.Rows[0]["property_right_pic_1"].ToString()) + "';");
             Response.Write("</script>");
         }
     }
