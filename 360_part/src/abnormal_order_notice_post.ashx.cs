@@ -104,7 +104,10 @@ public class abnormal_order_notice_post : IHttpHandler
                 html = HttpPost(Url, postdata);
 
                 System.Web.HttpContext.Current.Response.Write(HttpUtility.HtmlEncode(html));
-                dbConnObj.ExecSQL("update mis_client_abnormal_log set post_flag=1 where id='" + id + "';");
+                if (html != null)
+                {
+                    dbConnObj.ExecSQL("update mis_client_abnormal_log set post_flag=1 where id='" + id + "';");
+                }
             }
             System.Web.HttpContext.Current.Response.Write("OK");
         }
@@ -214,7 +217,7 @@ public class abnormal_order_notice_post : IHttpHandler
         }
         catch (Exception)
         {
-            return string.Empty;
+            return null;
         }
         finally
         {
