@@ -141,7 +141,7 @@ public class ChatAppTests
         Assert.Equal(1, N("select count(*) from mis_action_log where inputor='" + a + "'"));
         // a meeting with the subject of another meeting is refused
         Member("x" + a, b, 0);
-        Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_add_meeting.aspx?" + App(a) + "&meeting_subject=Sx" + a));
+        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_add_meeting.aspx?" + App(a) + "&meeting_subject=Sx" + a));
 
         Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_joiner_add.aspx?" + App(a) + "&meeting_id=" + m + "&checked_username_list=" + b));
         Assert.Equal(1, N("select user_flag from multi_meeting where meeting_id='" + m + "' and username='" + b + "'"));
