@@ -10,7 +10,7 @@ using System.Web.UI.HtmlControls;
 
 public partial class MIS_hr_emp_work_arrange_print : System.Web.UI.Page
 {
-    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
     protected string user_id = "";
     protected string user_name = "";
     protected string user_dept = "";
