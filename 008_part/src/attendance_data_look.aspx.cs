@@ -11,7 +11,7 @@ using System.Data.SqlClient;
 using System.Net.Mail;
 public partial class MIS_hr_attendance_data_look : System.Web.UI.Page
 {
-    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
     protected string dept_all_code = "";
     protected string att_date = "";
     protected string att_date_end = "";
