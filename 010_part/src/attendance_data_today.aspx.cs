@@ -10,7 +10,7 @@ using DbConnNameSpace;
 using BackGroundNameSpace;
 public partial class MIS_hr_attendance_data_today : System.Web.UI.Page
 {
-  protected string oabusyusername = HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+  protected string oabusyusername = HttpContext.Current.Request.Cookies["oabusyusername"] != null ? HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
   protected string index_top_content = "";
   protected string search_term_up_content = "";
   protected string search_term_down_content = "";
