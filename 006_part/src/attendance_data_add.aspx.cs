@@ -14,7 +14,7 @@ using System.Net.Mail;
 
 public partial class MIS_hr_attendance_data_add : System.Web.UI.Page
 {
-    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value;
+    protected string oabusyusername = System.Web.HttpContext.Current.Request.Cookies["oabusyusername"] != null ? System.Web.HttpContext.Current.Request.Cookies["oabusyusername"].Value : "";
     protected string index_top_content = "";
     protected string search_term_up_content = "";
     protected string search_term_down_content = "";
