@@ -94,7 +94,8 @@ public partial class MIS_app_callback_onlineuser_favorites_user : System.Web.UI.
                 double t2_1 = t2.TotalMinutes;
                 double get_info_content_0_i = Convert.ToDouble(get_info_content_0()); //超过get_info_content_0分钟不在线
                 AllAroundinfo allAroundGet = new AllAroundinfo();
-                int get_pri_i = Convert.ToInt32(allAroundGet.Get_allaroundinfo(100074, 2)); //允许隐藏上线的人数权限
+                string get_pri_s = allAroundGet.Get_allaroundinfo(100074, 2);
+                int get_pri_i = Convert.ToInt32(get_pri_s + "" == "" ? "3" : get_pri_s); //允许隐藏上线的人数权限
                 int oabusyuser_pri_i = Convert.ToInt32(get_oabusyuser_pri(username));
                 string username_1 = objDataTable2.Rows[i]["name"].ToString();
                 string user_status = "<font color=blue>" + username_1 + "</font>"; //username
