@@ -138,7 +138,7 @@ public partial class MIS_weixin_oa_chat_group_history : System.Web.UI.Page,Syste
                 content = rNowrap.Replace(content, "");
                 string[] split = content.Split('$');
                 string mycontent = "";
-                if (split.Length > 1)
+                if (split.Length > 1 && (split[0] == "picname" || split[0] == "mp3name"))
                 {
                     content = split[1];
                 }
@@ -151,8 +151,9 @@ public partial class MIS_weixin_oa_chat_group_history : System.Web.UI.Page,Syste
                 else if (split[0] == "mp3name")
                 {
                     string path = "/Files/upload/video/" + split[1] + ".mp3";
+                    content = "<audio src=\"" + path + "\"></audio>";
                     Regex rAudio = new Regex("<audio.*?/audio>");
-                    mycontent = rAudio.Replace(content, "<div style=\"width: 7em;text-align:right; \" onclick=\"\" ><img src=\"images/audio64.png\" style=\"width:1.2em;height:1.2em;margin:0.2em auto\"></div>");
+                    mycontent = rAudio.Replace(content, "<div style=\"width: 7em;text-align:right; \" onclick=\"new Audio('" + path + "').play()\" ><img src=\"images/audio64.png\" style=\"width:1.2em;height:1.2em;margin:0.2em auto\"></div>");
                 }
                 else if (content != "")
                 {
