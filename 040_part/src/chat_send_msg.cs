@@ -166,6 +166,10 @@ public class chat_send_msg : IHttpHandler
             if (meeting_id + "CS" != "CS")
             {
                 get_chat_meeting_joiner(meeting_id);
+                if (!(meeting_joiner + "").Contains("@" + username + "@"))
+                {
+                    return "save_error";
+                }
 
                 receive_value = meeting_joiner;
                 save_msg_sql = "insert into msg (Send,Receive,meeting_id,content) values (@send,@receive,@meeting_id,@content);delete from app_personal_value where info_code='news_msg_meeting_del' and username=@send and T_value=@meeting_id and N_value='4';SELECT @@Identity";
