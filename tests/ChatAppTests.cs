@@ -299,12 +299,15 @@ public class ChatAppTests
     public void GroupAdd_creates_a_group_lists_and_removes_members()
     {
         string a = User("cja"), b = User("cjb");
+        // a creator whose name has an apostrophe
+        Db.Exec("update userinf set name='O''N" + a + "' where username='" + a + "'");
         string q = "/MIS/app_msg/chat_group_add.ashx?username=" + a + "&page_sn=" + Sn(a);
         var h = new Http();
         Assert.Equal("save_ok", h.Get(q + "&save=yes&mtname=G" + a + "&mtjoiner=D1:N" + b + ":" + b));
         string m = S("select meeting_id from multi_meeting where username='" + a + "' and meeting_subject='G" + a + "'");
         Assert.StartsWith(a, m);
         Assert.Equal(1, N("select user_flag from multi_meeting where meeting_id='" + m + "' and username='" + b + "'"));
+        Assert.Contains("O'N" + a, S("select Content from msg where meeting_id='" + m + "'"));
         Assert.Contains("N" + b, S("select Content from msg where meeting_id='" + m + "'"));
         Assert.Contains("cbxval_username=\"" + b + "\"", h.Get(q + "&save=getexistmember&meeting_id=" + m));
         Assert.Equal("save_ok", h.Get(q + "&save=removemember&meeting_id=" + m + "&mtjoiner=D1:N" + b + ":" + b));

@@ -132,6 +132,10 @@ public class ChatWebWeixinTests
         Assert.StartsWith("save_success$", Wx(a).Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=hithere"));
         Assert.Equal("hithere", Db.Scalar("select content from msg where Send='" + a + "' and Receive='" + b + "'"));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select new_msg from userinf where username='" + b + "'")));
+        Db.Exec("insert into msg (Send,Receive,content) values ('" + b + "','" + a + "','from $5 to $6')");
+        // the sender's own view leaves the message unread
+        Assert.Contains("from $5 to $6", WebUtility.UrlDecode(Wx(a).Get("/MIS/weixin_oa/chat_person_history.aspx?chat_username=" + b)));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select ReadFlag from msg where Send='" + a + "' and Receive='" + b + "'")));
         string hist = Wx(b).Get("/MIS/weixin_oa/chat_person_history.aspx?chat_username=" + a);
         Assert.StartsWith("[", hist);
         Assert.Contains("hithere", hist);
