@@ -8,7 +8,7 @@ public class MIS_app_callback_get_crm_client_trace_log_more : System.Web.UI.Page
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -205,6 +205,10 @@ public class MIS_app_callback_get_crm_client_trace_log_more : System.Web.UI.Page
             if (user_assist_position_all_code + "CS" == "CS")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if (user_position_all_code + "CS" == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
             }
         }
     }
