@@ -13,7 +13,7 @@ public partial class MIS_crm_client_trace_plan_finish : System.Web.UI.Page
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
     protected string user_positon_inner_id = "0";
     protected string user_assist_positon_inner_id = "0";
 
@@ -322,6 +322,10 @@ public partial class MIS_crm_client_trace_plan_finish : System.Web.UI.Page
             if (user_assist_position_all_code + "CS" == "CS")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if (user_position_all_code + "CS" == "CS")
+            {
+                user_position_all_code = "jalnevik2015";
             }
             user_positon_inner_id = Tables.Rows[0]["position_inner_id"].ToString();
             user_assist_positon_inner_id = Tables.Rows[0]["assist_position_inner_id"].ToString();
