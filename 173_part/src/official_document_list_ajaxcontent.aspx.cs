@@ -303,6 +303,10 @@ public partial class MIS_weixin_oa_official_document_list_ajaxcontent : System.W
       {
         assist_position_all_code = "jalnevik2015";
       }
+      if (position_all_code + "CS" == "CS")
+      {
+        position_all_code = "jalnevik2015";
+      }
     }
   }
   /// <summary>
