@@ -16,7 +16,7 @@ public partial class MIS_app_callback_kaoqin_other_user_list : System.Web.UI.Pag
     protected string user_name = "";
     protected string user_dept = "";
     protected string user_assist_position_all_code = "jalnevik2015";
-    protected string user_position_all_code = "";
+    protected string user_position_all_code = "jalnevik2015";
     protected string search_value = "";
     protected string searchtimeend = "";
     protected string searchtimestart = "";
@@ -192,6 +192,10 @@ public partial class MIS_app_callback_kaoqin_other_user_list : System.Web.UI.Pag
             if (user_assist_position_all_code + "" == "")
             {
                 user_assist_position_all_code = "jalnevik2015";
+            }
+            if (user_position_all_code + "" == "")
+            {
+                user_position_all_code = "jalnevik2015";
             }
         }
 
