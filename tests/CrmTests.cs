@@ -101,9 +101,14 @@ public class CrmAppTests
         var u = Crm.U("cp");
         var cid = Client(u, "A", 0, "someone");
         Client(u, "B", 1, "someone");   // protected, another owner's: hidden
+        // also when that owner holds a position and the caller (as u here) has none
+        Db.Exec("insert into mis_position (inner_id,position_all_code) values ('P" + u + "','0101')");
+        Db.Exec("insert into userinf (username,name,forbid,position_inner_id) values ('o" + u + "','o','no','P" + u + "')");
+        Client(u, "C", 1, "o" + u);
         var r = App("get_crm_client_list_choose.aspx", u, "&search_value=" + Enc(u));
         Assert.Contains("\"c_flow_id\":\"" + u + "A\",\"cid\":\"" + cid + "\"", r);
         Assert.DoesNotContain(u + "B", r);
+        Assert.DoesNotContain(u + "C", r);
         Assert.Contains(u + "A", App("get_crm_client_list_choose.aspx", u, ""));
     }
 
@@ -174,6 +179,18 @@ public class CrmAppTests
         Assert.Contains("好" + u, Convert.ToString(Db.Scalar("select feedback_content from scm_feedback where source_id='" + rid + "'")));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select record_status from CRM_records where rId=" + rid)));
         Assert.Equal(u, Convert.ToString(Db.Scalar("select last_feedback_username from CRM_records where rId=" + rid)));
+        // a record of u's protected client: another user may close it only with right 19.101724
+        Client(u, "B", 1, u);
+        var rid2 = Record(u + "b", u + "B", u);
+        var v = Crm.U("fv");
+        Login.User(v);
+        var url = "/MIS/app_callback/save_crm_client_trace_follow_up_feedback.aspx?" + Crm.AppQuery(v, "p");
+        var form = "rId=" + rid2 + "&r_state=1&record_innerid=RI" + u + "b&client_name=" + Enc("公司" + u + "B") + "&feedback_content=" + Enc("阅") + "&rUsername=" + u + "&rUser=x";
+        Assert.Equal("[{\"exe_result\":\"error\"}]", new Http().Post(url, form));
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select record_status from CRM_records where rId=" + rid2)));
+        Db.Exec("insert into popedom_user (username,Y_InterID,popedom) values ('" + v + "','19.101724',3)");
+        Assert.Equal("[{\"exe_result\":\"0\"}]", new Http().Post(url, form));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select record_status from CRM_records where rId=" + rid2)));
     }
 
     [Fact]
