@@ -62,7 +62,7 @@ public partial class MIS_app_callback_meeting_list : System.Web.UI.Page
         {
             if (isManager < 1)
             {
-                sqlMax = "SELECT top 10 id, meetingname, inputdate, dept_short_name FROM view_meetingsummary where id>" + maxidValue + " and ((" + strPopedomSql + ") or popedom='0' or inputor_username='" + safeUsername + "' or attendstuff3 like '%" + safeUsername + "%') order by id desc ";
+                sqlMax = "SELECT top 10 id, meetingname, inputdate, dept_short_name FROM view_meetingsummary where id>" + maxidValue + " and ((" + strPopedomSql + ") or popedom='0' or inputor_username='" + safeUsername + "' or (','+attendstuff3+',') like '%," + safeUsername + ",%') order by id desc ";
             }
             else
             {
@@ -74,7 +74,7 @@ public partial class MIS_app_callback_meeting_list : System.Web.UI.Page
         {
             if (isManager < 1)
             {
-                sqlMax = "SELECT id, meetingname, inputdate, dept_short_name FROM view_meetingsummary where id>" + maxidValue + " and ((" + strPopedomSql + ") or popedom='0' or inputor_username='" + safeUsername + "' or attendstuff3 like '%" + safeUsername + "%') order by id desc ";
+                sqlMax = "SELECT id, meetingname, inputdate, dept_short_name FROM view_meetingsummary where id>" + maxidValue + " and ((" + strPopedomSql + ") or popedom='0' or inputor_username='" + safeUsername + "' or (','+attendstuff3+',') like '%," + safeUsername + ",%') order by id desc ";
             }
             else
             {
