@@ -56,7 +56,7 @@ public partial class MIS_app_callback_meeting_show : System.Web.UI.Page
         string querystr = "";
         if (intGetpopedom < 1)
         {
-            querystr = "SELECT id, dept_short_name,meeting_no_number,meeting_no,inputdate,meetingname,meetingday,meetingtime,meetingaddress,attendstuff2,attendstuff,absencestuff,latestuff,toastmaster,recorder,subject,brower_popedom,content,notice_content,signatory,sendusername FROM view_meetingsummary where id=" + intmeeting_id + " and ((" + strpopedomsql + ") or popedom='0' or inputor_username='" + safeusername + "' or attendstuff3 like '%" + likeusername + "%') ";
+            querystr = "SELECT id, dept_short_name,meeting_no_number,meeting_no,inputdate,meetingname,meetingday,meetingtime,meetingaddress,attendstuff2,attendstuff,absencestuff,latestuff,toastmaster,recorder,subject,brower_popedom,content,notice_content,signatory,sendusername FROM view_meetingsummary where id=" + intmeeting_id + " and ((" + strpopedomsql + ") or popedom='0' or inputor_username='" + safeusername + "' or (','+attendstuff3+',') like '%," + likeusername + ",%') ";
         }
         else
         {
