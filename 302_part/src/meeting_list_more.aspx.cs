@@ -64,7 +64,7 @@ public partial class MIS_app_callback_meeting_list_more : System.Web.UI.Page
             //如果不是系统管理员角色则按权限查，如果是系统管理员则查所有
             if (user_popedom < 1)
             {
-                sql = "SELECT top 10 id, meetingname, inputdate, dept_short_name FROM view_meetingsummary where id<" + minid_value + " and ((" + PopedomStr + ") or popedom='0' or inputor_username='" + SqlEscape(nowusername) + "' or attendstuff3 like '%" + LikeEscape(nowusername) + "%') order by id desc ";
+                sql = "SELECT top 10 id, meetingname, inputdate, dept_short_name FROM view_meetingsummary where id<" + minid_value + " and ((" + PopedomStr + ") or popedom='0' or inputor_username='" + SqlEscape(nowusername) + "' or (','+attendstuff3+',') like '%," + LikeEscape(nowusername) + ",%') order by id desc ";
             }
             else
             {
