@@ -181,7 +181,7 @@ public partial class MIS_pc_desk_get_unread_notice_num : System.Web.UI.Page
                 if (_userPopedom.AppGet_userpopedom(_filter_username, "00.100183") < 2)
                 {
                     _sql_x = _sql_x + " and ((" + _all_popedom + ") or popedom='0' or inputor_username='"
-                        + _username + "' or attendstuff3 like '%" + _username + "%')";
+                        + _username + "' or (','+attendstuff3+',') like '%," + _username + ",%')";
                 }
                 _ds_x = _dbconn.GetDataSet(_sql_x, "temp_cs_Table");
                 _dt_x = _ds_x.Tables["temp_cs_Table"];
