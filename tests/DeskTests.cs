@@ -255,6 +255,19 @@ public class DeskTests
     }
 
     [Fact]
+    public void AppDeskNewMessagesListsOnlyMeetingsTheUserAttends()
+    {
+        string u = ChatWebTests.User("dka");
+        Staff(u);
+        string q = App(u);
+        Db.Exec("insert into meetingsummary (meetingname,dept_short_name,popedom,inputor_username,popedom_user,attendstuff3) values ('mine" + u + "','D','1','x','','y," + u + "')");
+        Db.Exec("insert into meetingsummary (meetingname,dept_short_name,popedom,inputor_username,popedom_user,attendstuff3) values ('other" + u + "','D','1','x','','y," + u + "2')");
+        string r = new Http().Get("/MIS/app_callback/get_mydesk_new_messages.aspx?" + q + "&mydesk_menu=");
+        Assert.Contains("mine" + u, r);
+        Assert.DoesNotContain("other" + u, r);
+    }
+
+    [Fact]
     public void BusinessCardListAndDetail()
     {
         string u = ChatWebTests.User("dkb");

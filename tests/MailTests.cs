@@ -115,6 +115,7 @@ public class MailTests
         string acc;
         Setup("mt_by2", Mailbox("mtby2", "Probe mail"), out acc);
         Assert.Contains("ttl:Probe mail", http.Get("/MIS/email/imap_get_list_byuser2.ashx"));
+        Assert.Contains("您收到了 1 封邮件", http.Get("/MIS/email/imap_get_list_byuser.ashx"));   // the copy files nothing, so the mail is still new
     }
 
     [Fact]
