@@ -198,12 +198,12 @@ public partial class MIS_hr_emp_work_arrange_print : System.Web.UI.Page
         string str = findstr;
         int i = 0;
         int j = 0;
-        while ((i = instr.IndexOf(str, i)) != -1)
+        while (i <= instr.Length && (i = instr.IndexOf(str, i)) != -1)
         {
             j++;
             // Steps on by one less than the match length, so overlapping matches are counted; the
             // callers only test for zero or more.
-            i = i + str.Length - 1;
+            i = i + Math.Max(str.Length - 1, 1);
         }
         return j;
     }
