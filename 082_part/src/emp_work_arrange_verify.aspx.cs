@@ -150,13 +150,13 @@ public partial class MIS_hr_emp_work_arrange_verify : System.Web.UI.Page
         int l = 0;
         // An empty oldstr returns 0. A null oldstr would throw here, so every caller passes a
         // value that went through the wrapping step above.
-        while ((i = parent.IndexOf(p, i)) != -1)
+        while (i <= parent.Length && (i = parent.IndexOf(p, i)) != -1)
         {
             l++;
             // Stepping back one character lets the closing "，" of one match open the next, so
             // adjacent duplicates such as "，A，A，" count as 2. Without the -1 the second copy would
             // be skipped.
-            i = i + p.Length - 1;
+            i = i + Math.Max(p.Length - 1, 1);
         }
         return l;
     }
