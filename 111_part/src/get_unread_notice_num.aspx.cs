@@ -377,7 +377,7 @@ public partial class MIS_pc_desk_get_unread_notice_num : System.Web.UI.Page
                         {
                             _alert_limit = _dt_x.Rows[0]["info_content_2"].ToString();
                         }
-                        _sql_x = "select * from (SELECT userinf.dept_all_code,hr_emp_inf.emp_birth_day,hr_emp_inf.alert_sort FROM userinf LEFT OUTER JOIN mis_position ON userinf.position_inner_id = mis_position.inner_id LEFT OUTER JOIN hr_emp_inf ON userinf.ID = hr_emp_inf.userinf_id) DERIVEDTBL where not (dept_all_code='99_100001' or dept_all_code='98_100000') and datediff(day,getdate(),rtrim(convert(char,year(getdate())))+'-'+rtrim(convert(char,month(emp_birth_day)))+'-'+rtrim(convert(char,day(emp_birth_day))))>=0 and datediff(day,getdate(),rtrim(convert(char,year(getdate())))+'-'+rtrim(convert(char,month(emp_birth_day)))+'-'+rtrim(convert(char,day(emp_birth_day))))<='" + _alert_limit + "' and alert_sort<>0";
+                        _sql_x = "select * from (SELECT userinf.dept_all_code,hr_emp_inf.emp_birth_day,hr_emp_inf.alert_sort FROM userinf LEFT OUTER JOIN mis_position ON userinf.position_inner_id = mis_position.inner_id LEFT OUTER JOIN hr_emp_inf ON userinf.ID = hr_emp_inf.userinf_id) DERIVEDTBL where not (dept_all_code='99_100001' or dept_all_code='98_100000') and datediff(day,getdate(),dateadd(year,year(getdate())-year(emp_birth_day),emp_birth_day))>=0 and datediff(day,getdate(),dateadd(year,year(getdate())-year(emp_birth_day),emp_birth_day))<='" + _alert_limit + "' and alert_sort<>0";
                         _ds_x = _dbconn.GetDataSet(_sql_x, "temp_cs_Table");
                         _dt_x = _ds_x.Tables["temp_cs_Table"];
                         _total_x = _dt_x.Rows.Count;
