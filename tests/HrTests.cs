@@ -56,6 +56,10 @@ public class HrTests
         Assert.Contains("value=\"早班\" name=\"check_typename20310305\"", page);
         Assert.Contains("value=\"08:00～12:00\"", page);
 
+        // a user without the arranging right cannot delete the day
+        AttendanceTestsHelp.Web(AttendanceTestsHelp.NewUser("hrv")).Get("/MIS/hr/emp_work_arrange.aspx?del_arng=yes&del_date=2031-03-05");
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from hr_class_arrange where check_date='2031-03-05'")));
+
         Assert.Contains("已删除2031-03-05的排班", h.Get("/MIS/hr/emp_work_arrange.aspx?del_arng=yes&del_date=2031-03-05"));
         Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from hr_class_arrange where check_date='2031-03-05'")));
     }

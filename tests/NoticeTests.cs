@@ -87,7 +87,7 @@ public class NoticeTests
         int id = Notice(title);
         string page = http.Get("/MIS/app_msg/notice_show_content.aspx?id=" + id);
         Assert.Contains(title, page);
-        Assert.Contains(("body of " + title).ToLower(), page);   // the code lower-cases the body it shows
+        Assert.Contains("body of " + title, page);
         Assert.Contains("(" + UserId(user) + ")", (string)Db.Scalar("select readuserid from newnotice where ID=" + id));
         Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from file_brower_log where file_sort='notice' and file_id='" + id + "' and username='" + user + "'")));
     }
@@ -117,7 +117,7 @@ public class NoticeTests
         Assert.True(list.Contains(title), list);
         Assert.Contains("审核中", list);
         string show = http.Get("/MIS/weixin_oa/official_document_show.aspx?id=" + id);
-        Assert.Contains("text " + title.ToLower(), show);   // the page lower-cases the body
+        Assert.Contains("text " + title, show);
         Assert.Contains("参数错误", http.Get("/MIS/weixin_oa/official_document_show.aspx"));
         http.Get("/MIS/weixin_oa/official_document_list.aspx");
         Assert.Equal(200, http.Status);
@@ -132,6 +132,9 @@ public class NoticeTests
         Db.Exec("insert into app_menu_flag (menu_sub_sort,username,last_update_time) values ('old','" + user + "','1')");
         string answer = new Http().Get("/MIS/app_callback/news_send_menu.aspx?" + q + "&all_file_sub_sort=news,notice&all_file_sub_sort_last_time=20,10");
         Assert.True(answer.Contains("{\"menu_sub_sort\":\"notice\",\"last_update_time\":\"10\"}"), answer);
+        Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from app_menu_flag where username='" + user + "'")));
+        // fewer times than sorts: refused before the old rows are deleted
+        Assert.Equal("paixu_err", new Http().Get("/MIS/app_callback/news_send_menu.aspx?" + q + "&all_file_sub_sort=news,notice&all_file_sub_sort_last_time=20"));
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from app_menu_flag where username='" + user + "'")));
     }
 
