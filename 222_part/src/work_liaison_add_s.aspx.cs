@@ -239,7 +239,8 @@ public partial class MIS_weixin_oa_work_liaison_add_s : System.Web.UI.Page
             {
                 target_users = Right(target_users, target_users.Length - 1);
             }
-            string[] arr_users = target_users.Split(',');
+            target_users = ClearAppUser(target_users, "work_liaison");
+            string[] arr_users = target_users.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string user_code in arr_users)
             {
                 receive_user_name = user_code + "," + receive_user_name;
@@ -296,9 +297,14 @@ public partial class MIS_weixin_oa_work_liaison_add_s : System.Web.UI.Page
         {
             auditor_user_names = Right(auditor_user_names, auditor_user_names.Length - 1);
         }
+        auditor_user_names = ClearAppUser(auditor_user_names, "work_liaison");
         for (int j = 0; j < username_joint.Length - 1; j++)
         {
             StrSqlInfo = StrSqlInfo + "insert into work_liaison_audit(send_id,work_liaison_id,audit_state,auditor,audit_name) values('" + SqlText(send_id) + "','" + SqlText(work_liaison_id) + "','待审','" + SqlText(username_joint[j]) + "','" + SqlText(auditor_name_joint[j]) + "')";
+            if (ClearAppUser(username_joint[j], "work_liaison") + "CS" == "CS")
+            {
+                continue;
+            }
             string user_code = username_joint[j];
             string StrSql2 = "SELECT username, email FROM stafaddressinf WHERE (username = '" + SqlText(user_code) + "')";
             DataSet ds2 = DbConn.GetDataSet(StrSql2, "datatb2");
@@ -388,9 +394,9 @@ public partial class MIS_weixin_oa_work_liaison_add_s : System.Web.UI.Page
             DbConn DbConn1 = new DbConn();
             DataSet ds1 = DbConn1.GetDataSet(StrSql1, "datatb");
             DataTable dt1 = ds1.Tables["datatb"];
-            if (dt1 != null && dt1.Rows.Count > 0)
+            for (int i1 = 0; dt1 != null && i1 < dt1.Rows.Count; i1++)
             {
-                usernames_tmp = usernames_tmp.Replace("," + dt1.Rows[0]["username"].ToString() + ",", ",");
+                usernames_tmp = usernames_tmp.Replace("," + dt1.Rows[i1]["username"].ToString() + ",", ",");
             }
             if (usernames_tmp + "CS" != "CS" && Left(usernames_tmp, 1) == ",")
             {
