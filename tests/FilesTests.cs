@@ -70,6 +70,17 @@ public class FilesTests
     }
 
     [Fact]
+    public void FilesTests_SaveUploadfile_OnlineEditSaveKeepsTheOfficeFile()
+    {
+        string u = U("oed");
+        var http = new Http();
+        Login.Web(http, u);
+        Assert.Equal("OK", Multipart(http, "/MIS/mb_app/save_uploadfile.aspx?oledtoffic=1", "report.docx", "doc " + u));
+        Assert.Equal(1, Convert.ToInt32(Db.Scalar("select count(*) from mis_action_log where inputor='" + u + "' and description='在线编辑后保存文件：report.docx'")));
+        Assert.Equal("请上传office格式文件", Multipart(http, "/MIS/mb_app/save_uploadfile.aspx?oledtoffic=1", "note.txt", "x"));
+    }
+
+    [Fact]
     public void FilesTests_UploadImg_SavesAppAvatarAndFlagsUser()
     {
         string u = U("avat");

@@ -131,6 +131,12 @@ public class LiaisonTests
         http.Get("/MIS/weixin_oa/work_liaison_detail_audit.aspx?id=" + id + "&work_liaison_id=MIS-T-" + title);
         Assert.Equal("已中止", Db.Scalar("select state from work_liaison where id=" + id));
         Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from work_liaison_audit where send_id=" + id + " and audit_state='待审'")));
+        // opened with the id alone
+        title = U("T");
+        id = Liaison(U("s"), U("r"), aud, title);
+        Db.Exec("insert into work_liaison_audit (send_id,work_liaison_id,audit_state,auditor,audit_result) values (" + id + ",'MIS-T-" + title + "','已审','other','不同意')");
+        http.Get("/MIS/weixin_oa/work_liaison_detail_audit.aspx?id=" + id);
+        Assert.Equal("已中止", Db.Scalar("select state from work_liaison where id=" + id));
     }
 
     [Fact]

@@ -264,6 +264,12 @@ public class MailTests
         Assert.Equal(1, Count("select count(*) from msg where Receive='mt_aud1'"));
 
         Assert.Contains("已存在 2031 年 5 月", http.Post("/MIS/hr/salary_excel_save.ashx?save=yes", form));   // month already there
+
+        // a template that lists a salary item before the year and month
+        for (int i = fields.Length - 1; i >= 0; i--)
+            Db.Exec("insert into hr_salary_template_field (template_code,field_id,colindex) values ('MT2','" + fields[i] + "','" + i + "')");
+        Assert.Equal("save_ok", http.Post("/MIS/hr/salary_excel_save.ashx?save=yes", form.Replace("MT1", "MT2").Replace("2031", "2032")));
+        Assert.Equal(1, Count("select count(*) from hr_salary_template_fieldvalue where template_code='MT2' and field_id='F01' and s_year='2032' and s_month='5'"));
     }
 
     [Fact]
