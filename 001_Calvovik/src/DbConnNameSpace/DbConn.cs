@@ -259,8 +259,14 @@ namespace DbConnNameSpace
             SqlDataAdapter myAdpter = new SqlDataAdapter(sqlStr, myConn);
             myAdpter.SelectCommand.CommandTimeout = 300;
             DataSet ds = new DataSet();
-            myAdpter.Fill(ds, tableName);
-            myConn.Close();
+            try
+            {
+                myAdpter.Fill(ds, tableName);
+            }
+            finally
+            {
+                myConn.Close();
+            }
             return ds;
         }
 
@@ -300,8 +306,14 @@ namespace DbConnNameSpace
 
 
             DataSet ds = new DataSet();
-            myAdpter.Fill(ds, tableName);
-            myConn.Close();
+            try
+            {
+                myAdpter.Fill(ds, tableName);
+            }
+            finally
+            {
+                myConn.Close();
+            }
             return ds;
         }
 
@@ -321,8 +333,14 @@ namespace DbConnNameSpace
             SqlDataAdapter myAdpter = new SqlDataAdapter(sqlStr, myConn);
             myAdpter.SelectCommand.CommandTimeout = 300;
             DataSet ds = new DataSet();
-            myAdpter.Fill(ds, startRow, endRow, tableName);
-            myConn.Close();
+            try
+            {
+                myAdpter.Fill(ds, startRow, endRow, tableName);
+            }
+            finally
+            {
+                myConn.Close();
+            }
             return ds;
         }
 
@@ -364,8 +382,14 @@ namespace DbConnNameSpace
 
 
             DataSet ds = new DataSet();
-            myAdpter.Fill(ds, startRow, endRow, tableName);
-            myConn.Close();
+            try
+            {
+                myAdpter.Fill(ds, startRow, endRow, tableName);
+            }
+            finally
+            {
+                myConn.Close();
+            }
             return ds;
 
         }
