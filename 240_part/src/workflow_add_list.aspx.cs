@@ -214,6 +214,11 @@ public partial class MIS_weixin_oa_workflow_add_list : System.Web.UI.Page
             this.user_position_all_code = position_all_code = TableU.Rows[0]["position_all_code"].ToString();
             position_level = TableU.Rows[0]["position_level"].ToString();
         }
+        if (dept_level == "" || position_level == "")
+        {
+            strvalue = "1=2";
+            return strvalue;
+        }
 
         //用于访问部门信息表
         string strdept1 = "";
