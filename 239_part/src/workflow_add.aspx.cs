@@ -425,6 +425,11 @@ public partial class MIS_app_msg_workflow_add : System.Web.UI.Page
             user_position_all_code = dt.Rows[0]["position_all_code"].ToString();
             position_level = dt.Rows[0]["position_level"].ToString();
         }
+        if (dept_level == "" || position_level == "")
+        {
+            rsbase_apply_popedomsql = "1=2";
+            return rsbase_apply_popedomsql;
+        }
 
         string dept_allstr = "";
         string rsbase_apply_dept_only = "";
