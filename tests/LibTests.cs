@@ -644,6 +644,9 @@ public class LibTests
                 Assert.All(sent, x => Assert.Contains("\"template_id\":\"TPL-LIB\"", x));
                 Assert.Contains("lib first", sent[0]);
                 Assert.Contains("k3", sent[1]);
+                // a remark with double quotes stays one JSON string
+                InPage(() => { w.SendWexinMsgNew("f", "k1", "k2", "k3", "the \"Q1\" plan", "OPEN-1", "http://x/5"); b.SendWexinMsgNew("f", "k1", "k2", "k3", "the \"Q1\" plan", "OPEN-1", "http://x/5"); });
+                lock (api.Requests) Assert.Equal(2, api.Bodies.Count(x => x.Contains("\"remark\": {\"value\":\"the \\\"Q1\\\" plan\",")));
             }
         }
         finally

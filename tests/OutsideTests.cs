@@ -244,6 +244,10 @@ public class OutsideTests
                 string sent = wx.Find("/qyweixin/cgi-bin/message/send");
                 Assert.Contains("\"touser\":\"qy-sample\"", sent);
                 Assert.Contains("测试企业微信提醒", sent);
+                // a cached token left empty by a failed fetch is fetched again
+                Db.Exec("update all_personal_value set T_value='@@@@' where info_code='T100488'");
+                Assert.Equal("\r\nok", new Http().Get("/MIS/weixin_oa_qiye/sendmsg.ashx"));
+                Assert.StartsWith("wx-token@@7200@@", (string)Db.Scalar("select T_value from all_personal_value where info_code='T100488'"));
             }
         }
         finally
