@@ -100,6 +100,9 @@ public class AttendanceTests
         // saving again updates the day's row
         h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + today + "&dept_all_code=C" + dept + "&saveflag=yes&att_user=" + worker + "&att_status=4&remark=x");
         Assert.Equal("4", Convert.ToString(Db.Scalar("select cast(att_status as nvarchar(10)) from attendance_data_mgn where username='" + worker + "'")));
+        // a user outside the editor's departments is not saved
+        h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + today + "&dept_all_code=C" + dept + "&saveflag=yes&att_user=admin&att_status=3&remark=x");
+        Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from attendance_data_mgn where username='admin'")));
         // a past day needs the back-entry right (T100268); a future day is refused to everyone
         string past = DateTime.Now.AddDays(-3).ToString("yyyy-MM-dd");
         Assert.Contains("您没有" + past + "的补录权限", h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + past + "&dept_all_code=C" + dept));
