@@ -84,6 +84,11 @@ public partial class MIS_app_callback_chat_meeting_delete_user : System.Web.UI.P
 		 }else{
 			
 			 DbConnNameSpace.DbConn DbConn_1 = new DbConnNameSpace.DbConn();
+			 DataTable dt_org = DbConn_1.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username and user_flag=0", "dt_org", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_org"];
+			 if (dt_org == null || dt_org.Rows.Count == 0)
+			 {
+				 return "{\"send_sucess\":\"0\"}";
+			 }
 			 
 			 string sql_str_del_multi_meeting = "delete from multi_meeting where username='"+sql_escape(chat_username)+"' and meeting_id='"+sql_escape(meeting_id)+"';";
 
