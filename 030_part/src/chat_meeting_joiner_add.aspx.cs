@@ -96,6 +96,12 @@ public class MIS_app_callback_chat_meeting_joiner_add : System.Web.UI.Page
 
         if (checked_username_list + "CS" != "CS" && meeting_id + "CS" != "CS")
         {
+            DataTable dt_org = new DbConn().GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username and user_flag=0", "dt_org", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_org"];
+            if (dt_org == null || dt_org.Rows.Count == 0)
+            {
+                return "{\"send_sucess\":\"0\"}";
+            }
+
             string[] checked_username_list_arr = checked_username_list.Split(',');
 
             int sum_exec_stat = 0;
