@@ -184,6 +184,9 @@ public class ChatAppTests
         string m = "d" + a;
         Member(m, a, 0); Member(m, b, 1);
         var h = new Http();
+        // only the host removes members
+        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_meeting_delete_user.aspx?" + App(b) + "&meeting_id=" + m + "&chat_username=" + a));
+        Assert.Equal(1, N("select count(*) from multi_meeting where meeting_id='" + m + "' and username='" + a + "'"));
         Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_delete_user.aspx?" + App(a) + "&meeting_id=" + m + "&chat_username=" + b));
         Assert.Equal(0, N("select count(*) from multi_meeting where meeting_id='" + m + "' and username='" + b + "'"));
         Assert.Contains("N" + b, S("select Content from msg where meeting_id='" + m + "'"));
