@@ -77,6 +77,11 @@ public partial class MIS_app_callback_chat_meeting_info : System.Web.UI.Page
 
 			DataSet ds = dbCon.GetDataSet(sql, "menuTable");
 			DataTable dt = ds.Tables["menuTable"];
+			DataTable dt_member = dbCon.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username", "dt_member", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_member"];
+			if (dt_member == null || dt_member.Rows.Count == 0)
+			{
+				dt = null;
+			}
 
 			if (dt != null && dt.Rows.Count > 0)
 			{
