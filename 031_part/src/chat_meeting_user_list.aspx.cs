@@ -77,6 +77,11 @@ public partial class MIS_app_callback_chat_meeting_user_list : System.Web.UI.Pag
 
         //当存在数据表
         DataTable sqlDT = sqlDS.Tables["menuTable"];
+        DataTable dt_member = myDbConn.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username", "dt_member", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_member"];
+        if (dt_member == null || dt_member.Rows.Count == 0)
+        {
+            sqlDT = null;
+        }
         if (sqlDT != null && sqlDT.Rows.Count > 0)
         {
             for (int i = 0; i < sqlDT.Rows.Count; i++)
