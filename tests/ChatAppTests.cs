@@ -152,6 +152,10 @@ public class ChatAppTests
         Assert.Contains("\"meeting_info\":\"0\"", info);
         Assert.Contains("\"meeting_add_username\":\"" + a + "\"", info);
         Assert.Contains("{\"meeting_info\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_info.aspx?" + App(b) + "&meeting_id=none" + a));
+        // someone outside the meeting sees neither its members nor its subject
+        string c = User("cmc");
+        Assert.Equal("[]", h.Get("/MIS/app_callback/chat_meeting_user_list.aspx?" + App(c) + "&meeting_id=" + m));
+        Assert.Contains("{\"meeting_info\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_info.aspx?" + App(c) + "&meeting_id=" + m));
     }
 
     [Fact]
