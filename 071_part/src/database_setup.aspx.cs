@@ -7,10 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls; 
 using System.Data.SqlClient; 
-using UserInfoNameSpace;
-using TabPageNameSpace;
 using BackgroundUINameSpace;
-using GenerateKeyIDNameSpace;
 
 public partial class MIS_crm_database_setup : System.Web.UI.Page
 {   

@@ -8,19 +8,9 @@ using System.Net;
 using System.IO;
 
 using DbConnNameSpace;
-using SendSMSNamespace;
-using SendMailNamespace;
-using win_order_mobileNameSpace;
-using TreeNodeNamespace;
 using UserPopedomNameSpace;
-using DeptPopedomNameSpace;
-using PhoneToUserNameSpace;
 using AppCellPopedomNamespace;
-using ProjPopedomNameSpace;
-using ordernoNamespace;
-using ActionLogNamespace;
 using AllAroundinfoNameSpace;
-using FlowHistoryNamespace;
 using CheckAppPagesnNamespace;
 
 public partial class MIS_app_msg_main_sett : System.Web.UI.Page, IRequiresSessionState

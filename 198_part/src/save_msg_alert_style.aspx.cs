@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
-using RunProClass;
 
 public partial class MIS_pc_desk_save_msg_alert_style : System.Web.UI.Page
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Web;
-using Maticsoft.DBUtility;
 
 public partial class MIS_weixin_oa_work_liaison_show:MIS_weixin_oa_work_liaison_list
 {

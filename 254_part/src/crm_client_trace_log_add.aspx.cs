@@ -3,7 +3,6 @@ using System.Web;
 
 using System.Data.SqlClient;
 
-using Maticsoft.DBUtility;//Please add references
 
 public class MIS_mb_app_crm_client_trace_log_add : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
