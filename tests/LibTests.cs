@@ -4,7 +4,7 @@ using System.Linq;
 using Xunit;
 using static Hashes;
 
-// Library jobs of 001_Calvovik that no page calls: called straight from Site.dll.
+// Library jobs of the shared classes that no page calls: called straight from Site.dll.
 [Collection("site")]
 public class LibTests
 {

@@ -1,5 +1,5 @@
 // Stand-in for the few members of LumiSoft.Net (its IMAP client and mail-message parser) that
-// 125_part/src/imap_get_list.ashx.cs calls; LumiSoft.Net is served by no package registry here.
+// src/MIS/email/imap_get_list.ashx.cs calls; LumiSoft.Net is served by no package registry here.
 // Own code: each call hands on to MailKit (ImapClient) and MimeKit (MimeMessage).
 using System;
 using System.Collections.Generic;

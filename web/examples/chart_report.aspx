@@ -3,7 +3,7 @@
 <%@ Import Namespace="Oblelor.Components" %>
 <%@ Import Namespace="System.Drawing" %>
 <script runat="server">
-    // Example of the ChartReport control (368_OblelorComponents): two rows of three points.
+    // Example of the ChartReport control (src/Oblelor/Components): two rows of three points.
     // ?type=Bar|Pie|Pie3D|PieCirque3D|Zline picks the chart kind.
     protected void Page_Load(object sender, EventArgs e)
     {

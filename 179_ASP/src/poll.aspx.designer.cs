@@ -1,5 +1,0 @@
-// Controls of poll.aspx that the compiled page class ASP.mis_app_msg_poll_aspx (179_ASP/src/ASP) sets.
-public partial class MIS_poll
-{
-    protected global::System.Web.UI.HtmlControls.HtmlForm form1;
-}
