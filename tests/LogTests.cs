@@ -236,7 +236,7 @@ public class LogTests
     public void LogTests_WorkflowAdd_PreparesTheFormAndItsMonitorStrip()
     {
         string u = U("wfa");
-        // the page works as the fixed user demo_user (first commit), who must exist in a department and position
+        // the page works as the fixed user demo_user, who must exist in a department and position
         Staff("demo_user");
         Db.Exec("insert into mis_workflow_flow(flow_name,flow_code,flow_innerid,flow_type,flow_templet_code,apply_popedom,flow_status) values('Flow " + u + "','F" + u + "','I" + u + "','0','T" + u + "','0',0)");
         Db.Exec("insert into mis_workflow_templet(templet_code,templet_newest,templet_innerid,templet_forms_code) values('T" + u + "',0,'TI" + u + "','<input name=CS01 >')");

@@ -161,19 +161,19 @@ public class LoginTests
     [Fact]
     public void WeixinLoginCheckUserBindsTheOpenidAndSetsTheCookies()
     {
-        // 243's form -> 146: the password is checked, the openid bound, the cookies set (Login.Wx)
+        // Quavovex_login_client's form -> login_check_user: the password is checked, the openid bound, the cookies set (Login.Wx)
         var http = new Http();
         Login.Wx(http, "lt_join");
         Assert.Equal("weixin", Db.Scalar("select platform from userinf_weixin where username='lt_join' and openid='openid-lt_join'"));
         Assert.DoesNotContain("账号信息已过期", http.Get("/MIS/weixin_oa/select_list_user.aspx"));
-        // 147 hands on the bound openid without a password: let in by the binding, on to curpg
+        // the WeChat login_client hands on the bound openid without a password: let in by the binding, on to curpg
         Db.Exec("update weixin_client set oa_website='" + SiteFixture.Url + "' where openid='openid-lt_join'");
         var again = new Http();
         again.Get("/MIS/weixin_oa/login_client.aspx?openid=openid-lt_join&state=1&curpg=index_mydesk");
         again.Get("/MIS/weixin_oa/login_check_user.aspx" + again.Location.Substring(again.Location.IndexOf('?')));
         Assert.EndsWith("/MIS/weixin_oa/index_mydesk.aspx", again.Location);
         Assert.DoesNotContain("账号信息已过期", again.Get("/MIS/weixin_oa/select_list_user.aspx"));
-        // 145 with a wrong password: refused, nothing bound, no cookies
+        // the WeChat Work login_check_company with a wrong password: refused, nothing bound, no cookies
         var bad = new Http();
         string pass = bad.Post("/MIS/weixin_oa_qiye/login_check_company.aspx", "username=lt_join&password=wrong&openid=lt-join-bad&allaroundcode=c&state=1");
         string url = System.Net.WebUtility.HtmlDecode(Uri.UnescapeDataString(pass.Substring("pass{CS}".Length)));
@@ -273,14 +273,14 @@ public class LoginTests
     public void WeixinRedirectsStartTheOAuthWithTheSettingsAddresses()
     {
         var http = new Http();
-        // WeChat public account (216): host from 100234 (this site, as shipped) and app id from 100236 of the vendor database
+        // WeChat public account (weixin_redirect): host from 100234 (this site, as shipped) and app id from 100236 of the vendor database
         using (new TempSetting(100236, "info_content_0", "lt-appid@@lt-secret", "oa_priverio"))
         {
             http.Get("/MIS/weixin_oa/weixin_redirect.aspx?request_url=weixin_mydesk_redirect");
             Assert.Equal(302, http.Status);
             Assert.Matches("/connect/oauth2/authorize\\?appid=lt-appid&redirect_uri=http://127.0.0.1:8080/mis/weixin_oa/weixin_mydesk_redirect.aspx&response_type=code&scope=snsapi_base&state=[0-9]{8}#wechat_redirect$", Uri.UnescapeDataString(http.Location));
         }
-        // "quavovex" account (245): host from 100204 and app id from 100236 of the site's database; state keeps the target
+        // "quavovex" account (QuavovexWeixinRedirect): host from 100204 and app id from 100236 of the site's database; state keeps the target
         using (new TempSetting(100204, "info_content_0", "oa.example:81"))
         using (new TempSetting(100236, "info_content_0", "lt-qv-appid@@lt-secret@@tpl"))
         {
@@ -288,7 +288,7 @@ public class LoginTests
             Assert.Equal(302, http.Status);
             Assert.Matches("/connect/oauth2/authorize\\?appid=lt-qv-appid&redirect_uri=http://oa.example:81/mis/weixin_oa/QuavovexWeixinRedirectUrlGo.aspx&response_type=code&scope=snsapi_base&state=[0-9]{8}weixin_news_redirect#wechat_redirect$", Uri.UnescapeDataString(http.Location));
 
-            // WeChat Work (217): corp id from the admin's T100489, host from 100204; the page sends the browser on by script
+            // WeChat Work (weixin_oa_qiye weixin_redirect): corp id from the admin's T100489, host from 100204; the page sends the browser on by script
             Db.Exec("delete from all_personal_value where info_code='T100489' and username='admin';insert into all_personal_value (info_code,username,T_value) values ('T100489','admin','lt-corp,1000002,lt-secret')");
             try
             {

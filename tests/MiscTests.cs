@@ -99,7 +99,7 @@ public class MiscTests
     [Fact]
     public void AbnormalOrderNoticeGoesFromThePollerThroughTheSenderToTheCollector()
     {
-        // 181 poll_ten_seconds -> 360 abnormal_order_notice_post (at <100204>) -> 003 abnormal_order_notice_get (at setting
+        // poll_ten_seconds -> abnormal_order_notice_post (at <100204>) -> abnormal_order_notice_get (at setting
         // abnormal_notice_get_url), all with the hourly token of setting abnormal_notice_salt
         string tag = "mtab" + DateTime.Now.Ticks;
         Db.Exec("update mis_client_abnormal_log set post_flag=1 where post_flag=0");

@@ -75,7 +75,7 @@ public class OutsideTests
             return BitConverter.ToString(h.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "").ToLower();
     }
 
-    // the hourly send_code of the server-to-server senders (072 dd_send_msg, 241 wxqy_send_msg)
+    // the hourly send_code of the server-to-server senders (dd_send_msg, wxqy_send_msg)
     static string SendCode()
     {
         return Hash("SHA1", "SECRET_PREFIX" + DateTime.Now.ToString("yyyyMMddHH") + "SECRET_SUFFIX");
@@ -323,7 +323,7 @@ public class OutsideTests
     [Fact]
     public void PollForQuavovexDrainsTheWeixinQueueThroughTheCustomerSender()
     {
-        // 181 poll_ten_seconds posts to QuavovexWeixinSmsSendUrl: here this site's 244 quavovex_weixin_sms_send.ashx
+        // poll_ten_seconds posts to QuavovexWeixinSmsSendUrl: here this site's quavovex_weixin_sms_send.ashx
         Login.User("os_qv");
         Db.Exec("delete from weixin_sms_push_list");
         Db.Exec("insert into weixin_sms_push_list (push_openid,push_content,company_sn) values ('os-qv-o1','x$@$Order 42 shipped','c1')");

@@ -151,8 +151,8 @@ public static class Login
     }
 
     // WeChat / WeChat Work / DingTalk pages (wx_GetUserEfficacy): cookies oabusyusername + oabusywxopenid of a
-    // binding in userinf_weixin, made by the WeChat login: the login form (243), read from the page, hands username, password (CSHash of "pw")
-    // and openid "openid-<username>" to login_check_user (146), which binds the openid and sets the cookies.
+    // binding in userinf_weixin, made by the WeChat login: the login form (Quavovex_login_client), read from the page, hands username, password (CSHash of "pw")
+    // and openid "openid-<username>" to login_check_user, which binds the openid and sets the cookies.
     public static void Wx(Http http, string username)
     {
         User(username);
@@ -164,7 +164,7 @@ public static class Login
     }
 
     // Pages inside the app (AppXxt_GetUserEfficacy): cookies oabusyusername + oabusyappverifycode of a
-    // mis_white_list row (ip_type 2); made here, as no page of the first commit writes it.
+    // mis_white_list row (ip_type 2); made here, as no page writes it.
     public static void App(Http http, string username)
     {
         User(username);

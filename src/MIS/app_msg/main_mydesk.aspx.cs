@@ -9,7 +9,7 @@ using System.Security;
 using System.Security.Cryptography;  
 public partial class MIS_app_msg_main_mydesk : System.Web.UI.Page
 {
-    // What the base PageBase of the merged piece gave it: the signed-in login name and its query helper.
+    // What the base PageBase of show_send_task gave it: the signed-in login name and its query helper.
     private string user_loginname { get { return username; } }
     private static class ConnectSql
     {
@@ -1044,7 +1044,7 @@ public partial class MIS_app_msg_main_mydesk : System.Web.UI.Page
         
         return newicostr;
     }
-    // Merged from the piece main_mydesk.2.aspx.cs (base PageBase): lists dispatched tasks.
+    // Lists dispatched tasks (written on the base PageBase).
     private void show_send_task()
     {
         // The date is formatted as yyyy-MM-dd so it matches pat_date text exactly; any other

@@ -11,7 +11,7 @@ using System.Data;
 /// </summary>
 public class abnormal_order_notice_get : IHttpHandler
 {
-    // one secret with the sender (360 abnormal_order_notice_post): appSettings abnormal_notice_salt
+    // one secret with the sender (abnormal_order_notice_post): appSettings abnormal_notice_salt
     private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
 
     public void ProcessRequest(HttpContext context)

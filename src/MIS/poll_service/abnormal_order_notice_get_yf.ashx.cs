@@ -13,7 +13,7 @@ using send_wx_sms_Namespace;
 
 public class abnormal_order_notice_get_yf : IHttpHandler
 {
-    // one secret with the sender (360 abnormal_order_notice_post): appSettings abnormal_notice_salt
+    // one secret with the sender (abnormal_order_notice_post): appSettings abnormal_notice_salt
     private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
 
     public void ProcessRequest(HttpContext context)

@@ -14,7 +14,7 @@ using System.Security.Cryptography;
 
 public class abnormal_order_notice_post : IHttpHandler
 {
-    // one secret with the collector (003 abnormal_order_notice_get) and the poller (181 poll_ten_seconds)
+    // one secret with the collector (abnormal_order_notice_get) and the poller (poll_ten_seconds)
     private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
 
     public void ProcessRequest(HttpContext context)

@@ -7,7 +7,7 @@ using System.Net;
 using System.Security.Cryptography;
 
 public class poll_ten_seconds : IHttpHandler {
-    // one secret with 360 abnormal_order_notice_post, which it calls: appSettings abnormal_notice_salt
+    // one secret with abnormal_order_notice_post, which it calls: appSettings abnormal_notice_salt
     private static readonly string salt_value = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_salt"];
 
     public void ProcessRequest(HttpContext context) {

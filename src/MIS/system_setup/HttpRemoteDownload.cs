@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 
-// HttpRemoteDownload: the download helper update_page_download.ashx calls (its own code was not in the first commit).
+// HttpRemoteDownload: the download helper update_page_download.ashx calls (its own code is not in the repository).
 // Fetches url into the folder path (or onto path itself when it names a file), creating the folder as needed.
 public class HttpRemoteDownload
 {

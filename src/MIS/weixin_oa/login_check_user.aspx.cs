@@ -16,7 +16,7 @@ public partial class MIS_weixin_oa_login_check_user : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
         _SQLAccessor sa = new _SQLAccessor();
-        //145, 147, 148, 243 send Base64 parts (145, 148 through Common.HtmlToText) joined by "csun" (147: "fenvalia" before curpg): username, password, openid, allaroundcode, state, curpg[, check]
+        //the login forms (WeChat Work login_check_company and login_client, WeChat login_client, Quavovex_login_client) send Base64 parts (the two WeChat Work ones through Common.HtmlToText) joined by "csun" (WeChat login_client: "fenvalia" before curpg): username, password, openid, allaroundcode, state, curpg[, check]
         string[] packed = Common.TextToHtml(HttpUtility.HtmlDecode(HttpUtility.UrlDecode(Request.RawUrl.Substring(Request.RawUrl.IndexOf('?') + 1)))).Replace("fenvalia", "csun").Split(new string[] { "csun" }, StringSplitOptions.None);
         if (packed.Length > 5)
         {

@@ -1,9 +1,9 @@
-// Gap fill for the first commit's fragment of this page: the connection that displaysmallworkrec uses and a
+// What the rest of this page, not in the repository, gave it: the connection that displaysmallworkrec uses and a
 // Page_Load (neither is in the repo). Page_Load sets only what the markup reads to draw the week: the year and
 // week its callers send (work_log_sub.aspx?day=0&year=..&week=..&username=..), else the current week, and the
 // seven dates of that week; and the three lists of that user: subordinates by the position tree (positions
-// under the user's own or assistant position, as 137 lists them), users who share their logs with the user and
-// the user's designations (mis_workrep_forward T100025, W_value 1 and 2, as 152 and 236 read them).
+// under the user's own or assistant position, as kaoqin_other_user_list_more lists them), users who share their logs with the user and
+// the user's designations (mis_workrep_forward T100025, W_value 1 and 2, as main_newmsg and work_log_reply_iframe read them).
 public partial class MIS_weixin_oa_work_log_sub
 {
     public DbConnNameSpace.DbConn connf = new DbConnNameSpace.DbConn();

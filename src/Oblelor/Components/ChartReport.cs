@@ -184,7 +184,6 @@ namespace Oblelor.Components
             }
         }
 
-        // ---- from ChartReport.2.cs ----
 		#region 图标基础参数属性
 		/// <summary>
 		/// 报表柱形组间距
@@ -349,7 +348,6 @@ namespace Oblelor.Components
 			}
 		}
 
-        // ---- from ChartReport.3.cs ----
         #region Control Property
         /// <summary>
         /// The height of Chart
@@ -607,7 +605,6 @@ namespace Oblelor.Components
 
         #endregion
 
-        // ---- from ChartReport.4.cs ----
 		#region XY轴说明文字
         /// <summary>
         /// XY轴说明文字
@@ -860,7 +857,6 @@ namespace Oblelor.Components
         }
 		#endregion
 
-        // ---- from ChartReport.5.cs ----
 		#region Custom Properties
 		[
 		Category("Appearance"),
@@ -1020,7 +1016,6 @@ namespace Oblelor.Components
 			return sTemp;
 		}
 
-        // ---- from ChartReport.6.cs ----
 		/// <summary>
 		/// Returns the largest value found in all chart rows.
 		/// </summary>
@@ -1121,7 +1116,6 @@ namespace Oblelor.Components
 			intersX = centerX - (int)ComputeCosineOffset(angle + 90d, PiePaddingRadius) + PiePaddingRadius;
 		}
 
-        // ---- from ChartReport.7.cs ----
 		/// <summary>
 		/// Returns the angle to the middle of a slice: the slice's own value counts half, earlier
 		/// slices count fully, summed over every row. Example: values 10, 20, 30 give (10 + 10) /
@@ -1267,7 +1261,6 @@ namespace Oblelor.Components
 			base.OnLoad(e);
 		}
 
-        // ---- from ChartReport.8.cs ----
 		/// <summary>
 		/// Picks the renderer from ChartType; Bar and any unlisted value both render bars, so a new
 		/// enum member must get its own case or it silently draws bars.
@@ -1292,7 +1285,6 @@ namespace Oblelor.Components
 			}
 		}
 
-        // ---- from ChartReport.9.cs ----
 		private System.Drawing.Bitmap RenderChartBitmap()
 		{
 			Bitmap image;
@@ -1551,7 +1543,6 @@ namespace Oblelor.Components
 			return image;
 		}
 
-        // ---- from ChartReport.10.cs ----
         [MethodImpl(MethodImplOptions.NoInlining)]
         private double SumRowValues()
         {
@@ -1619,7 +1610,6 @@ namespace Oblelor.Components
             return adjusted;
         }
 
-        // ---- from ChartReport.11.cs ----
         /// <summary>
         /// Builds the chart image at the control's Width x Height. With no rows only the cleared
         /// background is returned; the caller owns the Bitmap.
@@ -1831,7 +1821,6 @@ namespace Oblelor.Components
             return image;
         }
 
-        // ---- from ChartReport.13.cs ----
 		#region "Functions"
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private Bitmap RenderChartBitmap2() {
@@ -2099,7 +2088,7 @@ namespace Oblelor.Components
 		}
 		#endregion
 
-        // ---- filled in: members that no piece holds, written from how the pieces use them ----
+        // ---- members that the class uses and the repository does not hold, written from those uses ----
 
         /// <summary>
         /// The control renders as an img element whose src (set in AddAttributesToRender) streams
@@ -2159,7 +2148,7 @@ namespace Oblelor.Components
             CalculateEllipsePoint(angle, radiusX, radiusY, out pointX, out pointY);
         }
 
-        // The pieces take some caption texts from a string table (ProcessMemoryPatcher) that is not in
+        // The class takes some caption texts from a string table (ProcessMemoryPatcher) that is not in
         // the repository; these texts stay blank.
         private static string kmsq1VAyxQMbSDwUqF(object text)
         {
@@ -2182,7 +2171,7 @@ namespace Oblelor.Components
         }
 
         /// <summary>
-        /// ChartType.Pie. Its renderer is not in the repository (piece 12 is an empty body): this
+        /// ChartType.Pie. Its renderer is not in the repository: this
         /// draws the flat pie, each point's share of the total over all rows as a slice in its row's
         /// colour, from straight up clockwise, with the caption under it.
         /// </summary>

@@ -7,7 +7,7 @@ namespace Oblelor.Components
 {
     /// <summary>
     /// One data series of a ChartReport: its points, colour, border and legend text. Not in the
-    /// repository; written from how the ChartReport pieces use it (they name the same members
+    /// repository; written from how ChartReport uses it (it names the same members
     /// under several names: Color/RowColor, Text/Name/RowString, ChartPoints/Points/
     /// ChartPointCollection). Serializable because ChartReport keeps its rows in ViewState.
     /// </summary>

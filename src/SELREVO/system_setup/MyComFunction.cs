@@ -1,5 +1,5 @@
-// Page-specific types named by load_goods_time (merged .2 piece): MyComFunction (a helper object the
-// piece creates and never calls) and DBO (hands out a connection to the site database, appSettings connString).
+// Page-specific types named by load_goods_time: MyComFunction (a helper object its
+// Session login creates and never calls) and DBO (hands out a connection to the site database, appSettings connString).
 using System.Configuration;
 using System.Data.SqlClient;
 

@@ -10,7 +10,7 @@ using System.Data.SqlClient;
 
 public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
 {
-    //merged from load_goods_time.2.aspx.cs (the Session-login piece of this page)
+    //fields of the Session login of this page
 	public string tmp_astr, y, m, d, h, mi, actionType;
 	public string user_code,loginurl,user_emp_code,user_dept_code,user_dept_name,user_post_code,user_post_name,user_corporation_code,user_corporation_name,user_operating_center_code,user_is_customer,user_appoint_customer_code,user_appoint_transport_code,user_band_customer_code;
 	public MyComFunction mcf = new MyComFunction(true);
@@ -281,7 +281,7 @@ public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
         return result;
     }
 
-    //Page_Load of the .2 piece: Session login (Session["user_code"] etc., set by no page of this site);
+    //Page_Load of the Session login (Session["user_code"] etc., set by no page of this site);
     //Page_Load above uses the cookie login (oabusyusername) of the rest of the site, so this is not called
     protected void Session_Page_Load(object sender, EventArgs e)
     {
