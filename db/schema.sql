@@ -148,7 +148,7 @@ CREATE TABLE all_around_information (
 -- 100292: IP white list (info_content_0, comma separated) and black list keep days (info_content_2_bak), read on every request by DbConn.checkBlack and SqlKey
 INSERT INTO all_around_information (interid, info_content_0, info_content_2, info_content_2_bak) VALUES (100292, N'127.0.0.1', N'', N'15');
 -- 100204: this site's host, for the links the chat history, push and WeChat pages build; 100234: the same, read from
--- the vendor database (oa_priverio, loaded from this file too) by 216 weixin_redirect for its redirect_uri
+-- the vendor database (oa_priverio, loaded from this file too) by weixin_redirect for its redirect_uri
 INSERT INTO all_around_information (interid, info_content_0) VALUES (100204, N'127.0.0.1:8080');
 INSERT INTO all_around_information (interid, info_content_0) VALUES (100234, N'127.0.0.1:8080');
 -- 100024: the unit's name (info_content_0) and unique code (info_content_1), which the WeChat home needs to start
@@ -177,7 +177,7 @@ CREATE TABLE userinf_weixin (
     platform nvarchar(50) NULL
 );
 
--- used by: chat favourites (016, 043, 199 and the app chat pages)
+-- used by: chat favourites (chat_favourite, add_username_2_favorites, delete_username_from_favorites, save_msg_favorite and the app chat pages)
 CREATE TABLE Onlineuser_Favorites (
     id int IDENTITY(1,1) PRIMARY KEY,
     myname nvarchar(50) NULL,
@@ -244,7 +244,7 @@ CREATE TABLE mis_white_list (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: (shared) action log: 119 getprinterinfo, 143 load_goods_time, 005 add_excel_in
+-- used by: (shared) action log: getprinterinfo, load_goods_time, add_excel_in
 CREATE TABLE mis_action_log (
     id int IDENTITY(1,1) PRIMARY KEY,
     user_dept nvarchar(100) NULL,
@@ -258,7 +258,7 @@ CREATE TABLE mis_action_log (
     description_more ntext NULL
 );
 
--- used by: 057 cloudprinterreset, 119 getprinterinfo, 120 getprinttasklist (cloud-print client: printers of a PC)
+-- used by: cloudprinterreset, getprinterinfo, getprinttasklist (cloud-print client: printers of a PC)
 CREATE TABLE cloud_printer_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     computerSN nvarchar(50) NULL,
@@ -274,7 +274,7 @@ CREATE TABLE cloud_printer_list (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 120 getprinttasklist (print tasks waiting for a cloud printer)
+-- used by: getprinttasklist (print tasks waiting for a cloud printer)
 CREATE TABLE cloud_print_task_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     printer_id int NULL,
@@ -285,7 +285,7 @@ CREATE TABLE cloud_print_task_list (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 074 del_app_history_list (file changes queued for the app, read once)
+-- used by: del_app_history_list (file changes queued for the app, read once)
 CREATE TABLE file_edit_log (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
@@ -308,21 +308,21 @@ CREATE TABLE file_edit_log (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 102 get_dept_list (user levels)
+-- used by: get_dept_list (user levels)
 CREATE TABLE userlevel (
     id int IDENTITY(1,1) PRIMARY KEY,
     userlevel int NULL,
     pri int NULL DEFAULT 0
 );
 
--- used by: 109 get_real_ip (tenant sub-domains seen; Dbmdbconn, setting mdbString)
+-- used by: get_real_ip (tenant sub-domains seen; Dbmdbconn, setting mdbString)
 CREATE TABLE company_info (
     id int IDENTITY(1,1) PRIMARY KEY,
     login_ip nvarchar(100) NULL,
     login_time datetime NULL
 );
 
--- used by: 110 get_temp_code (one-time login codes of the PC client)
+-- used by: get_temp_code (one-time login codes of the PC client)
 CREATE TABLE userinf_temp_code (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
@@ -330,7 +330,7 @@ CREATE TABLE userinf_temp_code (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 143 load_goods_time (WeChat pick-up booking: load time slots of a branch)
+-- used by: load_goods_time (WeChat pick-up booking: load time slots of a branch)
 CREATE TABLE wxyy_load_goods_time (
     id int IDENTITY(1,1) PRIMARY KEY,
     operating_center_inner_id nvarchar(50) NULL,
@@ -346,7 +346,7 @@ CREATE TABLE wxyy_load_goods_time (
     time_state int NULL DEFAULT 0
 );
 
--- used by: 143 load_goods_time (reservations of a time slot)
+-- used by: load_goods_time (reservations of a time slot)
 CREATE TABLE wxyy_load_goods_time_reserve (
     id int IDENTITY(1,1) PRIMARY KEY,
     time_id int NULL,
@@ -360,14 +360,14 @@ CREATE TABLE wxyy_load_goods_time_reserve (
     input_time datetime NULL
 );
 
--- used by: 144 login_check_code (one-time WeChat login codes)
+-- used by: login_check_code (one-time WeChat login codes)
 CREATE TABLE weixin_login_ajaxcheck (
     id int IDENTITY(1,1) PRIMARY KEY,
     pwd nvarchar(100) NULL,
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 146 login_check_user (employees of the WeChat Work login)
+-- used by: login_check_user (employees of the WeChat Work login)
 CREATE TABLE empinf (
     id int IDENTITY(1,1) PRIMARY KEY,
     am_id nvarchar(50) NULL,
@@ -379,21 +379,21 @@ CREATE TABLE empinf (
     loginDefend int NULL DEFAULT 0
 );
 
--- used by: 146 login_check_user (cached WeChat Work access_token)
+-- used by: login_check_user (cached WeChat Work access_token)
 CREATE TABLE hkqy_access_token (
     ID int IDENTITY(1,1) PRIMARY KEY,
     value nvarchar(500) NULL,
     savetime datetime NULL
 );
 
--- used by: 146 login_check_user (cached JS-SDK jsapi_ticket)
+-- used by: login_check_user (cached JS-SDK jsapi_ticket)
 CREATE TABLE jsapi_ticket (
     ID int IDENTITY(1,1) PRIMARY KEY,
     ticket nvarchar(500) NULL,
     savetime datetime NULL
 );
 
--- used by: 146 login_check_user (signed JS-SDK sends)
+-- used by: login_check_user (signed JS-SDK sends)
 CREATE TABLE sendlog (
     ID int IDENTITY(1,1) PRIMARY KEY,
     savetime datetime NULL DEFAULT getdate(),
@@ -402,7 +402,7 @@ CREATE TABLE sendlog (
     openid nvarchar(200) NULL
 );
 
--- used by: 146 login_check_user (SYM_Getcondition/SYM_Setcondition: named flags of an employee)
+-- used by: login_check_user (SYM_Getcondition/SYM_Setcondition: named flags of an employee)
 CREATE TABLE emp_condition (
     id int IDENTITY(1,1) PRIMARY KEY,
     am_id nvarchar(50) NULL,
@@ -411,7 +411,7 @@ CREATE TABLE emp_condition (
     cond_flag nvarchar(50) NULL
 );
 
--- used by: 146 login_check_user (pwhistory: one row per password check)
+-- used by: login_check_user (pwhistory: one row per password check)
 CREATE TABLE emp_login_history (
     id int IDENTITY(1,1) PRIMARY KEY,
     am_id nvarchar(50) NULL,
@@ -420,7 +420,7 @@ CREATE TABLE emp_login_history (
     input_time datetime NULL
 );
 
--- used by: 146 login_check_user (hasVisitJurisdiction: rights denied to an employee)
+-- used by: login_check_user (hasVisitJurisdiction: rights denied to an employee)
 CREATE TABLE emp_jurisdiction (
     id int IDENTITY(1,1) PRIMARY KEY,
     am_id nvarchar(50) NULL,
@@ -428,7 +428,7 @@ CREATE TABLE emp_jurisdiction (
     forbid int NULL DEFAULT 0
 );
 
--- used by: 147 login_client, 243 Quavovex_login_client (WeChat public-account openid bound to an OA user)
+-- used by: login_client, Quavovex_login_client (WeChat public-account openid bound to an OA user)
 CREATE TABLE weixin_client (
     id int IDENTITY(1,1) PRIMARY KEY,
     openid nvarchar(200) NULL,
@@ -440,7 +440,7 @@ CREATE TABLE weixin_client (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 214 verify_code_service_ajax (priverio DB: 6-digit codes per openid)
+-- used by: verify_code_service_ajax (priverio DB: 6-digit codes per openid)
 CREATE TABLE weixin_verify_code_service (
     id int IDENTITY(1,1) PRIMARY KEY,
     openid nvarchar(200) NULL,
@@ -448,7 +448,7 @@ CREATE TABLE weixin_verify_code_service (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 219 weixin_sms_receive, 140 kaoqin_wx_aliyun_save (priverio DB: customer sites with a contract)
+-- used by: weixin_sms_receive, kaoqin_wx_aliyun_save (priverio DB: customer sites with a contract)
 CREATE TABLE customer_go2url (
     id int IDENTITY(1,1) PRIMARY KEY,
     company_sn nvarchar(100) NULL,
@@ -458,7 +458,7 @@ CREATE TABLE customer_go2url (
     over_time datetime NULL
 );
 
--- used by: 219 weixin_sms_receive, 220 weixin_sms_send (priverio DB: relayed WeChat messages)
+-- used by: weixin_sms_receive, weixin_sms_send (priverio DB: relayed WeChat messages)
 CREATE TABLE weixin_sms_push_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     company_sn nvarchar(100) NULL,
@@ -468,7 +468,7 @@ CREATE TABLE weixin_sms_push_list (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 005 add_excel_in (fixed-asset classes and their code numbering)
+-- used by: add_excel_in (fixed-asset classes and their code numbering)
 CREATE TABLE mis_capital_assets_sort (
     id int IDENTITY(1,1) PRIMARY KEY,
     sort nvarchar(50) NULL,
@@ -480,7 +480,7 @@ CREATE TABLE mis_capital_assets_sort (
     flow_num int NULL DEFAULT 0
 );
 
--- used by: 005 add_excel_in (fixed assets)
+-- used by: add_excel_in (fixed assets)
 CREATE TABLE mis_capital_assets (
     id int IDENTITY(1,1) PRIMARY KEY,
     code nvarchar(100) NULL,
@@ -511,7 +511,7 @@ CREATE TABLE mis_capital_assets (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 005 add_excel_in (users of an asset)
+-- used by: add_excel_in (users of an asset)
 CREATE TABLE mis_capital_assets_users (
     id int IDENTITY(1,1) PRIMARY KEY,
     code nvarchar(100) NULL,
@@ -525,7 +525,7 @@ CREATE TABLE mis_capital_assets_users (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: (shared) DbConn.checkBlack and SqlKey (saveSQLlog, add_mis_black_list), 118 getipsource: blocked IPs
+-- used by: (shared) DbConn.checkBlack and SqlKey (saveSQLlog, add_mis_black_list), getipsource: blocked IPs
 CREATE TABLE [dbo].[mis_black_list] (
     [id] [int] IDENTITY(1,1) NOT NULL,
     [IP] [nvarchar](100) NULL,
@@ -539,7 +539,7 @@ CREATE TABLE [dbo].[mis_black_list] (
     CONSTRAINT [PK_mis_black_list] PRIMARY KEY CLUSTERED ([id] ASC) WITH (IGNORE_DUP_KEY = OFF) ON [PRIMARY]
 ) ON [PRIMARY];
 
--- used by: (shared) SqlKey (saveSQLlog, getErrorTimes, add_mis_invade_record), 118 getipsource: attack / error log
+-- used by: (shared) SqlKey (saveSQLlog, getErrorTimes, add_mis_invade_record), getipsource: attack / error log
 CREATE TABLE [dbo].[mis_invade_record] (
     [id] [int] IDENTITY(1,1) NOT NULL,
     [invade_name] [nvarchar](100) NULL,
@@ -567,7 +567,7 @@ CREATE TABLE [dbo].[mis_client_abnormal_log] (
     CONSTRAINT [PK_mis_client_abnormal_log] PRIMARY KEY ([id])
 );
 
--- used by: (shared) SqlKey.get_ip_address, 118 getipsource: IP ranges to place names
+-- used by: (shared) SqlKey.get_ip_address, getipsource: IP ranges to place names
 CREATE TABLE [dbo].[china_ip_range] (
     [id] [int] IDENTITY(1,1) NOT NULL,
     [address] [nvarchar](200) NULL,
@@ -589,7 +589,7 @@ CREATE TABLE [dbo].[company_inf] (
 );
 INSERT INTO [dbo].[company_inf] ([company_name], [jalnevik_version], [erp_version_num], [pms_version_num]) VALUES (N'Demo Company', N'1.0', N'0', N'0');
 
--- used by: 037 chat_preson_info (app contact card: phones, fax, QQ of a colleague)
+-- used by: chat_preson_info (app contact card: phones, fax, QQ of a colleague)
 CREATE TABLE stafaddressinf (
     ID int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
@@ -604,7 +604,7 @@ CREATE TABLE stafaddressinf (
     email nvarchar(100) NULL
 );
 
--- used by: 211 uploadimg_chat_sendinfo (sort=kaoqin: attendance photos), attendance lists
+-- used by: uploadimg_chat_sendinfo (sort=kaoqin: attendance photos), attendance lists
 CREATE TABLE hr_attendance_kqimg (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
@@ -613,14 +613,14 @@ CREATE TABLE hr_attendance_kqimg (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 211 uploadimg_chat_sendinfo (wx_aliyun=1: device code -> username)
+-- used by: uploadimg_chat_sendinfo (wx_aliyun=1: device code -> username)
 CREATE TABLE user_login_mac_table (
     id int IDENTITY(1,1) PRIMARY KEY,
     mac nvarchar(200) NULL,
     username nvarchar(50) NULL
 );
 
--- used by: Common.InsertUploadFileBackupList (211 uploadimg_chat_sendinfo and other uploads)
+-- used by: Common.InsertUploadFileBackupList (uploadimg_chat_sendinfo and other uploads)
 CREATE TABLE upload_file_backup_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     act_sort int NULL DEFAULT 0,
@@ -958,7 +958,7 @@ CREATE TABLE crm_client_property_right_inf (
     property_right_pic_1 nvarchar(255) NULL
 );
 
--- used by: [crm-app] get_crm_client_trace_log_info (author's clock-ins that day); [attendance] 196 save_kaoqin, 288/103 get_kaoqin_list(_more), 104 get_last_kaoqin, 137/259 kaoqin_other_user_list(_more), 141 kaoqin_wx_localserver
+-- used by: [crm-app] get_crm_client_trace_log_info (author's clock-ins that day); [attendance] save_kaoqin, get_kaoqin_list(_more), get_last_kaoqin, kaoqin_other_user_list(_more), kaoqin_wx_localserver
 CREATE TABLE hr_attendance_time_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     attendance_code nvarchar(50) NULL,
@@ -983,12 +983,12 @@ CREATE TABLE mis_resource (
     popedom_inner_id nvarchar(50) NULL
 );
 
--- used by: 014/032 chat online counts, 175 onlineuser_favorites_user, 102 get_dept_list (read with Convert.ToInt32, so the rows must exist)
+-- used by: chat_dept_online_user_count, chat_online_user_count, onlineuser_favorites_user, get_dept_list (read with Convert.ToInt32, so the rows must exist)
 -- 100087: minutes since online_time that still count as online (info_content_0); 100074: position pri up to which a user may be online hidden (info_content_2)
 INSERT INTO all_around_information (interid, info_content_0) VALUES (100087, N'5');
 INSERT INTO all_around_information (interid, info_content_0, info_content_2) VALUES (100074, N'', N'0');
 
--- used by: [liaison] work liaison pages (weixin_oa/work_liaison_*, app_callback/work_liaison_*), desk counts (108, 111)
+-- used by: [liaison] work liaison pages (weixin_oa/work_liaison_*, app_callback/work_liaison_*), desk counts (get_news_messages_count, get_unread_notice_num)
 CREATE TABLE work_liaison (
     id int IDENTITY(1,1) PRIMARY KEY,
     work_liaison_id nvarchar(100) NULL,
@@ -1035,7 +1035,7 @@ CREATE TABLE work_liaison_audit (
     auditdate datetime NULL
 );
 
--- used by: [liaison] work_liaison_add_s (receivers of a liaison), desk counts (108, 111)
+-- used by: [liaison] work_liaison_add_s (receivers of a liaison), desk counts (get_news_messages_count, get_unread_notice_num)
 CREATE TABLE work_liaison_readable (
     id int IDENTITY(1,1) PRIMARY KEY,
     send_id int NULL,
@@ -1057,7 +1057,7 @@ CREATE TABLE work_liaison_feedback (
     feedback_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 230 work_liaison_show (a liaison with its audit and reply opinions); work_liaison keeps no deletion
+-- used by: work_liaison_show (a liaison with its audit and reply opinions); work_liaison keeps no deletion
 -- flag, and a liaison that asks no reply date shows its sending time there (the page reads a date)
 CREATE VIEW View_work_liaison_content_auditTypes AS
 SELECT w.id, w.work_liaison_id, 0 AS is_del, w.auditornot AS need_audit, w.senduserdept AS senduserdept_other,
@@ -1070,7 +1070,7 @@ SELECT w.id, w.work_liaison_id, 0 AS is_del, w.auditornot AS need_audit, w.sendu
         FROM work_liaison_feedback f WHERE f.send_id = w.id) AS reply_html
 FROM work_liaison w;
 
--- used by: 230 work_liaison_show (the main receivers, who handle a liaison)
+-- used by: work_liaison_show (the main receivers, who handle a liaison)
 CREATE VIEW view_work_liaison_sendto AS
 SELECT w.work_liaison_id, u.username AS sendtouserid
 FROM work_liaison w INNER JOIN userinf u ON w.sendto_zs_username LIKE N'%,' + u.username + N',%';
@@ -1222,7 +1222,7 @@ CREATE TABLE mis_official_document_forward (
     doc_purpose nvarchar(20) NULL
 );
 
--- used by: 083 general_formedit_audit_pass, 084 general_formedit_audit_reject: general form edit requests
+-- used by: general_formedit_audit_pass, general_formedit_audit_reject: general form edit requests
 CREATE TABLE general_formedit_main (
     id int IDENTITY(1,1) PRIMARY KEY,
     edit_order_id nvarchar(50) NULL,
@@ -1232,7 +1232,7 @@ CREATE TABLE general_formedit_main (
     state int NULL DEFAULT 0
 );
 
--- used by: 083 general_formedit_audit_pass: which tables a general form edit template updates
+-- used by: general_formedit_audit_pass: which tables a general form edit template updates
 CREATE TABLE general_formedit_templet (
     id int IDENTITY(1,1) PRIMARY KEY,
     templet_code nvarchar(50) NULL,
@@ -1241,7 +1241,7 @@ CREATE TABLE general_formedit_templet (
     returnfd nvarchar(200) NULL
 );
 
--- used by: 156 meeting_list, 157 meeting_show, 302 meeting_list_more: meeting minutes
+-- used by: meeting_list, meeting_show, meeting_list_more: meeting minutes
 CREATE TABLE meetingsummary (
     id int IDENTITY(1,1) PRIMARY KEY,
     dept_short_name nvarchar(100) NULL,
@@ -1277,10 +1277,10 @@ CREATE TABLE meetingsummary (
     readuserid ntext NULL,
     input_time datetime NULL DEFAULT getdate()
 );
--- used by: 156 meeting_list, 157 meeting_show, 302 meeting_list_more
+-- used by: meeting_list, meeting_show, meeting_list_more
 CREATE VIEW view_meetingsummary AS SELECT * FROM meetingsummary;
 
--- used by: 158 memo_list, 159 memo_list_update_file_id, 160 memo_show, 345 memo_list_more: memos
+-- used by: memo_list, memo_list_update_file_id, memo_show, memo_list_more: memos
 CREATE TABLE new_memo (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
@@ -1293,7 +1293,7 @@ CREATE TABLE new_memo (
     wait_deal nvarchar(10) NULL DEFAULT '1'
 );
 
--- used by: 231 work_log_edit, 232 work_log_edit_s_ajax, 234 work_log_my_ajax, 235 work_log_reply, 236 work_log_reply_iframe: daily work logs
+-- used by: work_log_edit, work_log_edit_s_ajax, work_log_my_ajax, work_log_reply, work_log_reply_iframe: daily work logs
 CREATE TABLE workrep (
     id int IDENTITY(1,1) PRIMARY KEY,
     task_id nvarchar(50) NULL,
@@ -1318,7 +1318,7 @@ CREATE TABLE workrep (
     superior_dept_all_code nvarchar(100) NULL
 );
 
--- used by: 232 work_log_edit_s_ajax, 236 work_log_reply_iframe: per-day work log actions (report, plan, submitted, reply)
+-- used by: work_log_edit_s_ajax, work_log_reply_iframe: per-day work log actions (report, plan, submitted, reply)
 CREATE TABLE workrep_for_day (
     id int IDENTITY(1,1) PRIMARY KEY,
     recdate datetime NULL,
@@ -1328,7 +1328,7 @@ CREATE TABLE workrep_for_day (
     action_content ntext NULL
 );
 
--- used by: 236 work_log_reply_iframe, 232 work_log_edit_s_ajax, 238 work_log_sub: who follows whose work logs (T100025)
+-- used by: work_log_reply_iframe, work_log_edit_s_ajax, work_log_sub: who follows whose work logs (T100025)
 CREATE TABLE mis_workrep_forward (
     id int IDENTITY(1,1) PRIMARY KEY,
     info_code nvarchar(50) NULL,
@@ -1339,7 +1339,7 @@ CREATE TABLE mis_workrep_forward (
     designator nvarchar(50) NULL
 );
 
--- used by: 238 work_log_sub: done-work records shown as icons in the week grid (release_time as text, matched by LIKE)
+-- used by: work_log_sub: done-work records shown as icons in the week grid (release_time as text, matched by LIKE)
 CREATE TABLE doneworkrec1 (
     id int IDENTITY(1,1) PRIMARY KEY,
     T_id nvarchar(50) NULL,
@@ -1351,7 +1351,7 @@ CREATE TABLE doneworkrec1 (
     release_man nvarchar(50) NULL
 );
 
--- used by: 239 workflow_add: serial numbers of orders
+-- used by: workflow_add: serial numbers of orders
 CREATE TABLE mis_order_flow_id (
     id int IDENTITY(1,1) PRIMARY KEY,
     order_sort nvarchar(50) NULL,
@@ -1372,7 +1372,7 @@ CREATE TABLE mis_order_flow_id (
 INSERT INTO mis_order_flow_id (order_sort, order_serial, order_prefix, order_serial_mode, order_serial_len, order_year, order_month, order_day) VALUES (N'CRM_client', 0, N'KH', N'0', 4, N'2000', N'1', N'1');
 INSERT INTO mis_order_flow_id (order_sort, order_serial, order_prefix, order_serial_mode, order_serial_len, order_year, order_month, order_day) VALUES (N'CRM_records', 0, N'BF', N'0', 4, N'2000', N'1', N'1');
 
--- used by: 239 workflow_add, 240 workflow_add_list: workflows
+-- used by: workflow_add, workflow_add_list: workflows
 CREATE TABLE mis_workflow_flow (
     id int IDENTITY(1,1) PRIMARY KEY,
     flow_name nvarchar(200) NULL,
@@ -1402,7 +1402,7 @@ CREATE TABLE mis_workflow_flow (
     apply_user ntext NULL
 );
 
--- used by: 239 workflow_add: nodes of a workflow
+-- used by: workflow_add: nodes of a workflow
 CREATE TABLE mis_workflow_flow_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     flow_list_innerid nvarchar(50) NULL,
@@ -1413,14 +1413,14 @@ CREATE TABLE mis_workflow_flow_list (
     node_group nvarchar(50) NULL
 );
 
--- used by: 239 workflow_add: flow-monitor strip of a workflow
+-- used by: workflow_add: flow-monitor strip of a workflow
 CREATE TABLE mis_workflow_monitor (
     id int IDENTITY(1,1) PRIMARY KEY,
     flow_list_innerid nvarchar(50) NULL,
     flow_monitor_code ntext NULL
 );
 
--- used by: 239 workflow_add: form templates of workflows
+-- used by: workflow_add: form templates of workflows
 CREATE TABLE mis_workflow_templet (
     id int IDENTITY(1,1) PRIMARY KEY,
     templet_code nvarchar(50) NULL,
@@ -1439,7 +1439,7 @@ CREATE TABLE mis_workflow_templet (
     get_function ntext NULL
 );
 
--- used by: 239 workflow_add: input rows of a template
+-- used by: workflow_add: input rows of a template
 CREATE TABLE mis_workflow_templet_input_rows (
     id int IDENTITY(1,1) PRIMARY KEY,
     templet_innerid nvarchar(50) NULL,
@@ -1450,7 +1450,7 @@ CREATE TABLE mis_workflow_templet_input_rows (
     col_width nvarchar(20) NULL
 );
 
--- used by: 239 workflow_add: fields hidden per node/position/user
+-- used by: workflow_add: fields hidden per node/position/user
 CREATE TABLE mis_workflow_control_filed (
     id int IDENTITY(1,1) PRIMARY KEY,
     hide_filed ntext NULL,
@@ -1461,7 +1461,7 @@ CREATE TABLE mis_workflow_control_filed (
     current_username nvarchar(50) NULL
 );
 
--- used by: 118 getipsource: city of blacklisted IP ranges
+-- used by: getipsource: city of blacklisted IP ranges
 CREATE TABLE mis_black_ip_range_site (
     id int IDENTITY(1,1) PRIMARY KEY,
     IP_Range nvarchar(100) NULL,
@@ -1469,7 +1469,7 @@ CREATE TABLE mis_black_ip_range_site (
     edit_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 163 old_data_move (company netdisk): the old shared-file store
+-- used by: old_data_move (company netdisk): the old shared-file store
 CREATE TABLE mis_share_file (
     id int IDENTITY(1,1) PRIMARY KEY,
     p_id nvarchar(50) NULL,
@@ -1495,7 +1495,7 @@ CREATE TABLE mis_share_file (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 163/164 old_data_move, 165 netdisk_personal_update, 176 cb, 186 remove: uploaded files
+-- used by: old_data_move, netdisk_personal_update, cb, remove: uploaded files
 CREATE TABLE mis_uploader_fileinf (
     id int IDENTITY(1,1) PRIMARY KEY,
     file_name nvarchar(500) NULL,
@@ -1515,7 +1515,7 @@ CREATE TABLE mis_uploader_fileinf (
     exist_other nvarchar(10) NULL DEFAULT '0'
 );
 
--- used by: 164 old_data_move, 165 netdisk_personal_update: upload log
+-- used by: old_data_move, netdisk_personal_update: upload log
 CREATE TABLE mis_uploader_filelog (
     id int IDENTITY(1,1) PRIMARY KEY,
     file_name nvarchar(500) NULL,
@@ -1527,7 +1527,7 @@ CREATE TABLE mis_uploader_filelog (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 176 cb (document editor save callback): version history of edited files
+-- used by: cb (document editor save callback): version history of edited files
 CREATE TABLE mis_uploader_file_history (
     id int IDENTITY(1,1) PRIMARY KEY,
     file_url nvarchar(1000) NULL,
@@ -1538,7 +1538,7 @@ CREATE TABLE mis_uploader_file_history (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 163 old_data_move, 187 repair_netdisk_company_bug: company netdisk
+-- used by: old_data_move, repair_netdisk_company_bug: company netdisk
 CREATE TABLE mis_netdisk_company (
     id int IDENTITY(1,1) PRIMARY KEY,
     file_name nvarchar(500) NULL,
@@ -1566,7 +1566,7 @@ CREATE TABLE mis_netdisk_company (
     old_pnd nvarchar(50) NULL
 );
 
--- used by: 164 old_data_move, 165 netdisk_personal_update: personal netdisk
+-- used by: old_data_move, netdisk_personal_update: personal netdisk
 CREATE TABLE mis_netdisk_personal (
     id int IDENTITY(1,1) PRIMARY KEY,
     file_name nvarchar(500) NULL,
@@ -1582,7 +1582,7 @@ CREATE TABLE mis_netdisk_personal (
     convert_state int NULL DEFAULT 0
 );
 
--- used by: 165 netdisk_personal_update: files waiting to be moved into the personal netdisk
+-- used by: netdisk_personal_update: files waiting to be moved into the personal netdisk
 CREATE TABLE mis_netdisk_personal_convertlist (
     id int IDENTITY(1,1) PRIMARY KEY,
     file_name nvarchar(500) NULL,
@@ -1598,7 +1598,7 @@ CREATE TABLE mis_netdisk_personal_convertlist (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 208 update_page_download: pages waiting to be downloaded by the self-update
+-- used by: update_page_download: pages waiting to be downloaded by the self-update
 CREATE TABLE page_version (
     id int IDENTITY(1,1) PRIMARY KEY,
     page_site nvarchar(500) NULL,
@@ -1854,7 +1854,7 @@ CREATE TABLE mis_print_out_order_inf (
     order_from nvarchar(100) NULL
 );
 
--- used by: [desk] poll (nt_todayovertrue), index_newmsg, main_newmsg, main_mydesk: improvement proposals (popedom_* columns: [notice] 108/111 counts)
+-- used by: [desk] poll (nt_todayovertrue), index_newmsg, main_newmsg, main_mydesk: improvement proposals (popedom_* columns: [notice] get_news_messages_count/get_unread_notice_num counts)
 CREATE TABLE overtrue_improving (
     id int IDENTITY(1,1) PRIMARY KEY,
     title nvarchar(500) NULL,
@@ -2114,13 +2114,13 @@ CREATE TABLE app_message (
     input_time datetime NULL DEFAULT getdate()
 );
 
--- used by: 137/259 kaoqin_other_user_list(_more): employee records beside userinf
+-- used by: kaoqin_other_user_list(_more): employee records beside userinf
 CREATE TABLE hr_emp_inf (
     id int IDENTITY(1,1) PRIMARY KEY,
     userinf_id int NULL
 );
 
--- used by: attendance entry and report: 007 attendance_data_input, 008 attendance_data_look
+-- used by: attendance entry and report: attendance_data_input, attendance_data_look
 CREATE TABLE attendance_data_mgn (
     id int IDENTITY(1,1) PRIMARY KEY,
     att_date datetime NULL,
@@ -2133,7 +2133,7 @@ CREATE TABLE attendance_data_mgn (
     userinfid int NULL
 );
 
--- used by: shift schedules: 079 emp_work_arrange, 080 emp_work_arrange_my, 081 emp_work_arrange_print
+-- used by: shift schedules: emp_work_arrange, emp_work_arrange_my, emp_work_arrange_print
 CREATE TABLE hr_class_arrange (
     id int IDENTITY(1,1) PRIMARY KEY,
     check_date datetime NULL,
@@ -2171,7 +2171,7 @@ CREATE TABLE hr_class_arrange (
     inputor nvarchar(50) NULL
 );
 
--- used by: attendance time plans (shifts): 079 emp_work_arrange, 080 emp_work_arrange_my, 007 attendance_data_input
+-- used by: attendance time plans (shifts): emp_work_arrange, emp_work_arrange_my, attendance_data_input
 CREATE TABLE hr_attendance_time_setting (
     attendance_id int IDENTITY(1,1) PRIMARY KEY,
     attendance_name nvarchar(100) NULL,
@@ -2197,7 +2197,7 @@ CREATE TABLE hr_attendance_time_setting (
     rest nvarchar(10) NULL
 );
 
--- used by: 079 emp_work_arrange (save_multi: schedule codes by department)
+-- used by: emp_work_arrange (save_multi: schedule codes by department)
 CREATE TABLE srrt_str (
     id int IDENTITY(1,1) PRIMARY KEY,
     STR_CODE nvarchar(50) NULL,
@@ -2205,7 +2205,7 @@ CREATE TABLE srrt_str (
     dhorder int NULL DEFAULT 0
 );
 
--- used by: 079 emp_work_arrange (save_multi: staff by department)
+-- used by: emp_work_arrange (save_multi: staff by department)
 CREATE TABLE Hr_Employees (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
@@ -2214,14 +2214,14 @@ CREATE TABLE Hr_Employees (
     status int NULL DEFAULT 0
 );
 
--- used by: 079 emp_work_arrange (save_multi: setting csid=1 id=301)
+-- used by: emp_work_arrange (save_multi: setting csid=1 id=301)
 CREATE TABLE g_set (
     id int NULL,
     csid int NULL,
     val nvarchar(100) NULL
 );
 
--- used by: 177 other_out_material_stock_order_iframe (warehouse locations)
+-- used by: other_out_material_stock_order_iframe (warehouse locations)
 CREATE TABLE scm_stock_allocation (
     id int IDENTITY(1,1) PRIMARY KEY,
     sid nvarchar(50) NULL,
@@ -2230,7 +2230,7 @@ CREATE TABLE scm_stock_allocation (
     all_name nvarchar(200) NULL
 );
 
--- used by: 177 other_out_material_stock_order_iframe (stock rolls)
+-- used by: other_out_material_stock_order_iframe (stock rolls)
 CREATE TABLE scm_product_stock_list (
     id int IDENTITY(1,1) PRIMARY KEY,
     product_code nvarchar(100) NULL,
@@ -2261,7 +2261,7 @@ CREATE TABLE scm_product_stock_list (
     lend_quantity decimal(18,4) NULL DEFAULT 0
 );
 
--- used by: 177 other_out_material_stock_order_iframe (batches locked by customer orders)
+-- used by: other_out_material_stock_order_iframe (batches locked by customer orders)
 CREATE TABLE scm_client_order_contract_list_locked_info (
     id int IDENTITY(1,1) PRIMARY KEY,
     lock_source_order_id nvarchar(50) NULL,
@@ -2272,7 +2272,7 @@ CREATE TABLE scm_client_order_contract_list_locked_info (
     split_roll_no nvarchar(100) NULL
 );
 
--- used by: 177 other_out_material_stock_order_iframe (item names: quality status and the like)
+-- used by: other_out_material_stock_order_iframe (item names: quality status and the like)
 CREATE TABLE scm_item (
     id int IDENTITY(1,1) PRIMARY KEY,
     inner_id nvarchar(50) NULL,
@@ -2559,7 +2559,7 @@ CREATE TABLE scm_consigned_processing_list (
     orderstat int NULL DEFAULT 0
 );
 
--- used by: 177 other_out_material_stock_order_iframe (ErpStockRunning.erp_lable_qrcode_batch_info: KCBQ stock labels of stock rows since split or merged)
+-- used by: other_out_material_stock_order_iframe (ErpStockRunning.erp_lable_qrcode_batch_info: KCBQ stock labels of stock rows since split or merged)
 CREATE TABLE scm_product_stock_list_id_to_batch_no (
     id int IDENTITY(1,1) PRIMARY KEY,
     product_stock_list_id nvarchar(50) NULL,
@@ -2568,14 +2568,14 @@ CREATE TABLE scm_product_stock_list_id_to_batch_no (
     split_roll_no nvarchar(100) NULL
 );
 
--- used by: 001 CheckAppPagesn.check_pagesn_ywt (device id of the "ywt" app's users)
+-- used by: CheckAppPagesn.check_pagesn_ywt (device id of the "ywt" app's users)
 CREATE TABLE userinf_app_ywt (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
     phone_sn nvarchar(200) NULL
 );
 
--- used by: 001 CheckAppPagesn.check_pagesn_rc (device id of the outside users' "rc" app)
+-- used by: CheckAppPagesn.check_pagesn_rc (device id of the outside users' "rc" app)
 CREATE TABLE out_userinf_app_rc (
     id int IDENTITY(1,1) PRIMARY KEY,
     username nvarchar(50) NULL,
