@@ -13,21 +13,20 @@ public class chat_fav_list : IHttpHandler
 		this.hc = context;
 		context.Response.ContentType = "text/plain";
 		this.username = Common.FilterWord(this.hc.Request["username"]);
-		string text = Common.FilterWord(this.hc.Request["page_sn"]);
+		string pageSn = Common.FilterWord(this.hc.Request["page_sn"]);
 		// Appending "CS" and comparing to "CS" is true when the filtered value is null or empty,
 		// so either missing parameter stops the request here.
-		if ((this.username + "CS") == "CS" || (text + "CS") == "CS")
+		if ((this.username + "CS") == "CS" || (pageSn + "CS") == "CS")
 		{
 			this.hc.Response.Write("参数错误");
 			return;
 		}
 		DbConn dbConn = new DbConn();
-		int num = 1;
 		CheckAppPagesn checkAppPagesn = new CheckAppPagesn();
-		num = checkAppPagesn.check_pagesn_db(this.username, text);
+		int pagesnCheck = checkAppPagesn.check_pagesn_db(this.username, pageSn);
 		// Only a result of exactly 1 counts as a live session; any other value ends the request
 		// with the reconnect message and the current server time.
-		if (num != 1)
+		if (pagesnCheck != 1)
 		{
 			this.hc.Response.Write("连接已断开，请尝试重新打开本界面，或重新登录。" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 			return;
@@ -48,47 +47,38 @@ public class chat_fav_list : IHttpHandler
 		string sQLString = "SELECT Onlineuser_Favorites.myname, Onlineuser_Favorites.id, Onlineuser_Favorites.username, Onlineuser_Favorites.add_time,userinf.inner_id,userinf.name, userinf.userdept, userinf.online_time, userinf.user_status, mis_position.pri,userinf.inner_id, userinf.hide_login, mis_position.userlevel FROM mis_position RIGHT OUTER JOIN userinf ON mis_position.inner_id = userinf.position_inner_id RIGHT OUTER JOIN Onlineuser_Favorites ON userinf.username = Onlineuser_Favorites.username where myname='" + this.username.Replace("'", "''") + "' order by Onlineuser_Favorites.username asc";
 		DbConn dbConn2 = new DbConn();
 		DataTable favoritesTable = dbConn2.GetDataSet(sQLString, "dt").Tables["dt"];
-		DataTable dataTable = favoritesTable;
-		string text2 = "";
+		string html = "";
 		
-		if (dataTable != null && dataTable.Rows.Count > 0)
+		if (favoritesTable != null && favoritesTable.Rows.Count > 0)
 		{
-			text2 += "<div class=\"chatlist_title\">"+"联系人列表"+"</div>";
-			text2 += "<div class=\"weui-cells\" style=\"margin-top:0;\">";
-			for (int i = 0; i < dataTable.Rows.Count; i++)
+			html += "<div class=\"chatlist_title\">"+"联系人列表"+"</div>";
+			html += "<div class=\"weui-cells\" style=\"margin-top:0;\">";
+			for (int i = 0; i < favoritesTable.Rows.Count; i++)
 			{
-				string text3 = dataTable.Rows[i]["id"].ToString();
-				string text4 = dataTable.Rows[i]["username"].ToString();
-				string text5 = dataTable.Rows[i]["name"].ToString();
-				string text6 = dataTable.Rows[i]["userdept"].ToString();
-				string text7 = dataTable.Rows[i]["inner_id"].ToString();
+				string favId = favoritesTable.Rows[i]["id"].ToString();
+				string favUsername = favoritesTable.Rows[i]["username"].ToString();
+				string favName = favoritesTable.Rows[i]["name"].ToString();
+				string favDept = favoritesTable.Rows[i]["userdept"].ToString();
+				string favInnerId = favoritesTable.Rows[i]["inner_id"].ToString();
 				// Values are JavaScript-encoded first and then HTML-encoded, because they sit
 				// inside a quoted JS argument that is itself inside an HTML attribute.
-				text2 = text2 + "<div class=\"weui-cell chatlist\" ontouchstart=\"this.style.backgroundColor='#eeeeee'\" ontouchend=\"this.style.backgroundColor='#fff'\" onclick=\"openChatPersonPage('" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(text4)) + "','" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(text5)) + "','" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(text7)) + "')\">";
+				html = html + "<div class=\"weui-cell chatlist\" ontouchstart=\"this.style.backgroundColor='#eeeeee'\" ontouchend=\"this.style.backgroundColor='#fff'\" onclick=\"openChatPersonPage('" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(favUsername)) + "','" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(favName)) + "','" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(favInnerId)) + "')\">";
 				// The photo path is built from the request's own host and the contact's inner_id;
 				// onerror swaps in a default face when that file is missing.
-				text2 = text2 + "<div class=\"weui-cell__hd\"><img class=\"chatlist_img\" src=\"http://" + HttpUtility.HtmlEncode(this.park_url) + "/files/user_pic/" + HttpUtility.HtmlEncode(text7) + "_nEO_img.jpg\" onerror=\"this.src='images/userface3.png'\"></div>";
-				text2 += "<div class=\"weui-cell__bd\">";
-				text2 = string.Concat(new string[]
-				{
-					text2,
-					"<p class=\"chatlistuser_name\" data-username=\"",
-					HttpUtility.HtmlEncode(text4),
-					"\">",
-					HttpUtility.HtmlEncode(text5),
-					"</p>"
-				});
-				text2 += "</div>";
-				text2 += "<div class=\"weui-cell__ft\"></div>";
-				text2 += "</div>";
+				html = html + "<div class=\"weui-cell__hd\"><img class=\"chatlist_img\" src=\"http://" + HttpUtility.HtmlEncode(this.park_url) + "/files/user_pic/" + HttpUtility.HtmlEncode(favInnerId) + "_nEO_img.jpg\" onerror=\"this.src='images/userface3.png'\"></div>";
+				html += "<div class=\"weui-cell__bd\">";
+				html = html + "<p class=\"chatlistuser_name\" data-username=\"" + HttpUtility.HtmlEncode(favUsername) + "\">" + HttpUtility.HtmlEncode(favName) + "</p>";
+				html += "</div>";
+				html += "<div class=\"weui-cell__ft\"></div>";
+				html += "</div>";
 			}
-			text2 += "</div>";
+			html += "</div>";
 		}
 		else
 		{
-			text2 += "暂无无记录，可点击聊天界面右上角添加。";
+			html += "暂无无记录，可点击聊天界面右上角添加。";
 		}
-		this.hc.Response.Write(text2);
+		this.hc.Response.Write(html);
 	}
 	
 	/// <summary>
