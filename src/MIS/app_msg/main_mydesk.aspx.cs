@@ -141,7 +141,7 @@ public partial class MIS_app_msg_main_mydesk : System.Web.UI.Page
         string wqfw = "";
         string wqfw3 = "";
         int i = 0;
-        bool flag1 = false;
+        bool menu_has_items = false;
         DbConnNameSpace.DbConn con = new DbConnNameSpace.DbConn();
         AppCellPopedomNamespace.AppCellPopedom userpom = new AppCellPopedomNamespace.AppCellPopedom();
         //检测菜单栏是否有数据
@@ -150,7 +150,7 @@ public partial class MIS_app_msg_main_mydesk : System.Web.UI.Page
         if (checkdt != null && checkdt.Rows.Count > 0)
         {
           if(int.Parse(checkdt.Rows[0]["itemcount"].ToString())>0){
-            flag1 = true;
+            menu_has_items = true;
           }
         }
         strql = "SELECT T_value,M_value FROM all_personal_value WHERE info_code='T100182' and username='"+username+"'";
@@ -205,7 +205,7 @@ public partial class MIS_app_msg_main_mydesk : System.Web.UI.Page
 
         wqfw = "," + wqfw + ",";
         wqfw3 = "," + wqfw3 + ",";
-        if (flag1)
+        if (menu_has_items)
         {
             checkdt = con.GetDataSet("SELECT item_name_all FROM mis_app_menu_sett where not(popedom_flag=1 or ','+popedom_position+',' like '%," + user_post_name + ",%' or ','+popedom_dept+',' like '%," + user_dept + ",%' or popedom_user+',' like '%:" + user_username + ",%')", "dt").Tables["dt"];
             if (checkdt != null && checkdt.Rows.Count > 0)

@@ -21,24 +21,24 @@ public class abnormal_order_notice_post : IHttpHandler
     {
         context.Response.ContentType = "text/html";
 
-        String flag1, flag;
-        String flag2;
+        String last_hour_password, this_hour_password;
+        String next_hour_password;
 
         DateTime dt;
         dt = System.DateTime.UtcNow.AddHours(-1);
-        flag1 = dt.ToString("yyyyMMddHH");
-        flag1 = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag1 + salt_value, "SHA1");
-        flag1 = flag1.ToUpper();
+        last_hour_password = dt.ToString("yyyyMMddHH");
+        last_hour_password = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + last_hour_password + salt_value, "SHA1");
+        last_hour_password = last_hour_password.ToUpper();
 
         dt = System.DateTime.UtcNow;
-        flag = dt.ToString("yyyyMMddHH");
-        flag = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag + salt_value, "SHA1");
-        flag = flag.ToUpper();
+        this_hour_password = dt.ToString("yyyyMMddHH");
+        this_hour_password = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + this_hour_password + salt_value, "SHA1");
+        this_hour_password = this_hour_password.ToUpper();
 
         dt = System.DateTime.UtcNow.AddHours(1);
-        flag2 = dt.ToString("yyyyMMddHH");
-        flag2 = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag2 + salt_value, "SHA1");
-        flag2 = flag2.ToUpper();
+        next_hour_password = dt.ToString("yyyyMMddHH");
+        next_hour_password = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + next_hour_password + salt_value, "SHA1");
+        next_hour_password = next_hour_password.ToUpper();
 
         String post_password;
         post_password = Common.FilterWord(System.Web.HttpContext.Current.Request["post_password"]);
@@ -46,7 +46,7 @@ public class abnormal_order_notice_post : IHttpHandler
         {
             System.Web.HttpContext.Current.Response.End();
         }
-        if (flag1 + "CS" == post_password + "CS" || flag + "CS" == post_password + "CS" || flag2 + "CS" == post_password + "CS")
+        if (last_hour_password + "CS" == post_password + "CS" || this_hour_password + "CS" == post_password + "CS" || next_hour_password + "CS" == post_password + "CS")
         {
             DbConn dbConnObj = new DbConn();
             String sqlStr;
@@ -80,8 +80,8 @@ public class abnormal_order_notice_post : IHttpHandler
             sms_dt = sms_ds.Tables["all_infoTable"];
             if (sms_dt != null && sms_dt.Rows.Count > 0)
             {
-                flag = System.DateTime.UtcNow.ToString("yyyyMMddHH");
-                flag = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + flag + salt_value, "SHA1");
+                this_hour_password = System.DateTime.UtcNow.ToString("yyyyMMddHH");
+                this_hour_password = FormsAuthentication.HashPasswordForStoringInConfigFile("click" + this_hour_password + salt_value, "SHA1");
 
                 String id;
                 String abnormal_type;
@@ -94,7 +94,7 @@ public class abnormal_order_notice_post : IHttpHandler
 
                 //服务商接收信息地址
                 String Url = System.Configuration.ConfigurationManager.AppSettings["abnormal_notice_get_url"];
-                String postdata = "post_password=" + flag;
+                String postdata = "post_password=" + this_hour_password;
                 postdata = postdata + "&client_name=" + client_name;
                 postdata = postdata + "&abnormal_type=" + abnormal_type;
                 postdata = postdata + "&abnormal_content=" + abnormal_content;
