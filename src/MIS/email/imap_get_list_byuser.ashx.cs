@@ -689,7 +689,7 @@ public class imap_get_list_byuser : IHttpHandler
         long i = 1;
         Guid g = Guid.NewGuid();
         foreach (byte b in g.ToByteArray())
-            i *= ((int)b + 1);
+            i *= (b + 1);
         return string.Format("{0:x}", i - DateTime.Now.Ticks);
     }
     private byte[] StreamToBytes(Stream stream)

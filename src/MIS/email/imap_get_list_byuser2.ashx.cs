@@ -827,7 +827,7 @@ public class imap_get_list_byuser2 : IHttpHandler
     {
         long i = 1;
         foreach (byte b in Guid.NewGuid().ToByteArray())
-            i *= ((int)b + 1);
+            i *= (b + 1);
         return string.Format("{0:x}", i - DateTime.Now.Ticks);
     }
 

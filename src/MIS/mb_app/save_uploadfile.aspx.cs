@@ -192,7 +192,7 @@ public partial class MIS_mb_app_save_uploadfile : System.Web.UI.Page
     private string GenerateStringID(){ 
         long i = 1;
         Guid g = Guid.NewGuid();
-        foreach (byte b in g.ToByteArray()){ i *= ((int)b + 1); }
+        foreach (byte b in g.ToByteArray()){ i *= (b + 1); }
         return string.Format("{0:x}", i - DateTime.Now.Ticks);
     }
 }

@@ -740,7 +740,7 @@ public class netdisk_personal_update : IHttpHandler
         long i = 1;
         Guid temp = Guid.NewGuid();
         foreach (byte b in temp.ToByteArray())
-            i *= ((int)b + 1);
+            i *= (b + 1);
         return string.Format("{0:x}", i - DateTime.Now.Ticks);
     }
 

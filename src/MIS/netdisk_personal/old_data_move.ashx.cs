@@ -283,7 +283,7 @@ public class netdisk_personal_old_data_move : IHttpHandler {
         Guid myuuid = Guid.NewGuid();
         byte[] temp = myuuid.ToByteArray();
         foreach (byte b in temp) {
-            i *= ((int)b + 1);
+            i *= (b + 1);
         }
         string id = string.Format("{0:x}", i - DateTime.Now.Ticks);
         return id;

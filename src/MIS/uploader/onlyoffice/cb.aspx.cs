@@ -160,7 +160,7 @@ public partial class mis_uploader_onlyoffice_cb : System.Web.UI.Page
     {
         long i = 1;
         foreach (byte b in Guid.NewGuid().ToByteArray())
-            i *= ((int)b + 1);
+            i *= (b + 1);
         return string.Format("{0:x}", i - DateTime.Now.Ticks);
     }
 }
