@@ -42,10 +42,10 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["AlternateText"];
+                object storedValue = ViewState["AlternateText"];
                 // An unset key or a value of any type other than string reads back as an empty
                 // string, so callers never get null here.
-                return (((obj2 == null) || !(obj2 is string)) ? string.Empty : ((string) obj2));
+                return (((storedValue == null) || !(storedValue is string)) ? string.Empty : ((string) storedValue));
             }
             set
             {
@@ -59,10 +59,10 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["IsDisplayValue"];
+                object storedValue = ViewState["IsDisplayValue"];
                 // Data labels are shown unless the flag has been stored as false. A missing key or
                 // a non-bool value counts as true.
-                return (((obj2 == null) || !(obj2 is bool)) ? true : ((bool) obj2));
+                return (((storedValue == null) || !(storedValue is bool)) ? true : ((bool) storedValue));
             }
             set
             {
@@ -75,9 +75,9 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["IsDisplayline"];
+                object storedValue = ViewState["IsDisplayline"];
                 // Helper lines follow the same rule: they are on until false is stored.
-                return (((obj2 == null) || !(obj2 is bool)) ? true : ((bool) obj2));
+                return (((storedValue == null) || !(storedValue is bool)) ? true : ((bool) storedValue));
             }
             set
             {
@@ -91,10 +91,10 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["PieValueLineWidth"];
+                object storedValue = ViewState["PieValueLineWidth"];
                 // Only a boxed float is accepted. A double or int stored under this key falls back
                 // to a width of 1.
-                return (((obj2 == null) || !(obj2 is float)) ? 1f : ((float) obj2));
+                return (((storedValue == null) || !(storedValue is float)) ? 1f : ((float) storedValue));
             }
             set
             {
@@ -107,10 +107,10 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["PieValueLineColor"];
+                object storedValue = ViewState["PieValueLineColor"];
                 // This getter has no type check. An unset key gives Black, and any stored value is
                 // cast straight to Color.
-                return ((obj2 == null) ? System.Drawing.Color.Black : ((System.Drawing.Color) obj2));
+                return ((storedValue == null) ? System.Drawing.Color.Black : ((System.Drawing.Color) storedValue));
             }
             set
             {
@@ -123,9 +123,9 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["PieValueGroupPadding"];
+                object storedValue = ViewState["PieValueGroupPadding"];
                 // An unset key or a non-int value gives the default spacing of 10.
-                return (((obj2 == null) || !(obj2 is int)) ? 10 : ((int) obj2));
+                return (((storedValue == null) || !(storedValue is int)) ? 10 : ((int) storedValue));
             }
             set
             {
@@ -139,8 +139,8 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["ChartString"];
-                return (((obj2 == null) || !(obj2 is string)) ? string.Empty : ((string) obj2));
+                object storedValue = ViewState["ChartString"];
+                return (((storedValue == null) || !(storedValue is string)) ? string.Empty : ((string) storedValue));
             }
             set
             {
@@ -154,11 +154,11 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["ChartFont"];
+                object storedValue = ViewState["ChartFont"];
                 // While no font is stored, every read builds a new 12-point bold Arial Font that
                 // is not kept in ViewState. Two reads therefore return different instances, and
                 // changes to one are not persisted.
-                return (((obj2 == null) || !(obj2 is System.Drawing.Font)) ? new System.Drawing.Font("Arial", 12, FontStyle.Bold) : ((System.Drawing.Font) obj2));
+                return (((storedValue == null) || !(storedValue is System.Drawing.Font)) ? new System.Drawing.Font("Arial", 12, FontStyle.Bold) : ((System.Drawing.Font) storedValue));
             }
             set
             {
@@ -173,10 +173,10 @@ namespace Oblelor.Components
         {
             get
             {
-                object obj2 = ViewState["ChartColor"];
+                object storedValue = ViewState["ChartColor"];
                 // The caption color falls back to Black only when the key is absent. Any stored
                 // value is cast to Color without a check.
-                return ((obj2 == null) ? System.Drawing.Color.Black : ((System.Drawing.Color) obj2));
+                return ((storedValue == null) ? System.Drawing.Color.Black : ((System.Drawing.Color) storedValue));
             }
             set
             {
@@ -198,8 +198,8 @@ namespace Oblelor.Components
 			{
 				// A missing ViewState entry means the value was never set, so the getter falls
 				// back to 8, matching DefaultValue and keeping it out of saved view state.
-				object obj=ViewState["ColumnPadding"];
-				return (obj!=null)?(int)obj:8;
+				object storedValue=ViewState["ColumnPadding"];
+				return (storedValue!=null)?(int)storedValue:8;
 			}
 			set
 			{
@@ -219,8 +219,8 @@ namespace Oblelor.Components
 			{		
 				// Only PieSmallZoom checks its range; the radii, spacing and 3D height accept any
 				// int, including zero or negative.
-				object obj=ViewState["PieYRadius"];
-				return (obj!=null)?(int)obj:100;			
+				object storedValue=ViewState["PieYRadius"];
+				return (storedValue!=null)?(int)storedValue:100;			
 			}
 			set
 			{
@@ -238,8 +238,8 @@ namespace Oblelor.Components
 		{
 			get
 			{
-				object obj=ViewState["PieXRadius"];
-				return (obj!=null)?(int)obj:100;			
+				object storedValue=ViewState["PieXRadius"];
+				return (storedValue!=null)?(int)storedValue:100;			
 			}
 			set
 			{
@@ -257,8 +257,8 @@ namespace Oblelor.Components
 		{
 			get
 			{		
-				object obj=ViewState["PieSmallZoom"];
-				return (obj!=null)?(int)obj:75;
+				object storedValue=ViewState["PieSmallZoom"];
+				return (storedValue!=null)?(int)storedValue:75;
 			}
 			set
 			{
@@ -283,8 +283,8 @@ namespace Oblelor.Components
 		{
 			get
 			{
-				object obj=ViewState["PiePaddingRadius"];
-				return (obj!=null)?(int)obj:4;				
+				object storedValue=ViewState["PiePaddingRadius"];
+				return (storedValue!=null)?(int)storedValue:4;				
 			}
 			set
 			{
@@ -302,8 +302,8 @@ namespace Oblelor.Components
 		{
 			get
 			{
-				object obj=ViewState["Pie3DHeight"];
-				return (obj!=null)?(int)obj:10;		
+				object storedValue=ViewState["Pie3DHeight"];
+				return (storedValue!=null)?(int)storedValue:10;		
 			}
 			set
 			{
@@ -1039,14 +1039,12 @@ namespace Oblelor.Components
 
 		private double ComputeSineOffset(double angle, int cnt)
 		{
-			double ret = Math.Sin(angle * Math.PI / 180d) * cnt;
-			return ret;
+			return Math.Sin(angle * Math.PI / 180d) * cnt;
 		}
 
 		private double ComputeCosineOffset(double angle, int cnt)
 		{
-			double ret = Math.Cos(angle * Math.PI / 180d) * cnt;
-			return ret;
+			return Math.Cos(angle * Math.PI / 180d) * cnt;
 		}
 
 		/// <summary>
@@ -1131,7 +1129,7 @@ namespace Oblelor.Components
 			{
 				for (int column = 0; column <= sliceIndex; column++)
 				{
-					float cellValue = ToSingle(GetValueAt(GetRowValues(ChartRowCollection[row]), column));
+					float cellValue = float.Parse(ChartRowCollection[row].Values[column]);
 
 					value = Convert.ToDouble(cellValue.ToString());
 
@@ -1270,22 +1268,22 @@ namespace Oblelor.Components
 			switch (this.ChartType)
 			{
 				case ChartType.Bar:
-					return RenderChartBitmap();
+					return DrawBarChart();
 				case ChartType.Pie:
-					return BuildChartImage();
+					return DrawPieChart();
 				case ChartType.Pie3D:
-					return RenderChartBitmap2();
+					return DrawPie3DChart();
 				case ChartType.PieCirque3D:
-					return RenderChart();
+					return DrawPieCirque3DChart();
 				case ChartType.Zline:
-					return CreateChartBitmap();
+					return DrawZlineChart();
 				// Falls back to the bar renderer rather than throwing.
 				default:
-					return RenderChartBitmap();
+					return DrawBarChart();
 			}
 		}
 
-		private System.Drawing.Bitmap RenderChartBitmap()
+		private System.Drawing.Bitmap DrawBarChart()
 		{
 			Bitmap image;
 			Graphics g;
@@ -1546,16 +1544,16 @@ namespace Oblelor.Components
         [MethodImpl(MethodImplOptions.NoInlining)]
         private double SumRowValues()
         {
-            double num = 0.0;
+            double sum = 0.0;
             // Row and value counts are read again on every pass, not cached.
-            for (int index1 = 0; index1 < GetRowCount(ChartRowCollection); ++index1)
+            for (int rowIndex = 0; rowIndex < ChartRowCollection.Count; ++rowIndex)
             {
-                for (int index2 = 0; index2 < GetCount(GetRowValues(GetRow(ChartRowCollection, index1))); ++index2)
+                for (int pointIndex = 0; pointIndex < ChartRowCollection[rowIndex].Values.Count; ++pointIndex)
                 {
                     try
                     {
-                        float value = GetNumericValue(GetValue(GetRowValues(GetRow(ChartRowCollection, index1)), index2));
-                        num += ParseDouble(value.ToString());
+                        float value = float.Parse(ChartRowCollection[rowIndex].Values[pointIndex]);
+                        sum += double.Parse(value.ToString());
                     }
                     catch (Exception ex)
                     {
@@ -1565,14 +1563,13 @@ namespace Oblelor.Components
                     }
                 }
             }
-            return num;
+            return sum;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private int GetFirstRowLength()
         {
-            int num = GetCount(GetRowValues(GetRow(ChartRowCollection, 0)));
-            return num;
+            return ChartRowCollection[0].Values.Count;
         }
 
         /// <summary>
@@ -1614,7 +1611,7 @@ namespace Oblelor.Components
         /// Builds the chart image at the control's Width x Height. With no rows only the cleared
         /// background is returned; the caller owns the Bitmap.
         /// </summary>
-        private Bitmap CreateChartBitmap()
+        private Bitmap DrawZlineChart()
         {
             Bitmap image = new Bitmap((int)Width.Value, (int)Height.Value);
             Graphics g = Graphics.FromImage(image);
@@ -1823,7 +1820,7 @@ namespace Oblelor.Components
 
 		#region "Functions"
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private Bitmap RenderChartBitmap2() {
+		private Bitmap DrawPie3DChart() {
 			Bitmap bitmap = new Bitmap((int)this.Width.Value, (int)this.Height.Value);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			graphics.Clear(this.BackColor);
@@ -1999,7 +1996,7 @@ namespace Oblelor.Components
 						// raised by Pie3DHeight so it meets the top face. Adding 360 before the
 						// modulo keeps negative start angles in range.
 						midAngle = (360d + angle + sweep / 2f) % 360d;
-						GetEllipsePoint(midAngle, PieXRadius, PieYRadius, out edgeX, out edgeY);
+						CalculateEllipsePoint(midAngle, PieXRadius, PieYRadius, out edgeX, out edgeY);
 						edgeX = sliceX + edgeX + PieXRadius;
 						edgeY = sliceY + edgeY + PieYRadius - Pie3DHeight;
 						graphics.DrawLine(new Pen(PieValueLineColor, (float)PieValueLineWidth), edgeX, edgeY, labelX, labelY);
@@ -2045,7 +2042,7 @@ namespace Oblelor.Components
 						sweep = (float)point.ChartPointValue / (float)total * 360f;
 						angle -= sweep;
 						midAngle = (360d + angle + sweep / 2f) % 360d;
-						GetEllipsePoint(midAngle, PieXRadius, PieYRadius, out edgeX, out edgeY);
+						CalculateEllipsePoint(midAngle, PieXRadius, PieYRadius, out edgeX, out edgeY);
 						edgeX = sliceX + edgeX + PieXRadius;
 						edgeY = sliceY + edgeY + PieYRadius - Pie3DHeight;
 						graphics.DrawLine(new Pen(PieValueLineColor, (float)PieValueLineWidth), edgeX, edgeY, labelX, labelY);
@@ -2098,56 +2095,6 @@ namespace Oblelor.Components
         {
         }
 
-        private static ChartRow GetRow(ChartRowCollection rows, int index)
-        {
-            return rows[index];
-        }
-
-        private static int GetRowCount(ChartRowCollection rows)
-        {
-            return rows.Count;
-        }
-
-        private static System.Collections.Generic.List<string> GetRowValues(ChartRow row)
-        {
-            return row.Values;
-        }
-
-        private static int GetCount(System.Collections.Generic.List<string> values)
-        {
-            return values.Count;
-        }
-
-        private static string GetValueAt(System.Collections.Generic.List<string> values, int index)
-        {
-            return values[index];
-        }
-
-        private static string GetValue(System.Collections.Generic.List<string> values, int index)
-        {
-            return values[index];
-        }
-
-        private static float ToSingle(string value)
-        {
-            return float.Parse(value);
-        }
-
-        private static float GetNumericValue(string value)
-        {
-            return float.Parse(value);
-        }
-
-        private static double ParseDouble(string value)
-        {
-            return double.Parse(value);
-        }
-
-        private void GetEllipsePoint(double angle, int radiusX, int radiusY, out int pointX, out int pointY)
-        {
-            CalculateEllipsePoint(angle, radiusX, radiusY, out pointX, out pointY);
-        }
-
         // The class takes some caption texts from a string table (ProcessMemoryPatcher) that is not in
         // the repository; these texts stay blank.
         private static string kmsq1VAyxQMbSDwUqF(object text)
@@ -2175,7 +2122,7 @@ namespace Oblelor.Components
         /// draws the flat pie, each point's share of the total over all rows as a slice in its row's
         /// colour, from straight up clockwise, with the caption under it.
         /// </summary>
-        private Bitmap BuildChartImage()
+        private Bitmap DrawPieChart()
         {
             Bitmap image = new Bitmap((int)Width.Value, (int)Height.Value);
             Graphics g = Graphics.FromImage(image);
@@ -2209,9 +2156,9 @@ namespace Oblelor.Components
         /// ChartType.PieCirque3D. Its renderer is not in the repository: this draws the 3D pie and
         /// cuts out the inner ring, PieSmallZoom percent of the radii, in the data background colour.
         /// </summary>
-        private Bitmap RenderChart()
+        private Bitmap DrawPieCirque3DChart()
         {
-            Bitmap image = RenderChartBitmap2();
+            Bitmap image = DrawPie3DChart();
             if (ChartRowCollection.Count <= 0)
             {
                 return image;
