@@ -1744,7 +1744,7 @@ namespace Oblelor.Components
                 for (int j = 0; j < colCount; j++)
                 {
                     int pointX = rimSizeF.X + j * colWidth + colOffset;
-                    ChartPoint chartPoint = (ChartPoint)row.Points[j];
+                    ChartPoint chartPoint = row.ChartPoints[j];
                     // The value is truncated to an int before scaling, so 7.9 is plotted at 7. The
                     // maximum is truncated too, so a maximum below 1 divides by zero.
                     int pointY = (int)chartPoint.Value;
@@ -1786,7 +1786,7 @@ namespace Oblelor.Components
                     {
                         // Category labels are redrawn at the same spot for every row, so the last
                         // row's names are the ones that stay visible.
-                        string label = (string)chartPoint.Name;
+                        string label = chartPoint.Text;
                         SizeF labelSize = g.MeasureString(label, FontXYDes);
                         int labelX = Convert.ToInt32(pointX - labelSize.Width / 2f);
                         g.DrawString(label, FontXYDes, new SolidBrush(FontXYColor), labelX, rimSizeF.Y + rimSizeF.Height + 5);
@@ -1808,7 +1808,7 @@ namespace Oblelor.Components
                 for (int i = 0; i < rowCount; i++)
                 {
                     var row = ChartRowCollection[i];
-                    string rowName = (string)row.Name;
+                    string rowName = row.Text;
                     g.FillRectangle(new SolidBrush(row.Color), maxRimSizeF.X + maxRimSizeF.Width - maxRimSizeF.Width / 8, legendY, 18, legendHeight - 2);
                     g.DrawString(rowName, FontRightDes, new SolidBrush(FontRightColor), maxRimSizeF.X + maxRimSizeF.Width - maxRimSizeF.Width / 8 + 20, legendY);
                     legendY += legendHeight;
@@ -1893,11 +1893,11 @@ namespace Oblelor.Components
 				CalculateLabelPosition(pointIndex, pieX, pieY, out sliceX, out sliceY);
 				for (rowIndex = 0; rowIndex < rowCount; rowIndex++) {
 					row = (ChartRow)this.ChartRowCollection[rowIndex];
-					point = (ChartPoint)row.ChartPointCollection[pointIndex];
+					point = row.ChartPoints[pointIndex];
 					// Sweep is this point's share of the grand total over every row, so all slices
 					// of all rows together fill 360 degrees. For example, a value of 25 out of a
 					// total of 200 gives 45 degrees.
-					sweep = (float)point.ChartPointValue / (float)total * 360f;
+					sweep = point.Value / (float)total * 360f;
 					float endAngle = angle + sweep;
 					// The slice that crosses the bottom is left for the second pass, so the slices
 					// in front are painted last and overlap the ones behind.
@@ -1912,9 +1912,9 @@ namespace Oblelor.Components
 					// is solid.
 					for (depth = 0; depth < Pie3DHeight; depth++) {
 						if (depth == Pie3DHeight - 1) {
-							graphics.FillPie(new SolidBrush(row.RowColor), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
+							graphics.FillPie(new SolidBrush(row.Color), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
 						} else {
-							graphics.FillPie(new HatchBrush(HatchStyle.Percent50, row.RowColor), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
+							graphics.FillPie(new HatchBrush(HatchStyle.Percent50, row.Color), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
 						}
 					}
 					angle += sweep;
@@ -1933,14 +1933,14 @@ namespace Oblelor.Components
 				CalculateLabelPosition(pointIndex, pieX, pieY, out sliceX, out sliceY);
 				for (rowIndex = rowCount - 1; rowIndex >= 0; rowIndex--) {
 					row = (ChartRow)this.ChartRowCollection[rowIndex];
-					point = (ChartPoint)row.ChartPointCollection[pointIndex];
-					sweep = (float)point.ChartPointValue / (float)total * 360f;
+					point = row.ChartPoints[pointIndex];
+					sweep = point.Value / (float)total * 360f;
 					angle -= sweep;
 					for (depth = 0; depth < Pie3DHeight; depth++) {
 						if (depth == Pie3DHeight - 1) {
-							graphics.FillPie(new SolidBrush(row.RowColor), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
+							graphics.FillPie(new SolidBrush(row.Color), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
 						} else {
-							graphics.FillPie(new HatchBrush(HatchStyle.Percent50, row.RowColor), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
+							graphics.FillPie(new HatchBrush(HatchStyle.Percent50, row.Color), sliceX, sliceY - depth, pieWidth, pieHeight, angle, sweep);
 						}
 					}
 					// The split slice is drawn only by this pass, so the loop ends once it is
@@ -1982,7 +1982,7 @@ namespace Oblelor.Components
 						break;
 					}
 					CalculateLabelPosition(pointIndex, pieX, pieY, out sliceX, out sliceY);
-					text = ((ChartPoint)((ChartRow)this.ChartRowCollection[0]).ChartPointCollection[pointIndex]).ChartPointString;
+					text = this.ChartRowCollection[0].ChartPoints[pointIndex].Text;
 					textSize = graphics.MeasureString((string)ResolveText(DecodeText(ProcessMemoryPatcher.ReadResourceString(11172), 120203463)), FontXYDes);
 					textHeight = (int)textSize.Height;
 					labelY += textHeight;
@@ -1990,8 +1990,8 @@ namespace Oblelor.Components
 					for (rowIndex = 0; rowIndex < rowCount; rowIndex++) {
 						labelY += lineHeight;
 						row = (ChartRow)this.ChartRowCollection[rowIndex];
-						point = (ChartPoint)row.ChartPointCollection[pointIndex];
-						sweep = (float)point.ChartPointValue / (float)total * 360f;
+						point = row.ChartPoints[pointIndex];
+						sweep = point.Value / (float)total * 360f;
 						// The leader line starts at the middle of the slice, on the ellipse edge,
 						// raised by Pie3DHeight so it meets the top face. Adding 360 before the
 						// modulo keeps negative start angles in range.
@@ -2000,9 +2000,9 @@ namespace Oblelor.Components
 						edgeX = sliceX + edgeX + PieXRadius;
 						edgeY = sliceY + edgeY + PieYRadius - Pie3DHeight;
 						graphics.DrawLine(new Pen(PieValueLineColor, (float)PieValueLineWidth), edgeX, edgeY, labelX, labelY);
-						percent = point.ChartPointValue * 100d / total;
+						percent = point.Value * 100d / total;
 						parts = new object[4];
-						parts[0] = point.ChartPointValue;
+						parts[0] = point.Value;
 						parts[1] = ResolveText(DecodeText(ProcessMemoryPatcher.ReadResourceString(11144), 58881734));
 						parts[2] = percent.ToString((string)ResolveText(DecodeText(ProcessMemoryPatcher.ReadResourceString(11100), 1513118763)));
 						parts[3] = ResolveText(DecodeText(ProcessMemoryPatcher.ReadResourceString(11088), 341712608));
@@ -2026,7 +2026,7 @@ namespace Oblelor.Components
 				lineHeight = (int)textSize.Height + 3;
 				for (pointIndex = pointCount - 1; pointIndex >= 0; pointIndex--) {
 					CalculateLabelPosition(pointIndex, pieX, pieY, out sliceX, out sliceY);
-					text = ((ChartPoint)((ChartRow)this.ChartRowCollection[0]).ChartPointCollection[pointIndex]).ChartPointString;
+					text = this.ChartRowCollection[0].ChartPoints[pointIndex].Text;
 					textSize = graphics.MeasureString(text, FontXYDes);
 					textWidth = (int)textSize.Width;
 					textSize = graphics.MeasureString(text, FontXYDes);
@@ -2038,17 +2038,17 @@ namespace Oblelor.Components
 					for (rowIndex = rowCount - 1; rowIndex >= 0; rowIndex--) {
 						labelY += lineHeight;
 						row = (ChartRow)this.ChartRowCollection[rowIndex];
-						point = (ChartPoint)row.ChartPointCollection[pointIndex];
-						sweep = (float)point.ChartPointValue / (float)total * 360f;
+						point = row.ChartPoints[pointIndex];
+						sweep = point.Value / (float)total * 360f;
 						angle -= sweep;
 						midAngle = (360d + angle + sweep / 2f) % 360d;
 						CalculateEllipsePoint(midAngle, PieXRadius, PieYRadius, out edgeX, out edgeY);
 						edgeX = sliceX + edgeX + PieXRadius;
 						edgeY = sliceY + edgeY + PieYRadius - Pie3DHeight;
 						graphics.DrawLine(new Pen(PieValueLineColor, (float)PieValueLineWidth), edgeX, edgeY, labelX, labelY);
-						percent = point.ChartPointValue * 100d / total;
+						percent = point.Value * 100d / total;
 						parts = new object[4];
-						parts[0] = point.ChartPointValue;
+						parts[0] = point.Value;
 						parts[1] = ResolveText(DecodeText(ProcessMemoryPatcher.ReadResourceString(10972), 321685382));
 						parts[2] = percent.ToString((string)ResolveText(DecodeText(ProcessMemoryPatcher.ReadResourceString(11000), 805000355)));
 						parts[3] = ResolveText(DecodeText(ProcessMemoryPatcher.ReadResourceString(10960), 1835453275));
@@ -2074,8 +2074,8 @@ namespace Oblelor.Components
 				// sixteenth of the bounds height.
 				int legendY = bounds.Top + bounds.Height / 16 - legendItems.Count * legendLineHeight / 2;
 				for (int legendIndex = 0; legendIndex < rowCount; legendIndex++) {
-					string legendText = ((ChartRow)this.ChartRowCollection[legendIndex]).RowString;
-					graphics.FillRectangle(new SolidBrush(((ChartRow)this.ChartRowCollection[legendIndex]).RowColor), bounds.X + bounds.Width - bounds.Width / 8, legendY, 18, legendLineHeight - 2);
+					string legendText = this.ChartRowCollection[legendIndex].Text;
+					graphics.FillRectangle(new SolidBrush(this.ChartRowCollection[legendIndex].Color), bounds.X + bounds.Width - bounds.Width / 8, legendY, 18, legendLineHeight - 2);
 					graphics.DrawString(legendText, FontRightDes, new SolidBrush(FontRightColor), bounds.X + bounds.Width - bounds.Width / 8 + 20, legendY);
 					legendY += legendLineHeight;
 				}
@@ -2141,7 +2141,7 @@ namespace Oblelor.Components
                 for (int rowIndex = 0; rowIndex < ChartRowCollection.Count; rowIndex++)
                 {
                     ChartRow row = ChartRowCollection[rowIndex];
-                    float sweep = (float)(((ChartPoint)row.ChartPoints[pointIndex]).Value / total * 360d);
+                    float sweep = (float)((row.ChartPoints[pointIndex]).Value / total * 360d);
                     g.FillPie(new SolidBrush(row.Color), pieX, pieY, PieXRadius * 2, PieYRadius * 2, angle, sweep);
                     g.DrawPie(new Pen(row.BorderColor, row.BorderWidth), pieX, pieY, PieXRadius * 2, PieYRadius * 2, angle, sweep);
                     angle += sweep;

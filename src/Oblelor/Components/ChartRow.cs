@@ -7,9 +7,8 @@ namespace Oblelor.Components
 {
     /// <summary>
     /// One data series of a ChartReport: its points, colour, border and legend text. Not in the
-    /// repository; written from how ChartReport uses it (it names the same members
-    /// under several names: Color/RowColor, Text/Name/RowString, ChartPoints/Points/
-    /// ChartPointCollection). Serializable because ChartReport keeps its rows in ViewState.
+    /// repository; written from how ChartReport uses it. Serializable because ChartReport keeps its
+    /// rows in ViewState.
     /// </summary>
     [Serializable]
     public class ChartRow
@@ -31,18 +30,13 @@ namespace Oblelor.Components
         }
 
         public string Text { get { return text; } set { text = value; } }
-        public string Name { get { return text; } set { text = value; } }
-        public string RowString { get { return text; } set { text = value; } }
 
         public Color Color { get { return color; } set { color = value; } }
-        public Color RowColor { get { return color; } set { color = value; } }
 
         public Color BorderColor { get { return borderColor; } set { borderColor = value; } }
         public float BorderWidth { get { return borderWidth; } set { borderWidth = value; } }
 
         public ChartPointCollection ChartPoints { get { return points; } }
-        public ChartPointCollection Points { get { return points; } }
-        public ChartPointCollection ChartPointCollection { get { return points; } }
 
         /// <summary>The points' values as text, in point order.</summary>
         public List<string> Values
@@ -92,11 +86,8 @@ namespace Oblelor.Components
         }
 
         public string Text { get { return text; } set { text = value; } }
-        public string Name { get { return text; } set { text = value; } }
-        public string ChartPointString { get { return text; } set { text = value; } }
 
         public float Value { get { return value; } set { this.value = value; } }
-        public float ChartPointValue { get { return value; } set { this.value = value; } }
     }
 
     /// <summary>The points of a ChartRow (not in the repository; see ChartRow).</summary>
