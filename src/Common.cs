@@ -777,8 +777,7 @@ public class Common
         string[,] sqlParams = new string[,] { { "log_source_sort", log_source_sort }, { "log_source_id", log_source_id },{ "log_identify_info1", log_identify_info1 },
                                               { "log_inputor", log_inputor }, { "login_ip_addr_log", login_ip_addr_log},
                                               { "log_description", log_description }, { "log_description_more", log_description_more } };
-        int execute_rows = conn.ExecSQL(sql, sqlParams);
-        return execute_rows;
+        return conn.ExecSQL(sql, sqlParams);
     }
 
 
@@ -796,8 +795,7 @@ public class Common
         DbConnNameSpace.DbConn conn = new DbConnNameSpace.DbConn();
         string sql = "insert into upload_file_backup_list (act_sort,attmgn_year,attmgn_month,file_name,file_size,LastWriteTime,http_flag,ftp_flag,http_time,ftp_time) values (0,@attmgn_year,@attmgn_month,@file_name,@fileSize,getdate(),0,0,'2010-1-1','2010-1-1');";
         string[,] sqlParams = new string[,] { { "attmgn_year", folder_year }, { "attmgn_month", folder_month }, { "file_name", file_name }, { "fileSize", fileSize } };
-        int execute_rows = conn.ExecSQL(sql, sqlParams);
-        return execute_rows;
+        return conn.ExecSQL(sql, sqlParams);
     }
 
     /// <summary>

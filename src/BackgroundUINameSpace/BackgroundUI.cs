@@ -243,8 +243,7 @@ namespace BackgroundUINameSpace
         public string Search_term_up_T(string title, string t_width, string t_align)
         {
             // 将t_width, t_align截掉不用了，表格默认满屏、居中
-            string result = Search_term_up(title);
-            return result;
+            return Search_term_up(title);
         }
 
         /// <summary>
@@ -299,8 +298,7 @@ namespace BackgroundUINameSpace
         public string Search_result_up_t(string title, string t_width, string t_align, string button)
         {
             // 将t_width, t_align截掉不用了，表格默认满屏、居中
-            string result = Search_result_up(title, button);
-            return result;
+            return Search_result_up(title, button);
         }
 
         /// <summary>

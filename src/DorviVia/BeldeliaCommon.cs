@@ -266,8 +266,7 @@ namespace DorviVia
                 instream = response.GetResponseStream();
                 sr = new StreamReader(instream, encoding);
                 //返回结果网页（html）代码
-                string re = sr.ReadToEnd();
-                return re;
+                return sr.ReadToEnd();
             }
             catch (Exception)
             {
@@ -636,8 +635,7 @@ namespace DorviVia
 
             // Returns the raw token JSON, or null on failure, with no caching or parsing.
             string url = WeixinApiUrl + "/cgi-bin/token?grant_type=client_credential&appid=YOUR_APPID&secret=YOUR_APP_SECRET";
-            string strjson = HttpGet(url, "GET");
-            return strjson;
+            return HttpGet(url, "GET");
         }
     }
 }

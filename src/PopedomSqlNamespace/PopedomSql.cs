@@ -210,16 +210,14 @@ namespace PopedomSqlNamespace
         /// </summary>
         private string Left(string param, int length)
         {
-            string result = param.Substring(0, length);
-            return result;
+            return param.Substring(0, length);
         }
         /// <summary>
         /// Returns the last length characters. length must not exceed param.Length.
         /// </summary>
         public string Right(string param, int length)
         {
-            string result = param.Substring(param.Length - length, length);
-            return result;
+            return param.Substring(param.Length - length, length);
         }
     }
 }

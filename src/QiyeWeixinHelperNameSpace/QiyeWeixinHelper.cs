@@ -386,8 +386,7 @@ namespace QiyeWeixinHelperNameSpace
                 response = (HttpWebResponse)request.GetResponse();
                 stream = response.GetResponseStream();
                 sr = new StreamReader(stream, Encoding.UTF8);
-                string strRet = sr.ReadToEnd();
-                return strRet;
+                return sr.ReadToEnd();
             }
             catch (System.Exception)
             {
@@ -465,8 +464,7 @@ namespace QiyeWeixinHelperNameSpace
                 instream = response.GetResponseStream();
                 sr = new StreamReader(instream, encoding);
                 //返回结果网页（html）代码
-                string content = sr.ReadToEnd();
-                return content;
+                return sr.ReadToEnd();
             }
             catch (System.Exception)
             {
@@ -533,8 +531,7 @@ namespace QiyeWeixinHelperNameSpace
                 instream = response.GetResponseStream();
                 sr = new StreamReader(instream, encoding);
                 //返回结果网页（html）代码
-                string content = sr.ReadToEnd();
-                return content;
+                return sr.ReadToEnd();
             }
             catch (System.Exception)
             {

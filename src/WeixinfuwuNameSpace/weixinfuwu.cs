@@ -164,8 +164,7 @@ namespace WeixinfuwuNameSpace
                 response = (HttpWebResponse)request.GetResponse();
                 stream = response.GetResponseStream();
                 sr = new StreamReader(stream, Encoding.UTF8);
-                string str = sr.ReadToEnd();
-                return str;
+                return sr.ReadToEnd();
             }
             catch (System.Exception ex)
             {

@@ -105,8 +105,7 @@ namespace imap_client_mailkit
         {
             // Copies the fields into a new entity, so later changes to the caller's object do not
             // reach this instance.
-            SendServerConfigurationEntity entity = new SendServerConfigurationEntity { SmtpHost = AccountInf.SmtpHost, SmtpPort = AccountInf.SmtpPort, IsSsl = AccountInf.IsSsl, MailEncoding = AccountInf.MailEncoding, SenderAccount = AccountInf.SenderAccount, SenderPassword = AccountInf.SenderPassword };
-            return entity;
+            return new SendServerConfigurationEntity { SmtpHost = AccountInf.SmtpHost, SmtpPort = AccountInf.SmtpPort, IsSsl = AccountInf.IsSsl, MailEncoding = AccountInf.MailEncoding, SenderAccount = AccountInf.SenderAccount, SenderPassword = AccountInf.SenderPassword };
         }
 
         #region 依据当前用户登录imap

@@ -186,12 +186,10 @@ public partial class MIS_app_callback_del_app_history_list : System.Web.UI.Page
 
     private String Left(String param, int length)
     {
-        String result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
     public String Right(String param, int length)
     {
-        String result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 }

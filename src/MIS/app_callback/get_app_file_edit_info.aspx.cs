@@ -143,13 +143,11 @@ public class MIS_app_callback_get_app_file_edit_info : System.Web.UI.Page, Syste
 
     private string Right(string param, int length)
     {
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 
     private string Left(string param, int length)
     {
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 }

@@ -318,8 +318,7 @@ public partial class MIS_app_callback_get_mydesk_new_messages : System.Web.UI.Pa
     /// </summary>
     private string get_kaoqin_list(string username, string maxid)
     {
-        string return_value = "";
-        return return_value;
+        return "";
     }
     /// <summary>
     /// Returns notice objects newer than maxid, newest first, joined by commas without brackets. It
@@ -848,8 +847,7 @@ public partial class MIS_app_callback_get_mydesk_new_messages : System.Web.UI.Pa
     public string Left(string param, int length)
     {
         //left函数
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
     /// <summary>
     /// Returns the last length characters. For example, Right("abc", 2) returns "bc", which is how
@@ -858,7 +856,6 @@ public partial class MIS_app_callback_get_mydesk_new_messages : System.Web.UI.Pa
     public string Right(string param, int length)
     {
         //right函数
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 }

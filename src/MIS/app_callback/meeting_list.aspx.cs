@@ -157,14 +157,12 @@ public partial class MIS_app_callback_meeting_list : System.Web.UI.Page
 
     private string Left(string param, int length)
     {
-        string left = param.Substring(0, length);
-        return left;
+        return param.Substring(0, length);
     }
 
     private string Right(string param, int length)
     {
         int start = param.Length - length;
-        string right = param.Substring(start, length);
-        return right;
+        return param.Substring(start, length);
     }
 }

@@ -164,14 +164,12 @@ public partial class MIS_app_callback_meeting_list_more : System.Web.UI.Page
     //左截取字符串
     private string Left(string param, int length)
     {
-        string ret_sn = param.Substring(0, length);
-        return ret_sn;
+        return param.Substring(0, length);
     }
 
     //右截取字符串
     private string Right(string param, int length)
     {
-        string ret_sn = param.Substring(param.Length - length, length);
-        return ret_sn;
+        return param.Substring(param.Length - length, length);
     }
 }

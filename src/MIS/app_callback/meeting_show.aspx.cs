@@ -182,12 +182,10 @@ public partial class MIS_app_callback_meeting_show : System.Web.UI.Page
     }
     private string Left(string param, int length)
     {
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
     private string Right(string param, int length)
     {
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 }

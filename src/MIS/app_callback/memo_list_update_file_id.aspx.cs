@@ -103,13 +103,11 @@ private string get_memo_list(string nowusername, string file_id)
 
 private string Left(string param, int length)
 {
-    string result = param.Substring(0, length);
-    return result;
+    return param.Substring(0, length);
 }
 private string Right(string param, int length)
 {
-    string result = param.Substring(param.Length - length, length);
-    return result;
+    return param.Substring(param.Length - length, length);
 }
 
 

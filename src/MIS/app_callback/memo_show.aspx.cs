@@ -108,12 +108,10 @@ public class MIS_app_callback_memo_show : System.Web.UI.Page
 
     private string Left(string param, int length)
     {
-        string left_str = param.Substring(0, length);
-        return left_str;
+        return param.Substring(0, length);
     }
     private string Right(string param, int length)
     {
-        string right_str = param.Substring(param.Length - length, length);
-        return right_str;
+        return param.Substring(param.Length - length, length);
     }
 }

@@ -171,8 +171,7 @@ public partial class MIS_app_callback_mydesk_notice_list : System.Web.UI.Page
         //left函数的实现，带一个参数
         //param 表示传入的字符串，length表示截取左边的长度
 
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 
     public string Right(string param, int length)
@@ -180,7 +179,6 @@ public partial class MIS_app_callback_mydesk_notice_list : System.Web.UI.Page
         //right函数的实现，带一个参数
         //param 表示传入的字符串，length表示截取右边的长度
 
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 }

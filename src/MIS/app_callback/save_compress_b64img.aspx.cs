@@ -239,8 +239,7 @@ public partial class MIS_app_callback_save_compress_b64img : System.Web.UI.Page
         //byte[] 转换成 Stream
         System.IO.MemoryStream streamBitmap = new System.IO.MemoryStream(bytes);
         //Stream 转换成 Bitmap
-        Bitmap bitmap = new Bitmap((Stream)streamBitmap);
-        return bitmap;
+        return new Bitmap((Stream)streamBitmap);
     }
 
     /// <summary>

@@ -251,8 +251,7 @@ public class MIS_app_callback_uploadimg_chat_sendinfo : System.Web.UI.Page, Syst
 		// list.
 		attmgn_filesize = imgbytes.Length.ToString();
 		MemoryStream ms = new MemoryStream(imgbytes);
-		Bitmap bmap = new Bitmap(ms);
-		return bmap;
+		return new Bitmap(ms);
 	}
 
 	/// <summary>

@@ -169,14 +169,12 @@ public class MIS_app_callback_work_liaison_check_list : System.Web.UI.Page
     private string Left(string param, int length)
     {
         // Substring throws if length is negative or longer than param.
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 
     //取右边
     private string Right(string param, int length)
     {
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 }

@@ -246,14 +246,12 @@ public partial class MIS_app_callback_work_liaison_follow_list : System.Web.UI.P
     private string Left(string param, int length)
     {
         //left函数的实现，返回最左边的N位字符
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 
     private string Right(string param, int length)
     {
         //right函数的实现，返回最右边的N位字符
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 }

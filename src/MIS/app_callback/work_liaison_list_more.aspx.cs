@@ -184,8 +184,7 @@ public class MIS_app_callback_work_liaison_list_more : System.Web.UI.Page
     {
         // Substring throws if length exceeds the string, so callers check for a non-empty string
         // first.
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 
     //right函数 
@@ -193,7 +192,6 @@ public class MIS_app_callback_work_liaison_list_more : System.Web.UI.Page
     {
         //start at the index based on the lenghth of the sting minus 
         //the specified lenght and assign it a variable 
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 }

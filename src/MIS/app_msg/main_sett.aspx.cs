@@ -319,8 +319,7 @@ public partial class MIS_app_msg_main_sett : System.Web.UI.Page, IRequiresSessio
         {
             using (StreamReader sr1 = new StreamReader(e.Response.GetResponseStream()))
             {
-                string strHTML = sr1.ReadToEnd();
-                return strHTML;
+                return sr1.ReadToEnd();
             }
         }
     }

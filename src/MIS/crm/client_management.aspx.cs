@@ -971,15 +971,13 @@ public class MIS_crm_client_management : System.Web.UI.Page
     public static string Left(string param, int length)
     {
         //left为str中左起第一个字符
-        string left = param.Substring(0, length);
-        return left;
+        return param.Substring(0, length);
     }
     //从右到左截取length位
     public static string Right(string param, int length)
     {
         //right为str中右起第一个字符
-        string right = param.Substring(param.Length - length, length);
-        return right;
+        return param.Substring(param.Length - length, length);
     }
 
     /// <summary>

@@ -506,8 +506,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         {
             checkstr = " tb-div-border";
         }
-        string res = "<div class=\"wrap tb-div-height" + checkstr + "\">" + dbval + "</div>";
-        return res;
+        return "<div class=\"wrap tb-div-height" + checkstr + "\">" + dbval + "</div>";
     }
 
     //统计字符串

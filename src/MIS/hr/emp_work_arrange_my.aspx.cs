@@ -137,8 +137,7 @@ public partial class MIS_hr_emp_work_arrange_my : Page
             timestr = stime + "～" + etime;
         }
 
-        string retstr = timestr;
-        return retstr;
+        return timestr;
     }
 
     protected string newid()
@@ -152,14 +151,12 @@ public partial class MIS_hr_emp_work_arrange_my : Page
         newid();
         string border = "";
         if (borderBtmFlag == 1) border = " tb-div-border";
-        string bodyhtml = "<div class=\"etc tb-div-height" + border + "\">" + dbval + "</div>";
-        return bodyhtml;
+        return "<div class=\"etc tb-div-height" + border + "\">" + dbval + "</div>";
     }
 
     protected string divhtml(string dbval)
     {
-        string div_hml = dbval;
-        return div_hml;
+        return dbval;
     }
 
     protected int check_appear_count(string oldstr, string findstr)

@@ -99,8 +99,7 @@ public partial class MIS_hr_emp_work_arrange_print : System.Web.UI.Page
     {
         // Subtracting day-1 lands on day 1 and keeps the time of day: the 17th minus 16 days is
         // the 1st.
-        DateTime firstDay = datetime.AddDays(1 - datetime.Day);
-        return firstDay;
+        return datetime.AddDays(1 - datetime.Day);
     }
 
     //根据当前时间获取当月最后一天的时间
@@ -109,8 +108,7 @@ public partial class MIS_hr_emp_work_arrange_print : System.Web.UI.Page
         DateTime firstDay = datetime.AddDays(1 - datetime.Day);
         // Going to the 1st of next month and back one day works for any month length, including 28
         // or 29 days in February.
-        DateTime lastDay = firstDay.AddMonths(1).AddDays(-1);
-        return lastDay;
+        return firstDay.AddMonths(1).AddDays(-1);
     }
 
     protected string keepformat1(string str)
@@ -160,15 +158,13 @@ public partial class MIS_hr_emp_work_arrange_print : System.Web.UI.Page
         {
             time3 = time1 + "～" + time2;
         }
-        string return_str = time3;
-        return return_str;
+        return time3;
     }
 
     protected string newid()
     {
         tdi++;
-        string return_str = tdi.ToString();
-        return return_str;
+        return tdi.ToString();
     }
 
     protected string inputhtml(int borderBtmFlag, string dbval)
@@ -180,14 +176,12 @@ public partial class MIS_hr_emp_work_arrange_print : System.Web.UI.Page
         {
             td_width = " tb-div-border";
         }
-        string return_str = "<div class=\"etc tb-div-height" + td_width + "\">" + dbval + "</div>";
-        return return_str;
+        return "<div class=\"etc tb-div-height" + td_width + "\">" + dbval + "</div>";
     }
 
     protected string divhtml(string dbval)
     {
-        string return_str = dbval;
-        return return_str;
+        return dbval;
     }
 
     private int check_appear_count(string oldstr, string findstr)

@@ -381,8 +381,7 @@ public partial class MIS_mb_app_crm_client_add : System.Web.UI.Page
         string connStr = ConfigurationManager.AppSettings["connString"];
 
         //分配内存空间,此处的SqlConnection()命名空间：using System.Data.SqlClient;
-        SqlConnection conn = new SqlConnection(connStr);
-        return conn;
+        return new SqlConnection(connStr);
     }
 
 

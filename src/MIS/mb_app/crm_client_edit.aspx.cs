@@ -399,8 +399,7 @@ public class MIS_mb_app_crm_client_edit : System.Web.UI.Page
     public SqlConnection GetConnection()
     {
         string Conn = System.Configuration.ConfigurationManager.AppSettings["connString"];
-        SqlConnection connection = new SqlConnection(Conn);
-        return connection;
+        return new SqlConnection(Conn);
     }
     //Left截取函数
     private string Left(string param, int length)

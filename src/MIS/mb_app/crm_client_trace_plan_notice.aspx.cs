@@ -218,8 +218,7 @@ public partial class MIS_mb_app_crm_client_trace_plan_notice : System.Web.UI.Pag
     public static string Left(string param, int length)
     {
 
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
     /// <summary>
     /// C#截取字符串右边字符方法
@@ -230,8 +229,7 @@ public partial class MIS_mb_app_crm_client_trace_plan_notice : System.Web.UI.Pag
     public static string Right(string param, int length)
     {
 
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 
     protected string GetDateFormatDay(string info_time)

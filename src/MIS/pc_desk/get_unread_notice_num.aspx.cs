@@ -38,14 +38,12 @@ public partial class MIS_pc_desk_get_unread_notice_num : System.Web.UI.Page
 
     private string Left(string param, int length)
     {
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 
     private string Right(string param, int length)
     {
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 
     protected void Page_Load(object sender, EventArgs e)

@@ -88,7 +88,6 @@ public partial class MIS_pc_desk_get_user_ip : System.Web.UI.Page
     /// </summary>
     public string Left(string param, int length)
     {
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 }

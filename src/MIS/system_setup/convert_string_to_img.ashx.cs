@@ -287,8 +287,7 @@ public class convert_string_to_img : IHttpHandler
 
         byte[] buffer = Convert.FromBase64String(base64string);
         MemoryStream ms = new MemoryStream(buffer);
-        Bitmap image = new Bitmap(ms);
-        return image;
+        return new Bitmap(ms);
 
     }
 

@@ -145,8 +145,7 @@ public class sms_client : IHttpHandler
             instream = response.GetResponseStream();
             sr = new StreamReader(instream, encoding);
             //返回结果网页（html）代码
-            string content = sr.ReadToEnd();
-            return content;
+            return sr.ReadToEnd();
         }
         catch (Exception)
         {

@@ -87,15 +87,13 @@ public partial class MIS_weixin_oa_save_head_b64img : System.Web.UI.Page, System
     {
         byte[] byts = Convert.FromBase64String(base64string);
         System.IO.MemoryStream mms = new System.IO.MemoryStream(byts);
-        System.Drawing.Bitmap bm = new System.Drawing.Bitmap(mms);
-        return bm;
+        return new System.Drawing.Bitmap(mms);
     }
     //字节流转换为image
     private System.Drawing.Image ReturnPhoto(byte[] streamByte)
     {
         System.IO.MemoryStream ms = new System.IO.MemoryStream(streamByte);
-        System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
-        return img;
+        return System.Drawing.Image.FromStream(ms);
     }
     //取得用户信息
     private void get_user_info(string str1)

@@ -1603,8 +1603,7 @@ namespace Oblelor.Components
             }
             // The three-argument FromArgb builds an opaque colour, so the input's alpha is not
             // kept.
-            Color adjusted = Color.FromArgb(red, green, blue);
-            return adjusted;
+            return Color.FromArgb(red, green, blue);
         }
 
         /// <summary>

@@ -268,8 +268,7 @@ public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
     /// </summary>
     private string Left(string param, int length)
     {
-        string result = param.Substring(0, length);
-        return result;
+        return param.Substring(0, length);
     }
 
     //右截取
@@ -277,8 +276,7 @@ public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
     {
         //start at the index based on the lenght of the sting minus
         //the specified lenght and assign it a variable
-        string result = param.Substring(param.Length - length, length);
-        return result;
+        return param.Substring(param.Length - length, length);
     }
 
     //Page_Load of the Session login (Session["user_code"] etc., set by no page of this site);

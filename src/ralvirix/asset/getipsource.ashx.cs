@@ -249,8 +249,7 @@ public class getIPSource : IHttpHandler
 	        catch (Exception ex)
 	        {
 	            // 异常捕获（网络失败/JSON解析错误等）
-	            string err = $"【ERROR】{ex.ToString()}";
-	            return err;
+	            return $"【ERROR】{ex.ToString()}";
 	        }
 	        finally
 	        {
@@ -355,8 +354,7 @@ public class getIPSource : IHttpHandler
         }
 
         // 截取并清理值
-        string value = json.Substring(valueStart, valueEnd - valueStart).Trim();
-        return value;
+        return json.Substring(valueStart, valueEnd - valueStart).Trim();
     }
 
     /// <summary>

@@ -63,8 +63,7 @@ namespace Calvovik.Api.Helper
                 // trimmed, so a="1", b="" also gives "1:s".
                 string signValue = query.ToString().TrimEnd(new char[] { ':' }) + appSecretON;
 
-                string signValueS = MD5Encrypt32(signValue);
-                return signValueS;
+                return MD5Encrypt32(signValue);
 
             }
             catch (Exception ex)
@@ -135,8 +134,7 @@ namespace Calvovik.Api.Helper
             // gives 1970-01-01 08:00:01.
             DateTime dtStart = new DateTime(1970, 1, 1, 8, 0, 0);
             long lTime = dtStart.Ticks + LongStamp;
-            DateTime toNow = new DateTime(lTime);
-            return toNow;
+            return new DateTime(lTime);
         }
     }
 }
