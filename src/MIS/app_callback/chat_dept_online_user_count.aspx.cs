@@ -467,11 +467,11 @@ public partial class MIS_app_callback_chat_dept_online_user_count : System.Web.U
     }		
     private void online_time(string username)
     {
-        DbConn MyRentarixMySQLConn = new DbConn();	   	   
+        DbConn MyRentarixConn = new DbConn();	   	   
         // Two statements are sent in one batch, and both updates use the same server time.
         string condition = "update userinf set app_online_time='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "' where username='" + sql_str(username) + "';update userinf_app set app_apply_time='" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "' where username='" + sql_str(username) + "';";
 		   
-        MyRentarixMySQLConn.ExecSQL(condition);
+        MyRentarixConn.ExecSQL(condition);
     }
     ///<summary>
     ///转义SQL字符串
