@@ -75,13 +75,13 @@ public partial class MIS_app_callback_chat_meeting_info : System.Web.UI.Page
 			DbConnNameSpace.DbConn dbCon = new DbConnNameSpace.DbConn();
 			string sql = "SELECT top 1 * from multi_meeting where meeting_id='" + meeting_id.Replace("'", "''") + "' and user_flag=0;";
 
-			DataSet ds = dbCon.GetDataSet(sql, "menuTable");
-			DataTable dt = ds.Tables["menuTable"];
 			DataTable dt_member = dbCon.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username", "dt_member", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_member"];
 			if (dt_member == null || dt_member.Rows.Count == 0)
 			{
-				dt = null;
+				return "{\"meeting_info\":\"1\"}";
 			}
+			DataSet ds = dbCon.GetDataSet(sql, "menuTable");
+			DataTable dt = ds.Tables["menuTable"];
 
 			if (dt != null && dt.Rows.Count > 0)
 			{

@@ -73,15 +73,15 @@ public partial class MIS_app_callback_chat_meeting_user_list : System.Web.UI.Pag
         DbConn myDbConn = new DbConn();
         string sql = "SELECT multi_meeting.id,userinf.online_time, userinf.user_status, multi_meeting.name, multi_meeting.userdept, userinf.userdept as mydept, multi_meeting.enter_flag, multi_meeting.user_flag, multi_meeting.meeting_id, userinf.hide_login, mis_position.pri, mis_position.userlevel, multi_meeting.username FROM mis_position RIGHT OUTER JOIN userinf ON mis_position.inner_id = userinf.position_inner_id RIGHT OUTER JOIN multi_meeting ON userinf.username = multi_meeting.username WHERE multi_meeting.meeting_id='" + SqlEscape(meeting_id) + "' and enter_flag=0 ORDER BY multi_meeting.userdept,multi_meeting.name ASC";
 
+        DataTable dt_member = myDbConn.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username", "dt_member", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_member"];
+        if (dt_member == null || dt_member.Rows.Count == 0)
+        {
+            return "";
+        }
         DataSet sqlDS = myDbConn.GetDataSet(sql, "menuTable");
 
         //当存在数据表
         DataTable sqlDT = sqlDS.Tables["menuTable"];
-        DataTable dt_member = myDbConn.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username", "dt_member", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_member"];
-        if (dt_member == null || dt_member.Rows.Count == 0)
-        {
-            sqlDT = null;
-        }
         if (sqlDT != null && sqlDT.Rows.Count > 0)
         {
             for (int i = 0; i < sqlDT.Rows.Count; i++)
