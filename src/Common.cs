@@ -587,7 +587,8 @@ public class Common
     {
         string IpList = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null ? HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString() : "";
         string otherIp = HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"] != null ? HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"].ToString() : "";
-        string FinalIP = (IpList + "CS" == "CS" ? otherIp : IpList);
+        System.Net.IPAddress peer;
+        string FinalIP = (IpList + "CS" == "CS" || !System.Net.IPAddress.TryParse(otherIp, out peer) || !System.Net.IPAddress.IsLoopback(peer) ? otherIp : IpList.Substring(IpList.LastIndexOf(',') + 1).Trim());
         if (FinalIP == "::1")
         {
             FinalIP = "127.0.0.1";

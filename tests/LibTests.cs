@@ -361,6 +361,26 @@ public class LibTests
     }
 
     [Fact]
+    public void Client_address_behind_the_local_proxy_is_the_last_forwarded_entry()
+    {
+        // the tests reach the site from 127.0.0.1, as a proxy on the same machine would: the logged address is the
+        // forwarded-for entry that proxy appended, the last one
+        Func<string> logged = () => Db.Scalar("select count(*) from mis_invade_record where invade_ip='10.9.8.7' and invade_qstring like '%upload.ashx黑名单文件%'").ToString();
+        string before = logged();
+        try
+        {
+            var req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(SiteFixture.Url + "/MIS/app_callback/upload.ashx");
+            req.Headers["X-Forwarded-For"] = "192.168.5.7, 10.9.8.7";
+            using (req.GetResponse()) { }
+            Assert.Equal((int.Parse(before) + 1).ToString(), logged());
+        }
+        finally
+        {
+            Db.Exec("delete from mis_black_list where IP='10.9.8.7' or IP='127.0.0.1'");
+        }
+    }
+
+    [Fact]
     public void Stock_out_writes_the_ledger_lowers_the_total_and_the_stock_on_hand_or_for_a_sale_the_ordered_quantity()
     {
         var erp = new ErpStockRunningNameSpace.ErpStockRunning();
