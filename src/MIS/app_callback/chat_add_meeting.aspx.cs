@@ -128,11 +128,11 @@ public partial class MIS_app_callback_chat_add_meeting : System.Web.UI.Page
                 /***加入記錄動態-開始***/
         
                 string remote_client_ip = "";
-                // X-Forwarded-For is used only when a Via header is also present. It is stored as
-                // sent and may hold several comma-separated addresses.
+                // With a Via header the address is Common.GetIP(): the last X-Forwarded-For entry when the
+                // request came through a proxy on this machine, else the connecting address.
                 if (Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null) // using proxy
                 {
-                    remote_client_ip = Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString(); //Return real client IP
+                    remote_client_ip = Common.GetIP(); //Return real client IP
                 }
                 else// not using proxy or can't get the Client IP
                 {

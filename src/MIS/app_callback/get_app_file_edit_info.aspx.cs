@@ -97,7 +97,7 @@ public class MIS_app_callback_get_app_file_edit_info : System.Web.UI.Page, Syste
                 string ip;
                 if (Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null)
                 {
-                    ip = Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();
+                    ip = Common.GetIP();
                 }
                 else
                 {

@@ -368,7 +368,7 @@ public class MIS_app_callback_save_crm_client_trace_add : System.Web.UI.Page
 
                 //保存MIS操作日志
                 //获取APP端ip
-                string User_ip = (Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null) ? Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString() : Request.ServerVariables["REMOTE_ADDR"].ToString();
+                string User_ip = (Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null) ? Common.GetIP() : Request.ServerVariables["REMOTE_ADDR"].ToString();
                 string MIS_Log_Sql = "insert mis_action_log (source_sort,source_id,inputor,user_dept,input_time,user_IP,description) Values('CRM操作','" + maxFlowId + "','" + SqlQuote(username) + "','" + user_dept + "','" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlQuote(User_ip) + "','" + user_name + "APP添加" + cUser + "的拜访记录：" + maxFlowId + "')";
                 DBCONN.ExecSQL(MIS_Log_Sql);
 

@@ -91,7 +91,7 @@ public partial class MIS_app_callback_save_crm_client_trace_follow_up_feedback :
         string scm_feedback_source_sort = "CDM客户信息交互";
         string scm_feedback_feedbackor = user_name;
         string scm_feedback_feedback_dept = user_dept;
-        string scm_feedback_feedback_user_ip = Request.ServerVariables["HTTP_VIA"] == null ? Request.ServerVariables["REMOTE_ADDR"].ToString() : Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();
+        string scm_feedback_feedback_user_ip = Request.ServerVariables["HTTP_VIA"] == null ? Request.ServerVariables["REMOTE_ADDR"].ToString() : Common.GetIP();
         string scm_feedback_feedback_time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         string scm_feedback_feedback_content = Request["feedback_content"].ToString(); ;//回复内容
         if (scm_feedback_feedback_content + "CS" != "CS")
@@ -379,7 +379,7 @@ public partial class MIS_app_callback_save_crm_client_trace_follow_up_feedback :
                 }
             }
             //记录分析记录
-            string put_ip = Request.ServerVariables["HTTP_VIA"] == null ? Request.ServerVariables["REMOTE_ADDR"].ToString() : Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();
+            string put_ip = Request.ServerVariables["HTTP_VIA"] == null ? Request.ServerVariables["REMOTE_ADDR"].ToString() : Common.GetIP();
             string get_sql = "insert mis_action_log (source_sort,source_id,inputor,user_dept,input_time,user_IP,description) Values('CRM操作','" + SqlText(record_innerid) + "','" + SqlText(username) + "','" + SqlText(user_dept) + "','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(put_ip) + "','" + SqlText(user_name) + "APP回复拜访记录：" + SqlText(record_innerid) + "')";
             dbconn_p.ExecSQL(get_sql);
             my_result = my_result + "{\"exe_result\":\"0\"}";

@@ -147,7 +147,7 @@ public partial class MIS_mb_app_crm_client_trace_plan_add_info : System.Web.UI.P
 			int RowsAffected = conn.ExecSQL(Sql);
 			if (RowsAffected == 0) {
 				if (Request.ServerVariables["HTTP_VIA"] != null) {
-					user_IP = Request.ServerVariables["HTTP_X_FORWARDED_FOR"] ?? Request.ServerVariables["REMOTE_ADDR"];
+					user_IP = Common.GetIP();
 				} else {
 					user_IP = Request.ServerVariables["REMOTE_ADDR"].ToString();
 				}

@@ -26,7 +26,7 @@ public partial class MIS_weixin_oa_weixin_sms_receive : System.Web.UI.Page
         if (isSigned == 1)
         {
             string input_ip;
-            input_ip = Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null ? Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString() : Request.ServerVariables["REMOTE_ADDR"].ToString(); ;
+            input_ip = Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null ? Common.GetIP() : Request.ServerVariables["REMOTE_ADDR"].ToString(); ;
             string send_content = Common.FilterWord(Request["send_content"]);
             // 使用SourceStr.spcode$cs$gsgsg$cs$gsgsdd$cs$
             string[] SourceStrArr_C = send_content.Split(new String[] { "$cs$" }, StringSplitOptions.RemoveEmptyEntries);

@@ -108,7 +108,7 @@ public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
         int i = DbConnCS.ExecSQL(str_sql);
         if (i == 0)
         {
-            string strIP = Request.ServerVariables.Get("HTTP_VIA") != null && Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR") != null ? Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR").ToString() : Request.ServerVariables.Get("REMOTE_ADDR").ToString();
+            string strIP = Request.ServerVariables.Get("HTTP_VIA") != null && Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR") != null ? Common.GetIP() : Request.ServerVariables.Get("REMOTE_ADDR").ToString();
             string log_sql = "insert mis_action_log (source_sort,source_id,inputor,user_dept,input_time,user_IP,description) Values('微信预约提货','后台操作','" + SqlText(user_name) + "(" + SqlText(user_username) + ")','','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(strIP) + "','" + SqlText(user_operating_center_name) + "：" + SqlText(user_name) + "新增装车时段：" + SqlText(time_name) + "，" + SqlText(max_car_number) + "')";
             DbConnCS.ExecSQL(log_sql);
             HtmEndCS.GetAlertUrl("信息保存成功！", "load_goods_time.aspx");		
@@ -162,7 +162,7 @@ public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
         //编辑完成之后
         if (i == 0)
         {
-            string strIP = Request.ServerVariables.Get("HTTP_VIA") != null && Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR") != null ? Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR").ToString() : Request.ServerVariables.Get("REMOTE_ADDR").ToString();
+            string strIP = Request.ServerVariables.Get("HTTP_VIA") != null && Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR") != null ? Common.GetIP() : Request.ServerVariables.Get("REMOTE_ADDR").ToString();
             string log_sql = "insert mis_action_log (source_sort,source_id,inputor,user_dept,input_time,user_IP,description) Values('微信预约提货','后台操作','" + SqlText(user_name) + "(" + SqlText(user_username) + ")','','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(strIP) + "','" + SqlText(user_operating_center_name) + "：" + SqlText(user_name) + "编辑装车时段：" + SqlText(time_name) + "，" + SqlText(max_car_number) + "')";
             DbConnCS.ExecSQL(log_sql);
             HtmEndCS.GetAlertUrl("信息编辑成功！","load_goods_time.aspx");
@@ -186,7 +186,7 @@ public partial class SELREVO_system_setup_load_goods_time : System.Web.UI.Page
             int i = DbConnCS.ExecSQL(str_sql);
             if (i == 0)
             {
-                string strIP = Request.ServerVariables.Get("HTTP_VIA") != null && Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR") != null ? Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR").ToString() : Request.ServerVariables.Get("REMOTE_ADDR").ToString();
+                string strIP = Request.ServerVariables.Get("HTTP_VIA") != null && Request.ServerVariables.Get("HTTP_X_FORWARDED_FOR") != null ? Common.GetIP() : Request.ServerVariables.Get("REMOTE_ADDR").ToString();
                 string log_sql = "insert mis_action_log (source_sort,source_id,inputor,user_dept,input_time,user_IP,description) Values('微信预约提货','后台操作','" + SqlText(user_name) + "(" + SqlText(user_username) + ")','','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(strIP) + "','" + SqlText(user_operating_center_name) + "：" + SqlText(user_name) + "作废装车时段：" + SqlText(time_name.Value) + "，" + SqlText(max_car_number.Value) + "')";
                 DbConnCS.ExecSQL(log_sql);
                 HtmEndCS.GetAlertUrl("信息作废成功！","load_goods_time.aspx");		

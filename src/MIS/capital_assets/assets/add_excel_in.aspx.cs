@@ -751,7 +751,7 @@ public partial class MIS_capital_assets_assets_add_excel_in : System.Web.UI.Page
             }
             else
             {
-                string remoteAddr = Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null ? Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString() : Request.ServerVariables["REMOTE_ADDR"].ToString();
+                string remoteAddr = Request.ServerVariables["HTTP_VIA"] != null && Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null ? Common.GetIP() : Request.ServerVariables["REMOTE_ADDR"].ToString();
                 string sqlLogs = "insert mis_action_log (user_dept,source_sort,source_id,identify_info1,inputor,input_time,user_IP,description) Values ('" + oabusyuserdept + "','批量导入固定资产','" + inputor + "','" + oabusyusername + "','" + oabusyusername + "','" + DateTime.Now + "','" + remoteAddr + "','用户 " + inputor + " 批量导入固定资产出错！执行语句：" + sql.Replace("'", "''") + "')";
                 this.upload_result = "数据格式有误！错误信息：" + err_msg;
                 return false;
