@@ -416,9 +416,13 @@ public class FilesTests
         Func<string, string, string> row = (name, pnd) => Str("insert into mis_netdisk_company (file_name,parent_node,old_id,old_pnd) values ('" + name + "','0','o" + u + name + "','" + pnd + "'); select SCOPE_IDENTITY()");
         string root = row("r", "0"), a = row("a", "o" + u + "r"), b = row("b", "o" + u + "a");
         string c = row("c", "o" + u + "s"), top = row("s", "0"), d = row("d", "o" + u + "c");   // c's parent is stored after c
-        new Http().Get("/MIS/netdisk_company/repair_netdisk_company_bug.ashx");
+        var http = new Http();
+        Login.Web(http, u);
+        http.Get("/MIS/netdisk_company/repair_netdisk_company_bug.ashx");
         Assert.Equal("0", Str("select parent_node from mis_netdisk_company where id=" + b));   // only with move=yes
         new Http().Get("/MIS/netdisk_company/repair_netdisk_company_bug.ashx?move=yes");
+        Assert.Equal("0", Str("select parent_node from mis_netdisk_company where id=" + b));   // only for a signed-in user
+        http.Get("/MIS/netdisk_company/repair_netdisk_company_bug.ashx?move=yes");
         Assert.Equal(root + "|0/" + root, Str("select parent_node+'|'+file_node_path from mis_netdisk_company where id=" + a));
         Assert.Equal(a + "|0/" + root + "/" + a, Str("select parent_node+'|'+file_node_path from mis_netdisk_company where id=" + b));
         Assert.Equal(c + "|0/" + top + "/" + c, Str("select parent_node+'|'+file_node_path from mis_netdisk_company where id=" + d));

@@ -45,6 +45,13 @@ public class repair_netdisk_company_bug : IHttpHandler
     public void ProcessRequest(HttpContext context)
     {
         hc = context;
+        UserEfficacyNameSpace.UserEfficacy ue = new UserEfficacyNameSpace.UserEfficacy();
+        int allow_page = ue.mbapp_GetUserEfficacy();
+        if (allow_page > 0)
+        {
+            context.Response.Write("{\"error\":\"非法入侵！\"}");
+            return;
+        }
         if (hc.Request["move"] + "CS" != "yesCS")
         {
             context.Response.End();
