@@ -194,6 +194,9 @@ public class ChatAppTests
         Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_delete_user.aspx?" + App(a) + "&meeting_id=" + m + "&chat_username=" + b));
         Assert.Equal(0, N("select count(*) from multi_meeting where meeting_id='" + m + "' and username='" + b + "'"));
         Assert.Contains("N" + b, S("select Content from msg where meeting_id='" + m + "'"));
+        // only the host closes the meeting
+        Assert.Equal("{\"send_sucess\":\"0\"}", h.Get("/MIS/app_callback/chat_meeting_delete.aspx?" + App(b) + "&meeting_id=" + m + "&chat_username=" + b));
+        Assert.Equal(0, N("select count(*) from multi_meeting where meeting_id='" + m + "' and over_flag=4"));
         Assert.Equal("{\"send_sucess\":\"1\"}", h.Get("/MIS/app_callback/chat_meeting_delete.aspx?" + App(a) + "&meeting_id=" + m + "&chat_username=" + a));
         Assert.Equal(4, N("select over_flag from multi_meeting where meeting_id='" + m + "'"));
     }

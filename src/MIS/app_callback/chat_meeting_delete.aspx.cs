@@ -80,6 +80,11 @@ public partial class MIS_app_callback_chat_meeting_delete : System.Web.UI.Page
         if (meeting_id + "CS" != "CS")
         {
             DbConn db = new DbConn();
+            DataTable dt_org = db.GetDataSet("select id from multi_meeting where meeting_id=@meeting_id and username=@username and user_flag=0", "dt_org", new string[,] { { "meeting_id", meeting_id }, { "username", user_username } }).Tables["dt_org"];
+            if (dt_org == null || dt_org.Rows.Count == 0)
+            {
+                return "{\"send_sucess\":\"0\"}";
+            }
 
             string delete_sql = "update multi_meeting set over_flag=4 where meeting_id='" + SqlQuote(meeting_id) + "';";
             int flag = db.ExecSQL(delete_sql);
