@@ -285,6 +285,7 @@ public class ChatAppTests
         string info = h.Get("/MIS/app_callback/chat_preson_info.aspx?" + App(a) + "&chat_username=" + b);
         Assert.Contains("\"QQ\":\"Q" + b + "\"", info);
         Assert.Contains("\"favorites\":\"1\"", info);
+        Assert.Equal("check_error", h.Get("/MIS/app_callback/chat_preson_info.aspx?username=" + a + "&phone_sn=x&page_sn=bad&chat_username=" + b));
     }
 
     [Fact]

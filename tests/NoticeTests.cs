@@ -136,6 +136,7 @@ public class NoticeTests
         // fewer times than sorts: refused before the old rows are deleted
         Assert.Equal("paixu_err", new Http().Get("/MIS/app_callback/news_send_menu.aspx?" + q + "&all_file_sub_sort=news,notice&all_file_sub_sort_last_time=20"));
         Assert.Equal(2, Convert.ToInt32(Db.Scalar("select count(*) from app_menu_flag where username='" + user + "'")));
+        Assert.Equal("check_error", new Http().Get("/MIS/app_callback/news_send_menu.aspx?username=" + user + "&phone_sn=x&page_sn=bad&all_file_sub_sort=news&all_file_sub_sort_last_time=20"));
     }
 
     [Fact]

@@ -50,6 +50,11 @@ public partial class MIS_app_callback_chat_preson_info : System.Web.UI.Page
             CheckAppPagesnNamespace.CheckAppPagesn CheckAppPagesn = new CheckAppPagesnNamespace.CheckAppPagesn();
 
             int check_int = CheckAppPagesn.check_pagesn(username, phone_sn, page_sn);
+            if (check_int != 1)
+            {
+                this.Response.Write("check_error");
+                error_appid = 1;
+            }
         }
 
 

@@ -44,6 +44,11 @@ public partial class MIS_app_callback_news_send_menu : System.Web.UI.Page
         {
             CheckAppPagesnNamespace.CheckAppPagesn publicDB = new CheckAppPagesnNamespace.CheckAppPagesn();
             int err = publicDB.check_pagesn(user_username, phone_sn, page_sn);
+            if (err != 1)
+            {
+                Response.Write("check_error");
+                exist = 1;
+            }
         }
 
         if (exist == 0)
