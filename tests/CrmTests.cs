@@ -136,6 +136,11 @@ public class CrmAppTests
         var v = App("get_crm_contact_view.aspx", u, "&client_contact_id=" + id);
         Assert.Contains(Enc("联系人" + u), v);
         Assert.Contains("13900000000", v);
+        // a contact of another user's protected client stays hidden
+        Client(u, "B", 1, "other" + u);
+        Db.Exec("insert into priverio_client_contact_inf (contact_flow_id,belong_client_flow_id,contact_name,contact_status) values ('L" + u + "','" + u + "B','联系人B" + u + "',1)");
+        var other = Db.Scalar("select id from priverio_client_contact_inf where contact_flow_id='L" + u + "'").ToString();
+        Assert.Equal("[]", App("get_crm_contact_view.aspx", u, "&client_contact_id=" + other));
     }
 
     [Fact]

@@ -16,7 +16,7 @@ public partial class MIS_app_callback_get_crm_contact_view : System.Web.UI.Page
     protected string user_name="";
     protected string user_dept="";
     protected string user_assist_position_all_code="jalnevik2015";
-    protected string user_position_all_code="";
+    protected string user_position_all_code="jalnevik2015";
     
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -56,9 +56,14 @@ public partial class MIS_app_callback_get_crm_contact_view : System.Web.UI.Page
         db_select = db_select + " contact_qq,contact_weixin";
         db_select = db_select + " from priverio_client_contact_inf";
         db_select = db_select + " where id='" + client_contact_id.Replace("'", "''") + "'";
+        if (power.AppGet_userpopedom(username, "19.101724") < 1)
+        {
+            get_user_info(username);
+            db_select = db_select + " and belong_client_flow_id in (SELECT CRM_client.c_flow_id FROM mis_position RIGHT OUTER JOIN userinf ON mis_position.inner_id = userinf.position_inner_id RIGHT OUTER JOIN CRM_client ON userinf.username = CRM_client.cUsername where (CRM_client.client_protect_status='0' or (CRM_client.client_protect_status='1' and CRM_client.cUsername=@username) or CRM_client.edit_username like '%,'+@username+',%' or CRM_client.edit_position_code like '%,'+@position+',%' or CRM_client.edit_position_code like '%,'+@assist_position+',%' or CRM_client.check_username like '%,'+@username+',%' or CRM_client.check_position_code like '%,'+@position+',%' or CRM_client.check_position_code like '%,'+@assist_position+',%' or mis_position.position_all_code like @position+'_%' or mis_position.position_all_code like @assist_position+'_%'))";
+        }
 
         string json_outstr = "";
-        DataSet miconn_m_set = miconn.GetDataSet(db_select, "menuTable");
+        DataSet miconn_m_set = miconn.GetDataSet(db_select, "menuTable", new string[,] { { "username", username }, { "position", user_position_all_code }, { "assist_position", user_assist_position_all_code } });
         DataTable miconn_m_menu = miconn_m_set.Tables["menuTable"];
         if (miconn_m_menu != null)
         {
@@ -149,6 +154,10 @@ public partial class MIS_app_callback_get_crm_contact_view : System.Web.UI.Page
                 user_name = re_table.Rows[0]["name"].ToString();
                 user_dept = re_table.Rows[0]["userdept"].ToString();
                 user_position_all_code = re_table.Rows[0]["position_all_code"].ToString();
+                if (user_position_all_code + "CS" == "CS")
+                {
+                    user_position_all_code = "jalnevik2015";
+                }
                 user_assist_position_all_code = re_table.Rows[0]["assist_position_all_code"].ToString();
                 if (user_assist_position_all_code + "CS" == "CS")
                 {
