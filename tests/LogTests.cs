@@ -50,6 +50,8 @@ public class LogTests
         Assert.DoesNotContain("older", show);
         string row = new Http().Get("/MIS/app_callback/memo_list_update_file_id.aspx?" + q + "&file_id=" + id);
         Assert.Contains("\"id\":\"" + id + "\"", row);
+        string others = Id("insert into new_memo(username,title,wait_deal) values('other" + u + "','not mine','0'); select @@IDENTITY");
+        Assert.Equal("[]", new Http().Get("/MIS/app_callback/memo_list_update_file_id.aspx?" + q + "&file_id=" + others));
         string more = new Http().Get("/MIS/app_callback/memo_list_more.aspx?" + q + "&min_id=" + id);
         Assert.Contains("\"id\":\"" + older + "\"", more);
         Assert.DoesNotContain("\"id\":\"" + id + "\"", more);

@@ -46,10 +46,10 @@ private string get_memo_list(string nowusername, string file_id)
     UserPopedom.AppGet_userpopedom(nowusername, "00.100163");
     string strJson = "";
     string sql = "";
-    sql = "SELECT id, memo_sort,memo_type, title, input_time,wait_deal FROM new_memo where id='" + ("" + file_id).Replace("'", "''") + "'";
+    sql = "SELECT id, memo_sort,memo_type, title, input_time,wait_deal FROM new_memo where id='" + ("" + file_id).Replace("'", "''") + "' and username=@username";
     string memo_info = "";
 
-    DataSet ds = con.GetDataSet(sql, "menuTable");
+    DataSet ds = con.GetDataSet(sql, "menuTable", new string[,] { { "username", nowusername } });
     DataTable dt = ds.Tables["menuTable"];
     if (dt != null && dt.Rows.Count > 0)
      {
