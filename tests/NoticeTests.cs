@@ -75,6 +75,11 @@ public class NoticeTests
         Assert.Contains("save_sucess", http.Post("/MIS/app_msg/notice_confirm_ajax.aspx", "notice_id=" + id + "&inf_feedback_id=" + fb));
         Assert.Equal("已签收", Db.Scalar("select browsed from inf_feedback where id=" + fb));
         Assert.Contains("(" + UserId(user) + ")", (string)Db.Scalar("select readuserid from newnotice where ID=" + id));
+        // another user's row of the same notice stays unsigned
+        Db.Exec("insert into inf_feedback (sort,sort_id,feedback_user) values ('notice'," + id + ",'other" + user + "')");
+        string ofb = Convert.ToString(Db.Scalar("select max(id) from inf_feedback where feedback_user='other" + user + "'"));
+        http.Post("/MIS/app_msg/notice_confirm_ajax.aspx", "notice_id=" + id + "&inf_feedback_id=" + ofb);
+        Assert.Null(Db.Scalar("select browsed from inf_feedback where id=" + ofb) as string);
     }
 
     [Fact]

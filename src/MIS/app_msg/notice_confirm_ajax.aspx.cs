@@ -98,8 +98,8 @@ public partial class MIS_app_msg_notice_confirm_ajax : System.Web.UI.Page
         //更新到inf_feedback表中
         string now_status = "已理解！";
         string browsed = "已签收";
-        string sql2 = "update inf_feedback set browsed='" + browsed + "', now_status='" + now_status + "', feedback_time='" + DateTime.Now.ToString() + "' where id='" + inf_feedback_id.Replace("'", "''") + "';update newnotice set readuserid='" + readuserid.Replace("'", "''") + "' where id='"+ notice_id.Replace("'", "''") +"'";
-        d.ExecSQL(sql2);
+        string sql2 = "update inf_feedback set browsed='" + browsed + "', now_status='" + now_status + "', feedback_time='" + DateTime.Now.ToString() + "' where id='" + inf_feedback_id.Replace("'", "''") + "' and feedback_user=@username;update newnotice set readuserid='" + readuserid.Replace("'", "''") + "' where id='"+ notice_id.Replace("'", "''") +"'";
+        d.ExecSQL(sql2, new string[,] { { "username", username } });
 
         string rnt = "[{\"save_sucess\":\"1\"}]";
         Response.Write(rnt);
