@@ -671,4 +671,19 @@ public partial class CrmWebTests
         Db.Exec("insert into popedom_user (username,Y_InterID,popedom) values ('" + u + "','19.101731',3)");
         Assert.Contains("公司" + u, h.Get("/MIS/mb_app/crm_client_trace_plan_notice.aspx?cid=" + cid));
     }
+
+    [Fact]
+    public void PlanFinish_ShowsAnotherUsersProtectedClientPlan_OnlyWithTheBrowseRight()
+    {
+        var u = Crm.U("pg");
+        var v = Crm.U("ph");
+        var cid = Client(u);
+        Db.Exec("update CRM_client set client_protect_status=1 where cid=" + cid);
+        var url = "/MIS/mb_app/crm_client_trace_plan_finish.aspx?rId=" + Plan(u, cid);
+        Assert.Equal(u, Field(App(u).Get(url), "c_flow_id"));
+        var h = App(v);
+        Assert.Equal("", Field(h.Get(url), "c_flow_id"));
+        Db.Exec("insert into popedom_user (username,Y_InterID,popedom) values ('" + v + "','19.101724',3)");
+        Assert.Equal(u, Field(h.Get(url), "c_flow_id"));
+    }
 }

@@ -54,8 +54,12 @@ public partial class MIS_mb_app_crm_client_trace_plan_finish : System.Web.UI.Pag
     private void get_plan_info(string rId)
     {
         string sql = "SELECT CRM_client.cId, CRM_client.c_own_id,CRM_client.client_protect_status, CRM_client.cUsername, CRM_recordsPlan.rId,CRM_recordsPlan.client_flow_id, CRM_recordsPlan.client_name, CRM_recordsPlan.contact_flow_id_list, CRM_recordsPlan.contact_name_list, CRM_recordsPlan.rUsername, CRM_recordsPlan.rUser, CRM_recordsPlan.rDate, CRM_recordsPlan.rKind, CRM_recordsPlan.rType, CRM_recordsPlan.rContent, CRM_recordsPlan.rDay, CRM_recordsPlan.rDone, CRM_recordsPlan.input_time, CRM_recordsPlan.inputor, CRM_recordsPlan.inputor_name FROM CRM_client RIGHT OUTER JOIN CRM_recordsPlan ON CRM_client.c_flow_id = CRM_recordsPlan.client_flow_id where CRM_recordsPlan.rId='" + (rId ?? "").Replace("'", "''") + "'";
+        if (new UserPopedomNameSpace.UserPopedom().Get_userpopedom("19.101724") < 1)
+        {
+            sql = sql + " and (CRM_client.client_protect_status='0' or CRM_client.cUsername=@username or CRM_recordsPlan.rUsername=@username or CRM_recordsPlan.inputor=@username)";
+        }
         DbConnNameSpace.DbConn db = new DbConnNameSpace.DbConn();
-        DataSet ds = db.GetDataSet(sql, "menuTable");
+        DataSet ds = db.GetDataSet(sql, "menuTable", new string[,] { { "username", user_username } });
         DataTable dt = ds.Tables["menuTable"];
         if (dt != null && dt.Rows.Count > 0)
         {
