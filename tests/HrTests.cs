@@ -84,6 +84,23 @@ public class HrTests
     }
 
     [Fact]
+    public void The_print_notice_shows_only_staff_of_departments_granted_to_the_viewer()
+    {
+        string w = AttendanceTestsHelp.NewUser("hrw");
+        string viewer = AttendanceTestsHelp.NewUser("hrx");
+        string other = AttendanceTestsHelp.NewUser("hry");
+        string d = AttendanceTestsHelp.Dept(w);
+        Db.Exec("insert into popedom_user(Y_InterID,username,popedom) values('05.C" + d + "','" + other + "',1)");
+        Db.Exec("insert into hr_class_arrange(check_date,check_typename,start_time_h1,start_time_m1,end_time_h1,end_time_m1,dept_only,position,worker_username,worker_name,nowork_username,rest)"
+            + " values('2033-06-07','早班" + w + "','08','00','12','00','','','" + w + "','W" + w + "','','0')");
+        string url = "/MIS/hr/emp_work_arrange_print.aspx?hire_date_start=2033-06-07&hire_date_end=2033-06-07";
+        var h = AttendanceTestsHelp.Web(viewer);
+        Assert.DoesNotContain("N" + w, h.Get(url));
+        Db.Exec("insert into popedom_user(Y_InterID,username,popedom) values('05.C" + d + "','" + viewer + "',1)");
+        Assert.Contains("早班" + w + "</span>（08:00～12:00）:<br>N" + w, h.Get(url));
+    }
+
+    [Fact]
     public void Shift_verify_reports_people_chosen_twice()
     {
         string u = AttendanceTestsHelp.NewUser("hrv");
