@@ -170,6 +170,23 @@ public class LogTests
     }
 
     [Fact]
+    public void LogTests_WorkLogMyAjax_ListsAnotherUsersLogsOnlyForTheirSuperiorOrADesignatedViewer()
+    {
+        string u = U("wlm"), t = U("wln");
+        var http = WxStaff(u);
+        Staff(t);
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+        DayLog(t, day, "log of " + t);
+        string url = "/MIS/weixin_oa/work_log_my_ajax.aspx?target=" + t + "&work_log_month=" + day;
+        Assert.DoesNotContain("log of " + t, http.Get(url));
+        Db.Exec("insert into mis_workrep_forward(info_code,username,T_value,W_value) values('T100025','" + u + "','," + t + ",','2')");
+        Assert.Contains("log of " + t, http.Get(url));
+        Db.Exec("delete from mis_workrep_forward where username='" + u + "'");
+        Db.Exec("update mis_position set position_all_code='P" + u + "01' where inner_id='P" + t + "'");
+        Assert.Contains("log of " + t, http.Get(url));
+    }
+
+    [Fact]
     public void LogTests_WorkLogReplyIframe_AppendsTheReplyToTheLog()
     {
         string u = U("wli"), t = U("wlj");
