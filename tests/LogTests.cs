@@ -161,6 +161,11 @@ public class LogTests
         string day = DateTime.Now.ToString("yyyy-MM-dd");
         DayLog(t, day, "log of " + t);
         Db.Exec("insert into inf_feedback(sort,feedback_user,feedback_dept,remark,sort_billno) values('工作日志计划','" + t + "','" + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + "','plan of " + t + "','p')");
+        // only a superior, a viewer the target shares the log with, or a designated viewer may open it
+        string refused = http.Get("/MIS/weixin_oa/work_log_reply.aspx?target=" + t + "&recdate=" + day);
+        Assert.Contains("无权查看该员工的工作日志", refused);
+        Assert.DoesNotContain("log of " + t, refused);
+        Db.Exec("insert into mis_workrep_forward(info_code,username,T_value,W_value) values('T100025','" + t + "','," + u + ",','1')");
         string body = http.Get("/MIS/weixin_oa/work_log_reply.aspx?target=" + t + "&recdate=" + day);
         Assert.Contains("log of " + t, body);
         Assert.Contains("plan of " + t, body);
