@@ -75,8 +75,8 @@ public class email_del : IHttpHandler
                     string strIds = messageid.Replace("'", "''").Replace(",", "' or messageid='");
                     string strMessageId = messageid.Replace(",", "' or message_id='");
                     string arrayUiders = "";
-                    strsql_getvtcode = "SELECT imap_att_visitcode_list,messageuid,imapsmtp_settid,messagefilename FROM hm_messages where messageid='" + strIds + "' and imapsmtp_settid<>''";
-                    DataTable dt_vtcode = dbc.GetDataSet(strsql_getvtcode, "dtd").Tables["dtd"];
+                    strsql_getvtcode = "SELECT imap_att_visitcode_list,messageuid,imapsmtp_settid,messagefilename FROM hm_messages where (messageid='" + strIds + "' and imapsmtp_settid<>'') and messageaccountid in (select accountid from hm_accounts where accountusername=@this_username)";
+                    DataTable dt_vtcode = dbc.GetDataSet(strsql_getvtcode, "dtd", new string[,] { { "this_username", this_username } }).Tables["dtd"];
                     if (dt_vtcode != null && dt_vtcode.Rows.Count > 0)
                     {
 
@@ -114,7 +114,7 @@ public class email_del : IHttpHandler
                     }
 
                     //同时删除数据库信息
-                    dbc.ExecSQL("delete from hm_messages where messageid='" + strIds + "';");
+                    dbc.ExecSQL("delete from hm_messages where (messageid='" + strIds + "') and messageaccountid in (select accountid from hm_accounts where accountusername=@this_username);", new string[,] { { "this_username", this_username } });
 
                     string sta_imapset = "";
                     string strsql_imapset = "SELECT N_value FROM all_personal_value WHERE info_code='N100460' and username='" + this_username + "'";
