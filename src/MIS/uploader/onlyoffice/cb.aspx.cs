@@ -93,7 +93,8 @@ public partial class mis_uploader_onlyoffice_cb : System.Web.UI.Page
             }
             if (data["status"].ToString() == "2" && data.ContainsKey("url"))
             {
-                //文档更新，url不为空
+                //文档更新，url不为空，只从配置的文档服务器下载
+                if (new Uri(data["url"].ToString()).GetLeftPart(UriPartial.Authority) != new Uri(System.Configuration.ConfigurationManager.AppSettings["OnlyOfficeServerUrl"]).GetLeftPart(UriPartial.Authority)) { Response.Write("{\"error\":1,\"message\":\"illegal fileurl\"}"); return; }
                 string fileurl = "";
                 string p = ""; //路径变量，用在操作文件中
                 //先备份一份副本到新路径
