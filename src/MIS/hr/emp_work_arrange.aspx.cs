@@ -540,7 +540,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         {
             for (int l_i = 0; l_i < arrayl_inner_id.Length; l_i++)
             {
-                string sqlstr = "select dept, Y_InterID FROM dept LEFT OUTER JOIN popedom_user ON dept.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and dept.inner_id='" + sqlsafe(arrayl_inner_id[l_i]) + "' and exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id))))";
+                string sqlstr = "select dept, Y_InterID FROM dept LEFT OUTER JOIN popedom_user ON dept.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and dept.inner_id='" + sqlsafe(arrayl_inner_id[l_i]) + "' and (@username='admin' or exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id)))))";
                 DataTable dtc = connf.GetDataSet(sqlstr, "dtc", new string[,] { { "username", oabusyusername } }).Tables["dtc"];
                 if (dtc != null && dtc.Rows.Count > 0)
                 {
@@ -591,7 +591,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         {
             for (int l_i = 0; l_i < arrayl_inner_id.Length; l_i++)
             {
-                string sqlstr = "select position_name from mis_position LEFT OUTER JOIN popedom_user ON mis_position.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and mis_position.inner_id='" + sqlsafe(arrayl_inner_id[l_i]) + "' and exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id))))";
+                string sqlstr = "select position_name from mis_position LEFT OUTER JOIN popedom_user ON mis_position.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and mis_position.inner_id='" + sqlsafe(arrayl_inner_id[l_i]) + "' and (@username='admin' or exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id)))))";
                 DataTable dtc = connf.GetDataSet(sqlstr, "dtc", new string[,] { { "username", oabusyusername } }).Tables["dtc"];
                 if (dtc != null && dtc.Rows.Count > 0)
                 {
@@ -642,7 +642,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         {
             for (int l_i = 0; l_i < arrayl_inner_id.Length; l_i++)
             {
-                string sqlstr = "select userinf.name from userinf LEFT OUTER JOIN popedom_user ON userinf.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and userinf.username='" + sqlsafe(arrayl_inner_id[l_i]) + "' and exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id))))";
+                string sqlstr = "select userinf.name from userinf LEFT OUTER JOIN popedom_user ON userinf.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and userinf.username='" + sqlsafe(arrayl_inner_id[l_i]) + "' and (@username='admin' or exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id)))))";
                 DataTable dtc = connf.GetDataSet(sqlstr, "dtc", new string[,] { { "username", oabusyusername } }).Tables["dtc"];
                 if (dtc != null && dtc.Rows.Count > 0)
                 {

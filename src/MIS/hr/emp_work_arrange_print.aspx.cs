@@ -357,9 +357,9 @@ public partial class MIS_hr_emp_work_arrange_print : System.Web.UI.Page
         for (int i = 0; i < dept_user_arr.Length; i++)
         {
             // The right side takes Y_InterID without its first three characters, so "abc0102"
-            // joins on dept_all_code "0102". Any matching row with popedom = 1 granted to the viewer, or to the
-            // viewer's main or assistant position, keeps the user.
-            string sqlst = "select userinf.name from userinf LEFT OUTER JOIN popedom_user ON userinf.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and userinf.username='" + sqlsafe(dept_user_arr[i]) + "' and exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id))))";
+            // joins on dept_all_code "0102". A matching row with popedom = 1 keeps the user: for admin any row, for
+            // others one granted to the viewer or to the viewer's main or assistant position.
+            string sqlst = "select userinf.name from userinf LEFT OUTER JOIN popedom_user ON userinf.dept_all_code = RIGHT(popedom_user.Y_InterID, LEN(popedom_user.Y_InterID) - 3) where popedom_user.popedom = 1 and userinf.username='" + sqlsafe(dept_user_arr[i]) + "' and (@username='admin' or exists (select me.id from userinf me where me.username=@username and (popedom_user.username=me.username or (popedom_user.position_inner_id<>'' and popedom_user.position_inner_id in (me.position_inner_id, me.assist_position_inner_id)))))";
             DataTable dt = connf.GetDataSet(sqlst, "dtd", new string[,] { { "username", oabusyusername } }).Tables["dtd"];
             if (dt != null && dt.Rows.Count > 0)
             {
