@@ -104,10 +104,7 @@ public class MIS_weixin_oa_work_log_my_ajax : System.Web.UI.Page
         }
         get_target_info(target);
         //只有下属、向本人分享日志或指派本人关注的员工，才能查看其日志
-        if (target != username && new DbConn().GetDataSet("select userinf.username from userinf left outer join mis_position on userinf.position_inner_id = mis_position.inner_id left outer join mis_position as assist_mis_position on userinf.assist_position_inner_id = assist_mis_position.inner_id where userinf.username=@target and ("
-            + "exists (select me.id from userinf me inner join mis_position my_position on my_position.inner_id in (me.position_inner_id, me.assist_position_inner_id) where me.username=@username and my_position.position_all_code<>'' and mis_position.position_all_code like my_position.position_all_code + '_%')"
-            + " or exists (select id from mis_workrep_forward where info_code='T100025' and W_value=1 and username=@target and CHARINDEX(',' + @username + ',', T_value)>0)"
-            + " or exists (select id from mis_workrep_forward where info_code='T100025' and W_value=2 and username=@username and (CHARINDEX(',' + @target + ',', ',' + convert(nvarchar(max), T_value) + ',')>0 or CHARINDEX(',' + mis_position.position_all_code + ',', ',' + convert(nvarchar(max), followed_position) + ',')>0 or CHARINDEX(',' + assist_mis_position.position_all_code + ',', ',' + convert(nvarchar(max), followed_position) + ',')>0)))", "dt_view", new string[,] { { "target", target }, { "username", username } }).Tables["dt_view"].Rows.Count == 0)
+        if (target != username && new UserPopedomNameSpace.UserPopedom().Get_worklog_popedom(username, target) < 1)
         {
             Response.Write("<script>alert('无权查看该员工的工作日志。');</script>");
             Response.End();
