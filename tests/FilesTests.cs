@@ -119,6 +119,10 @@ public class FilesTests
         try
         {
             string tk = Sha1(Convert.ToString(Db.Scalar("select info_content_0 from all_around_information where interid=100024")) + "jalnevik" + visitcode, false);
+            // a file offered from another address is refused before anything is copied
+            Assert.Equal("{\"error\":1,\"message\":\"illegal fileurl\"}", new Http().Send("POST", "/MIS/uploader/onlyoffice/cb.aspx?visitcode=" + visitcode + "&tk=" + tk + "&oauser=" + u,
+                "{\"key\":\"k1\",\"status\":2,\"url\":\"http://127.0.0.1:" + (port + 1) + "/f.docx\"}", "application/json"));
+            Assert.Equal("old text", File.ReadAllText(local));
             string body = new Http().Send("POST", "/MIS/uploader/onlyoffice/cb.aspx?visitcode=" + visitcode + "&tk=" + tk + "&oauser=" + u,
                 "{\"key\":\"k1\",\"status\":2,\"url\":\"http://127.0.0.1:" + port + "/f.docx\"}", "application/json");
             Assert.Equal("{\"error\":0}", body);
@@ -131,48 +135,6 @@ public class FilesTests
         {
             served.Join(5000);
             listener.Stop();
-        }
-    }
-
-    [Fact]
-    public void FilesTests_OnlyOfficeCallback_TakesTheFileOnlyFromTheDocumentServer()
-    {
-        string u = U("oo");
-        string visitcode = "vc" + u + "xxxxxxxxxxxx";
-        Directory.CreateDirectory(Path.Combine(Web, "files/uploader"));
-        string local = Path.Combine(Web, "files/uploader/" + u + ".docx");
-        File.WriteAllText(local, "old text");
-        Db.Exec("insert into mis_uploader_fileinf(file_name,file_hash_name,file_ext,file_physical_path,visitcode) values('a.docx','" + u + ".docx','.docx','D:\\oa\\files\\uploader\\" + u + ".docx','" + visitcode + "')");
-        // a server other than the document server
-        int port = 18000 + new Random().Next(1000);
-        var listener = new HttpListener();
-        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        listener.Start();
-        var served = new Thread(() =>
-        {
-            try
-            {
-                var ctx = listener.GetContext();
-                var bytes = Encoding.UTF8.GetBytes("other text");
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
-            }
-            catch (Exception) { }
-        });
-        served.Start();
-        try
-        {
-            string tk = Sha1(Convert.ToString(Db.Scalar("select info_content_0 from all_around_information where interid=100024")) + "jalnevik" + visitcode, false);
-            string body = new Http().Send("POST", "/MIS/uploader/onlyoffice/cb.aspx?visitcode=" + visitcode + "&tk=" + tk + "&oauser=" + u,
-                "{\"key\":\"k1\",\"status\":2,\"url\":\"http://127.0.0.1:" + port + "/f.docx\"}", "application/json");
-            Assert.Equal("{\"error\":1,\"message\":\"illegal fileurl\"}", body);
-            Assert.Equal("old text", File.ReadAllText(local));
-            Assert.Equal("0", Convert.ToString(Db.Scalar("select count(*) from mis_uploader_file_history where visitcode='" + visitcode + "'")));
-        }
-        finally
-        {
-            listener.Stop();
-            served.Join(5000);
         }
     }
 

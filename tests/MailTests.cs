@@ -150,28 +150,12 @@ public class MailTests
 
         Assert.Equal("ok", new Http().Get("/MIS/email/email_del.ashx?messageid=" + id + "&this_username=mt_del1&sn=bad"));
         Assert.Equal(1, Count("select count(*) from hm_messages where messageid=" + id));   // wrong sn: nothing done
+        Assert.Equal("ok", new Http().Get("/MIS/email/email_del.ashx?messageid=" + id + "&this_username=mt_del3&sn=" + sn));
+        Assert.Equal(1, Count("select count(*) from hm_messages where messageid=" + id));   // another user's mail: nothing done
 
         Assert.Equal("ok", new Http().Get("/MIS/email/email_del.ashx?messageid=" + id + "&this_username=mt_del1&sn=" + sn));
         Assert.Equal(0, Count("select count(*) from hm_messages where messageid=" + id));
         Assert.Contains("MESSAGES 0)", Imap(box, "STATUS INBOX (MESSAGES)"));
-    }
-
-    [Fact]
-    public void MailTests_delete_removes_only_mail_of_the_named_user()
-    {
-        Db.Exec("insert into hm_accounts (accountaddress,accountusername,accountactive) values ('mt_del2@x','mt_del2',1)");
-        Db.Exec("insert into hm_accounts (accountaddress,accountusername,accountactive) values ('mt_del3@x','mt_del3',1)");
-        Db.Exec("insert into hm_messages (messageaccountid,Message_Subject) select accountid,'mt_del2 mail' from hm_accounts where accountusername='mt_del2'");
-        string id = Db.Scalar("select messageid from hm_messages where Message_Subject='mt_del2 mail'").ToString();
-        string sn;
-        using (var sha = SHA1.Create())
-            sn = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes("SHARED_KEY_PLACEHOLDER" + DateTime.Now.ToString("yyyyMMdd") + DateTime.Now.ToString("HH")))).Replace("-", "").ToLower();
-
-        Assert.Equal("ok", new Http().Get("/MIS/email/email_del.ashx?messageid=" + id + "&this_username=mt_del3&sn=" + sn));
-        Assert.Equal(1, Count("select count(*) from hm_messages where messageid=" + id));   // another user's mail stays
-
-        Assert.Equal("ok", new Http().Get("/MIS/email/email_del.ashx?messageid=" + id + "&this_username=mt_del2&sn=" + sn));
-        Assert.Equal(0, Count("select count(*) from hm_messages where messageid=" + id));
     }
 
     [Fact]
