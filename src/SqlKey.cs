@@ -433,7 +433,7 @@ public class SqlKey
             }
         }
 
-        if (",admin,zhangsan,lisi,wangwu,".IndexOf("," + loginname + ",") < 0 && loginip != "203.0.113.10" && loginip != "127.0.0.1" && ("," + black_list_ip + ",").IndexOf("," + loginip + ",") < 0)
+        if ((",admin,zhangsan,lisi,wangwu,".IndexOf("," + loginname + ",") < 0 || new UserEfficacyNameSpace.UserEfficacy().mbapp_GetUserEfficacy() != 0) && loginip != "203.0.113.10" && loginip != "127.0.0.1" && ("," + black_list_ip + ",").IndexOf("," + loginip + ",") < 0)
         {
             string d_list = "delete from mis_black_list where datediff(day,banner_time,getdate())>" + black_list_time;
             MyConn.ExecSQL(d_list);
@@ -515,7 +515,7 @@ public class SqlKey
             }
         }
 
-        if (",admin,zhangsan,lisi,wangwu,".IndexOf("," + loginname + ",") < 0 && loginip != "203.0.113.10" && loginip != "127.0.0.1" && ("," + black_list_ip + ",").IndexOf("," + loginip + ",") < 0)
+        if ((",admin,zhangsan,lisi,wangwu,".IndexOf("," + loginname + ",") < 0 || new UserEfficacyNameSpace.UserEfficacy().mbapp_GetUserEfficacy() != 0) && loginip != "203.0.113.10" && loginip != "127.0.0.1" && ("," + black_list_ip + ",").IndexOf("," + loginip + ",") < 0)
         {
             string d_list = "delete from mis_black_list where datediff(day,banner_time,getdate())>" + black_list_time;
             MyConn.ExecSQL(d_list);

@@ -251,14 +251,14 @@ public class AttendanceTests
         var wx = AttendanceTestsHelp.Wx(u);
         Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/kaoqin_wx_localserver_save.ashx?open_id=o"));
         Assert.Contains("参数丢失", wx.Get("/MIS/weixin_oa/kaoqin_wx_localserver_save.ashx"));
-        wx.Get("/MIS/weixin_oa/kaoqin_wx_localserver_save.ashx?open_id=o&get_address=Lane9&user_longitude=121.5&user_latitude=31.2");
+        wx.Get("/MIS/weixin_oa/kaoqin_wx_localserver_save.ashx?open_id=o&get_address=Lane%269&user_longitude=121.5&user_latitude=31.2");
         Assert.Equal(302, wx.Status);
         Assert.StartsWith("/MIS/app_callback/save_kaoqin.aspx?wx_aliyun=1&username=" + u + "&phone_sn=" + u + "&page_sn=", wx.Location);
         Assert.Equal("[{\"exe_result\":\"0\"},]", wx.Get(wx.Location));
-        Assert.Equal("121.5|31.2", Convert.ToString(Db.Scalar("select longitude+'|'+latitude from hr_attendance_time_list where inputor='" + u + "' and address='Lane9'")));
+        Assert.Equal("121.5|31.2", Convert.ToString(Db.Scalar("select longitude+'|'+latitude from hr_attendance_time_list where inputor='" + u + "' and address like 'Lane_9'")));
 
         string page = wx.Get("/MIS/weixin_oa/kaoqin_wx_localserver.aspx?open_id=o");
-        Assert.Contains("上次考勤地点：Lane9", page);
+        Assert.Contains("上次考勤地点：Lane＆9", page);
         Assert.Contains("账号信息已过期", new Http().Get("/MIS/weixin_oa/kaoqin_wx_localserver.aspx?open_id=o"));
     }
 
@@ -271,8 +271,9 @@ public class AttendanceTests
         AttendanceTestsHelp.Priverio("insert into weixin_client(openid,status,username,company_all_name) values('oc" + u + "',0,'" + u + "','Co" + u + "')");
         AttendanceTestsHelp.Priverio("insert into customer_go2url(company_name,oa_website) values('Co" + u + "','" + SiteFixture.Url + "/')");
         var h = new Http();
-        Assert.Equal("[{\"exe_result\":\"0\"},]", h.Get("/MIS/weixin_oa/kaoqin_wx_aliyun_save.ashx?open_id=oc" + u + "&get_address=Cloud1&user_longitude=122.1&user_latitude=32.1"));
-        Assert.Equal("122.1|32.1", Convert.ToString(Db.Scalar("select longitude+'|'+latitude from hr_attendance_time_list where inputor='" + u + "' and address='Cloud1'")));
+        Assert.Equal("[{\"exe_result\":\"0\"},]", h.Get("/MIS/weixin_oa/kaoqin_wx_aliyun_save.ashx?open_id=oc" + u + "&get_address=Cloud%261&user_longitude=122.1&user_latitude=32.1"));
+        // the address keeps its '&' (stored full-width, as save_kaoqin filters it)
+        Assert.Equal("122.1|32.1", Convert.ToString(Db.Scalar("select longitude+'|'+latitude from hr_attendance_time_list where inputor='" + u + "' and address like 'Cloud_1'")));
         Assert.Contains("账号验证信息失效", h.Get("/MIS/weixin_oa/kaoqin_wx_aliyun_save.ashx?open_id=unknown" + u));
     }
 

@@ -333,7 +333,11 @@ public class LoginTests
         Func<string, string> b64 = v => Convert.ToBase64String(Encoding.UTF8.GetBytes(v));
         Assert.EndsWith("login_check_user.aspx?" + b64("lt_qv") + "csuncsun" + b64("lt-qv-openid") + "csuncsun" + b64("12345678") + "csun" + b64("index_newmsg") + "csun" + b64("self"), Uri.UnescapeDataString(http.Location));
 
-        // the login form, read from the page, binds a new openid to the user and hands the login on
+        // the login form, read from the page, binds a new openid to the user and hands the login on; a wrong password binds nothing
+        Login.User("lt_qv2");
+        Db.Exec("update userinf set password='" + Hashes.Sha1("pw2") + "' where username='lt_qv2'");
+        http.PostForm("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=lt-qv-new&state=1&curpg=index_newmsg", "username=lt_qv2&password=pw3&allaroundcode=c");
+        Assert.Null(Db.Scalar("select username from weixin_client where openid='lt-qv-new'"));
         http.PostForm("/MIS/weixin_oa/Quavovex_login_client.aspx?openid=lt-qv-new&state=1&curpg=index_newmsg", "username=lt_qv2&password=pw2&allaroundcode=c");
         Assert.Equal(302, http.Status);
         Assert.Contains("login_check_user.aspx?" + b64("lt_qv2") + "csun" + b64("pw2") + "csun" + b64("lt-qv-new"), Uri.UnescapeDataString(http.Location));

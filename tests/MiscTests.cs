@@ -193,5 +193,12 @@ public class MiscTests
         Assert.Contains("当前账号疑似非法攻击", http.Get("/MIS/app_callback/check_url_stauts.aspx?q=" + tag + Uri.EscapeDataString("' or 1=1")));
         Assert.Equal("0", Db.Scalar("select invade_type_id from mis_invade_record where invade_qstring like '" + tag + "%'").ToString());
         Assert.Equal("info_ok", http.Get("/MIS/app_callback/check_url_stauts.aspx?q=" + tag));
+        // a built-in name in the login cookie, with no login behind it, does not keep the address off the blacklist
+        var req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(SiteFixture.Url + "/MIS/app_callback/check_url_stauts.aspx?q=" + tag + Uri.EscapeDataString("' or 1=1"));
+        req.Headers["X-Forwarded-For"] = "10.9.8.6";
+        req.Headers["Cookie"] = "oabusyusername=admin";
+        using (req.GetResponse()) { }
+        Assert.Equal("1", Db.Scalar("select count(*) from mis_black_list where IP='10.9.8.6'").ToString());
+        Db.Exec("delete from mis_black_list where IP='10.9.8.6'");
     }
 }

@@ -106,6 +106,12 @@ public class NoticeTests
         Staff(user);
         Notice(title);
         Assert.Contains(title, http.Get("/MIS/mb_app/notice_list_ajax_content.ashx?ajax_page=1&title=" + title));
+        // A notice granted by name is listed for that user, not for one whose name is a part of it.
+        foreach (string to in new[] { "Me:" + user, "Other:" + user + "x" })
+            Db.Exec("insert into newnotice (title,content,popedom,popedom_user,inputor_username,readuserid,re_content,input_time,noticedate) values ('" + title + to.Length + "','b','1','" + to + "','nobody','','',getdate(),getdate())");
+        string named = http.Get("/MIS/mb_app/notice_list_ajax_content.ashx?ajax_page=1&title=" + title);
+        Assert.Contains(title + ("Me:" + user).Length, named);
+        Assert.DoesNotContain(title + ("Other:" + user + "x").Length, named);
         Assert.Equal("info_error_oa", new Http().Get("/MIS/mb_app/notice_list_ajax_content.ashx?ajax_page=1"));
     }
 

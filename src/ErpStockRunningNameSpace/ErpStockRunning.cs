@@ -1881,14 +1881,15 @@ run_order_sql + "declare @begin_quantity decimal(18, 8);select @begin_quantity=s
             string sql_cs = "";
             if (print_type == "stock")
             {
-                sql_cs = "select 'KCBQ' as lable_type, scm_product_stock_list.id as lable_id, scm_product_stock_list.product_code as lable_product_code, scm_product_list.product_model,scm_product_list.product_name, scm_product_list.warehouse_location,scm_product_list.product_unit, scm_product_stock_list.quantity as lable_quantity, (case when scm_product_list.coiled_material=1 and scm_product_list.coiled_material_type=1 and scm_product_stock_list.stock_length*scm_product_stock_list.stock_width<>0 then scm_product_stock_list.quantity/(scm_product_stock_list.stock_length*scm_product_stock_list.stock_width) else 1 end) as lable_roll_quantity, scm_product_stock_list.stock_width as lable_width, scm_product_stock_list.stock_length as lable_length, scm_product_stock_list.batch_no as lable_batch_no, scm_product_stock_list.roll_no as lable_roll_no, scm_product_stock_list.split_roll_no as lable_split_roll_no,  scm_product_stock_list.inputor, scm_product_stock_list.inputor as input_name, scm_product_stock_list.input_time, scm_product_stock_list.produce_time as lable_produce_time, scm_product_stock_list.warehouse_location as lable_warehouse_location, scm_product_list.client_product_code FROM scm_product_stock LEFT OUTER JOIN scm_product_stock_list LEFT OUTER JOIN scm_product_list ON scm_product_stock_list.product_code = scm_product_list.product_code ON scm_product_stock.product_code = scm_product_stock_list.product_code AND scm_product_stock.operating_center_inner_id = scm_product_stock_list.operating_center_inner_id LEFT OUTER JOIN scm_stock_allocation ON scm_product_stock_list.warehouse_inner_id = scm_stock_allocation.sid where scm_product_stock_list.id='" + temp_stock_list_id + "'";
+                sql_cs = "select 'KCBQ' as lable_type, scm_product_stock_list.id as lable_id, scm_product_stock_list.product_code as lable_product_code, scm_product_list.product_model,scm_product_list.product_name, scm_product_list.warehouse_location,scm_product_list.product_unit, scm_product_stock_list.quantity as lable_quantity, (case when scm_product_list.coiled_material=1 and scm_product_list.coiled_material_type=1 and scm_product_stock_list.stock_length*scm_product_stock_list.stock_width<>0 then scm_product_stock_list.quantity/(scm_product_stock_list.stock_length*scm_product_stock_list.stock_width) else 1 end) as lable_roll_quantity, scm_product_stock_list.stock_width as lable_width, scm_product_stock_list.stock_length as lable_length, scm_product_stock_list.batch_no as lable_batch_no, scm_product_stock_list.roll_no as lable_roll_no, scm_product_stock_list.split_roll_no as lable_split_roll_no,  scm_product_stock_list.inputor, scm_product_stock_list.inputor as input_name, scm_product_stock_list.input_time, scm_product_stock_list.produce_time as lable_produce_time, scm_product_stock_list.warehouse_location as lable_warehouse_location, scm_product_list.client_product_code FROM scm_product_stock LEFT OUTER JOIN scm_product_stock_list LEFT OUTER JOIN scm_product_list ON scm_product_stock_list.product_code = scm_product_list.product_code ON scm_product_stock.product_code = scm_product_stock_list.product_code AND scm_product_stock.operating_center_inner_id = scm_product_stock_list.operating_center_inner_id LEFT OUTER JOIN scm_stock_allocation ON scm_product_stock_list.warehouse_inner_id = scm_stock_allocation.sid where scm_product_stock_list.id=@temp_stock_list_id";
             }
             else
             {
-                sql_cs = "select scm_blue_tooth_lable_list.lable_type, scm_blue_tooth_lable_list.lable_id, scm_blue_tooth_lable_list.lable_product_code, scm_product_list.product_model,scm_product_list.product_name, scm_product_list.warehouse_location,scm_product_list.product_unit, scm_blue_tooth_lable_list.lable_quantity, scm_blue_tooth_lable_list.lable_roll_quantity, scm_blue_tooth_lable_list.lable_width, scm_blue_tooth_lable_list.lable_length, scm_blue_tooth_lable_list.lable_batch_no, scm_blue_tooth_lable_list.lable_roll_no, scm_blue_tooth_lable_list.lable_split_roll_no, scm_blue_tooth_lable_list.inputor, scm_blue_tooth_lable_list.input_name, scm_blue_tooth_lable_list.input_time, scm_blue_tooth_lable_list.lable_produce_time, scm_stock_allocation.all_name as lable_warehouse_location, scm_product_list.client_product_code  FROM scm_blue_tooth_lable_list LEFT OUTER JOIN scm_stock_allocation ON scm_blue_tooth_lable_list.lable_warehouse_inner_id = scm_stock_allocation.sid LEFT OUTER JOIN scm_product_list ON scm_blue_tooth_lable_list.lable_product_code = scm_product_list.product_code where scm_blue_tooth_lable_list.order_sn='" + temp_order_sn + "'";
+                sql_cs = "select scm_blue_tooth_lable_list.lable_type, scm_blue_tooth_lable_list.lable_id, scm_blue_tooth_lable_list.lable_product_code, scm_product_list.product_model,scm_product_list.product_name, scm_product_list.warehouse_location,scm_product_list.product_unit, scm_blue_tooth_lable_list.lable_quantity, scm_blue_tooth_lable_list.lable_roll_quantity, scm_blue_tooth_lable_list.lable_width, scm_blue_tooth_lable_list.lable_length, scm_blue_tooth_lable_list.lable_batch_no, scm_blue_tooth_lable_list.lable_roll_no, scm_blue_tooth_lable_list.lable_split_roll_no, scm_blue_tooth_lable_list.inputor, scm_blue_tooth_lable_list.input_name, scm_blue_tooth_lable_list.input_time, scm_blue_tooth_lable_list.lable_produce_time, scm_stock_allocation.all_name as lable_warehouse_location, scm_product_list.client_product_code  FROM scm_blue_tooth_lable_list LEFT OUTER JOIN scm_stock_allocation ON scm_blue_tooth_lable_list.lable_warehouse_inner_id = scm_stock_allocation.sid LEFT OUTER JOIN scm_product_list ON scm_blue_tooth_lable_list.lable_product_code = scm_product_list.product_code where scm_blue_tooth_lable_list.order_sn=@temp_order_sn";
             }
             DbConnNameSpace.DbConn mydbconn = new DbConnNameSpace.DbConn();
-            DataSet cmdTemp = mydbconn.GetDataSet(sql_cs, "getTable");
+            string[,] para_lable = { { "temp_stock_list_id", temp_stock_list_id }, { "temp_order_sn", temp_order_sn }, { "temp_user_name", temp_user_name } };
+            DataSet cmdTemp = mydbconn.GetDataSet(sql_cs, "getTable", para_lable);
             DataTable getTable = cmdTemp.Tables["getTable"];
             if ((getTable != null && getTable.Rows.Count > 0))
             {
@@ -1931,13 +1932,13 @@ run_order_sql + "declare @begin_quantity decimal(18, 8);select @begin_quantity=s
                     lable_content = lable_content + "@@text&&" + font_x + "&&" + line_y8 + "&&数量：" + Common.ZeroFormat(getTable.Rows[i]["lable_quantity"].ToString()) + "-" + getTable.Rows[i]["product_unit"].ToString() + "&&" + font_size;
                     lable_content = lable_content + "@@text&&" + font_x + "&&" + line_y9 + "&&卷/片：" + Common.ZeroFormat(getTable.Rows[i]["lable_roll_quantity"].ToString()) + "-R&&" + font_size;
                     lable_content = lable_content + "@@qrcode&&330&&" + line_y6 + "&&" + lable_qrcode + "&&5";
-                    System.Web.HttpContext.Current.Response.Write("<script type=\"text/javascript\" language=\"javascript\">try { window.frist_js.send_lable(1, 60, 40, '" + lable_content + "'); } catch (err) { };</script>");
+                    System.Web.HttpContext.Current.Response.Write("<script type=\"text/javascript\" language=\"javascript\">try { window.frist_js.send_lable(1, 60, 40, '" + System.Web.HttpUtility.JavaScriptStringEncode(lable_content) + "'); } catch (err) { };</script>");
                 }
             }
             if (!(print_type == "stock"))
             {
-                string update_sql = "update scm_blue_tooth_lable_list set lable_print_status=1, lable_last_print_name='" + temp_user_name + "', lable_last_print_time=getdate() where order_sn='" + temp_order_sn + "'";
-                mydbconn.ExecSQL(update_sql);
+                string update_sql = "update scm_blue_tooth_lable_list set lable_print_status=1, lable_last_print_name=@temp_user_name, lable_last_print_time=getdate() where order_sn=@temp_order_sn";
+                mydbconn.ExecSQL(update_sql, para_lable);
             }
             return run_return_value;
         }
@@ -1946,9 +1947,10 @@ run_order_sql + "declare @begin_quantity decimal(18, 8);select @begin_quantity=s
         public int print_blue_tooth_lable(string temp_order_sn, string temp_user_name)
         {
             int run_return_value = 0;
-            string sql_cs = "select scm_blue_tooth_lable_list.lable_type, scm_blue_tooth_lable_list.lable_id, scm_blue_tooth_lable_list.lable_product_code, scm_product_list.product_name,scm_product_list.warehouse_location,scm_product_list.product_model,scm_product_list.client_product_code, scm_product_list.product_unit, scm_blue_tooth_lable_list.lable_quantity, scm_blue_tooth_lable_list.lable_roll_quantity, scm_blue_tooth_lable_list.lable_width, scm_blue_tooth_lable_list.lable_length, scm_blue_tooth_lable_list.lable_batch_no, scm_blue_tooth_lable_list.lable_roll_no, scm_blue_tooth_lable_list.lable_split_roll_no, scm_blue_tooth_lable_list.inputor, scm_blue_tooth_lable_list.input_name, scm_blue_tooth_lable_list.input_time, scm_blue_tooth_lable_list.lable_produce_time from scm_blue_tooth_lable_list LEFT JOIN scm_product_list ON scm_blue_tooth_lable_list.lable_product_code=scm_product_list.product_code where scm_blue_tooth_lable_list.order_sn='" + temp_order_sn + "'";
+            string sql_cs = "select scm_blue_tooth_lable_list.lable_type, scm_blue_tooth_lable_list.lable_id, scm_blue_tooth_lable_list.lable_product_code, scm_product_list.product_name,scm_product_list.warehouse_location,scm_product_list.product_model,scm_product_list.client_product_code, scm_product_list.product_unit, scm_blue_tooth_lable_list.lable_quantity, scm_blue_tooth_lable_list.lable_roll_quantity, scm_blue_tooth_lable_list.lable_width, scm_blue_tooth_lable_list.lable_length, scm_blue_tooth_lable_list.lable_batch_no, scm_blue_tooth_lable_list.lable_roll_no, scm_blue_tooth_lable_list.lable_split_roll_no, scm_blue_tooth_lable_list.inputor, scm_blue_tooth_lable_list.input_name, scm_blue_tooth_lable_list.input_time, scm_blue_tooth_lable_list.lable_produce_time from scm_blue_tooth_lable_list LEFT JOIN scm_product_list ON scm_blue_tooth_lable_list.lable_product_code=scm_product_list.product_code where scm_blue_tooth_lable_list.order_sn=@temp_order_sn";
             DbConnNameSpace.DbConn mydbconn = new DbConnNameSpace.DbConn();
-            DataSet cmdTemp = mydbconn.GetDataSet(sql_cs, "getTable");
+            string[,] para_lable = { { "temp_order_sn", temp_order_sn }, { "temp_user_name", temp_user_name } };
+            DataSet cmdTemp = mydbconn.GetDataSet(sql_cs, "getTable", para_lable);
             DataTable getTable = cmdTemp.Tables["getTable"];
             if ((getTable != null && getTable.Rows.Count > 0))
             {
@@ -1977,11 +1979,11 @@ run_order_sql + "declare @begin_quantity decimal(18, 8);select @begin_quantity=s
                     lable_content = lable_content + "@@text&&" + font_x + "&&" + line_y8 + "&&数量：" + Common.ZeroFormat(getTable.Rows[i]["lable_quantity"].ToString()) + "-" + getTable.Rows[i]["product_unit"].ToString() + "&&" + font_size;
                     lable_content = lable_content + "@@text&&" + font_x + "&&" + line_y9 + "&&卷/片：" + Common.ZeroFormat(getTable.Rows[i]["lable_roll_quantity"].ToString()) + "-R&&" + font_size;
                     lable_content = lable_content + "@@qrcode&&330&&" + line_y6 + "&&" + lable_qrcode + "&&5";
-                    System.Web.HttpContext.Current.Response.Write("<script type=\"text/javascript\" language=\"javascript\">try { window.frist_js.send_lable(1, 60, 40, '" + lable_content + "'); } catch (err) { };</script>");
+                    System.Web.HttpContext.Current.Response.Write("<script type=\"text/javascript\" language=\"javascript\">try { window.frist_js.send_lable(1, 60, 40, '" + System.Web.HttpUtility.JavaScriptStringEncode(lable_content) + "'); } catch (err) { };</script>");
                 }
             }
-            string update_sql = "update scm_blue_tooth_lable_list set lable_print_status=1, lable_last_print_name='" + temp_user_name + "', lable_last_print_time=getdate() where order_sn='" + temp_order_sn + "'";
-            mydbconn.ExecSQL(update_sql);
+            string update_sql = "update scm_blue_tooth_lable_list set lable_print_status=1, lable_last_print_name=@temp_user_name, lable_last_print_time=getdate() where order_sn=@temp_order_sn";
+            mydbconn.ExecSQL(update_sql, para_lable);
             return run_return_value;
         }
         #endregion

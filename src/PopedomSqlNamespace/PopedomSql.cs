@@ -195,7 +195,7 @@ namespace PopedomSqlNamespace
                 }
             }
             string where_popedom_position_user = "";
-            where_popedom_position_user = where_popedom_position_user + " or popedom_user like '%" + username_act + "%'";
+            where_popedom_position_user = where_popedom_position_user +  " or (popedom_user+',') like '%:" + username_act + ",%'";
 
             // Every piece starts with " or ", and the order here fixes the order of terms in the
             // result.

@@ -95,7 +95,10 @@ public partial class MIS_weixin_oa_Quavovex_login_client : System.Web.UI.Page
             qryStr = HttpUtility.UrlEncode(qryStr);
             string url = "login_check_user.aspx?" + qryStr;
 
-            saveClientSendInfo(username);
+            if (new DbConn().GetDataSet("select id from userinf where username=@username and password=@password and forbid='no'", "dt", new string[,] { { "username", username }, { "password", new CSHashNamespace.CSHash().GetCSHash(password) } }).Tables["dt"].Rows.Count > 0)
+            {
+                saveClientSendInfo(username);
+            }
             Response.Redirect(url);
         }
     }

@@ -43,7 +43,7 @@ public class kaoqin_wx_aliyun_save : IHttpHandler {
         string strSRARA = "";
         try {
             string sRangeDate;
-            sRangeDate = client_server_url + "/MIS/app_callback/save_kaoqin.aspx?wx_aliyun=1&username=" + oa_username + "&phone_sn=" + oa_username + "&page_sn=" + sJm + "&get_address=" + get_address + "&user_longitude=" + user_longitude + "&user_latitude=" + user_latitude;
+            sRangeDate = client_server_url + "/MIS/app_callback/save_kaoqin.aspx?wx_aliyun=1&username=" + oa_username + "&phone_sn=" + oa_username + "&page_sn=" + sJm + "&get_address=" + HttpUtility.UrlEncode(get_address) + "&user_longitude=" + HttpUtility.UrlEncode(user_longitude) + "&user_latitude=" + HttpUtility.UrlEncode(user_latitude);
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sRangeDate);
             request.Method = "GET";
             request.ContentType = "text/html;charset=gb2312";

@@ -46,7 +46,7 @@ public class kaoqin_wx_localserver_save : IHttpHandler
         
         sign = newversion_sign; //保证不刷
 
-        hc.Response.Redirect("/MIS/app_callback/save_kaoqin.aspx?wx_aliyun=1&username="+oa_username+"&phone_sn=" + oa_username + "&page_sn=" + sign + "&get_address=" + source_address + "&user_longitude=" + source_user_lng + "&user_latitude=" + source_user_lat);
+        hc.Response.Redirect("/MIS/app_callback/save_kaoqin.aspx?wx_aliyun=1&username="+oa_username+"&phone_sn=" + oa_username + "&page_sn=" + sign + "&get_address=" + HttpUtility.UrlEncode(source_address) + "&user_longitude=" + HttpUtility.UrlEncode(source_user_lng) + "&user_latitude=" + HttpUtility.UrlEncode(source_user_lat));
 
     }
     int checkCookie()
