@@ -51,6 +51,8 @@ public class ChatAppTests
     public void SendMessage_to_person_and_to_group()
     {
         string a = User("csa"), b = User("csb");
+        Db.Exec("update userinf set dept_inner_id='100101' where username='" + b + "'");
+        Db.Exec("insert into userinf_weixin (username,openid) values ('" + b + "','o" + b + "')");
         var h = new Http();
         string r = h.Post("/MIS/app_msg/chat_send_msg.ashx", "username=" + a + "&page_sn=" + Sn(a) + "&chat_username=" + b + "&send_msg_content=hello" + b);
         Assert.StartsWith("save_success$", r);
@@ -59,6 +61,11 @@ public class ChatAppTests
         Assert.Equal("hello" + b, S("select content from msg where Id=" + id));
         Assert.Equal("both", S("select meeting_id from msg where Id=" + id));
         Assert.Equal(1, N("select new_msg from userinf where username='" + b + "'"));
+        Assert.Equal(1, N("select count(*) from weixin_sms_push_list where push_openid='o" + b + "'"));
+        // b has read the chat within the last 30 seconds: the next message is pushed no more
+        Db.Exec("update msg set ReadFlag=1 where Id=" + id);
+        Assert.StartsWith("save_success$", h.Post("/MIS/app_msg/chat_send_msg.ashx", "username=" + a + "&page_sn=" + Sn(a) + "&chat_username=" + b + "&send_msg_content=again"));
+        Assert.Equal(1, N("select count(*) from weixin_sms_push_list where push_openid='o" + b + "'"));
 
         string m = "m" + a;
         Member(m, a, 0); Member(m, b, 1);

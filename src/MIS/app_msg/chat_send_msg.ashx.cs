@@ -199,9 +199,8 @@ public class chat_send_msg : IHttpHandler
                     if (meeting_id + "CS" != "CS")
                     {
                         chat_username = get_audit_username(meeting_id);
+                        send_getui_flag = 1;
                     }
-
-                    send_getui_flag = 1;
                 }
 
             }
