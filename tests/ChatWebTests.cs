@@ -164,6 +164,11 @@ public class ChatWebWeixinTests
             Assert.Contains("/jpush/v3/push {", posted.Result);
             Assert.Contains("\"alias\":[\"" + b + "\"]", posted.Result);
             Assert.Contains("pushme", posted.Result);
+            // b has read the chat within the last 30 seconds: the next message is pushed no more
+            Db.Exec("update msg set ReadFlag=1 where Send='" + a + "' and Receive='" + b + "'");
+            var again = listener.GetContextAsync().ContinueWith(t => t.Result.Response.Close());
+            Assert.StartsWith("save_success$", Wx(a).Post("/MIS/weixin_oa/chat_send_msg.aspx", "chat_username=" + b + "&send_msg_content=again"));
+            Assert.False(again.Wait(2000));
         }
         finally { listener.Close(); }
     }

@@ -141,10 +141,10 @@ public partial class MIS_weixin_oa_chat_send_msg : System.Web.UI.Page
                     if ((meeting_id + "") != "")
                     {
                         chat_username = get_audit_username(meeting_id);//2015-12-09 群聊及时推送的用户
+                        //---------------------
+                        push_flag = 1;
+                        //---------------------
                     }
-                    //---------------------
-                    push_flag = 1;
-                    //---------------------
                 }
             }
             catch (Exception ex) { Response.Write(ex); opr_flag = "save_error"; }
@@ -229,6 +229,10 @@ public partial class MIS_weixin_oa_chat_send_msg : System.Web.UI.Page
                 {
                     push_flag = 1;
                 }
+            }
+            else
+            {
+                push_flag = 1;
             }
         }
         return push_flag;
