@@ -62,6 +62,22 @@ public class HrTests
 
         Assert.Contains("已删除2031-03-05的排班", h.Get("/MIS/hr/emp_work_arrange.aspx?del_arng=yes&del_date=2031-03-05"));
         Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from hr_class_arrange where check_date='2031-03-05'")));
+
+        // a shift name with quotes and '<' shows as typed, in its field and in the day's button handlers
+        Db.Exec("delete from hr_class_arrange where check_date='2031-03-06'");
+        Db.Exec("insert into hr_class_arrange(check_date,check_typename) values('2031-03-06','O''Neil \"A\" <8h>')");
+        page = h.Get("/MIS/hr/emp_work_arrange.aspx?hire_date_start=2031-03-06&hire_date_end=2031-03-06");
+        Assert.Contains("value=\"O&#39;Neil &quot;A&quot; &lt;8h&gt;\" name=\"check_typename20310306\"", page);
+        Assert.Contains("open_clear_win('20310306','O\\u0027Neil \\&quot;A\\&quot; \\u003c8h\\u003e');", page);
+
+        // batch arrange: the active staff of the chosen department get the chosen shift
+        Db.Exec("insert into srrt_str(STR_CODE,str_name) values('" + u + "','S" + u + "')");
+        Db.Exec("update srrt_str set dhorder=id where STR_CODE='" + u + "'");
+        Db.Exec("insert into Hr_Employees(username,user_name,dept_only,status) values('" + u + "','E" + u + "','" + u + "',0)");
+        Db.Exec("insert into hr_attendance_time_setting(attendance_name,state,attendance_begin_time_h_1,attendance_begin_time_m_1,attendance_end_time_h_1,attendance_end_time_m_1) values('B" + u + "',1,'09','00','18','00')");
+        string sid = Convert.ToString(Db.Scalar("select attendance_id from hr_attendance_time_setting where attendance_name='B" + u + "'"));
+        h.Post("/MIS/hr/emp_work_arrange.aspx", "save_multi=yes&month_arng=" + u + "&arrange_type_id=" + sid + "&hire_date_start=2031-03-07&hire_date_end=2031-03-07");
+        Assert.Equal("B" + u + "|09|18|E" + u + "|S" + u, Convert.ToString(Db.Scalar("select check_typename+'|'+start_time_h1+'|'+end_time_h1+'|'+worker_name+'|'+dept_only_name from hr_class_arrange where check_date='2031-03-07'")));
     }
 
     [Fact]

@@ -816,7 +816,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                     border = "";
                     listheight = 0;
                 }
-                typename_html = typename_html + rowdiv(border) + "<input type=\"text\" class=\"noborder div-input\" style=\"color:#333333\" value=\"" + dr["check_typename"].ToString() + "\" name=\"check_typename" + day + "\" readonly><input type=\"hidden\" name=\"id" + day + "\" value=\"" + dr["id"].ToString() + "\"></div>";
+                typename_html = typename_html + rowdiv(border) + "<input type=\"text\" class=\"noborder div-input\" style=\"color:#333333\" value=\"" + HttpUtility.HtmlEncode(dr["check_typename"].ToString()) + "\" name=\"check_typename" + day + "\" readonly><input type=\"hidden\" name=\"id" + day + "\" value=\"" + dr["id"].ToString() + "\"></div>";
                 slcoption = slcoption + "," + dr["check_typename"].ToString();
                 time1_html = time1_html + rowdiv(border) + slchtml(dr["start_time_h1"].ToString(), dr["start_time_m1"].ToString(), dr["end_time_h1"].ToString(), dr["end_time_m1"].ToString(), "time" + day, "1") + "</div>";
                 time2_html = time2_html + rowdiv(border) + slchtml(dr["start_time_h2"].ToString(), dr["start_time_m2"].ToString(), dr["end_time_h2"].ToString(), dr["end_time_m2"].ToString(), "time" + day, "2") + "</div>";
@@ -855,7 +855,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
             for (int row = 0; row < dt.Rows.Count; row++)
             {
                 DataRow dr = dt.Rows[row];
-                typename_html = typename_html + rowdiv(" tb-div-border") + "<input type=\"text\" class=\"noborder div-input\" style=\"color:#333333\" value=\"" + dr["attendance_name"].ToString() + "\" name=\"check_typename" + day + "\" readonly><input type=\"hidden\" name=\"id" + day + "\" value=\"0\"></div>";
+                typename_html = typename_html + rowdiv(" tb-div-border") + "<input type=\"text\" class=\"noborder div-input\" style=\"color:#333333\" value=\"" + HttpUtility.HtmlEncode(dr["attendance_name"].ToString()) + "\" name=\"check_typename" + day + "\" readonly><input type=\"hidden\" name=\"id" + day + "\" value=\"0\"></div>";
                 slcoption = slcoption + "," + dr["attendance_name"].ToString();
                 time1_html = time1_html + rowdiv(" tb-div-border") + slchtml(dr["attendance_begin_time_h_1"].ToString(), dr["attendance_begin_time_m_1"].ToString(), dr["attendance_end_time_h_1"].ToString(), dr["attendance_end_time_m_1"].ToString(), "time" + day, "1") + "</div>";
                 time2_html = time2_html + rowdiv(" tb-div-border") + slchtml(dr["attendance_begin_time_h_2"].ToString(), dr["attendance_begin_time_m_2"].ToString(), dr["attendance_end_time_h_2"].ToString(), dr["attendance_end_time_m_2"].ToString(), "time" + day, "2") + "</div>";
@@ -904,7 +904,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         writer.Write("\r\n    <form id=\"" + form_id + "\" action=\"emp_work_arrange.aspx\" method=\"post\">\r\n    <tr height=\"30\" id=\"" + day + "\">\r\n            <td align=\"center\" " + bgstyle + " class=\"td-btn-pd\">\r\n                " + day_str + "\r\n                ");
         if (can_edit)
         {
-            writer.Write("\r\n                <br />\r\n                <input type=\"button\" value=\"校 验\" class=\"button_60px_df\"  onclick=\"javascript:verify_form_nosm('" + day + "');\" style=\"\" >\r\n\r\n                \r\n                \r\n                <input type=\"button\" value=\"清 空\" class=\"button_60px_df\"  onclick=\"javascript:open_clear_win('" + day + "','" + slcoption + "');\" style=\"margin-top:4px;\" title=\"清空表格\">\r\n\r\n                <input type=\"button\" value=\"删 除\" class=\"button_60px_df\"  onclick=\"javascript:del_arng('" + day_str + "','" + start_str + "','" + end_str + "');\" style=\"margin-top:4px;color:Red;\" title=\"删除这一天的班次信息\">\r\n\r\n                <input type=\"button\" value=\"复制到\" class=\"button_60px_df\"  onclick=\"javascript:settime2('" + day + "','" + day_str + "','" + slcoption + "');\" style=\"margin-top:4px;\" title=\"复制当前日期的排班信息到指定日期的表格中。\">\r\n\r\n                <input type=\"button\" value=\"保 存\" id=\"sendbtn" + day + "\" class=\"button_60px\" onclick=\"javascript:verify_form('" + form_id + "','" + day + "','" + start_str + "','" + end_str + "');\" style=\"margin-top:12px;\" title=\"保存这一天的班次信息\">\r\n                ");
+            writer.Write("\r\n                <br />\r\n                <input type=\"button\" value=\"校 验\" class=\"button_60px_df\"  onclick=\"javascript:verify_form_nosm('" + day + "');\" style=\"\" >\r\n\r\n                \r\n                \r\n                <input type=\"button\" value=\"清 空\" class=\"button_60px_df\"  onclick=\"javascript:open_clear_win('" + day + "','" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(slcoption)) + "');\" style=\"margin-top:4px;\" title=\"清空表格\">\r\n\r\n                <input type=\"button\" value=\"删 除\" class=\"button_60px_df\"  onclick=\"javascript:del_arng('" + day_str + "','" + start_str + "','" + end_str + "');\" style=\"margin-top:4px;color:Red;\" title=\"删除这一天的班次信息\">\r\n\r\n                <input type=\"button\" value=\"复制到\" class=\"button_60px_df\"  onclick=\"javascript:settime2('" + day + "','" + day_str + "','" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(slcoption)) + "');\" style=\"margin-top:4px;\" title=\"复制当前日期的排班信息到指定日期的表格中。\">\r\n\r\n                <input type=\"button\" value=\"保 存\" id=\"sendbtn" + day + "\" class=\"button_60px\" onclick=\"javascript:verify_form('" + form_id + "','" + day + "','" + start_str + "','" + end_str + "');\" style=\"margin-top:12px;\" title=\"保存这一天的班次信息\">\r\n                ");
         }
         writer.Write("\r\n                <input type=\"hidden\" name=\"save_arng\" value=\"yes\" />\r\n                <input type=\"hidden\" name=\"save_date\" value=\"" + day_str + "\" />\r\n                <input type=\"hidden\" name=\"redirect_date\" value=\"\" />\r\n                <input type=\"hidden\" name=\"rest\" value=\"\" />\r\n                <input type=\"hidden\" name=\"save_multi_month\" id=\"save_multi_month" + day + "\" value=\"\" />\r\n                <input type=\"hidden\" name=\"save_multi_month_checktype\" id=\"save_multi_month_checktype" + day + "\" value=\"\" />\r\n            </td>");
         writer.Write(tdhtml(typename_html + new_typename_html));
@@ -1261,6 +1261,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         string check_date;
         string SQLC;
         DataTable dtc;
+        DataTable dt_emp;
         int cmdcount2;
         string sqlu;
         string dhstrwhere;
@@ -1312,9 +1313,9 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                     dhstrwhere = "dhorder in (" + modify_plan + ")";
                     SQL = "select * from Hr_Employees a,srrt_str b where a.dept_only=b.str_code and a.status=0 and " + dhstrwhere;
                     ds = connf.GetDataSet(SQL, "dt");
-                    dt = ds.Tables["dt"];
-                    cmdcount3 = dt.Rows.Count;
-                    if (cmdcount3 > 0 && dt.Rows[0]["username"] != null)
+                    dt_emp = ds.Tables["dt"];
+                    cmdcount3 = dt_emp.Rows.Count;
+                    if (cmdcount3 > 0 && dt_emp.Rows[0]["username"] != null)
                     {
                         for (k = 0; k < cmdcount3; k++)
                         {
@@ -1374,25 +1375,25 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                                         end_time = dt.Rows[0]["attendance_end_time_m_2"].ToString() + ":00";
                                     }
                                     worker = worker + ",";
-                                    if (worker.IndexOf("," + dt.Rows[k]["username"].ToString() + ",") >= 0)
+                                    if (worker.IndexOf("," + dt_emp.Rows[k]["username"].ToString() + ",") >= 0)
                                     {
                                     }
                                     else
                                     {
-                                        worker = worker + dt.Rows[k]["username"];
-                                        worker2 = worker2 + dt.Rows[k]["username"];
+                                        worker = worker + dt_emp.Rows[k]["username"];
+                                        worker2 = worker2 + dt_emp.Rows[k]["username"];
                                         worker = worker + ",";
                                     }
                                     if (worker2 == "")
                                     {
-                                        worker2 = dt.Rows[k]["username"] + "";
+                                        worker2 = dt_emp.Rows[k]["username"] + "";
                                     }
                                     else
                                     {
-                                        worker2 = worker2 + "," + dt.Rows[k]["username"] + "";
+                                        worker2 = worker2 + "," + dt_emp.Rows[k]["username"] + "";
                                     }
 
-                                    SQL = "select * from hr_class_arrange where worker_username='" + dt.Rows[k]["username"] + "' and check_typename='" + arrange_name + "' and start_time_h1='" + dt.Rows[0]["attendance_begin_time_h_1"] + "' and ";
+                                    SQL = "select * from hr_class_arrange where worker_username='" + dt_emp.Rows[k]["username"] + "' and check_typename='" + arrange_name + "' and start_time_h1='" + dt.Rows[0]["attendance_begin_time_h_1"] + "' and ";
                                     SQL = SQL + "end_time_h1='" + dt.Rows[0]["attendance_end_time_h_1"] + "' and check_date='" + check_date + "'";
                                     ds = connf.GetDataSet(SQL, "dt2");
                                     DataTable dt2 = ds.Tables["dt2"];
@@ -1405,14 +1406,14 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                                                     sqlu = sqlu + ") values ('" + arrange_name + "','" + dt.Rows[0]["attendance_begin_time_h_1"] + "','" + dt.Rows[0]["attendance_begin_time_m_1"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["attendance_begin_time_h_2"] + "','" + dt.Rows[0]["attendance_begin_time_m_2"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["attendance_begin_time_h_3"] + "','" + dt.Rows[0]["attendance_begin_time_m_3"] + "'";
-                                                    sqlu = sqlu + ",'" + dt.Rows[k]["dept_only"] + "','" + dt.Rows[0]["position"] + "','" + dt.Rows[k]["username"] + "'";
+                                                    sqlu = sqlu + ",'" + dt_emp.Rows[k]["dept_only"] + "','" + dt.Rows[0]["position"] + "','" + dt_emp.Rows[k]["username"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["username"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["attendance_period"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["attendance_delay"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["work_day_time"] + "'";
-                                                    sqlu = sqlu + ",'" + dt.Rows[k]["user_name"] + "'";
+                                                    sqlu = sqlu + ",'" + dt_emp.Rows[k]["user_name"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["rest"] + "'";
-                                                    sqlu = sqlu + ",'" + dt.Rows[k]["str_name"] + "'";
+                                                    sqlu = sqlu + ",'" + dt_emp.Rows[k]["str_name"] + "'";
                                                     sqlu = sqlu + ",'不休息'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["rest"] + "'";
                                                     sqlu = sqlu + ",'" + dt.Rows[0]["attendance_end_time_h_1"] + "'";
@@ -1436,19 +1437,19 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                                                     {
                                                         string[] worker2arr = worker2.Split(',');
                                                         string nowork = "";
-                                                        SQL = "select * from Hr_Employees where status=0 and " + dhstrwhere;
+                                                        SQL = "select * from Hr_Employees a,srrt_str b where a.dept_only=b.str_code and a.status=0 and " + dhstrwhere;
                                                         ds = connf.GetDataSet(SQL, "dt1");
-                                                        dt = ds.Tables["dt1"];
-                                                        for (int s = 0; s < dt.Rows.Count; s++)
+                                                        DataTable dt1 = ds.Tables["dt1"];
+                                                        for (int s = 0; s < dt1.Rows.Count; s++)
                                                         {
                                                             arri = null;
-                                                            arri = dt.Rows[s]["username"].ToString().Split(',');
+                                                            arri = dt1.Rows[s]["username"].ToString().Split(',');
                                                             for (int m = 0; m < arri.Length; m++)
                                                             {
                                                                 bool found = false;
                                                                 for (int w = 0; w < worker2arr.Length; w++)
                                                                 {
-                                                                    if (worker2arr[w] == dt.Rows[s]["username"].ToString())
+                                                                    if (worker2arr[w] == dt1.Rows[s]["username"].ToString())
                                                                     {
                                                                         found = true;
                                                                         break;
