@@ -88,7 +88,8 @@ public class AttendanceTests
     {
         string editor = AttendanceTestsHelp.NewUser("ade");
         string worker = AttendanceTestsHelp.NewUser("adw");
-        string dept = AttendanceTestsHelp.Dept(editor, worker);
+        string worker2 = AttendanceTestsHelp.NewUser("adx");
+        string dept = AttendanceTestsHelp.Dept(editor, worker, worker2);
         Db.Exec("insert into all_personal_value(info_code,username,T_value,N_value) values('T100267','jalnevik','x，" + editor + "'," + dept + ")");
         var h = AttendanceTestsHelp.Web(editor);
         string today = DateTime.Now.ToString("yyyy-MM-dd");
@@ -100,6 +101,9 @@ public class AttendanceTests
         // saving again updates the day's row
         h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + today + "&dept_all_code=C" + dept + "&saveflag=yes&att_user=" + worker + "&att_status=4&remark=x");
         Assert.Equal("4", Convert.ToString(Db.Scalar("select cast(att_status as nvarchar(10)) from attendance_data_mgn where username='" + worker + "'")));
+        // each row's remark stays with its user, spaces and commas kept
+        h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + today + "&dept_all_code=C" + dept + "&saveflag=yes&att_user=" + worker + "&att_user=" + worker2 + "&att_status=1&att_status=2&remark=" + Uri.EscapeDataString("late, 10 min") + "&remark=ok");
+        Assert.Equal("late, 10 min|ok", Convert.ToString(Db.Scalar("select (select remark from attendance_data_mgn where username='" + worker + "')+'|'+(select remark from attendance_data_mgn where username='" + worker2 + "')")));
         // a user outside the editor's departments is not saved
         h.Post("/MIS/hr/attendance_data_input.aspx", "att_date=" + today + "&dept_all_code=C" + dept + "&saveflag=yes&att_user=admin&att_status=3&remark=x");
         Assert.Equal(0, Convert.ToInt32(Db.Scalar("select count(*) from attendance_data_mgn where username='admin'")));

@@ -275,6 +275,9 @@ public class ChatAppTests
         Assert.Contains("\"dept_online_user_number\":\"1\"", up);
         Assert.NotNull(Q("select app_online_time from userinf where username='" + a + "'") as DateTime?);
         Assert.Contains("\"username_i\":\"" + b + "\"", h.Get("/MIS/app_callback/chat_dept_online_user_count.aspx?" + App(a) + "&dept_all_code=" + code + "&get_inf=down"));
+        // a department without a level is read as level 1
+        Db.Exec("update dept set dept_level=NULL where dept_all_code='" + code + "'");
+        Assert.Contains("\"dept_level\":\"1\"}", h.Get("/MIS/app_callback/chat_dept_online_user_count.aspx?" + App(a) + "&dept_all_code=" + code + "&get_inf=up"));
     }
 
     [Fact]

@@ -77,7 +77,10 @@ public class HrTests
         Db.Exec("insert into hr_attendance_time_setting(attendance_name,state,attendance_begin_time_h_1,attendance_begin_time_m_1,attendance_end_time_h_1,attendance_end_time_m_1) values('B" + u + "',1,'09','00','18','00')");
         string sid = Convert.ToString(Db.Scalar("select attendance_id from hr_attendance_time_setting where attendance_name='B" + u + "'"));
         h.Post("/MIS/hr/emp_work_arrange.aspx", "save_multi=yes&month_arng=" + u + "&arrange_type_id=" + sid + "&hire_date_start=2031-03-07&hire_date_end=2031-03-07");
-        Assert.Equal("B" + u + "|09|18|E" + u + "|S" + u, Convert.ToString(Db.Scalar("select check_typename+'|'+start_time_h1+'|'+end_time_h1+'|'+worker_name+'|'+dept_only_name from hr_class_arrange where check_date='2031-03-07'")));
+        Assert.Equal("B" + u + "|09|18|E" + u + "|S" + u + "|09:00:00|18:00:00", Convert.ToString(Db.Scalar("select check_typename+'|'+start_time_h1+'|'+end_time_h1+'|'+worker_name+'|'+dept_only_name+'|'+start_time+'|'+end_time from hr_class_arrange where check_date='2031-03-07'")));
+        // the last of several chosen departments is arranged too
+        h.Post("/MIS/hr/emp_work_arrange.aspx", "save_multi=yes&month_arng=zz," + u + "&arrange_type_id=" + sid + "&hire_date_start=2031-03-08&hire_date_end=2031-03-08");
+        Assert.Equal("E" + u, Convert.ToString(Db.Scalar("select worker_name from hr_class_arrange where check_date='2031-03-08'")));
     }
 
     [Fact]

@@ -58,6 +58,11 @@ public class LiaisonTests
         Assert.True(answer == "save_ok", answer);
         Assert.Equal("审核中", Db.Scalar("select state from work_liaison where work_liaison_id='" + pri + "2'"));
         Assert.Equal("待审", Db.Scalar("select audit_state from work_liaison_audit where work_liaison_id='" + pri + "2' and auditor='" + aud + "'"));
+        // Without a main receiver: saved, one readable row for the cc receiver.
+        body = "title=" + E("联络三") + "&work_liaison_id_pri=" + pri + "&sendto_chaosong=" + E("d:Cc:" + cc) + "&auditornot=" + E("不要");
+        answer = http.Post("/MIS/weixin_oa/work_liaison_add_s.aspx", body);
+        Assert.True(answer == "save_ok", answer);
+        Assert.Equal(cc, Db.Scalar("select work_readable_user_name from work_liaison_readable where work_liaison_id='" + pri + "3'"));
     }
 
     [Fact]

@@ -639,6 +639,7 @@ public class LibTests
         {
             using (var api = new FakeApi(req =>
                 req.StartsWith("/weixin/cgi-bin/token?grant_type=client_credential&appid=APPW&secret=SECW") ? "{\"access_token\":\"TKW\",\"expires_in\":7200}"
+                : req.Contains("\"touser\":\"OPEN-NONE\"") ? ""
                 : req.StartsWith("/weixin/cgi-bin/message/template/send?access_token=TKW ") && !req.Contains("\"touser\":\"OPEN-BAD\"") ? "{\"errcode\":0,\"errmsg\":\"ok\"}"
                 : "{\"errcode\":40003,\"errmsg\":\"invalid openid\"}"))
             {
@@ -655,12 +656,15 @@ public class LibTests
                     got.Add(b.SendWexinMsgNew2("f", "k1", "k2", "rm", "OPEN-1", "http://x/3"));
                     got.Add(w.SendWexinMsgNew("f", "k1", "k2", "k3", "rm", "OPEN-BAD", "http://x/4"));
                     got.Add(b.SendWexinMsg("lib first", "lib second", "OPEN-BAD", "http://x/1"));
+                    // no reply to the post is a failure too
+                    got.Add(w.SendWexinMsgNew2("f", "k1", "k2", "rm", "OPEN-NONE", "http://x/6"));
+                    got.Add(b.SendWexinMsgNew("f", "k1", "k2", "k3", "rm", "OPEN-NONE", "http://x/6"));
                 });
-                Assert.Equal("发送成功！|0|0|发送成功！|0|0|1|发送成功！", string.Join("|", got));
+                Assert.Equal("发送成功！|0|0|发送成功！|0|0|1||1|1", string.Join("|", got));
                 Assert.Equal("微信模板消息发送失败，请重试！", page);
                 List<string> sent;
                 lock (api.Requests) sent = api.Bodies.Where((x, i) => api.Requests[i].StartsWith("/weixin/cgi-bin/message/template/send?access_token=TKW")).ToList();
-                Assert.Equal(8, sent.Count);
+                Assert.Equal(10, sent.Count);
                 Assert.All(sent, x => Assert.Contains("\"template_id\":\"TPL-LIB\"", x));
                 Assert.Contains("lib first", sent[0]);
                 Assert.Contains("k3", sent[1]);

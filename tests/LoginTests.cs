@@ -231,7 +231,7 @@ public class LoginTests
     {
         var http = new Http();
         Login.Wx(http, "lt_pick");
-        Db.Exec("insert into dept (dept,dept_all_code,dept_level,dept_short_name,label) values ('lt-dept','LT9901',1,'LT部门',0);update userinf set userdept='lt-dept',dept_all_code='LT9901' where username='lt_pick'");
+        Db.Exec("insert into dept (dept,dept_all_code,dept_level,dept_short_name,label) values ('lt-dept','LT9901',NULL,'LT部门',0);update userinf set userdept='lt-dept',dept_all_code='LT9901' where username='lt_pick'");
         Assert.Contains("selected=\"selected\" value=\"LT9901\"", http.Get("/MIS/weixin_oa/select_list_user.aspx"));
         Assert.Contains("'lt_pick'", http.Get("/MIS/weixin_oa/select_list_user_ajax.aspx?dept_all_code=LT9901").Replace("\"", "'"));
         Assert.Contains("alert('账号信息已过期", new Http().Get("/MIS/weixin_oa/select_list_user.aspx"));
@@ -259,7 +259,7 @@ public class LoginTests
     public void AppPeoplePickerGivesDepartmentsAndPeople()
     {
         string q = Login.AppQuery("lt_sel");
-        Db.Exec("insert into dept (dept,dept_all_code,dept_level,dept_short_name,label) values ('lt-sel-dept','LT204',1,'ltsel',0)");
+        Db.Exec("insert into dept (dept,dept_all_code,dept_level,dept_short_name,label) values ('lt-sel-dept','LT204',NULL,'ltsel',0)");
         Db.Exec("update userinf set userdept='lt-sel-dept',dept_all_code='LT204',post_name='lt-post',email='lt@x' where username='lt_sel'");
         string auth = q.Substring(0, q.IndexOf("&phone_sn=")) + q.Substring(q.IndexOf("&page_sn="));
         var http = new Http();

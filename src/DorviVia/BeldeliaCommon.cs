@@ -366,9 +366,9 @@ namespace DorviVia
                         if (jsonStr + "CS" != "CS")
                         {
                             string errcode = GetJsonValue(jsonStr, "errmsg");//parm是json字符串提取对应项内容，可自己写工具类
-                            // Set whenever any response body arrives. A non-"ok" errmsg
-                            // additionally writes the failure text to the page.
-                            msgStr = "发送成功！";
+                            // Set only when errmsg is "ok". Any other errmsg writes the failure
+                            // text to the page and leaves "".
+                            msgStr = errcode + "CS" == "okCS" ? "发送成功！" : "";
                             // Null or "" errmsg also counts as not "ok".
                             if (errcode + "CS" != "okCS")
                             {
@@ -391,9 +391,9 @@ namespace DorviVia
         /// <returns></returns>
         public string SendWexinMsgNew(string send_info_frist, string send_info_keyword1, string send_info_keyword2, string send_info_keyword3, string send_info_remark, string open_id, string open_url)
         {
-            // Result codes: "2" means no config row. "1" means a response whose errmsg is not
-            // "ok". "0" covers success and also an empty config, an empty open id, or no response
-            // body.
+            // Result codes: "2" means no config row. "1" means no response body (the post failed)
+            // or a response whose errmsg is not "ok". "0" covers success and also an empty config
+            // or an empty open id.
             string msgStr = "0";
             DbConn dbConn = new DbConn();
 
@@ -429,6 +429,10 @@ namespace DorviVia
                             {
                                 msgStr = "1";
                             }
+                        }
+                        else
+                        {
+                            msgStr = "1";
                         }
                     }
                 }
@@ -482,6 +486,10 @@ namespace DorviVia
                             {
                                 msgStr = "1";
                             }
+                        }
+                        else
+                        {
+                            msgStr = "1";
                         }
                     }
                 }

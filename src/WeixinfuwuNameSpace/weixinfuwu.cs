@@ -308,8 +308,8 @@ namespace WeixinfuwuNameSpace
         public string SendWexinMsg(string send_info_frist, string send_info_second, string open_id, string open_url)
         {
             // Reads CorpID@@Secret@@template_id from info_content_0 of interid 100236. Returns
-            // "发送成功！" whenever WeChat gave any reply, even a failing one. Failures are reported by
-            // writing text into the current response.
+            // "发送成功！" only when WeChat answers errmsg "ok". Failures are reported by writing text
+            // into the current response.
             string re_info = "";
             DbConn myconn = new DbConn();
             string msqsql = "SELECT info_content_0,info_content_0_bak FROM all_around_information WHERE interid='100236'";
@@ -340,7 +340,7 @@ namespace WeixinfuwuNameSpace
                         if (re + "CS" != "CS")
                         {
                             string errcode = GetJsonValue(re, "errmsg");
-                            re_info = "发送成功！";
+                            re_info = errcode + "CS" == "okCS" ? "发送成功！" : "";
                             // Only an errmsg of exactly "ok" counts as success; a missing errmsg
                             // reads as "" and fails this test.
                             if (errcode + "CS" != "okCS")
@@ -374,8 +374,8 @@ namespace WeixinfuwuNameSpace
         public string SendWexinMsgNew(string send_info_frist, string send_info_keyword1, string send_info_keyword2, string send_info_keyword3, string send_info_remark, string open_id, string open_url)
         {
             // Return codes: "0" when WeChat accepted the message, and also when nothing was sent
-            // (empty template id, open_id or reply). "1" when WeChat answered with errmsg other
-            // than "ok". "2" when the settings row is missing.
+            // (empty template id or open_id). "1" when the post got no reply or WeChat answered
+            // with errmsg other than "ok". "2" when the settings row is missing.
             string re_info = "0";
             DbConn myconn = new DbConn();
             string msqsql = "SELECT info_content_0,info_content_0_bak FROM all_around_information WHERE interid='100236'";
@@ -410,6 +410,10 @@ namespace WeixinfuwuNameSpace
                             }
 
                         }
+                        else
+                        {
+                            re_info = "1";
+                        }
                     }
                 }
             }
@@ -431,8 +435,8 @@ namespace WeixinfuwuNameSpace
         /// <returns></returns>
         public string SendWexinMsgNew2(string send_info_frist, string send_info_keyword1, string send_info_keyword2, string send_info_remark, string open_id, string open_url)
         {
-            // Same return codes as SendWexinMsgNew: "0" sent or skipped, "1" WeChat error, "2" no
-            // settings row.
+            // Same return codes as SendWexinMsgNew: "0" sent or skipped, "1" no reply or WeChat
+            // error, "2" no settings row.
             string re_info = "0";
             DbConn myconn = new DbConn();
             string msqsql = "SELECT info_content_0,info_content_0_bak FROM all_around_information WHERE interid='100236'";
@@ -466,6 +470,10 @@ namespace WeixinfuwuNameSpace
                                 re_info = "1";
                             }
 
+                        }
+                        else
+                        {
+                            re_info = "1";
                         }
                     }
                 }

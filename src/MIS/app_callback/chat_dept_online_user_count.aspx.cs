@@ -416,15 +416,15 @@ public partial class MIS_app_callback_chat_dept_online_user_count : System.Web.U
     ///</summary>
     private int get_dept_level(string dept_all_code)
     {
-        // The level defaults to 1 for an unknown department code, so get_dwon then looks for level
-        // 2 children.
+        // The level defaults to 1 for an unknown department code or a NULL level, so get_dwon then
+        // looks for level 2 children.
         int result = 1 ;
         DbConn MyConn = new DbConn();
         string sqlstr;
         sqlstr = "SELECT dept_level FROM dept WHERE dept_all_code='" + sql_str(dept_all_code) + "'";
         DataSet ds = MyConn.GetDataSet(sqlstr, "infoTable");
         DataTable dt = ds.Tables["infoTable"];
-        if (dt != null && dt.Rows.Count > 0)
+        if (dt != null && dt.Rows.Count > 0 && dt.Rows[0]["dept_level"].ToString() != "")
         {
             result = Convert.ToInt32(dt.Rows[0]["dept_level"].ToString());		   
         }

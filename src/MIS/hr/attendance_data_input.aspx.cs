@@ -137,7 +137,7 @@ public partial class MIS_hr_attendance_data_input : System.Web.UI.Page
             {
                 arr_att_user = att_user.Replace(" ", "").Split(',');
                 arr_att_status = att_status.Replace(" ", "").Split(',');
-                arr_remark = remark.Replace(" ", "").Split(',');
+                arr_remark = Request.Params.GetValues("remark");
                 for (int i = 0; i < arr_att_user.Length; i++)
                 {
                     if (!user_in_scope(arr_att_user[i]))

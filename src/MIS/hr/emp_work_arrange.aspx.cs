@@ -1089,9 +1089,9 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                             {
                                 //修改
                                 sqlu = "update hr_class_arrange set check_typename='" + form["check_typename" + start_date.ToString("yyyyMMdd")] + "',start_time_h1='" + form["time_start_h1" + start_date.ToString("yyyyMMdd")] + "',start_time_m1='" + form["time_start_m1" + start_date.ToString("yyyyMMdd")] + "',start_time_h2='" + form["time_start_h2" + start_date.ToString("yyyyMMdd")] + "',start_time_m2='" + form["time_start_m2" + start_date.ToString("yyyyMMdd")] + "'";
-                                sqlu = sqlu + ",start_time_h3='" + form["time_start_h3" + start_date.ToString("yyyyMMdd")] + "',start_time_m3='" + form["time_start_m3" + start_date.ToString("yyyyMMdd")] + "',dept_only='" + form["dept_only" + start_date.ToString("yyyyMMdd")] + "',position='" + form["position" + start_date.ToString("yyyyMMdd")] + "',worker_username='" + form["worker_username" + start_date.ToString("yyyyMMdd")] + "'";
-                                sqlu = sqlu + ",nowork_username='" + form["nowork_username" + start_date.ToString("yyyyMMdd")] + "',check_early='" + form["check_early" + start_date.ToString("yyyyMMdd")] + "',check_delay='" + form["check_delay" + start_date.ToString("yyyyMMdd")] + "',work_day_time='" + form["work_day_time" + start_date.ToString("yyyyMMdd")] + "',worker_name='" + form["worker_name" + start_date.ToString("yyyyMMdd")] + "'";
-                                sqlu = sqlu + ",position_name='" + form["position_name_name" + start_date.ToString("yyyyMMdd")] + "',dept_only_name='" + form["dept_only_name" + start_date.ToString("yyyyMMdd")] + "',nowork_name='" + form["nowork_name" + start_date.ToString("yyyyMMdd")] + "',rest='" + form["rest" + start_date.ToString("yyyyMMdd")].Split(',')[i] + "',end_time_h1='" + form["time_end_h1" + start_date.ToString("yyyyMMdd")] + "' where id='" + idarr[i] + "'";
+                                sqlu = sqlu + ",start_time_h3='" + form["time_start_h3" + start_date.ToString("yyyyMMdd")] + "',start_time_m3='" + form["time_start_m3" + start_date.ToString("yyyyMMdd")] + "',dept_only='" + form["dept_only" + start_date.ToString("yyyyMMdd")] + "',position='" + form["position_name" + start_date.ToString("yyyyMMdd")] + "',worker_username='" + form["worker" + start_date.ToString("yyyyMMdd")] + "'";
+                                sqlu = sqlu + ",nowork_username='" + form["nowork" + start_date.ToString("yyyyMMdd")] + "',check_early='" + form["check_early" + start_date.ToString("yyyyMMdd")] + "',check_delay='" + form["check_delay" + start_date.ToString("yyyyMMdd")] + "',work_day_time='" + form["work_day_time" + start_date.ToString("yyyyMMdd")] + "',worker_name='" + form["worker_name" + start_date.ToString("yyyyMMdd")] + "'";
+                                sqlu = sqlu + ",position_name='" + form["position_name_name" + start_date.ToString("yyyyMMdd")] + "',dept_only_name='" + form["dept_only_name" + start_date.ToString("yyyyMMdd")] + "',nowork_name='" + form["nowork_name" + start_date.ToString("yyyyMMdd")] + "',rest='" + form["rest" + start_date.ToString("yyyyMMdd")].Split(',')[i] + "',end_time_h1='" + form["time_end_h1" + start_date.ToString("yyyyMMdd")] + "',end_time_m1='" + form["time_end_m1" + start_date.ToString("yyyyMMdd")] + "',end_time_h2='" + form["time_end_h2" + start_date.ToString("yyyyMMdd")] + "',end_time_m2='" + form["time_end_m2" + start_date.ToString("yyyyMMdd")] + "',end_time_h3='" + form["time_end_h3" + start_date.ToString("yyyyMMdd")] + "',end_time_m3='" + form["time_end_m3" + start_date.ToString("yyyyMMdd")] + "' where id='" + idarr[i] + "'";
                                 connf.Execute(sqlu);
                             }
                         }
@@ -1218,7 +1218,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
         string modify_plan = "";
         if (Request.Form["month_arng"] != "")
         {
-            if ((Request.Form["month_arng"].Length - 1) - Request.Form["month_arng"].LastIndexOf(",") != 1)
+            if ((Request.Form["month_arng"].Length - 1) - Request.Form["month_arng"].LastIndexOf(",") == 0)
             {
                 if (Request.Form["month_arng"].LastIndexOf(",") >= 0)
                 {
@@ -1347,7 +1347,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                                     }
                                     if (dt.Rows[0]["attendance_begin_time_m_1"].ToString() != "")
                                     {
-                                        begin_time = dt.Rows[0]["attendance_begin_time_m_1"].ToString() + ":00";
+                                        begin_time = dt.Rows[0]["attendance_begin_time_h_1"].ToString() + ":" + dt.Rows[0]["attendance_begin_time_m_1"].ToString() + ":00";
                                     }
                                     if (dt.Rows[0]["attendance_end_time_h_1"].ToString() != "")
                                     {
@@ -1355,7 +1355,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                                     }
                                     if (dt.Rows[0]["attendance_end_time_m_1"].ToString() != "")
                                     {
-                                        end_time = dt.Rows[0]["attendance_end_time_m_1"].ToString() + ":00";
+                                        end_time = dt.Rows[0]["attendance_end_time_h_1"].ToString() + ":" + dt.Rows[0]["attendance_end_time_m_1"].ToString() + ":00";
                                     }
                                     //班次二
                                     if (dt.Rows[0]["attendance_begin_time_h_2"].ToString() != "")
@@ -1364,7 +1364,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                                     }
                                     if (dt.Rows[0]["attendance_begin_time_m_2"].ToString() != "")
                                     {
-                                        begin_time = dt.Rows[0]["attendance_begin_time_m_2"].ToString() + ":00";
+                                        begin_time = dt.Rows[0]["attendance_begin_time_h_2"].ToString() + ":" + dt.Rows[0]["attendance_begin_time_m_2"].ToString() + ":00";
                                     }
                                     if (dt.Rows[0]["attendance_end_time_h_2"].ToString() != "")
                                     {
@@ -1372,7 +1372,7 @@ public partial class MIS_hr_emp_work_arrange : System.Web.UI.Page
                                     }
                                     if (dt.Rows[0]["attendance_end_time_m_2"].ToString() != "")
                                     {
-                                        end_time = dt.Rows[0]["attendance_end_time_m_2"].ToString() + ":00";
+                                        end_time = dt.Rows[0]["attendance_end_time_h_2"].ToString() + ":" + dt.Rows[0]["attendance_end_time_m_2"].ToString() + ":00";
                                     }
                                     worker = worker + ",";
                                     if (worker.IndexOf("," + dt_emp.Rows[k]["username"].ToString() + ",") >= 0)

@@ -77,7 +77,7 @@ public class kaoqin_wx_aliyun_save : IHttpHandler {
             if (dt_go2url != null && dt_go2url.Rows.Count > 0) {
                 string go2url_overtime = dt_go2url.Rows[0]["over_time"].ToString();
                 client_server_url = dt_go2url.Rows[0]["oa_website"].ToString().TrimEnd('/');
-                if (!client_server_url.Contains("http://")) {
+                if (!client_server_url.Contains("http://") && !client_server_url.Contains("https://")) {
                     client_server_url = "http://" + client_server_url;
                 }
             }

@@ -79,7 +79,7 @@ public class kaoqin_wx_localserver_save : IHttpHandler
         {
             client_server_url = dt.Rows[0]["info_content_0"].ToString();
 
-            if (!client_server_url.Contains("http://"))
+            if (!client_server_url.Contains("http://") && !client_server_url.Contains("https://"))
             {
                 client_server_url = "http://" + client_server_url;
             }

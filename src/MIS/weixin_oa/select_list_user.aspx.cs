@@ -120,9 +120,9 @@ public partial class MIS_weixin_oa_select_list_user : System.Web.UI.Page
                 {
                     string level_val = "";
                     // Level 1 gets no indent, and each further level adds three spaces. For
-                    // example, dept_level 3 gives six leading spaces. A dept_level that is not a
-                    // whole number makes Convert.ToInt16 throw.
-                    for (int tmpi = 1; tmpi < Convert.ToInt16(datatb.Rows[i]["dept_level"].ToString()); ++tmpi)
+                    // example, dept_level 3 gives six leading spaces; a NULL level gets none. A
+                    // dept_level that is not a whole number makes Convert.ToInt16 throw.
+                    for (int tmpi = 1; tmpi < Convert.ToInt16("0" + datatb.Rows[i]["dept_level"].ToString()); ++tmpi)
                     {
                         level_val = level_val + "   ";
                     }

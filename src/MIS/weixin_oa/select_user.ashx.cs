@@ -55,7 +55,7 @@ public class select_user : System.Web.IHttpHandler
                 for (int i = 0; i < resultTable.Rows.Count; i++)
                 {
                     string otherstr = "";
-                    for (int i_o = 1; i_o < Convert.ToInt16(resultTable.Rows[i]["dept_level"].ToString()); i_o++)
+                    for (int i_o = 1; i_o < Convert.ToInt16("0" + resultTable.Rows[i]["dept_level"].ToString()); i_o++)
                     {
                         otherstr = otherstr + "   ";
                     }

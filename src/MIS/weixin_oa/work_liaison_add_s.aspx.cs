@@ -205,12 +205,15 @@ public partial class MIS_weixin_oa_work_liaison_add_s : System.Web.UI.Page
         //新建记录数据
         string StrSqlInfo = "";
         //调阅权限人员拆分处理
-        int sendto_zhusong_leng = sendto_zs_username.Length;
-        sendto_zs_username = sendto_zs_username.Substring(1, sendto_zhusong_leng - 2);
-        string[] sArray_cs = sendto_zs_username.Split(',');
-        foreach (string user_code in sArray_cs)
+        if (sendto_zs_username + "CS" != ",CS")
         {
-            StrSqlInfo = StrSqlInfo + "insert into work_liaison_readable (send_id,work_liaison_id,title,work_readable_user_name,readable,input_time) values('" + SqlText(send_id) + "','" + SqlText(work_liaison_id) + "','" + SqlText(title) + "','" + SqlText(user_code) + "',0,getdate());";
+            int sendto_zhusong_leng = sendto_zs_username.Length;
+            sendto_zs_username = sendto_zs_username.Substring(1, sendto_zhusong_leng - 2);
+            string[] sArray_cs = sendto_zs_username.Split(',');
+            foreach (string user_code in sArray_cs)
+            {
+                StrSqlInfo = StrSqlInfo + "insert into work_liaison_readable (send_id,work_liaison_id,title,work_readable_user_name,readable,input_time) values('" + SqlText(send_id) + "','" + SqlText(work_liaison_id) + "','" + SqlText(title) + "','" + SqlText(user_code) + "',0,getdate());";
+            }
         }
 
         //调阅抄送权限人拆分处理
