@@ -366,13 +366,15 @@ namespace DorviVia
                         if (jsonStr + "CS" != "CS")
                         {
                             string errcode = GetJsonValue(jsonStr, "errmsg");//parm是json字符串提取对应项内容，可自己写工具类
-                            // Set only when errmsg is "ok". Any other errmsg writes the failure
-                            // text to the page and leaves "".
-                            msgStr = errcode + "CS" == "okCS" ? "发送成功！" : "";
-                            // Null or "" errmsg also counts as not "ok".
+                            // Null or "" errmsg also counts as not "ok": the failure text goes to
+                            // the page and "" is returned. Only "ok" sets the success text.
                             if (errcode + "CS" != "okCS")
                             {
                                 HttpContext.Current.Response.Write("微信模板消息发送失败，请重试！");
+                            }
+                            else
+                            {
+                                msgStr = "发送成功！";
                             }
                         }
                     }

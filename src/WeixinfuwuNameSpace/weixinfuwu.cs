@@ -340,12 +340,15 @@ namespace WeixinfuwuNameSpace
                         if (re + "CS" != "CS")
                         {
                             string errcode = GetJsonValue(re, "errmsg");
-                            re_info = errcode + "CS" == "okCS" ? "发送成功！" : "";
                             // Only an errmsg of exactly "ok" counts as success; a missing errmsg
                             // reads as "" and fails this test.
                             if (errcode + "CS" != "okCS")
                             {
                                 HttpContext.Current.Response.Write("微信模板消息发送失败，请重试！");
+                            }
+                            else
+                            {
+                                re_info = "发送成功！";
                             }
 
                         }

@@ -126,7 +126,6 @@ public partial class MIS_hr_attendance_data_input : System.Web.UI.Page
 
             string att_user = Request["att_user"];
             string att_status = Request["att_status"];
-            string remark = Request["remark"];
 
 
             string[] arr_att_user = new string[0];
